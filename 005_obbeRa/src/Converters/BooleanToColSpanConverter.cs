@@ -1,0 +1,34 @@
+using System;
+using System.Globalization;
+using Xamarin.Forms;
+
+namespace obbeRa.Converters
+{
+	/// <summary>
+	/// True spans one column and false spans two.
+	/// </summary>
+	public class BooleanToColSpanConverter : IValueConverter
+	{
+		public BooleanToColSpanConverter()
+		{
+		}
+
+		public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+		{
+			try
+			{
+				return ((bool)value) ? 1 : 2;
+			}
+			catch (InvalidCastException)
+			{
+				// A null or non-bool value falls back to one column instead of throwing.
+				return 1;
+			}
+		}
+
+		public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+		{
+			return null;
+		}
+	}
+}

@@ -1,0 +1,918 @@
+using Acr.UserDialogs;
+using obbeRa.Components.CPL;
+using obbeRa.Components.Extensions;
+using obbeRa.Extensions.Common;
+using obbeRa.Models.DataModel;
+using obbeRa.Models.DataModel.Audit;
+using obbeRa.Models.DataModel.AuditHelpers;
+using obbeRa.Models.DataModel.Log;
+using obbeRa.Models.DTO;
+using obbeRa.Models.DTO.Enums;
+using obbeRa.Models.Events;
+using obbeRa.Models.Exceptions;
+using obbeRa.Models.ViewModels;
+using obbeRa.Models.ViewModels.DataPreservation;
+using obbeRa.Resources;
+using obbeRa.Services.Interfaces;
+using obbeRa.Services.Interfaces.Settings;
+using obbeRa.Views;
+using MeterService.Models;
+using Prism.Commands;
+using Prism.Common;
+using Prism.Events;
+using Prism.Navigation;
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Web;
+using Xamarin.Essentials;
+using Xamarin.Forms;
+using XCT.Popups;
+using XCT.Popups.Enums;
+using obbeRa;
+using Microsoft.AppCenter;
+using obbeRa.Services.Interfaces.CPL;
+using obbeRa.CPLTemplates;
+using obbeRa.Models.IO.Readers;
+using obbeRa.Models.IO.Writers;
+
+namespace obbeRa.ViewModels
+{
+    public partial class MainPageViewModel : ViewModelBase
+    {
+        #region Class Variables
+        private string _defaultRetainBol;
+        IMeterHelpers meterHelper;
+        private readonly SubscriptionToken syncCompleteToken;
+        private readonly SubscriptionToken tripStartToken;
+        private readonly SubscriptionToken dbPurgeToken;
+        private readonly SubscriptionToken tripCompleteToken;
+        private readonly SubscriptionToken tripUpdateToken;
+        private readonly SubscriptionToken wifiStatusToken;
+        private SubscriptionToken messageReceivedToken;
+        private readonly SubscriptionToken messageReadToken;
+        private readonly SubscriptionToken syncAuthFailedToken;
+        private readonly SubscriptionToken settingsChangedToken;
+        private readonly SubscriptionToken inventoryUpdatedToken;
+        private readonly SubscriptionToken meterWaitToken;
+        private readonly INavigationService navigationService;
+        private readonly ISolneRenAPI solneRenApi;
+        private readonly IAppSettings settings;
+        private readonly IEncryptDecrypt encryptor;
+        private readonly IDeliveryDb database;
+        private CancellationTokenSource messageWaitingCancellationTokenSource;
+        private readonly ISyncManager syncManager;
+        private readonly IPODHelpers podHelper;
+        private readonly IDeliveryDataPreserver dataPreserver;
+        private readonly IUserDialogs userDialogs;
+        private readonly IGpsManager gpsManager;
+        private readonly IInstrumentation instruments;
+        private readonly IEventAggregator eventAggregator;
+        private readonly IWiFiManager wiFiManager;
+        private readonly IPrintingHelpers printingHelpers;
+        private readonly ITwilioChatHelper chatHelper;
+        private readonly IProductBlender blender;
+        private readonly IBlenderUIHelper blenderUI;
+        #endregion
+
+        #region Prism Initialization
+        public override async Task InitializeAsync(INavigationParameters parameters)
+        {
+            await base.InitializeAsync(parameters);
+
+            _defaultRetainBol = database.GetPreferenceValue<string>(AppConstants.g_RETAIN_BOL_PREFERENCE_KEY, AppConstants.g_RETAIN_BOL_DEFAULT_VALUE);
+            Username = settings.UserFirstName; //Maintain this here. This should be non-event driven
+        }
+
+        public override async void OnNavigatedTo(INavigationParameters parameters)
+        {
+            base.OnNavigatedTo(parameters);
+
+            // Loading, login handling and chat setup only happen on a fresh navigation. Returning
+            // with Back only refreshes the trip label.
+            if ((parameters.GetNavigationMode() == NavigationMode.New))
+            {
+                IsBusy = true;
+                // Setting HasTrip also refreshes the trip label and status through its property
+                // callback.
+                HasTrip = database.HasTrip();
+                if (HasTrip)
+                {
+                    podHelper.InitializeBolInventory();
+                }
+                // Device registration only runs when the login page passed the goodLogin flag. The
+                // flag's value itself is not used.
+                if (parameters.TryGetValue<bool>("goodLogin", out bool autoStartTrip))
+                {
+                    AppCenter.SetUserId(settings.CompanyCode + @"\" + settings.UserName + "@" + settings.ServerURL);
+                    await CompleteLoginHandler();
+                }
+                using (userDialogs.Loading(AppResources.Global_Loading + "...")) 
+                {
+                    if (!chatHelper.IsConnected)
+                        await Task.Run(() => ConnectToChatService());
+                }
+
+                MessagesWaiting = settings.MessagesWaiting;
+
+                // With no trip on the device, the status is shown as pending and trip entry starts
+                // immediately.
+                if (!HasTrip)
+                {
+                    TripStatus = TripStatus.Pending;
+                    IsBusy = false;
+                    StartTripCommand.Execute();
+                }
+                else
+                {
+                    RaisePropertyChanged("TripStatus");
+                    IsBusy = false;
+                }
+            }
+
+            if (parameters.GetNavigationMode() == NavigationMode.Back)
+            {
+                ShowTripLabel();
+            }
+        }
+
+        private async Task ConnectToChatService()
+        {
+            try
+            {
+                await chatHelper.CreateClient();
+            }
+            catch (TokenProviderException tx)
+            {
+                instruments.Error($"Could not get chat token and create client", tx);
+            }
+            // Every incoming chat message first cancels any pending navigation. After a 500 ms
+            // pause, only the newest message can open the sign-off page. Setting MessagesWaiting
+            // to false also cancels it.
+            messageReceivedToken = eventAggregator.GetEvent<ChatMessageReceivedEvent>().Subscribe(async obj =>
+            {
+                messageWaitingCancellationTokenSource.Cancel();
+                MainThread.BeginInvokeOnMainThread(async () => 
+                { 
+                    MessagesWaiting = true;
+                    try
+                    {
+                        await Task.Delay(500);
+                        await Task.Run(async () => {
+                            if (messageWaitingCancellationTokenSource.IsCancellationRequested)
+                                return;
+                            // The sign-off page handles messages itself, so no navigation is made
+                            // while it is showing.
+                            if (Shell.Current.CurrentPage is CPLSignOffPage)
+                                return; //Handle messages in the CPL Sign Off Page
+                            NavigationParameters navParams = new NavigationParameters
+                                                         {
+                                                            { "ChatMessage", obj }
+                                                         };
+                            await navigationService.NavigateAsync(nameof(CPLSignOffPage));
+                        }, messageWaitingCancellationTokenSource.Token);
+                    }
+                    catch (Exception ex)
+                    {
+                        instruments.Error($"Error sending user to the Message Draw", ex);
+                    }
+                });
+            });
+        }
+
+        public override void OnNavigatedFrom(INavigationParameters parameters)
+        {
+            base.OnNavigatedFrom(parameters);
+        }
+        #endregion
+
+        #region Prism Commands
+        //Just here to respond to the OnMenuRequested
+        public DelegateCommand ToolbarCommand { get; private set; }
+        public DelegateCommand<bool?> ViewTripCommand { get; private set; }
+        public DelegateCommand StartTripCommand { get; private set; }
+        public DelegateCommand EndTripCommand { get; private set; }
+        public DelegateCommand ReportsCommand { get; private set; }
+        public DelegateCommand InventoryCommand { get; private set; }
+        public DelegateCommand ReadMessagesCommand { get; private set; }
+
+        private async Task HandleInventoryCommand()
+        {
+            await navigationService.NavigateAsync(nameof(InventoryPage));
+        }
+
+
+        //Called to end the trip
+        private async Task HandleEndTripCommand()
+        {
+            await TripComplete();
+            Device.BeginInvokeOnMainThread(async () =>
+            {
+                await navigationService.NavigateAsync("/NavigationPage/LoginPage", null, useModalNavigation: true, animated: true);
+            });
+        }
+
+        //Called to start the trip process
+        private async Task HandleStartTripCommand()
+        {
+            await navigationService.NavigateAsync("/NavigationPage/TripEntryPage");
+        }
+
+
+        private async Task HandleViewTripCommand(bool v)
+        {
+            var trip = database.GetTrip();
+            if (trip == null)
+            {
+                await userDialogs.AlertAsync(AppResources.Trip_NoTripCreated);
+                return;
+            }
+
+            await navigationService.NavigateAsync($"/NavigationPage/{nameof(TripPage)}", new NavigationParameters
+            {
+                { "EditingTrip", v}
+            });
+        }
+
+
+        private async Task<Tuple<bool, TripDTO>> RunPretripTests()
+        {
+            using (userDialogs.Loading((AppResources.RunningTests)))
+            {
+                var trip = database.GetTrip();
+                var tripDto = trip.ToTripDto();
+
+                return new Tuple<bool, TripDTO>(true, tripDto);
+            }
+        }
+
+        private async Task<bool> TestGeoFence(Trip trip, IProgressDialog dlg)
+        {
+            return true;
+        }
+
+        #endregion
+
+        #region Class Properties
+        private TripStatus _tripStatus;
+        public TripStatus TripStatus
+        {
+            get { return _tripStatus; }
+            set
+            {
+                SetProperty(ref _tripStatus, value);
+            }
+        }
+        private string _userName;
+        public string Username
+        {
+            get { return _userName; }
+            set
+            {
+                SetProperty(ref _userName, value);
+            }
+        }
+        private string _tripLabel;
+        public string TripLabel
+        {
+            get { return _tripLabel; }
+            set
+            {
+                SetProperty(ref _tripLabel, value);
+            }
+        }
+        private bool _hasTrip;
+        public bool HasTrip
+        {
+            get => _hasTrip;
+            set => SetProperty(ref _hasTrip, value, ShowTripLabel);
+        }
+        private bool _messagesWating;
+        public bool MessagesWaiting
+        {
+            get => _messagesWating;
+            set => SetProperty(ref _messagesWating, value, () =>
+            {
+                // Clearing the waiting flag also cancels a delayed chat navigation that has not
+                // started yet.
+                if (!_messagesWating)
+                    messageWaitingCancellationTokenSource?.Cancel();
+            });
+        }
+        public bool DeviceNameNeeded
+        {
+            get => string.IsNullOrEmpty(settings.DeviceName) ? true : false;
+        }
+        #endregion
+
+        #region Logic Methods
+        private void ShowTripLabel()
+        {
+            var trip = database.GetTrip();
+            // A trip without a start time is treated as not started. The status becomes Completed
+            // only when every order on the trip is complete.
+            if (trip?.StartTime != null)
+            {
+                TripLabel = string.Format(AppResources.MainPage_TripLabel_TripStartedOn.UnescapeFormattingCharacters(), trip.TripCode ?? string.Empty, trip.StartTime.GetValueOrDefault(DateTimeOffset.Now).LocalDateTime);
+                TripStatus = database.AllOrdersOnTripAreComplete() ? TripStatus.Completed : TripStatus.Active;
+            }
+            else
+            {
+                TripLabel = AppResources.MainPage_TripLabel_TripNotStarted;
+                TripStatus = TripStatus.Pending;
+            }
+        }
+        #endregion
+
+        #region Methods
+        public void SetDeviceName(string name)
+        {
+            // The name is trimmed, so leading and trailing spaces are never stored.
+            settings.DeviceName = name.Trim();
+        }
+
+        public void ResetLoginSettings()
+        {
+            settings.DeviceName = string.Empty;
+            settings.Password = string.Empty;
+            settings.IsLoggedIn = false;
+            settings.DeviceAssetRefId = Guid.Empty;
+        }
+
+        public async Task ManualSync()
+        {
+            using (userDialogs.Loading(AppResources.Global_Syncing + "..."))
+            {
+                await Task.Run(() => syncManager.StartManualSync(true));
+            }
+        }
+
+        public async Task Logout()
+        {
+            // The audit entry is written before TripComplete because TripComplete clears the user
+            // name and user id that it records.
+            database.CreateAuditRecord($"User '{settings.UserName}' logged out", AppConstants.g_AUDITTYPE_LOGOFF, Models.DataModel.Audit.LogLevel.Debug, settings.UserRefId, "User");
+            await TripComplete();
+            settings.IsLoggedIn = false;
+            await navigationService.NavigateAsync("/NavigationPage/LoginPage", null, useModalNavigation: false, animated: true);
+        }
+
+        public async Task TripComplete()
+        {
+            // GPS and sync are stopped before the user and trip settings are cleared, so neither
+            // one runs against the emptied identity.
+            await gpsManager.Stop();
+            syncManager.Stop();
+            settings.UserName = string.Empty;
+            settings.UserRefId = Guid.Empty;
+            settings.UserSignature = string.Empty;
+            settings.UserFirstName = string.Empty;
+            settings.UserLastName = string.Empty;
+            settings.Password = string.Empty;
+            settings.TripCode = string.Empty;
+            settings.TripRefId = Guid.Empty;
+            settings.GlobalManualMode = false;
+            settings.TripUpdateAcknowledged = true;
+            settings.TruckName = string.Empty;
+            settings.ObcMacAddress = string.Empty;
+            settings.ObcServiceVersion = string.Empty;
+            // Preserved delivery data is discarded on every trip completion and logout, so any
+            // recovery must happen before this runs.
+            dataPreserver.Clear();
+            if (chatHelper.IsConnected)
+                chatHelper.Logout();
+            // The telemetry user id falls back to company and server only. At login it is company,
+            // user and server, for example "ACME\jdoe@server".
+            AppCenter.SetUserId(settings.CompanyCode + "@" + settings.ServerURL);
+        }
+
+        #endregion
+
+        #region Trip Switching
+
+        /// <summary>
+        /// Tests to confirm that the trip can be aborted before doing so. Reports errors based upon which conditions are met.
+        /// </summary>
+        /// <returns></returns>
+        private async Task<bool> TryUnstartTrip()
+        {
+            // Each check returns false and stops at the first failure. Undelivered orders block
+            // the switch before any endplate is submitted or any sync is started.
+            try
+            {
+                List<OrderDetail> undeliveredOrderDetails = database.GetUndeliveredOrderDetails().ToList();
+                if (undeliveredOrderDetails != null && undeliveredOrderDetails.Count > 0)
+                {
+                    await userDialogs.AlertAsync(AppResources.MainPage_SwitchTrip_UndeliveredOrderErrorText);
+                    instruments.Error($"Trip Switch: {AppResources.MainPage_SwitchTrip_UndeliveredOrderErrorText}");
+                    return false;
+                }
+
+                //Add Endplates from database
+                string endplateToSubmit = database.GetLastEndplateSequence();
+                // The trip end time is set and the report printed only after the endplate
+                // submission succeeds. If there is no endplate, both steps are skipped.
+                if (!string.IsNullOrEmpty(endplateToSubmit))
+                {
+                    string tripCode = database.GetTrip().TripCode;
+                    var endplateResult = await solneRenApi.AddEndplateAsync(obbeRa.Resources.AppResources.MobileCompanyCode, tripCode, settings.DeviceAssetRefId, endplateToSubmit);
+                    if (!endplateResult.Item1)
+                    {
+                        await userDialogs.AlertAsync(string.Format(AppResources.EndplateSubmitter_Web_Error_Saving_Endplates, endplateResult.Item2));
+                        instruments.Error($"Trip Switch: {endplateResult.Item2}");
+                        return false;
+                    }
+                    database.UpdateTripEndTime(DateTimeOffset.Now);
+                    await printingHelpers.PrintTripReportReceipt();
+                }
+
+                // The sync flag is reset to false first and set to true only at the very end, so
+                // any early return or exception leaves it false.
+                database.SetSyncPassed(false);
+                // A sync that is already running is not waited for. It is recorded as a failure
+                // and the switch is refused.
+                if (syncManager.IsRunning)
+                {
+                    instruments.Warn(obbeRa.Resources.AppResources.Trip_EndTripSync_StillRunning);
+                    await database.MarkSyncFailureAsync();
+                    await userDialogs.AlertAsync(obbeRa.Resources.AppResources.Trip_EndTripSync_StillRunning);
+                    return false;
+                }
+
+                instruments.Info("About to try continuous sync");
+
+                SyncResults syncIterations = await syncManager.StartSynchronization();
+                // A null result, or one with no iterations, counts as a failed sync even though no
+                // exception was thrown.
+                if (syncIterations?.Results == null || syncIterations.Results.Count == 0)
+                {
+                    instruments.Warn($"The synchronization for end the trip failed. Please try again in a few minutes");
+                    return false;
+                }
+            }
+            catch (Exception ex)
+            {
+                // A sync exception that carries no sync result clears the system identifier. Any
+                // other error is only logged.
+                if (ex is SyncException && ex.Data.Contains(AppConstants.g_SYNC_RESULT_KEY) == false)
+                {
+                    instruments.Error($"CAUGHT if condition for if SyncException && ex.Data.Contains(AppConstants.g_SYNC_RESULT_KEY) == false: \n Switch Truck syncException: {ex.Message} for url: {settings.ServerURL}");
+                    settings.SystemIdentifier = null;
+                }
+                else
+                {
+                    instruments.Error($"\n switchTruck exception: {ex.Message} for url: {settings.ServerURL}");
+                }
+
+                database.SetSyncPassed(false);
+                return false;
+            }
+            database.SetSyncPassed(true);
+            return true;
+        }
+
+        #endregion
+
+        #region CPL Integration
+
+        public string RecoveredDataRegisterName { get; protected set; }
+        public byte RecoveredDataRegisterNumber { get; protected set; }
+
+        /// <summary>
+        /// Checks the database to see if delivery or register data has been preserved in the database. Returns true if this data is there, indicating that a recovery is required. 
+        /// </summary>
+        /// <returns></returns>
+        public bool IsDeliveryRecoveryRequired()
+        {
+            // The register name and number are only captured when recovery data exists. Otherwise
+            // they keep their earlier values.
+            var recoveryRequired = dataPreserver.Retrieve();
+            if (recoveryRequired)
+            {
+                RecoveredDataRegisterName = dataPreserver.RegisterName;
+                RecoveredDataRegisterNumber = dataPreserver.RegisterNumber;
+            }
+            return recoveryRequired;
+        }
+
+        /// <summary>
+        /// Handles a successful login by validating the device and registering it when needed
+        /// </summary>
+        /// <returns></returns>
+        private async Task CompleteLoginHandler()
+        {
+            await ValidateAndRegisterDevice();
+        }
+
+        /// <summary>
+        /// Checks a device to see if it exists. Is called from the main page view model.
+        /// </summary>
+        /// <returns></returns>
+        public async Task<string> CheckDeviceExists()
+        {
+            var deviceId = settings.DeviceInfoId;
+
+            // A device id of "unknown" is replaced by the app id before the backend lookup.
+            if (deviceId == "unknown")
+                deviceId = settings.AppId;
+
+            Tuple<MobileDeviceDTO, string> deviceResult = await Task.Run<Tuple<MobileDeviceDTO, string>>(() => solneRenApi.CheckIfDeviceExists(deviceId));
+
+
+            // When the backend knows the device, its stored asset id and name overwrite the local
+            // settings.
+            if (deviceResult.Item1 != null)
+            {
+                settings.DeviceAssetRefId = deviceResult.Item1.AssetRefID;
+                settings.DeviceName = deviceResult.Item1.DeviceName;
+            }
+
+            return deviceResult.Item1?.DeviceName;
+        }
+
+        /// <summary>
+        /// After login, this error validates the device or attempts to re-register it into the solneRen backend
+        /// </summary>
+        /// <returns></returns>
+        public async Task<Tuple<bool, string>> ValidateAndRegisterDevice()
+        {
+            //Check device registration
+            var deviceExists = await CheckDeviceExists();
+
+            // Registration only runs when the lookup returned no device name. Otherwise the result
+            // is success with no work done.
+            if (string.IsNullOrEmpty(deviceExists))
+            {
+                try
+                {
+                    instruments.Info("Device not currently registered; registering now...");
+                    // The device is registered locally first. A local error stops the process
+                    // before the backend is called.
+                    string registerDeviceDbError = await podHelper.RegisterDeviceToDatabase(settings.DeviceName);
+                    if (!string.IsNullOrEmpty(registerDeviceDbError))
+                        throw new Exception(registerDeviceDbError);
+
+                    var deviceRegistrationResult = await solneRenApi.RegisterDeviceAsync(settings.DeviceInfoId, settings.DeviceName, settings.WifiMacAddress, settings.BluetoothMacAddress, settings.DeviceSimSerialNumber, settings.DevicePhoneNumber, settings.AppId, settings.DeviceTypeCode);
+                    if (!deviceRegistrationResult.Item1)
+                        throw new WebServiceException(deviceRegistrationResult.Item2);
+
+                    // The backend returns the new asset id as text. If it is not a GUID, the
+                    // constructor throws and the catch reports the failure.
+                    settings.DeviceAssetRefId = new Guid(deviceRegistrationResult.Item2);
+
+                    // This second lookup uses the device info id without the "unknown" fallback.
+                    // When it finds the device, it replaces the id and name set above.
+                    Tuple<MobileDeviceDTO, string> deviceResult = await solneRenApi.CheckIfDeviceExists(settings.DeviceInfoId);
+
+                    if (deviceResult.Item1 != null)
+                    {
+                        settings.DeviceAssetRefId = deviceResult.Item1.AssetRefID;
+                        settings.DeviceName = deviceResult.Item1.DeviceName;
+                    }
+
+                    instruments.Info("Device successfully registered...");
+                    return new Tuple<bool, string>(true, String.Empty);
+                }
+                catch (Exception ex)
+                {
+                    instruments.Error($"Error trying to register a device: {ex.Message}", ex);
+                    return new Tuple<bool, string>(false, ex.Message);
+                }
+            }
+            return new Tuple<bool, string>(true, string.Empty); //Did not need to retry device and did not fail
+        }
+
+        /// <summary>
+        /// Gets the last accumulated value of the register (non-resetting)
+        /// </summary>
+        /// <returns></returns>
+        private double GetLastRecordStartAmount()
+        {
+            double totaliezerValue = 0.0D;
+
+            try
+            { 
+                if (!dataPreserver.OrderItemRefID.HasValue)
+                {
+                    totaliezerValue = 0;
+                }
+                if (dataPreserver.WetHosingData != null && dataPreserver.WetHosingData.Any())
+                {
+                    totaliezerValue = dataPreserver.WetHosingData.OrderBy(cx => cx.AssetFill.StartTime).Last().BeginAmount;
+                }
+            }
+            catch(Exception ex)
+            {
+                string error = $"Error attempting to get the last starting meter value: {ex}";
+                instruments.Verbose(error);
+                database.SaveLog(error, Models.DataModel.Log.LogLevel.Error);
+            }
+
+
+            return totaliezerValue;
+        }
+
+        /// <summary>
+        /// Performs the recovery on ongoing delivery data, fill records and attempts to print the missed ticket
+        /// </summary>
+        /// <param name="lastReading">Final reading when the fill stopped</param>
+        /// <param name="autoRecovery">If an auto-meter filling records will potentially be recovered</param>
+        /// <returns></returns>
+        private async Task RecoverDeliveryData(double lastReading, bool autoRecovery)
+        {
+            // Without an order detail id there is nothing to attach the fill records to, so
+            // recovery is skipped. That also means the preserved data is not cleared here.
+            if (!dataPreserver.OrderItemRefID.HasValue)
+                return;
+
+            var orderRefId = database.GetOrderDetail(dataPreserver.OrderItemRefID.Value)?.OrderRefId;
+            string orderNo = "";
+            if (orderRefId.HasValue)
+            { 
+                orderNo = database.GetOrder(orderRefId.Value, false)?.OrderNo;
+            }
+
+            if (dataPreserver.WetHosingData != null && dataPreserver.WetHosingData.Count > 0)
+            {
+
+                // The fills are ordered by start time, so the last one is the fill that was still
+                // running when the app stopped. Only that fill receives the final meter reading.
+                IOrderedEnumerable<WetHosingDataPreserver> sorted = dataPreserver.WetHosingData.OrderBy(cx => cx.AssetFill.StartTime);
+                var lastFillRecord = sorted.Last();
+                lastFillRecord.EndAmount = lastReading;
+                // An auto recovery keeps the record as metered. A reading entered by hand marks it
+                // manual.
+                lastFillRecord.IsManual = !autoRecovery;
+
+                var lastAssetFillingRecord = lastFillRecord.GetFillingRecord();
+                // Only the interrupted fill is taken out of compartment inventory here, negated
+                // and rounded to two places. For example, 152.456 becomes -152.46. Earlier fills
+                // are not adjusted in this method.
+                if (!string.IsNullOrEmpty(lastAssetFillingRecord.Compartment))
+                {
+                    podHelper.UpdateCompartmentInventory(lastAssetFillingRecord.ItemRefId, lastAssetFillingRecord.Compartment,
+                        Math.Round(lastAssetFillingRecord.Quantity, 2) * (-1),
+                        orderDetailRefId: lastAssetFillingRecord.OrderDetailRefId, orderDetailStatus: "OrderDetail");
+                }
+                List<AssetFillingRecord> fillingRecords = new List<AssetFillingRecord>();
+                // Readings are saved under each record's own filling record id before that record
+                // is saved. The order number is stamped on each reading and is empty when the
+                // order could not be found.
+                foreach (var wetHost in sorted)
+                {
+                    var newAssetFillingRecord = wetHost.GetFillingRecord();
+                    foreach (var assetReadingRecord in wetHost.AssetReadings)
+                    {
+                        database.SaveAssetReading(newAssetFillingRecord.AssetFillingRecordRefId, assetReadingRecord.AssetRefId,
+                                                  assetReadingRecord.ReadingValue, assetReadingRecord.ReadingTime.DateTime,
+                                                  assetReadingRecord.ReadingType, orderNo);
+                    }
+                    fillingRecords.Add(newAssetFillingRecord);
+
+                    newAssetFillingRecord.OrderDetailRefId = dataPreserver.OrderItemRefID.Value;
+                    var orderDetail = database.GetOrderDetail(dataPreserver.OrderItemRefID.Value);
+                    // Pickup quantities are always stored as negative, whatever sign the preserved
+                    // record has. For example, 40 and -40 both become -40.
+                    if (orderDetail.IsPickup)
+                        newAssetFillingRecord.Quantity = Math.Abs(newAssetFillingRecord.Quantity) * -1;
+
+                    database.SaveAssetFillRecord(newAssetFillingRecord, orderDetail.IsPickup);
+                }
+
+                // The order detail quantity is recalculated only after every fill record is saved,
+                // so the total includes all of them.
+                database.UpdateOrderDetailQty(dataPreserver.OrderItemRefID.Value);
+                database.CreateAuditRecord($"the system recovered from a fatal error while fueling. The recovery meter value was {lastReading:F1}", AppConstants.g_AUDITTYPE_METER_ACTIONS, Models.DataModel.Audit.LogLevel.Info, settings.TripRefId, "Trip");
+
+                try
+                { 
+                    // Everything from here on adds meter sale and totalizer data. If the meter
+                    // fails or is missing, the fill records saved above remain, because exceptions
+                    // are only logged and Disconnect always runs.
+                    var connectionStatus = await meterHelper.Connect();
+
+                    if (connectionStatus.IsConnected)
+                    {
+                        var regs = meterHelper.GetRegisters();
+                        if (regs == null || regs.Count == 0)
+                            return;
+
+                        // The register is matched by its preserved number first and by its name
+                        // second. If neither matches, the method returns early.
+                        var register = regs.FirstOrDefault(rx => rx.RegisterNumber == dataPreserver.RegisterNumber);
+                        if (register == null)
+                        {
+                            register = regs.FirstOrDefault(rx => rx.Name == dataPreserver.RegisterName);
+                            if (register == null)
+                                return;
+                        }
+
+                        OrderDetail orderdetail = database.GetOrderDetail(dataPreserver.OrderItemRefID.Value);
+
+                        if (orderdetail == null)
+                            return;
+
+                        var order = database.GetOrder(orderdetail.OrderRefId);
+                        if (order == null)
+                            return;
+
+                        if (fillingRecords.Any())
+                        {
+                            // When sale info is returned, one row is saved for the whole sale with
+                            // the full ticket joined by newlines. Then one row is saved per fill
+                            // with the first ticket line. All of these rows share one sale number,
+                            // which is 0 if the meter's sale number does not parse.
+                            var lastSaleInfo = await meterHelper.GetLastMeterSaleInfo(register.RegisterNumber);
+                            if (lastSaleInfo != null)
+                            {
+                                int.TryParse(lastSaleInfo.SaleNumber, out int saleNumber);
+
+                                meterHelper.SaveMeterSaleInfo(new MeterSaleInfo
+                                {
+                                    SaleAmount = lastSaleInfo.SaleQuantity,
+                                    SaleNumber = saleNumber,
+                                    TicketString = string.Join(Environment.NewLine, lastSaleInfo.TicketString),
+                                    OrderDetailRefId = orderdetail.DetailRefId,
+                                    RegisterName = lastSaleInfo.Name,
+                                    MeterNumber = (int)lastSaleInfo.RegisterNumber
+                                });
+
+                                fillingRecords.ForEach(fr => meterHelper.SaveMeterSaleInfo(new MeterSaleInfo
+                                {
+                                    SaleAmount = fr.Quantity,
+                                    SaleNumber = saleNumber,
+                                    TicketString = lastSaleInfo.TicketString?.FirstOrDefault(),
+                                    OrderDetailRefId = fr.OrderDetailRefId,
+                                    RegisterName = lastSaleInfo.Name,
+                                    MeterNumber = (int)lastSaleInfo.RegisterNumber
+                                }));
+                            }
+
+                            // The records are saved a second time after the sale info is written.
+                            // Note that the early returns above leave the preserved data
+                            // uncleared, so recovery is offered again.
+                            fillingRecords.ForEach(fr => database.SaveAssetFillRecord(fr, orderdetail.IsPickup));
+
+                            var meterShiftTotal = await meterHelper.MeterService.GetShiftTotal(register.RegisterNumber);
+                            // If the shift total result is null, this evaluates to false. The end
+                            // totalizer is only overwritten when Item2 is false.
+                            if (!meterShiftTotal?.Item2 ?? false)
+                            {
+                                fillingRecords.Last().EndTotalizer = Convert.ToDouble(meterShiftTotal?.Item1 ?? 0);
+                                //Reset the filling record amount to total value...
+                                database.SaveAssetFillRecord(fillingRecords.Last(), orderdetail.IsPickup);
+                            }
+
+                            // The totalizer reading is saved even when no shift total came back,
+                            // in which case it is recorded as 0.
+                            meterHelper.SaveTotalizerReading(new TotalizerReading
+                            {
+                                OrderDetailRefId = orderdetail.DetailRefId,
+                                TotalizerValue = Convert.ToDouble(meterShiftTotal?.Item1 ?? 0),
+                                RegisterName = register.Name,
+                                MeterNumber = (int)register.RegisterNumber
+                            }, StickReadingStates.AutoPreR); //Save any auto-postpopulated number prior to this one
+                        }
+                    }
+                    else if (!string.IsNullOrEmpty(settings.MeterURL) && fillingRecords.Any())
+                    {
+                        await GetManualSaleNumber(fillingRecords);
+                    }
+                }
+                catch (Exception ex)
+                {
+                    string error = $"Error attempting to print recovered asset filling records: {ex}";
+                    instruments.Error(error);
+                }
+                finally
+                {
+                    await meterHelper.Disconnect();
+                }
+            }
+            // Clearing runs only after all saving and meter work has finished or failed. If the
+            // app stops before this point, the same data is recovered again on the next run.
+            dataPreserver.Clear(); //Don't do this until everything has been done
+        }
+
+        private async Task GetManualSaleNumber(List<AssetFillingRecord> newAssetFillingRecords)
+        {
+            // The prompt accepts up to five digits. An empty answer cancels without saving
+            // anything.
+            var manualNumber = await DeviceInteractions.PromptText($"{AppResources.Iboxui_ManualSaleEntry} - {obbeRa.Resources.AppResources.MainPage_CPL_WillSubmitLeases}", maxLength: 5, keyboard: Keyboard.Numeric);
+
+            if (string.IsNullOrEmpty(manualNumber))
+                return;
+
+            var orderdetail = database.GetOrderDetail(dataPreserver.OrderItemRefID.Value);
+
+            if (orderdetail == null)
+                return;
+
+            // On-site delivery codes and pickups are standard BOL deliveries, so no sale is
+            // submitted for them.
+            if(AppConstants.g_VALID_ONSITE_DELIVERY_CODES.Contains(orderdetail.DCode) || orderdetail.IsPickup || orderdetail.IsWetHosePickup)
+            {
+                instruments.Warn($"Recover from error with sale info and leases. Would have submitted a hookup site sale here, but order is a standard BOL type delivery", memberName: "MobileError", callId: dataPreserver.OrderItemRefID);
+                return;
+            }
+
+            // A value that cannot be parsed is saved as sale number 0, while the text as typed is
+            // stored with the sale data.
+            int.TryParse(manualNumber, out int numeric);
+            foreach (var record in newAssetFillingRecords)
+            {
+                meterHelper.SaveMeterSaleInfo(new MeterSaleInfo
+                {
+                    SaleAmount = record.Quantity,
+                    SaleNumber = numeric,
+                    TicketString = AppResources.MobileCalculated,
+                    OrderDetailRefId = record.OrderDetailRefId,
+                    RegisterName = record.RegisterName,
+                    MeterNumber = record.MeterSerialNumber
+                });
+
+                // Only records with no handling type block are posted to the remote site.
+                if (record.HandlingTypeBlock == HandlingTypeBlockNames.None)
+                {
+                    var assetItemQuantity = new CPLAssetItemQuantity();
+                    assetItemQuantity.JAsset = record.AssetRefId;
+                    assetItemQuantity.JAssetItem = record.ItemRefId;
+                    assetItemQuantity.Quantity = record.Quantity;
+
+                    var assetFilefPost = new AssetFilefPost();
+                    assetFilefPost.Fill(assetItemQuantity);
+                    assetFilefPost.Sale = CPLSale.Create(assetItemQuantity, record.MeterSerialNumber, numeric);
+                    assetFilefPost.HandlingTypeBlockInfo = null;
+                    var cx = new CPLWriteAssetFilef(l_cplManager.SiteAddress, l_cplManager.AuthToken);
+                    var assetfilef = await cx.Send(assetFilefPost, settings.CompanyCode);
+
+                    // When the post fails, the rest of this record's steps are skipped, including
+                    // the sale data update at the end of the loop.
+                    if(assetfilef.ErrorResult != Models.IO.Writers.ErrorResult.Success)
+                    {
+                        continue;
+                    }
+
+                    orderdetail.AssetFilef = assetfilef.AssetFilef;
+
+                    // A lease failure is shown and traced, but the record is still saved, just
+                    // without bar print data.
+                    if (l_cplManager.Settings.ForceLeaseRequest)
+                    { 
+                        var lease = await l_cplManager.GetPSOLease(orderdetail.AssetFilef.ROAsset, orderdetail.AssetFilef.ROMoveAssetItem, orderdetail.AssetFilef.QTYRemaining, 1);
+
+                        if (lease.ErrorResult != Models.IO.Readers.ErrorResult.Success)
+                        {
+                            await DeviceInteractions.AlertAsync(AppResources.ErrorTitle,
+                            $"{AppResources.CPLLeaseError_Alert_Message_1}" +
+                            $"{AppResources.CPLLeaseError_Alert_Message_2} {System.Environment.NewLine}" +
+                            $"{AppResources.CPLLeaseLocalErrorInteraction_DetailedError}" +
+                            lease.ErrorMessage
+                            , okText: AppResources.OkButton);
+
+                            instruments.Trace(memberName: "CPLSalesLeaseAndPickupTicket", context: $"Could not get a lease for Asset {orderdetail.AssetFilef.ROAsset}, ItemFile {orderdetail.AssetFilef.ROMoveAssetItem}, and quantity {orderdetail.AssetFilef.QTYRemaining.ToString()}. Exception: {lease.ErrorMessage}");
+                        }
+                        else
+                        {
+                            record.BarGeneratorPrintData = lease.Result.FuelLease;
+                        }
+                    }
+                    instruments.Info(memberName: "CPLManualSaleWithLease", context: $"Submitted Sale For asset {orderdetail.AssetFilef.ROAsset}, ItemFile {orderdetail.AssetFilef.ROMoveAssetItem}, sale # {numeric}, meter serial number: ...");
+
+
+                }
+                database.UpdateCPLIntegratedSaleData(record.AssetFillingRecordRefId, record.BarGeneratorPrintData, manualNumber, true);
+            }
+        }
+
+        #endregion
+
+        #region Blender help    
+        /// <summary>
+        /// Notify Web Service of an inventory transaction.
+        /// </summary>
+        /// <param name="dtoList"></param>
+        /// <returns></returns>
+        private async Task NotifyOfInventoryTransfer(List<InvTxnDTO> dtoList)
+        {
+            // The transfer is only sent when online. Offline transfers are neither sent nor
+            // audited here.
+            OnlineStatus onlineStatus = await OnlineStatusManager.IsOnline();
+            if (onlineStatus == OnlineStatus.Online)
+            {
+                var result = await solneRenApi.TransferProductAsync(new InvTransferRequest(dtoList));
+
+                database.CreateAuditRecord($"Transfer to Backend Result:{result.Errors.ToJSONString()}", AppConstants.g_AUDITTYPE_INVENTORY_ADJUSTMENTS, Models.DataModel.Audit.LogLevel.Info, settings.TripRefId, AppConstants.g_TABLE_NAME_TRIP);
+            }
+        }
+
+        private async Task<ProductBlendViewModel> SelectProductBlend(IEnumerable<ProductBlendViewModel> possibleBlends, CompartmentViewModel targetCompartment, Item addedItem)
+        {
+            return await blenderUI.SelectProductBlend(possibleBlends, AppResources.MainPage_T2T_BlendMessage1, AppResources.MainPage_T2T_BlendMessage2);
+        }
+        #endregion
+    }
+}

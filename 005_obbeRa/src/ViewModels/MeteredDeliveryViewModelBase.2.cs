@@ -1,0 +1,1139 @@
+using Acr.UserDialogs;
+using obbeRa.Components;
+using obbeRa.Events;
+using obbeRa.Events.Popups;
+using obbeRa.Exceptions;
+using obbeRa.Extensions;
+using obbeRa.Models;
+using obbeRa.Models.DataModel;
+using obbeRa.Models.ViewModels;
+using obbeRa.Pages;
+using obbeRa.Pages.Popups.GRPopup;
+using obbeRa.PodMvHelpers;
+using obbeRa.Resources;
+using MeterService.Models;
+using Newtonsoft.Json;
+using Prism.Common;
+using Prism.Navigation;
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Linq;
+using System.Threading.Tasks;
+using static obbeRa.AppConstants;
+using static obbeRa.PodMvHelpers.PodDataHelpers;
+using obbeRa.PageInjection.Interfaces;
+using obbeRa.Models.Popup;
+using obbeRa.Models.DataModel.Generic;
+using obbeRa.Events.GenericItemPopup;
+using obbeRa.PageInjection;
+using obbeRa.PageInjection.EventInjection;
+using obbeRa.PageInjection.AttributeInjection;
+using PageAttribute = obbeRa.PageInjection.AttributeInjection.PageAttribute;
+
+namespace obbeRa.ViewModels
+{
+    /// <summary>
+    /// Base class for metered asset filling/delivery ViewModels
+    /// </summary>
+    public abstract class MeteredDeliveryViewModelBase : DeliveryViewModelBase
+    {
+        protected bool _isTransport;
+        protected OrgAsset _deliveryVehicle;
+        private double? _presetAmount = null;
+
+        protected TriStateSettingsPreferences _stickReadingPreference;
+
+        protected double _assetFillingTotal = 0;
+
+        protected readonly Prism.Services.IDeviceService deviceService;
+
+        protected readonly IDeliveryDataPreserver dataPreserver;
+
+        #region ViewModel Properties
+
+        protected string _barcode;
+        protected string _lastBarcode;
+
+        protected CompartmentViewModel _lastCompartment;
+
+        /// <summary>
+        /// Gets whether or not to show the "Take Picture" button. The rules for this are:
+        /// 1. If the AllowWellheadPictures preference is set to 0, always hide.
+        /// 2. If the AllowWellheadPictures preference is set to 1, always show.
+        /// 3. If the AllowWellheadPictures preference is set to 2, show if there are no pictures
+        ///    for the current compartment fill that have Type >= 0 (Wellhead/BOL/Compartment)
+        /// </summary>
+        public bool CanTakePicture
+        {
+            // the rules for this are:
+            // if pref = 0 hide
+            // if pref = 1 show
+            // if pref = 2 and there are no pictures for this compartment fill that are type >= 0 then show
+            get
+            {
+                // Shown only when the preference evaluates true and no picture of Type 0 or above
+                // is attached; a null AssetPictures compares as null to 0 and hides the option.
+                return MiscHelpers.EvaluateStringCondition(SettingsHelper.AllowWellheadPictures, false, false) && AssetPictures?.Count(ap => ap.Type >= 0) == 0;
+            }
+        }
+
+        /// <summary>
+        /// Whether or not this order allows new deliveries/adding new tanks.
+        /// Usually this is a direct value of the OrderDetail object 
+        /// or the order programming settings. If this value is false, 
+        /// then it will also control whether or not various commands 
+        /// can execute and controls if new tanks can be delivered to, etc.
+        /// </summary>
+        public bool AllowNewDeliveries { get; set; }
+
+        /// <summary>
+        /// Gets or sets the Current AssetFillingRecord that is being filled.
+        /// This is a subset of the objects added to the AssetFillingRecords collection.
+        /// </summary>
+        public WetHosingViewModel CurrentAssetFillingRecord { get; set; }
+
+        /// <summary>
+        /// Gets or sets the Barcode entered
+        /// </summary>
+        public string Barcode
+        {
+            get
+            {
+                return _barcode;
+            }
+            set
+            {
+                // The previous value is captured before SetProperty, so _lastBarcode holds the old
+                // barcode even when the new value is equal and no change event fires.
+                _lastBarcode = _barcode;
+                SetProperty(ref _barcode, value);
+            }
+        }
+
+        public override CompartmentViewModel Compartment
+        {
+            get => _compartment;
+            set
+            {
+                // Only a real change away from an existing compartment is remembered; first
+                // assignment or re-selecting the same compartment leaves _lastCompartment as it
+                // was.
+                if (!(_compartment is null))
+                {
+                    if (!(value?.Equals(_compartment) ?? false))
+                    {
+                        // Keep track of the compartment that might be leaving, so we can clear it out in CheckChangeCompartment
+                        // if they don't want to change to a different compartment
+                        _lastCompartment = _compartment;
+                    }
+                }
+
+                SetProperty(ref _compartment, value, () =>
+                {
+                    RaisePropertyChanged(nameof(CompartmentString));
+
+                    // Changing compartment while a fill record is open is treated as moving on to
+                    // the next asset; with no open record or a null compartment nothing is logged
+                    // or advanced.
+                    if (!(CurrentAssetFillingRecord is null || _compartment is null))
+                    {
+                        // Runs on the main thread after the setter returns, so the setter stays
+                        // synchronous while the log entry and NextAssetHandler run later.
+                        deviceService.BeginInvokeOnMainThread(async () =>
+                        {
+                            // Log the compartment change
+                            instrumentation.Info($"Compartment changed from '{_lastCompartment?.Compartment ?? "Not Set"}' to '{_compartment.Compartment}' on truck '{_deliveryVehicle.AssetID}' for product '{ItemDesc}' on order {OrderNumber}.",
+                                "COMPARTMENT_CHANGE", _detail.DetailRefId, "OrderDetail");
+
+                            await NextAssetHandler();
+                        });
+                    }
+
+                    EvaluateUIVisibility();
+                });
+            }
+        }
+
+        public string AssetId
+        {
+            get
+            {
+                return _assetId;
+            }
+            set
+            {
+                SetProperty(ref _assetId, value);
+            }
+        }
+
+        public string RegisterName
+        {
+            get
+            {
+                return _registerName;
+            }
+            protected set
+            {
+                SetProperty(ref _registerName, value);
+            }
+        }
+
+        public virtual RegisterInfo Register { get; set; }
+
+        protected string _assetId;
+        protected string _registerName;
+
+        /// <summary>
+        /// Gets or sets the collection of AssetFillingRecords
+        /// If substitutions exist, only the substitution will be included in the collection.
+        /// A personnaly copy of the original inventory will be made and moved to the substitutredInventoryList.
+        /// This collection is initialized from Detail.AssetFillingRecords and also has name/data
+        /// sync between the Detail model so changes are reflected back to it.
+        /// </summary>
+        public FullyObservableCollection<WetHosingViewModel> AssetFillingRecords
+        {
+            get
+            {
+                return _assetFillingRecords;
+            }
+            set
+            {
+                SetProperty(ref _assetFillingRecords, value);
+            }
+        }
+        protected FullyObservableCollection<WetHosingViewModel> _assetFillingRecords;
+
+        /// <summary>
+        /// Gets or Sets the OrderDetail object this VM is handling
+        /// </summary>
+        public override OrderDetail Detail
+        {
+            get
+            {
+                return _detail;
+            }
+            set
+            {
+                SetProperty(ref _detail, value, () =>
+                {
+                    LoadCommonPropertiesFromDetail();
+                });
+            }
+        }
+
+        public virtual bool UseAutoMeters
+        {
+            get => _useAutoMeters;
+            set
+            {
+                SetProperty(ref _useAutoMeters, value);
+            }
+        }
+        protected bool _useAutoMeters;
+
+        /// <summary>
+        /// ItemRef for product on the order.... and each wet hosing.
+        /// </summary>
+        public Guid ItemRefId
+        {
+            get
+            {
+                return _itemRefId;
+            }
+            set
+            {
+                SetProperty(ref _itemRefId, value);
+            }
+        }
+
+        protected Guid _itemRefId;
+
+        /// <summary>
+        /// Represents the total amount of unique assets recorded to have been filled,
+        /// including both the assets filled transiently this session and the assets
+        /// already filled on this order on previous sessions.
+        /// </summary>
+        public int TotalAssetsFilled
+        {
+            get
+            {
+                return _totalVehiclesFilled;
+            }
+            set
+            {
+                SetProperty(ref _totalVehiclesFilled, value);
+            }
+        }
+        private int _totalVehiclesFilled;
+
+        /// <summary>
+        /// Represents the total amount of unique assets recorded to have been filled transiently this session.
+        /// </summary>
+        public int TransientAssetsFilled
+        {
+            get
+            {
+                return _transientVehiclesFilled;
+            }
+            set
+            {
+                SetProperty(ref _transientVehiclesFilled, value);
+            }
+        }
+        private int _transientVehiclesFilled;
+
+        /// <summary>
+        /// Represents the total amount of assets remaining to be filled based on the
+        /// assets that exist in the destination customer's asset table.
+        /// This value is pretty much TotalAssetsFilled subtracted from the number of
+        /// assets the customer Has in their asset master. May become negative if they have filled more
+        /// assets than are specified in the asset master.
+        /// </summary>
+        public int CustomerAssetsLeft
+        {
+            get
+            {
+                return _vehiclesLeft;
+            }
+            set
+            {
+                SetProperty(ref _vehiclesLeft, value);
+            }
+        }
+        private int _vehiclesLeft;
+
+        /// <summary>
+        /// A preset of any value, including 0, turns on the not-to-exceed check in IsItemValid.
+        /// </summary>
+        public bool NotToExceed => PresetAmount.HasValue;
+        public double? PresetAmount
+        {
+            get
+            {
+                return _presetAmount;
+            }
+            set
+            {
+                SetProperty(ref _presetAmount, value, () => RaisePropertyChanged(nameof(NotToExceed)));
+            }
+        }
+
+        public string FillingCountSummaryString => $"{TotalAssetsFilled} ({TransientAssetsFilled}) Asset(s) Filled, {CustomerAssetsLeft} Asset(s) left";
+
+        /// <summary>
+        /// The cumulative total of all assets filled this session (quantity not count). Does not include meter calculations.
+        /// </summary>
+        public double TotalSessionQuantity => _assetFillingRecords?.Count > 0 ? _assetFillingRecords.ToList().Where(r => r.IsNew).Sum(r2 => r2.Quantity) : 0;
+
+        /// <summary>
+        /// Gets or sets the last AssetFillingRecords that was processed
+        /// </summary>
+        public WetHosingViewModel LastAssetFilled
+        {
+            get
+            {
+                return _lastFill;
+            }
+            set
+            {
+                SetProperty(ref _lastFill, value, () =>
+                {
+                    RaisePropertyChanged(nameof(ShowLastDelivery));
+                    RaisePropertyChanged(nameof(LastAssetBarcode));
+                    RaisePropertyChanged(nameof(LastAssetId));
+                    RaisePropertyChanged(nameof(LastAssetQuantity));
+                });
+            }
+        }
+
+        /// <summary>
+        /// Gets a value indicating whether or not to display the last AssetFillingRecord summary information
+        /// </summary>
+        public bool ShowLastDelivery => _lastFill is object;
+
+        public string LastAssetBarcode => _lastFill?.Barcode;
+
+        public string LastAssetId => _lastFill?.AssetId;
+
+        public double LastAssetQuantity => _lastFill?.Quantity ?? 0;
+
+        protected WetHosingViewModel _lastFill;
+
+        #endregion
+
+        /// <summary>
+        /// Updates various bits that need to be updated on the page footer when things
+        /// are changed on the page.
+        /// </summary>
+        private void UpdatePageFooter()
+        {
+            DeliverQty = AssetFillingTotal;
+            RefreshVehicleFillingCounts();
+            RaisePropertyChanged(nameof(TotalSessionQuantity));
+        }
+
+        public double AssetFillingTotal
+        {
+            get
+            {
+                // Starts from the last cached total so an empty or null collection returns the
+                // previous sum instead of zero.
+                var tempTotal = _assetFillingTotal;
+                if (_assetFillingRecords?.Count > 0)
+                {
+                    try
+                    {
+                        // Summing over a ToList copy lets the total be read while records are
+                        // being changed; if the sum throws, the cached total from the last good
+                        // sum is returned.
+                        _assetFillingTotal = _assetFillingRecords.ToList().Sum(a => a.Quantity);
+                        tempTotal = _assetFillingTotal;
+                    }
+                    catch (ArgumentException ex)
+                    {
+                        tempTotal = _assetFillingTotal;
+                    }
+                    catch (System.Reflection.TargetInvocationException ex)
+                    {
+                        tempTotal = _assetFillingTotal;
+                    }
+                    
+                }
+                return tempTotal;
+            }
+        }
+
+        #region Commands
+
+        private async Task PickBolCommandHandler()
+        {
+            var options = BOLList.Select(b => b.DisplayString).Distinct().ToArray();
+            var actionResult = await userDialogs.ActionSheetAsync(AppResources.Global_ChooseBOL, AppResources.Global_Cancel, null, buttons: options);
+            var selectedBol = actionResult;
+            if (selectedBol != AppResources.Global_Cancel)
+            {
+                var bol = BOLList.FirstOrDefault(b => b.DisplayString == selectedBol);
+                BOL = bol;
+            }
+        }
+
+        private async Task GenerateMassAssetsCommandHandler()
+        {
+        }
+
+        private void HandleMenuCommand()
+        {
+            if (_detail is null)
+            {
+                return;
+            }
+
+            try
+            {
+                ActionSheetConfig menu = new ActionSheetConfig()
+                {
+                    Title = AppResources.Global_Menu
+                };
+
+                menu.SetCancel(AppResources.Global_Cancel);
+
+                menu.Add(AppResources.MeteredDeliveryPage_Menu_SaveDelivery, async () =>
+                {
+                    await Close();
+                });
+
+                if (CanEdit)
+                {
+                    // When a compartment is required and none is chosen, the next-asset and
+                    // barcode-entry options are left off the menu.
+                    bool compartmentIsNotNull = (CompartmentRequired && Compartment is object) || !CompartmentRequired;
+
+                    if (CanTakePicture && CurrentAssetFillingRecord is object)
+                    {
+                        menu.Add(AppResources.MeteredDeliveryPage_Menu_TakeAssetPhoto, async () =>
+                        {
+                            await TakeAssetPhotoHandler();
+                        });
+                        menu.Add(AppResources.MeteredDeliveryPage_Menu_ViewAssetPhotos, async () =>
+                        {
+                            await ViewAssetPhotosHandler();
+                        });
+                    }
+
+                    // Next Asset needs either auto meters or an open fill record; transport orders
+                    // never get it.
+                    if ((!_isTransport && (UseAutoMeters || CurrentAssetFillingRecord is object) && AllowNewDeliveries) && compartmentIsNotNull)
+                    {
+                        menu.Add(AppResources.MeteredDeliveryPage_Menu_NextAsset, async () =>
+                        {
+                            await NextAssetHandler();
+                        });
+                    }
+
+                    // Barcode entry and the undelivered-asset list appear only when auto meters
+                    // are on or no fill record is open, so a manual fill must be finished first.
+                    if (((UseAutoMeters || CurrentAssetFillingRecord is null) && AllowNewDeliveries) && compartmentIsNotNull)
+                    {
+                        menu.Add(AppResources.MeteredDeliveryPage_Menu_EnterAssetBarcode, async () =>
+                        {
+                            await ManualBarcodeEntryHandler();
+                        });
+
+                        menu.Add(AppResources.MeteredDeliveryPage_Menu_ViewUndeliveredAssets, async () =>
+                        {
+                            await UndeliveredAssetsHandler();
+                        });
+                    }
+
+                    if (!_isTransport && _allowBackorderEdit)
+                    {
+                        menu.Add(AppResources.MeteredDeliveryPage_Menu_EnterBackorderedAmount, async () =>
+                        {
+                            await BackorderEntryHandler();
+                        });
+                    }
+
+                    menu.Add(AppResources.MeteredDeliveryPage_Menu_ReportAProblem, async () =>
+                    {
+                        await ReportAProblemHandler();
+                    });
+                }
+
+                // Transport orders show stick readings only when the stick reading preference is
+                // not Off.
+                if (!_isTransport || _stickReadingPreference != TriStateSettingsPreferences.Off)
+                {
+                    if (_detail is object)
+                    {
+                        menu.Add(AppResources.MeteredDeliveryPage_Menu_ViewStickReadings, async () =>
+                        {
+                            await StickReadingListHandler();
+                        });
+                    }
+                }
+
+                if (!_isTransport)
+                {
+                    menu.Add(AppResources.MeteredDeliveryPage_Menu_ViewFilledAssets, async () =>
+                    {
+                        await ViewSummaryListHandler();
+                    });
+                }
+
+                userDialogs.ActionSheet(menu);
+            }
+            catch (System.NullReferenceException)
+            {
+
+            }            
+        }
+
+        private async Task StickReadingListHandler()
+        {
+            // export the asset filling records for summary display
+            foreach (var afr in AssetFillingRecords)
+            {
+                var afrexp = podHelpers.GetStickReadingViewItems(afr);
+                foreach (var afritem in afrexp)
+                {
+                    _detail.StickReadings.Add(afritem);
+                }
+            }
+
+            if (_detail.StickReadings.Count > 0)
+            {
+                var popupModel = new OrderDetailStickReadingsPopupModel
+                {
+                    DetailStickReadingCollection = _detail.StickReadings
+                };
+
+                await popupNavService.ShowOrderDetailStickReadingsPopupAsync(popupModel);
+            }
+            else
+            {
+                await userDialogs.AlertAsync(AppResources.NoStickReadings, AppResources.Global_Notice, AppResources.Global_Ok);
+            }
+
+            
+        }
+      
+
+        /// <summary>
+        /// Handles the display of the current compartment/asset barcode photos
+        /// </summary>
+        private async Task ViewAssetPhotosHandler()
+        {
+            var pop = new ListActionFilterPopupModel
+            {
+                GenericData = AssetPictures,
+                ListData = JsonConvert.SerializeObject(AssetPictures)
+            };
+
+            var popupRes = await popupNavService.ShowImageGalleryPopup(pop);
+
+            if (!popupRes.WasCanceled)
+            {
+                // They deleted one, so save the collection back to the record (it does not auto-delete)
+                CurrentAssetFillingRecord.AssetPictures = (ObservableCollection<PictureViewModel>)popupRes.Model.GenericData;
+            }
+        }
+
+        /// <summary>
+        /// Handles taking pictures of the current compartment/asset and setting them to be stored
+        /// as part of the current AssetFillingRecord
+        /// </summary>
+        private async Task TakeAssetPhotoHandler()
+        {
+            var takeOptions = new PictureTakeOptions { TakeLandscape = false, CustomerRefId = _customerRefId.ToString(), OrderDetailRefId = _detail.DetailRefId, ConfirmWithUser = true, Compress = true };
+            var takeResult = await devices.TakePicAsync(takeOptions);
+
+            if (!takeResult.WasCanceled)
+            {
+                // The picture is written to the database under the current record before it is
+                // added to the in-memory list.
+                database.SaveAssetFillingPicture(CurrentAssetFillingRecord.AssetFillingRecordRefId, takeResult.FileBytes, takeResult.FileId);
+                AssetPictures.Add(new PictureViewModel(takeResult.FileBytes, takeResult.FileId) { Type = 2, Title = $"Compartment {CurrentAssetFillingRecord.AssetFillingRecordRecordNumber} Picture" });
+            }
+        }
+
+        /// <summary>
+        /// Handles creating an Issue Report object for this order
+        /// </summary>
+        private async Task ReportAProblemHandler()
+        {
+            var issue = new IssueReport(_detail);
+            var popupResults = await popupNavService.ShowIssueReportPopup(issue);
+            if (!popupResults.WasCanceled)
+            {
+                var res = popupResults.Model;
+                // The report carries the detail's quantity at the moment it is filed, not the
+                // running fill total.
+                res.DeliveryQuantity = _detail.Qty;
+                await helper.SendReportAProblem(res);
+                sAnalytics.TrackEvent("Issue Report Filed", new Dictionary<string, string> { { "Action", "Action Sheet" }, { "Order", _detail.OrderNumber }, { "Line", _detail.LineNum.ToString() }, { "Product", _detail.ItemID }, { "MerchandiseRefId", _detail.ItemRefId.ToString() }, { "MerchandiseName", _detail.ItemDesc }, { "MerchandiseType", _detail.GetType().Name } });
+            }
+        }
+
+        /// <summary>
+        /// Handles displaying a summary (history) of what has been delivered/is in the process of being delivered.
+        /// </summary>
+        private async Task ViewSummaryListHandler()
+        {
+            if (AssetFillingRecords.Count > 0)
+            {
+                // We want to serialize it as a delivery summary
+                var model = new ListActionFilterPopupModel
+                {
+                    ListData = JsonConvert.SerializeObject(AssetFillingRecords),
+                };
+
+                await popupNavService.ShowDeliverySummaryPopupAsync(model);
+            }
+            else
+            {
+                await userDialogs.AlertAsync(AppResources.MeteredDeliveryPage_NoPreviousFills, icon: AppResources.IconName_exclamation_circle);
+            }
+        }
+
+        /// <summary>
+        /// Handles showing the Undelivered Assets page to the user (UI) so they can choose an asset to fill.
+        /// Will cause things to reset for the next asset if a record is already present.
+        /// If there is a barcode supplied (useful for when the user scans a compartment barcode) it will pass the
+        /// current barcode to the Undelivered asset page so it is selected if it is present in the list.
+        /// </summary>
+        /// <param name="barcode">An optional barcode to pass to the undelivered page.</param>
+        private async Task UndeliveredAssetsHandler(string barcode = null)
+        {
+            if(DeliverTo is null)
+            {
+                return;
+            }
+            // With no item subgroup on the detail, assets from every subgroup are offered;
+            // otherwise only that subgroup is listed.
+            var assets = string.IsNullOrEmpty(_detail.ItemSubGroupName) ? podHelpers.GetUndeliveredAssets(_customerRefId, assetsFromAllSubGroups: true) : podHelpers.GetUndeliveredAssets(_customerRefId, _detail.ItemSubGroupName);
+
+            if (assets.Count > 0)
+            {
+                var popupPayload = new ListActionFilterPopupModel
+                {
+                    ListData = JsonConvert.SerializeObject(assets),
+                    ModelType = nameof(Asset),
+                    OrderDetailRefId = _detail.DetailRefId,
+                    PreSearchBarcode = barcode
+                };
+
+                await popupNavService.ShowAssetListPopupAsync(popupPayload);
+            }
+            else
+            {
+                await userDialogs.AlertAsync(AppResources.MeteredDeliveryPage_NoUndeliveredAssets, icon: AppResources.IconName_exclamation_circle);
+            }
+        }
+
+        /// <summary>
+        /// Handles allowing the user to define a new backorderedQuantity value for the current order.
+        /// </summary>
+        private async Task BackorderEntryHandler()
+        {
+            if (DeliverTo is null)
+            {
+                return;
+            }
+            // Get the number of assets left customer asset wise
+            double assetsLeft = Math.Abs(_vehiclesLeft);
+            // The cap is the smaller of assets left and the ordered quantity; when no assets are
+            // left it falls back to 99. In Wrike mode the ordered quantity comes from the
+            // production data request, otherwise the smaller of the production order total and the
+            // order line total is used.
+            double maxQty = SettingsHelper.IsInWrikeMode ? assetsLeft > 0 ? Math.Min(assetsLeft, (double)_prodDataReq.QuantityWithUnits) : 99 : assetsLeft > 0 ? Math.Min((double)_dataContract.ProductionOrders.Sum(o => o.QuantityWithUnits), (double)_dataContract.OrderLines.Sum(o => o.QuantityWithUnits)) : 99;
+
+            var inPop = new ProtoPopupFieldsModel
+            {
+                PopupTitle = AppResources.BackOrderQuantityPopupTitle,
+                FieldsData = new List<IProtoPopupFieldModel>
+                {
+                    new QuantityEntryModel
+                    {
+                         Min = 0,
+                         Max = maxQty,
+                         Required = true,
+                         Quantity = maxQty,
+                         ReadOnlyQuantity = false,
+                         Position = 1
+                    }
+                }
+            };
+
+            var res = await popupNavService.ShowProtoPopup(inPop);
+
+            if (!res.WasCanceled)
+            {
+                // The quantity field is looked up by Position 1, which must match the Position set
+                // when the popup model was built.
+                var pm = res.Model.FieldsData.Where(m => m.Position == 1).First() as QuantityEntryModel;
+                _backorderQty = pm.Quantity;
+                _detail.HasBackOrder = true;
+                ResolveFooterLabel();
+            }
+        }
+
+        /// <summary>
+        /// Handles either resetting for the next asset, or preparing the meters for the next asset
+        /// </summary>
+        protected async Task NextAssetHandler()
+        {
+            if (CurrentAssetFillingRecord is object)
+            {
+                // Auto meters do their own move to the next asset; the manual path clears the
+                // screen and re-enables scanning only when ResetForNextAsset reports success.
+                if (UseAutoMeters)
+                {
+                    // If we're using auto meters, prepare them for the next asset
+                    await PrepareMetersForNextAsset();
+                }
+                else if (await ResetForNextAsset(false))
+                {
+                    // Call this event so the scan button enables
+                    OnBarcodeProcessed();
+                }
+            }
+        }
+
+        /// <summary>
+        /// Method associated with preparing the meters (from auto meter/meter scanning) for beginning the next asset filling
+        /// </summary>
+        protected virtual async Task PrepareMetersForNextAsset()
+        {
+
+        }
+
+        /// <summary>
+        /// Method associated with preparing the meters (from auto meter/meter scanning) for a new barcode.
+        /// Returns False if preparing the meters failed
+        /// </summary>
+        protected virtual Task<bool> PrepareMetersForNewBarcode()
+        {
+            // User has chosen not to start a meter session, so return true to continue the filling process
+            return Task.FromResult(true);
+        }
+
+        /// <summary>
+        /// Handles allowing the user to enter a barcode manually
+        /// </summary>
+        private async Task ManualBarcodeEntryHandler()
+        {
+            string result = await popupNavService.ShowManualBarcodeEntryAsync(CurrentAssetFillingRecord?.Barcode);
+            // An empty or cancelled entry is reported as an invalid barcode instead of being
+            // processed.
+            if (!result.IsNullOrEmpty())
+            {
+                await ProcessBarcode(result, BarcodeEntryMethod.Keypad);
+            }
+            else
+            {
+                await userDialogs.AlertAsync(AppResources.InvalidOrEmptyBarcode, icon: AppResources.IconName_exclamation_circle);
+            }
+        }
+
+        /// <summary>
+        /// Handles giving the user a scanner so they can scan a barcode into the application
+        /// </summary>
+        private async Task ScanBarcodeCommandHandler(CameraScanTypes scanType)
+        {
+            var popupModel = new ScannerPopupModel
+            {
+                ScanType = new object[] { scanType }
+            };
+
+            if (CurrentAssetFillingRecord is object)
+            {
+                popupModel.PreviousBarcode = CurrentAssetFillingRecord?.Barcode;
+            }
+
+            var pg = new ScanPopupGenerator();
+
+            // The scan result is disposed when the method leaves, after the barcode has been
+            // processed.
+            using var scanRes = await pg.InvokePopupDisplay(popupModel);
+
+            try
+            {
+                if (!(scanRes is null))
+                {
+                    if ((scanRes as ScannerResultEvent).Barcode is object)
+                    {
+                        // A compartment scan type tells ProcessBarcode that the code is a
+                        // compartment barcode and not an asset barcode.
+                        await ProcessBarcode((scanRes as ScannerResultEvent).Barcode, BarcodeEntryMethod.Camera, scanType == CameraScanTypes.Compartment);
+                    }
+                    else if ((scanRes as ScannerResultEvent).BarcodeResult is object)
+                    {
+                        instrumentation.Track($"An unexpected camera scan result object was received from the popup: {(scanRes as ScannerResultEvent).BarcodeResult}", "SCAN", nameof(ScanBarcodeCommandHandler));
+                        await userDialogs.AlertAsync(AppResources.InvalidOrEmptyBarcode, AppResources.Error, AppResources.Global_Ok, AppResources.IconName_exclamation_circle);
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                switch (ex)
+                {
+                    default:
+                        throw ex;
+                }
+            }
+        }
+        #endregion
+
+        /// <summary>
+        /// Evaluates data, returns whether or not barcode is valid
+        /// </summary>
+        protected virtual async Task<bool> IsItemValid()
+        {
+            if (!CheckData())
+            {
+                await userDialogs.AlertAsync(AppResources.MeteredDeliveryPage_MissingDataMessage);
+                return false;
+            }
+
+            // The limit is checked against the last finished fill; with no previous fill the check
+            // is skipped.
+            if (NotToExceed && LastAssetFilled is WetHosingViewModel vm)
+            {
+                if (vm.Quantity > PresetAmount)
+                {
+                    await userDialogs.AlertAsync(AppResources.MeteredDeliveryPage_OverLimitMessage);
+                    return false;
+                }
+                else if (vm.Quantity == PresetAmount && (!DevicesProvider.TryGetPref(Pref_AllowSamePresetTag, out var allowTag) || allowTag == "0"))
+                {
+                    await userDialogs.AlertAsync(AppResources.MeteredDeliveryPage_OverLimitMessage);
+                    return false;
+                }
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// Saves a delivered inventory instance for substitiution later.
+        /// Used cases: When a user does not want to use an existing inventory list item, and instead wants to
+        /// add a new one. This allows us to remember the other instance of that product on the order so they can still use it
+        /// later on.
+        /// </summary>
+        /// <param name="substitute">The item to save for substitution</param>
+        /// <param name="compartment">The compartment name to save into the wethos rec</param>
+        public async Task SaveForSubstitution(Inventory substitute, string compartment)
+        {
+            await SaveItem(substitute, compartment, SituationFlag.AssetBarcodeAlreadyDelivered);
+        }
+
+        public override async Task Save()
+        {
+            // Check our data
+            if (!CheckData())
+            {
+                await userDialogs.AlertAsync(AppResources.MeteredDeliveryPage_MissingDataMessage, icon: AppResources.IconName_exclamation_circle);
+
+                return;
+            }
+
+            instrumentation.Info($"Starting delivery view model {nameof(Save)} at {DateTimeOffset.Now}", "INSTRUMENTATION", _detail.DetailRefId, "OrderDetail");
+
+            // Ensure the meters are closed down correctly and prepared to save this delivery
+            await PrepareMetersToSaveDelivery();
+
+            await SaveOrderDetailCore();
+
+            await navigation.GoBackAsync();
+        }
+
+        /// <summary>
+        /// Method associated with closing down meters in preparation for saving the current order and assets.
+        /// </summary>
+        protected virtual Task PrepareMetersToSaveDelivery()
+        {
+            return Task.CompletedTask;
+        }
+
+        /// <summary>
+        /// Core Save Code: Should be called from overridable save command methods
+        /// </summary>
+        /// <returns></returns>
+        protected async Task<INavigationParameters> SaveOrderDetailCore()
+        {
+            // Calculate the total delivered quantity by going through the list of AssetFillingRecords and summing up the Quantities.
+            try
+            {
+                // The footer total and counts are refreshed first; a failure there is logged and
+                // the save goes on.
+                UpdatePageFooter();
+            }
+            catch(Exception ex)
+            {
+                instrumentation.Error($"error calculating delivered total on line '{_detail.LineNum}' for product '{Detail.ItemID}' in order '{_orderNumber}': {ex}", ex, "MOBILE", _detail.DetailRefId, "OrderDetail");
+            }
+
+            // Save the order detail back so it has updated values in the database
+            Detail.IsDelivered = true;
+            // With no backorder entered, zero is stored.
+            Detail.BackorderQuantity = _backorderQty ?? 0;
+
+            // Hit save on the asset filling records
+            Detail.AssetFillingRecords.Clear();
+
+            foreach (var afrvm in AssetFillingRecords)
+            {
+                // Each record is turned into its stored form so that its RefId can be used to save
+                // its readings.
+                var afr = afrvm.GetFillingRecord();
+
+                foreach (var ar in afrvm.AssetReadings)
+                {
+                    database.SaveAssetReading(afr.AssetFillingRecordRefId, ar.AssetRefId, ar.ReadingValue, ar.ReadingTime.DateTime, ar.ReadingType, _orderNumber);
+                }
+            }
+
+            // This is an extra query but helps us avoid issue up the road if the frontend doesn't always reflect all details in the collection before saving has occurred.
+            var nulltempCopy = database.GetAssetFills(Detail.DetailRefId);
+
+            Detail.AssetFillingRecords.AddRange(nulltempCopy);
+
+            // Set net qty
+            Detail.ResolvedDeliveredQuantity = IsPickup ? Math.Abs(Math.Round(nulltempCopy.Sum(r => r.Quantity), 2)) * -1 : Math.Round(nulltempCopy.Sum(r => r.Quantity), 2);
+            Detail.NetQty = Detail.Qty;
+
+            Detail.ItemTotalPrice = ItemTotalPrice;
+            Detail.ItemTotalTax = ItemTotalTax;
+            Detail.ItemTotal = ItemTotal;
+
+            // Actually save it
+            database.CreateAuditRecord($"{_detail.Qty:F1}{_uom} {(IsPickup ? "picked up" : "delivered")} on line '{_detail.LineNum}' for product '{_detail.ItemID}' in order '{_orderNumber}'", g_AUDITTYPE_MOBILE, logCategory: "OrderDetail", orderDetailRefId: _detail.DetailRefId);
+            database.SaveOrderDetailInfo(_detail);
+
+            try
+            {
+                // The finally block makes sure the success toast shows and the preserved recovery
+                // data is cleared even when meter finalizing or printing throws; that exception
+                // still reaches the caller.
+                await FinalizeAndPrintMeterSession();
+            }
+            finally
+            {
+                userDialogs.Toast(AppResources.MeteredDeliveryPage_SaveSuccessToastMessage);
+                dataPreserver.Clear();
+            }
+
+            // Published only after the detail is saved, so anyone listening reads the stored
+            // values.
+            eventAggregator.GetEvent<OrderDetailUpdatedEvent>().Publish(_detail);
+
+            var p = new NavigationParameters
+            {
+                { "detailRefId", _detail.DetailRefId },
+                { "orderId", _detail.OrderRefId }
+            };
+
+            return p;
+        }
+
+        /// <summary>
+        /// Call this to save the current detail to the database after the filling records have
+        /// all been put into the Asset Filling Collection. This will create new AssetFillingRecords for the Order Detail
+        /// and save the order detail back to the database.
+        /// </summary>
+        /// <param name="recovery">Should be true when this is saving after an app state is recovered, else false.</param>
+        protected virtual async Task SaveOrderDetail(bool recovery = false)
+        {
+            await SaveOrderDetailCore();
+
+            // During recovery the screen stays open and is not navigated away from.
+            if (!recovery)
+            {
+                await navigation.GoBackAsync();
+            }
+        }
+
+        /// <summary>
+        /// Method to set up an auto meter to begin processing fills
+        /// </summary>
+        public virtual Task OpenDeliverySession()
+        {
+            return Task.CompletedTask;
+        }
+
+        /// <summary>
+        /// Method to retrieve meter totals and print them out
+        /// </summary>
+        public virtual Task FinalizeAndPrintMeterSession()
+        {
+            return Task.CompletedTask;
+        }
+
+        public override async Task Close()
+        {
+            instrumentation.Info($"Starting delivery view model {nameof(Close)} at {DateTimeOffset.Now}", "INSTRUMENTATION", _detail.DetailRefId, "OrderDetail");
+
+            // The prompt depends on pickup versus delivery and on whether this order already had
+            // fills.
+            var prompt = string.Empty;
+            if (!IsPickup)
+            {
+                prompt = _hasPreviousFills ? AppResources.MeteredDeliveryPage_ConfirmCloseMessageCompleted : AppResources.MeteredDeliveryPage_ConfirmCloseMessage;
+            }
+            else
+            {
+                prompt = _hasPreviousFills ? AppResources.MeteredDeliveryPage_ConfirmPickupCloseMessageCompleted : AppResources.MeteredDeliveryPage_ConfirmPickupCloseMessage;
+            }
+            bool result = await userDialogs.ConfirmAsync(prompt, AppResources.Global_Confirmation, AppResources.Global_ContinueText, AppResources.Global_Cancel);
+            if (result)
+            {
+                await navigation.GoBackAsync();
+            }
+        }
+
+        protected void RefreshVehicleFillingCounts()
+        {
+            // All of the customer's assets are loaded with no subgroup filter, while the count of
+            // assets left below is filtered by the detail's subgroup.
+            var customerAssetRefIdList = database.GetCustomerAssets(_customerRefId, null).Select(a => a.AssetRefId).ToList();
+
+            // The total number of unique assets filled
+            var uniqueAssetsFilled = AssetFillingRecords.Select(w => w.AssetRefId).Distinct().Count();
+
+            // The number of fills of assets found to be a part of the customer's assets
+            var undeliveredFilledAssets = AssetFillingRecords.Where(f => customerAssetRefIdList.Contains(f.AssetRefId)).Count();
+
+            // How many assets are left to be filled in relation to those in the customer's asset list
+            var vehiclesLeftThing = podHelpers.GetUndeliveredAssets(_customerRefId, _detail.ItemSubGroupName, AssetFillingRecords.Select(w => w.AssetRefId).Distinct().ToList(), null, true).Count();
+
+            TotalAssetsFilled = uniqueAssetsFilled;
+            // For example, with 5 distinct assets filled, 3 of them on the customer list with one
+            // fill each, this gives 5 - 3 = 2 transient assets.
+            TransientAssetsFilled = uniqueAssetsFilled - undeliveredFilledAssets;
+            CustomerAssetsLeft = vehiclesLeftThing;
+
+            RaisePropertyChanged(nameof(FillingCountSummaryString));
+        }
+
+        /// <summary>
+        /// Handles logic for a selection of an undelivered asset from undelivered page
+        /// </summary>
+        /// <param name="asset"></param>
+        /// <returns></returns>
+        public async Task SelectUndeliveredAsset(Asset asset)
+        {
+            database.CreateAuditRecord($"Undelivered asset on order '{_orderNumber}' with barcode '{asset.AssetBarcode}' selected", g_AUDITTYPE_MOBILE, logCategory: "OrderDetail", orderDetailRefId: _detail.DetailRefId);
+            await ProcessBarcode(asset.AssetBarcode, BarcodeEntryMethod.UndeliveredAssets, false, asset);
+        }
+
+        /// <summary>
+        /// Handles logic for a selection of a delivered asset from undelivered page
+        /// </summary>
+        /// <param name="asset"></param>
+        /// <returns></returns>
+        public async Task RefillAsset(Asset asset)
+        {
+            database.CreateAuditRecord($"Previously filled asset on order '{_orderNumber}' with barcode '{asset.AssetBarcode}' selected", g_AUDITTYPE_MOBILE, logCategory: "OrderDetail", orderDetailRefId: _detail.DetailRefId);
+            await ProcessBarcode(asset.AssetBarcode, BarcodeEntryMethod.AlreadyFilledAssets, false, asset);
+        }
+
+        /// <summary>
+        /// Handles setting up a new asset filling record for the barcode
+        /// </summary>
+        public async Task SelectNewAsset(string barcode, BarcodeEntryMethod entryMethod)
+        {
+            database.CreateAuditRecord($"New asset on order '{_orderNumber}' with barcode '{barcode}' created with '{entryMethod}' and selected", g_AUDITTYPE_MOBILE, logCategory: "OrderDetail", orderDetailRefId: _detail.DetailRefId);
+            // Auto meters are prepared before the reset, so the reset works from the meter state
+            // meant for the new asset.
+            if (UseAutoMeters)
+            {
+                await PrepareMetersForNewAsset();
+            }
+
+            // A new fill record is created only when the reset finishes, so a cancelled or failed
+            // reset keeps the current record.
+            if (await ResetForNextAsset(false))
+            {
+                await SetupNewWethosingModel(barcode, entryMethod, null);
+            }
+        }
+
+        /// <summary>
+        /// Method associated with preparing the meters (from auto meter/meter scanning) for saying a new asset is beginning to be filled
+        /// </summary>
+        protected virtual Task PrepareMetersForNewAsset()
+        {
+            return Task.CompletedTask;
+        }
+
+        protected virtual Task<double> PrepareMetersToStartDelivery()
+        {
+            return Task.FromResult(0.0);
+        }
+
+        protected virtual Task<AssetCleanupResult> CleanupAssetDelivery()
+        {
+            return Task.FromResult(new AssetCleanupResult { DeliveryTotal = decimal.Zero, Totalizer = 0 });
+        }
+
+        protected virtual void SetMaxFillValidation()
+        {
+
+        }
+
+        /// <summary>
+        /// Method to hand back the scanned barcode (as string) back to the appropriate viewmodel. See appropriate method overrides in child view model
+        /// </summary>
+        /// <param name="barcode"></param>
+        /// <returns></returns>
+        public async Task ProcessCameraScan(string barcode, CameraScanTypes scanType)
+        {
+            // Scans that come in before a detail is loaded are dropped without an audit record.
+            if (_detail is object)
+            {
+                database.CreateAuditRecord($"Scanned barcode '{barcode}' with camera", g_AUDITTYPE_MOBILE, logCategory: "OrderDetail", orderDetailRefId: _detail.DetailRefId);
+                await ProcessBarcode(barcode, BarcodeEntryMethod.Camera, scanType == CameraScanTypes.Compartment);
+            }
+        }
+    }
+}

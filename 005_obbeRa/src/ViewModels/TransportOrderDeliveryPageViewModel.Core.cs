@@ -1,0 +1,19 @@
+using MoreLinq.Extensions;
+
+using Acr.UserDialogs;
+using Prism.Commands;
+
+using obbeRa.Models.DataModel;
+using obbeRa.Services.Interfaces;
+using obbeRa.Services.Interfaces.Settings;
+using obbeRa.Resources;
+
+using Newtonsoft.Json;
+using obbeRa.Models.Transport.TransportOrder;
+
+namespace obbeRa.ViewModels
+{
+    public partial class TransportOrderDeliveryPageViewModel : DeliveryViewModelBase
+    {
+    }
+}

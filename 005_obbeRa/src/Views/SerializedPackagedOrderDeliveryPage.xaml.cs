@@ -1,0 +1,80 @@
+using System;
+using System.Threading.Tasks;
+using obbeRa.Services.Interfaces;
+using obbeRa.ViewModels;
+using Prism.Navigation;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace obbeRa.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class SerializedPackagedOrderDeliveryPage : ContentPage, IDestructible
+    {
+        public SerializedPackagedOrderDeliveryPage(IUserPrompts userPrompts)
+        {
+            this.userPrompts = userPrompts;
+            InitializeComponent();
+        }
+
+        /// <summary>
+        /// Prism calls this when the page is removed, releasing a disposable view model.
+        /// </summary>
+        public void Destroy()
+        {
+            if (BindingContext is IDisposable vm)
+                vm.Dispose();
+        }
+
+        protected override void OnBindingContextChanged()
+        {
+            base.OnBindingContextChanged();
+            // The scan handler is attached each time this view model type becomes the binding
+            // context.
+            if (BindingContext is SerializedPackagedOrderDeliveryPageViewModel vm)
+            {
+                vm.CameraScanRequested += Vm_CameraScanRequested;
+            }
+        }
+
+        private async void Vm_CameraScanRequested(object sender, EventArgs e)
+        {
+            var result = await userPrompts.BarcodePrompt(string.Empty, async zXingBarcodeOptions =>
+            {
+                zXingBarcodeOptions.UseFrontCameraIfAvailable = false;
+                zXingBarcodeOptions.TryHarder = true;
+                zXingBarcodeOptions.AutoRotate = true;
+                await Task.Delay(100);
+            });
+
+            // A null result means no barcode came back, and the serial details are left unchanged.
+            if (result != null)
+            {
+                var vm = (BindingContext as SerializedPackagedOrderDeliveryPageViewModel);
+
+                // A serial identifies one item, so quantity is 1; the trimmed, upper-cased scan
+                // fills the description, package id and serial number alike.
+                vm.SerialTrackingInput.SerialDetails.Quantity = 1;
+                vm.SerialTrackingInput.SerialDetails.Description = result.Trim().ToUpper();
+                vm.SerialTrackingInput.SerialDetails.PackageUniqueId = result.Trim().ToUpper();
+                vm.SerialTrackingInput.SerialDetails.SerialNumber = result.Trim().ToUpper();
+            }
+        }
+
+        protected override bool OnBackButtonPressed()
+        {
+            if(BindingContext is DeliveryViewModelBase vm)
+            {
+                // Returning true below cancels the default back navigation, so the page stays
+                // until the view model's Close finishes on the main thread.
+                Device.BeginInvokeOnMainThread(async () =>
+                await vm.Close());
+
+                return true;
+            }
+
+            return base.OnBackButtonPressed();
+        }
+
+    }
+}

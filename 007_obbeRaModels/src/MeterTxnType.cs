@@ -1,0 +1,16 @@
+namespace obbeRa.Models
+{
+    /// <summary>
+    /// Numbers are explicit, so each stored value stays fixed even if members are reordered.
+    /// </summary>
+    public enum MeterTxnType
+    {
+        Delivered = 0,
+        Flushed = 1,
+        Cleared = 2,
+        Returned = 3,
+        PumpedOut = 4,
+        TransferredTo = 5,
+        PumpFromDrum = 6
+    }
+}
