@@ -403,6 +403,8 @@ namespace obbeRa.Services
                 OnSettingsChanged(UserLastNameKey, value);
             }
         }
+        public string DriverName => $"{UserFirstName} {UserLastName}".Trim();
+        public bool CanContinueOfflineWorkaround => Preferences.Get("can_continue_offline_workaround", false);
         public string UserEmail
         {
             get => Preferences.Get(UserEmailKey, "");

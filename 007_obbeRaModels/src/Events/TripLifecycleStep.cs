@@ -11,6 +11,8 @@ namespace obbeRa.Models.Events
         Started,
         Updated,
         Finished,
-        StopsAdded
+        StopsAdded,
+        RefreshTrip,
+        Tender
     }
 }

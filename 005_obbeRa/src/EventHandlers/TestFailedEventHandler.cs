@@ -1,0 +1,4 @@
+namespace obbeRa.EventHandlers
+{
+    public delegate void TestFailedEventHandler(object sender, TestFailedEventArgs e);
+}

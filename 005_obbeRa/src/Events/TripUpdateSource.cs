@@ -1,0 +1,8 @@
+namespace obbeRa.Events
+{
+    public enum TripUpdateSource
+    {
+        FromMobile,
+        FromServer
+    }
+}
