@@ -1,0 +1,9 @@
+namespace obbeRa.Services.Interfaces.Loads
+{
+    /// <summary>
+    /// Checks whether a load may be completed or rejected (the reason when not).
+    /// </summary>
+    public interface ILoadValidator : IStopValidator
+    {
+    }
+}
