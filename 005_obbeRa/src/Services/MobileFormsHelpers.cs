@@ -52,6 +52,7 @@ namespace obbeRa.Services
 
 		// User dialogs
 		private readonly IUserDialogs userDialogs;
+		private readonly IUserPrompts userPrompts;
 
 		#endregion
 

@@ -16,6 +16,7 @@ namespace obbeRa.Services
         private readonly IDeliveryDb database;
         private readonly IImageUtils imageUtils;
         private readonly IUserDialogs userDialogs;
+        private readonly IUserPrompts userPrompts;
         private readonly IFileManager fileManager;
         private readonly IInstrumentation instrumentation;
 

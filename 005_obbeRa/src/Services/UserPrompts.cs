@@ -24,7 +24,7 @@ namespace obbeRa.Services
     /// <summary>
     /// centralized prompt class
     /// </summary>
-    public class UserPrompts
+    public class UserPrompts : IUserPrompts
     {
         private IUserDialogs _userDialogs;
         private INotificationSoundPlayer _sounds;

@@ -24,6 +24,7 @@ namespace obbeRa.ViewModels
     /// </summary>
     public abstract class BaseMeterInventoryManagementViewModel : MeterWatcher, IMeterServiceController, IInventoryManagementViewModel
     {
+        protected IUserPrompts userPrompts;
         public event MeterStateChangedEventHandler MeterStateChanged;
         public event EventHandler ProductFlowed;
         public event EventHandler MeterConnectionError;

@@ -48,6 +48,7 @@ namespace obbeRa.ViewModels
         private readonly IDeliveryDb database;
         private readonly IEventAggregator eventAggregator;
         private readonly IUserDialogs userDialogs;
+        private readonly IUserPrompts userPrompts;
         private readonly IStatusColorGenerator colorGenerator;
         private readonly IPODHelpers podHelpers;
         private readonly ILoadManager loadManager;

@@ -37,6 +37,7 @@ namespace obbeRa.ViewModels
 		private readonly IEventAggregator eventAggregator;
 		private readonly IOrderManager orderManager;
 		private readonly IUserDialogs userDialogs;
+		private readonly IUserPrompts userPrompts;
 		private readonly IStatusColorGenerator colorGenerator;
 		private readonly IMobileFormsHelpers mobileForms;
 

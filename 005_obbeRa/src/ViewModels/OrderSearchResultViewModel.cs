@@ -13,6 +13,7 @@ namespace obbeRa.ViewModels
 {
     public partial class OrderSearchResultViewModel : ILocationViewModel
     {
+        private IUserPrompts userPrompts;
         private readonly IEventAggregator eventAggregator;
 
         /// <summary>

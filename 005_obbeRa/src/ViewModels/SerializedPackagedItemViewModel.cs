@@ -19,6 +19,7 @@ namespace obbeRa.ViewModels
         private Guid _batchNumberRefId;
         private AssetFillingRecord _core;
         private readonly IUserDialogs userDialogs;
+        private readonly IUserPrompts userPrompts;
         private readonly IEventAggregator eventAggregator;
         private int _lotQuantity;
 

@@ -62,6 +62,7 @@ namespace obbeRa.ViewModels
         private readonly IDeliveryDb database;
         private readonly IPODHelpers podHelpers;
         private readonly IUserDialogs userDialogs;
+        private readonly IUserPrompts userPrompts;
         private readonly IEventAggregator eventAggregator;
         private List<AssetReading> _assetReadings;
         #endregion

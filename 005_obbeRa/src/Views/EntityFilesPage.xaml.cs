@@ -6,6 +6,7 @@ namespace obbeRa.Views
 {
     public partial class EntityFilesPage : ContentPage
     {
+        private IUserPrompts userPrompts;
         public EntityFilesPage(IUserPrompts userPrompts)
         {
             InitializeComponent();

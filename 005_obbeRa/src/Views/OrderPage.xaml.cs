@@ -13,6 +13,7 @@ namespace obbeRa.Views
 {
     public partial class OrderPage : Xamarin.Forms.TabbedPage, Prism.Navigation.IDestructible
     {
+        private IUserPrompts userPrompts;
         OrderPageViewModel vm;
 
         public OrderPage()

@@ -11,6 +11,7 @@ namespace obbeRa.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SerializedPackagedOrderDeliveryPage : ContentPage, IDestructible
     {
+        private IUserPrompts userPrompts;
         public SerializedPackagedOrderDeliveryPage(IUserPrompts userPrompts)
         {
             this.userPrompts = userPrompts;

@@ -7,6 +7,7 @@ namespace obbeRa.Views
 {
     public partial class TermsOfServicePage : ContentPage
     {
+        private IUserPrompts userPrompts;
         public TermsOfServicePage(IUserPrompts userPrompts)
         {
             // The prompt service is stored before the page is built so the Navigated handler can

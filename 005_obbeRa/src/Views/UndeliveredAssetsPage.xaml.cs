@@ -12,6 +12,7 @@ namespace obbeRa.Views
     public partial class UndeliveredAssetsPage : ContentPage, IDestructible
 #pragma warning restore CA1812 //This is most likely instantiated via dependency injection
     {
+        private IUserPrompts userPrompts;
         public UndeliveredAssetsPage(IUserPrompts userPrompts)
         {
             InitializeComponent();

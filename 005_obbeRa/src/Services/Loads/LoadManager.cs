@@ -28,6 +28,7 @@ namespace obbeRa.Services.Loads
         private readonly IGpsManager gpsManager;
         private readonly IPODHelpers podHelpers;
         private readonly IUserDialogs userDialogs;
+        private readonly IUserPrompts userPrompts;
         private readonly IInstrumentation instrumentation;
         private readonly IMobileFormsHelpers mobileForms;
 

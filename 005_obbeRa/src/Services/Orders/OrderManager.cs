@@ -34,6 +34,7 @@ namespace obbeRa.Services.Orders
         readonly IInstrumentation instrumentation;
         readonly IMobileFormsHelpers mobileForms;
         readonly Acr.UserDialogs.IUserDialogs userDialogs;
+        readonly IUserPrompts userPrompts;
 
         public OrderManager(IDeliveryDb db, ISolneRenAPI api, IEventAggregator eventAggregator, IOrderValidator orderValidator,
             IAppSettings settings, IGpsManager gpsManager, IPODHelpers pODHelpers, IUserPrompts userPrompts, Acr.UserDialogs.IUserDialogs userDialogs,

@@ -17,6 +17,7 @@ namespace obbeRa.ViewModels.Popups
     {
         private readonly INavigationService navigationService;
         private readonly IUserDialogs userDialogs;
+        private readonly IUserPrompts userPrompts;
         private readonly IInstrumentation instrumentation;
         /// <summary>
         /// Both filters start on, so a caller that passes neither key gets the unfiltered list.

@@ -15,6 +15,7 @@ namespace obbeRa.ViewModels.Popups
 	{
 		private readonly INavigationService navigationService;
 		private readonly IUserDialogs userDialogs;
+		private readonly IUserPrompts userPrompts;
 		private readonly IInstrumentation instrumentation;
 
 		private string _compartmentName;

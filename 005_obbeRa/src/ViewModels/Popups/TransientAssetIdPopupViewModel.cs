@@ -17,6 +17,7 @@ namespace obbeRa.ViewModels.Popups
 	{
 		private readonly INavigationService navigationService;
 		private readonly IUserDialogs userDialogs;
+		private readonly IUserPrompts userPrompts;
 		private readonly IInstrumentation instrumentation;
 		private readonly IEventAggregator eventAggregator;
 		private SubscriptionToken barcodeToken;

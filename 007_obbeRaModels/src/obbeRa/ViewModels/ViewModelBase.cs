@@ -17,6 +17,8 @@ namespace obbeRa.ViewModels
 
         protected string? _title;
 
+        protected obbeRa.Services.Interfaces.IUserPrompts userPrompts = null!;
+
         /// <summary>
         /// Called to dispose of the view model.
         /// </summary>
