@@ -17,7 +17,7 @@ namespace obbeRa.ViewModels
 
         protected string? _title;
 
-        protected obbeRa.Services.Interfaces.IUserPrompts userPrompts = null!;
+        protected obbeRa.Services.Interfaces.IUserPrompts userPrompts;
 
         /// <summary>
         /// Called to dispose of the view model.
