@@ -28,7 +28,6 @@ using Microsoft.AppCenter.Analytics;
 using Microsoft.AppCenter;
 using obbeRa.Controls;
 using Xamarin.Forms.Internals;
-using obbeRa.Services.Interfaces.Settings;
 
 namespace obbeRa
 {

@@ -1,7 +1,6 @@
 namespace MeterService.Models
 {
     using obbeRa.Extensions;
-    using obbeRa.Services.Interfaces.Settings;
     using Prism.Events;
     using Xamarin.Forms;
     using MeterService;

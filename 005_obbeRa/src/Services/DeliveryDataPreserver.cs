@@ -4,7 +4,6 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using obbeRa.Models.ViewModels.DataPreservation;
 using obbeRa.Services.Interfaces;
-using obbeRa.Services.Interfaces.Settings;
 
 namespace obbeRa.Services
 {

@@ -8,7 +8,6 @@ using Acr.UserDialogs;
 using obbeRa.Components.Extensions;
 using obbeRa.Locator.Extensions;
 using obbeRa.Services.Interfaces;
-using obbeRa.Services.Interfaces.Settings;
 using Prism.Mvvm;
 using Syncfusion.SfNumericTextBox.XForms;
 using Xamarin.CommunityToolkit.Extensions;

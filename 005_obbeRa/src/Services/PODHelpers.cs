@@ -14,7 +14,6 @@ using obbeRa.Models.Printing;
 using obbeRa.Models.ViewModels;
 using obbeRa.Resources;
 using obbeRa.Services.Interfaces;
-using obbeRa.Services.Interfaces.Settings;
 using MoreLinq;
 using Newtonsoft.Json;
 using Plugin.Geolocator.Abstractions;

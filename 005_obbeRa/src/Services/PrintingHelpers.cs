@@ -7,7 +7,6 @@ using obbeRa.Models.Exceptions;
 using obbeRa.Models.Printing;
 using obbeRa.Resources;
 using obbeRa.Services.Interfaces;
-using obbeRa.Services.Interfaces.Settings;
 using Humanizer;
 using System;
 using System.Collections.Generic;

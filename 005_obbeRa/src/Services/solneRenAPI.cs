@@ -13,7 +13,6 @@ using obbeRa.Models.DataModel;
 using Plugin.Connectivity;
 using System.Threading;
 using obbeRa.Services.Interfaces;
-using obbeRa.Services.Interfaces.Settings;
 using Xamarin.Essentials;
 using obbeRa.Resources;
 using static obbeRa.Extensions.IntegerExtensions;

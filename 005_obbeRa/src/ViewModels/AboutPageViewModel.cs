@@ -19,7 +19,6 @@ using solneRen.MobileForms;
 
 using obbeRa.Localization;
 using obbeRa.Services.Interfaces;
-using obbeRa.Services.Interfaces.Settings;
 using obbeRa.Components;
 
 using obbeRa.Models.DataModel;

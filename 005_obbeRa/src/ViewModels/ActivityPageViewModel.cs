@@ -7,7 +7,6 @@ using obbeRa.Models.Events;
 using obbeRa.Resources;
 using obbeRa.Services.Interfaces.Activities;
 using obbeRa.Services.Interfaces;
-using obbeRa.Services.Interfaces.Settings;
 using Prism.Commands;
 using Prism.Events;
 using Prism.Navigation;

@@ -7,7 +7,6 @@ using obbeRa.Models.DataModel;
 using obbeRa.Models.DBModel;
 using obbeRa.Resources;
 using obbeRa.Services.Interfaces;
-using obbeRa.Services.Interfaces.Settings;
 using MeterService.Enums;
 using MeterService.Models;
 using Prism.Commands;

@@ -3,7 +3,6 @@ using obbeRa.Components.Extensions;
 using obbeRa.Resources;
 using obbeRa.Services.Interfaces;
 using obbeRa.Services.Interfaces.Orders;
-using obbeRa.Services.Interfaces.Settings;
 using obbeRa.Models;
 using obbeRa.Models.DataModel;
 using obbeRa.Models.DataModel.Audit;

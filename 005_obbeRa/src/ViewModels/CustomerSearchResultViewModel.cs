@@ -2,7 +2,6 @@ using System;
 using System.Windows.Input;
 using obbeRa.Models.DTO;
 using obbeRa.Models.ViewModels;
-using obbeRa.Services.Interfaces.Settings;
 using Prism.Events;
 using Xamarin.Forms;
 using Xamarin.Forms.Maps;

@@ -10,7 +10,6 @@ using obbeRa.Extensions;
 using obbeRa.Models.DataModel;
 using obbeRa.Resources;
 using obbeRa.Services.Interfaces;
-using obbeRa.Services.Interfaces.Settings;
 using obbeRa.ViewModels.Misc;
 using MeterService.Models;
 using MeterService.Models.Exceptions;

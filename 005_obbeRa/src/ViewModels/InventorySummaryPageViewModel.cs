@@ -1,7 +1,6 @@
 using obbeRa.Models.DataModel;
 using obbeRa.Models.Printing;
 using obbeRa.Services.Interfaces;
-using obbeRa.Services.Interfaces.Settings;
 using obbeRa.Resources;
 using MeterService.Models;
 using Prism.Commands;

@@ -16,7 +16,6 @@ using obbeRa.Events;
 using obbeRa.Services.Interfaces.Loads;
 using Acr.UserDialogs;
 using obbeRa.Models.Interfaces;
-using obbeRa.Services.Interfaces.Settings;
 using Xamarin.CommunityToolkit.Helpers;
 
 using Prism.Mvvm;

@@ -15,7 +15,6 @@ using Xamarin.Essentials;
 using Xamarin.Forms;
 using XCT.Popups.Prism;
 using System.Text.RegularExpressions;
-using obbeRa.Services.Interfaces.Settings;
 using File = System.IO.File;
 
 namespace obbeRa.ViewModels

@@ -7,7 +7,6 @@ using obbeRa.Models.DataModel;
 using obbeRa.Models.DTO;
 using obbeRa.Resources;
 using obbeRa.Services.Interfaces;
-using obbeRa.Services.Interfaces.Settings;
 using obbeRa.Views;
 using Humanizer;
 using Prism.Commands;

@@ -13,7 +13,6 @@ using obbeRa.Models.DTO.ReturnModels.Enums;
 using obbeRa.Models.ReturnModels;
 using obbeRa.Resources;
 using obbeRa.Services.Interfaces;
-using obbeRa.Services.Interfaces.Settings;
 using obbeRa.Views;
 using Prism.Events;
 using Prism.Navigation;

@@ -7,7 +7,6 @@ using Xamarin.Forms;
 
 using obbeRa.Models.DataModel;
 using obbeRa.Services.Interfaces;
-using obbeRa.Services.Interfaces.Settings;
 
 using static obbeRa.AppConstants;
 using static obbeRa.Resources.AppResources;

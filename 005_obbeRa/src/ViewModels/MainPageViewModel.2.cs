@@ -15,7 +15,6 @@ using obbeRa.Models.Ticketing;
 using obbeRa.Models.ViewModels;
 using obbeRa.Resources;
 using obbeRa.Services.Interfaces;
-using obbeRa.Services.Interfaces.Settings;
 using obbeRa.Utilities;
 using obbeRa.Views;
 using MeterService;

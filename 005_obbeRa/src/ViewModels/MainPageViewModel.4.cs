@@ -13,7 +13,6 @@ using obbeRa.Models.ViewModels;
 using obbeRa.Models.ViewModels.DataPreservation;
 using obbeRa.Resources;
 using obbeRa.Services.Interfaces;
-using obbeRa.Services.Interfaces.Settings;
 using MeterService.Models;
 using MoreLinq;
 using Newtonsoft.Json;

@@ -6,7 +6,6 @@ using Prism.Navigation;
 using System.Collections.Generic;
 using System.Linq;
 using obbeRa.Services.Interfaces;
-using obbeRa.Services.Interfaces.Settings;
 using obbeRa.Models.DataModel;
 using Humanizer;
 using obbeRa.Resources;

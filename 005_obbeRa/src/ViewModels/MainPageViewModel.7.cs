@@ -27,7 +27,6 @@ using obbeRa.Models.JsonModel;
 using obbeRa.Models.ViewModels;
 using obbeRa.Services;
 using obbeRa.Services.Interfaces;
-using obbeRa.Services.Interfaces.Settings;
 using obbeRa.Services.Serialization;
 
 using SolneRen.MobileForms.Locator.Enumerations;

@@ -14,7 +14,6 @@ using obbeRa.Models.ViewModels;
 using obbeRa.Models.ViewModels.DataPreservation;
 using obbeRa.Resources;
 using obbeRa.Services.Interfaces;
-using obbeRa.Services.Interfaces.Settings;
 using obbeRa.Views;
 using MeterService.Models;
 using Prism.Commands;

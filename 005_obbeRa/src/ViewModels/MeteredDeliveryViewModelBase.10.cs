@@ -13,7 +13,6 @@ using obbeRa.Models.ViewModels.DataPreservation;
 using obbeRa.Models.ViewModels.Miscellaneous;
 using obbeRa.Resources;
 using obbeRa.Services.Interfaces;
-using obbeRa.Services.Interfaces.Settings;
 using obbeRa.Storage;
 using solneRen.MobileForms.Models;
 using MeterService;

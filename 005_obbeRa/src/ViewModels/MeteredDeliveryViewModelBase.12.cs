@@ -10,7 +10,6 @@ using obbeRa.Models;
 using obbeRa.Models.DataModel;
 using obbeRa.Resources;
 using obbeRa.Services.Interfaces;
-using obbeRa.Services.Interfaces.Settings;
 using MeterService;
 using MeterService.Models;
 using Newtonsoft.Json;

@@ -16,7 +16,6 @@ using Plugin.Geolocator.Abstractions;
 using obbeRa.Resources;
 using obbeRa.Services.Interfaces;
 using obbeRa.Views;
-using obbeRa.Services.Interfaces.Settings;
 using obbeRa.Components;
 
 namespace obbeRa.ViewModels

@@ -11,7 +11,6 @@ using Unity;
 using Unity.Resolution;
 using obbeRa.Services.Interfaces;
 using obbeRa.Services.Interfaces.MobileFormsServices;
-using obbeRa.Services.Interfaces.Settings;
 using obbeRa.Models;
 using obbeRa.Models.DataModel;
 using obbeRa.Components;

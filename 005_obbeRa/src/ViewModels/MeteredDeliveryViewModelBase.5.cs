@@ -3,7 +3,6 @@ using obbeRa.Models.DataModel;
 using obbeRa.Models.ViewModels;
 using obbeRa.Models.ViewModels.DataPreservation;
 using obbeRa.Services.Interfaces;
-using obbeRa.Services.Interfaces.Settings;
 using Prism.Common;
 using Prism.Navigation;
 using System;

@@ -9,7 +9,6 @@ using Prism.Navigation;
 using Prism.Commands;
 
 using obbeRa.Services.Interfaces;
-using obbeRa.Services.Interfaces.Settings;
 using Acr.UserDialogs;
 
 using obbeRa.Models;

@@ -16,7 +16,6 @@ using Prism.Navigation;
 using obbeRa.Models.Device;
 using obbeRa.Models.Geomapping;
 using obbeRa.Services.Interfaces;
-using obbeRa.Services.Interfaces.Settings;
 using Xamarin.CommunityToolkit.Extensions;
 using Xamarin.Essentials;
 using System.Linq;

@@ -25,7 +25,6 @@ using obbeRa.Models.Tracking;
 using obbeRa.Resources;
 using obbeRa.Services;
 using obbeRa.Services.Interfaces;
-using obbeRa.Services.Interfaces.Settings;
 using obbeRa.View.Popups;
 using System;
 using System.Diagnostics.CodeAnalysis;

@@ -8,7 +8,6 @@ using obbeRa.Services.Interfaces;
 using MvvmHelpers;
 using Prism.Commands;
 using Prism.Navigation;
-using obbeRa.Services.Interfaces.Settings;
 
 namespace obbeRa.ViewModels
 {

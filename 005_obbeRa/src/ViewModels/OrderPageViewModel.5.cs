@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using obbeRa.Models.DataModel;
 using obbeRa.Models.ViewModels;
 using obbeRa.Services.Interfaces;
-using obbeRa.Services.Interfaces.Settings;
 using obbeRa.Locator.Extensions;
 using solneRen.MobileForms.Shared;
 using Prism.Navigation;

@@ -21,7 +21,6 @@ using obbeRa.Popups;
 using obbeRa.Popups.ViewModels;
 using obbeRa.Resources;
 using obbeRa.Services.Interfaces;
-using obbeRa.Services.Interfaces.Settings;
 using obbeRa.Services.Managers.Interfaces;
 using obbeRa.Services.Repositories.Interfaces;
 using obbeRa.Utils;

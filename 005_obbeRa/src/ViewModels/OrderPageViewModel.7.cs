@@ -5,7 +5,6 @@ using obbeRa.Helpers;
 using obbeRa.Models.DataModel;
 using obbeRa.Resources;
 using obbeRa.Services.Interfaces;
-using obbeRa.Services.Interfaces.Settings;
 using Microsoft.AppCenter.Crashes;
 using Prism.Navigation;
 using System;

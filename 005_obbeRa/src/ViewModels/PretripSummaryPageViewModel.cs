@@ -11,7 +11,6 @@ using obbeRa.Models.ViewModels;
 using obbeRa.Resources;
 using obbeRa.Services;
 using obbeRa.Services.Interfaces;
-using obbeRa.Services.Interfaces.Settings;
 using MeterService;
 using MeterService.Models;
 using MeterService.Models.ViewModels;

@@ -11,7 +11,6 @@ using obbeRa.Models.DTO;
 using obbeRa.Models.Exceptions;
 using obbeRa.Resources;
 using obbeRa.Services.Interfaces;
-using obbeRa.Services.Interfaces.Settings;
 using Prism.Commands;
 using Prism.Common;
 using Prism.Navigation;

@@ -31,7 +31,6 @@ using obbeRa.Models.Printing;
 using obbeRa.Popups;
 using obbeRa.Resources;
 using obbeRa.Services.Interfaces;
-using obbeRa.Services.Interfaces.Settings;
 
 using Unity;
 

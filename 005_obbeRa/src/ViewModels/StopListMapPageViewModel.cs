@@ -8,7 +8,6 @@ using Prism.Events;
 using Prism.Navigation;
 using Xamarin.CommunityToolkit.Helpers;
 using obbeRa.Models.Exceptions;
-using obbeRa.Services.Interfaces.Settings;
 using obbeRa.Services.Interfaces;
 using obbeRa.Resources;
 using obbeRa.Events;

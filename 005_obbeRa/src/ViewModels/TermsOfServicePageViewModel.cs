@@ -3,7 +3,6 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using obbeRa.Resources;
 using obbeRa.Services.Interfaces;
-using obbeRa.Services.Interfaces.Settings;
 using Prism.Commands;
 using Prism.Navigation;
 

@@ -20,7 +20,6 @@ using obbeRa.Models;
 using Microsoft.AppCenter.Analytics;
 using System.Runtime.CompilerServices;
 using Xamarin.Essentials;
-using obbeRa.Services.Interfaces.Settings;
 using Prism.Mvvm;
 using Unity;
 using Unity.Attributes;

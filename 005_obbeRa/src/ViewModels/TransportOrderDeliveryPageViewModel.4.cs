@@ -10,7 +10,6 @@ using obbeRa.Models.DataModel.Actions;
 using obbeRa.Models.Exceptions;
 using obbeRa.Resources;
 using obbeRa.Services.Interfaces;
-using obbeRa.Services.Interfaces.Settings;
 using obbeRa.Views;
 using MeterService;
 using Prism.Navigation;

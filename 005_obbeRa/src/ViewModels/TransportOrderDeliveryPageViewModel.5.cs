@@ -10,7 +10,6 @@ namespace obbeRa.ViewModels
     using obbeRa.Models.Exceptions;
     using obbeRa.Resources;
     using obbeRa.Services.Interfaces;
-    using obbeRa.Services.Interfaces.Settings;
     using System.Threading.Tasks;
     using obbeRa.Components;
     using System.IO.Compression;

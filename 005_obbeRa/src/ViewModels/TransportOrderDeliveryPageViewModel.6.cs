@@ -13,7 +13,6 @@ using obbeRa.Components;
 using obbeRa.FormsControls.Primitives;
 using obbeRa.Models.DataModel;
 using obbeRa.Services.Interfaces;
-using obbeRa.Services.Interfaces.Settings;
 using obbeRa.Mappers;
 using obbeRa.Models;
 using obbeRa.Messages;

@@ -14,7 +14,6 @@ using obbeRa.Models.Interfaces.Location;
 using obbeRa.Models.Messages;
 using obbeRa.Resources;
 using obbeRa.Services.Interfaces;
-using obbeRa.Services.Interfaces.Settings;
 using obbeRa.Extensions;
 using Prism.AppModel;
 using Prism.Logging;

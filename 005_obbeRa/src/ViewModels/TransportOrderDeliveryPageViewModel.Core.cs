@@ -5,7 +5,6 @@ using Prism.Commands;
 
 using obbeRa.Models.DataModel;
 using obbeRa.Services.Interfaces;
-using obbeRa.Services.Interfaces.Settings;
 using obbeRa.Resources;
 
 using Newtonsoft.Json;

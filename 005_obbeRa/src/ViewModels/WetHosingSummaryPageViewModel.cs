@@ -2,7 +2,6 @@ using obbeRa.Components;
 using obbeRa.Models.DataModel;
 using obbeRa.Resources;
 using obbeRa.Services.Interfaces;
-using obbeRa.Services.Interfaces.Settings;
 using Prism.Navigation;
 using Prism.Services;
 using System;

@@ -12,7 +12,6 @@ using obbeRa.Extensions;
 using obbeRa.Resources;
 using obbeRa.Services.Dto;
 using obbeRa.Services.Interfaces;
-using obbeRa.Services.Interfaces.Settings;
 using obbeRa.Services.Models;
 using obbeRa.ViewModels;
 

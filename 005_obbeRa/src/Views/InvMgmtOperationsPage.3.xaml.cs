@@ -19,7 +19,6 @@ using Xamarin.CommunityToolkit.Behaviors;
 using Unity;
 using obbeRa.SettingsManagement;
 using obbeRa.Services.Interfaces.Logger;
-using obbeRa.Services.Interfaces.Settings;
 using Prism.Navigation;
 using Syncfusion.SfNumericTextBox.XForms;
 

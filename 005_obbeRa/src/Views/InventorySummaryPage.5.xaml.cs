@@ -1,5 +1,4 @@
 using obbeRa.Services.Interfaces;
-using obbeRa.Services.Interfaces.Settings;
 using obbeRa.ViewModels;
 using MvvmHelpers;
 using Prism.Commands;

@@ -6,7 +6,6 @@ using System;
 using System.Linq;
 using Unity;
 using ZXing.Net.Mobile.Forms;
-using obbeRa.Services.Interfaces.Settings;
 using Xamarin.Essentials;
 
 namespace obbeRa.Views

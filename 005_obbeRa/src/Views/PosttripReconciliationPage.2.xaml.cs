@@ -1,7 +1,6 @@
 using obbeRa.Helpers;
 using obbeRa.Models.DataEntities;
 using obbeRa.Services.Interfaces;
-using obbeRa.Services.Interfaces.Settings;
 using obbeRa.ViewModels;
 using obbeRa.Views.Popups;
 using Syncfusion.SfPopupLayout.XForms;

@@ -1,6 +1,5 @@
 using obbeRa.Resources;
 using obbeRa.Services.Interfaces;
-using obbeRa.Services.Interfaces.Settings;
 using obbeRa.ViewModels;
 using Prism.Navigation;
 using Syncfusion.XForms.Buttons;

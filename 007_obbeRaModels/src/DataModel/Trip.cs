@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using obbeRa.Models.ViewModels;
 using obbeRa.Models.Interfaces;
-  using obbeRa.Services.Interfaces.Settings;
 using System.Reflection;
 
 namespace obbeRa.Models.DataModel

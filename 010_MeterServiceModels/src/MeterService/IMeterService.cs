@@ -1,4 +1,3 @@
-using obbeRa.Services.Interfaces.Settings;
 using MeterService.Models;
 using Prism.Events;
 using System;

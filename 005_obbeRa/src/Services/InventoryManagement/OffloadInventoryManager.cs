@@ -2,7 +2,6 @@ using obbeRa.Interfaces;
 using obbeRa.Models.DataModel;
 using obbeRa.Resources;
 using obbeRa.Services.Interfaces;
-using obbeRa.Services.Interfaces.Settings;
 using System;
 using System.Linq;
 

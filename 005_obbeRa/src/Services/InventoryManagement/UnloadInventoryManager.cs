@@ -1,7 +1,6 @@
 using obbeRa.Interfaces;
 using obbeRa.Models.DataModel;
 using obbeRa.Services.Interfaces;
-using obbeRa.Services.Interfaces.Settings;
 
 namespace obbeRa.Services.InventoryManagement
 {

@@ -3,7 +3,6 @@ using obbeRa.Models.DataModel.Log;
 using obbeRa.Resources;
 using obbeRa.Services.Interfaces;
 using obbeRa.Services.Interfaces.Loads;
-using obbeRa.Services.Interfaces.Settings;
 using Humanizer;
 using System;
 using System.Collections.Generic;

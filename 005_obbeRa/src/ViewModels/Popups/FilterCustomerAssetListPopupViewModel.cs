@@ -3,7 +3,6 @@ using System.Windows.Input;
 using Acr.UserDialogs;
 using obbeRa.Resources;
 using obbeRa.Services.Interfaces;
-using obbeRa.Services.Interfaces.Settings;
 using Prism.Commands;
 using Prism.Mvvm;
 using Prism.Navigation;

@@ -7,7 +7,6 @@ using obbeRa.Models.DataModel;
 using obbeRa.Models.Exceptions;
 using obbeRa.Resources;
 using obbeRa.Services.Interfaces;
-using obbeRa.Services.Interfaces.Settings;
 using Newtonsoft.Json;
 
 using Prism.Commands;

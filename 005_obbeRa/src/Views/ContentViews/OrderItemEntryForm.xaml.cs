@@ -2,7 +2,6 @@ using obbeRa.Helpers;
 using obbeRa.Models;
 using obbeRa.Models.SettingsModels;
 using obbeRa.Services.Data;
-using obbeRa.Services.Interfaces.Settings;
 using obbeRa.Utilities;
 using obbeRa.ViewModels.Dialogs;
 using Xamarin.CommunityToolkit.UI.Views;

@@ -14,7 +14,6 @@ using ZXing.Net.Mobile.Forms;
 using BarcodeScanning;
 using obbeRa.MeterService;
 using obbeRa.Services.Interfaces;
-using obbeRa.Services.Interfaces.Settings;
 using obbeRa.Services.Interfaces.FileSystem;
 using obbeRa.Services.Interfaces.DialogService;
 

@@ -8,7 +8,6 @@ using Xamarin.Essentials;
 using obbeRa.Services.Interfaces;
 using obbeRa.Models.DataModel;
 using obbeRa.Components;
-using obbeRa.Services.Interfaces.Settings;
 using obbeRa.Models.Tracking;
 using obbeRa.Extensions;
 using DataModel = obbeRa.Models.DataModel;

@@ -7,7 +7,6 @@ using obbeRa;
 using obbeRa.Models.DataModel;
 using obbeRa.Models.DTO;
 using obbeRa.Services.Interfaces;
-using obbeRa.Services.Interfaces.Settings;
 using obbeRa.Components;
 
 namespace bulkDelivery.Data

@@ -1,7 +1,7 @@
 using System;
 using obbeRa.Models.DataModel;
 
-namespace obbeRa.Services.Interfaces
+namespace obbeRa.Interfaces
 {
     /// <summary>
     /// One inventory operation (Unload, Pump Out, Clear Line...); registered by operation name.
