@@ -32,6 +32,8 @@ namespace obbeRa.Models.ViewModels
 
         [EnumMember(Value = "HarmfulToWater")]
         HarmfulToWater,
+
+        WaterPolluting = HarmfulToWater,
     }
 
     /// <summary>
