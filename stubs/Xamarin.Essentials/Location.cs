@@ -55,6 +55,15 @@ namespace Xamarin.Essentials
     public class MapLaunchOptions
     {
         public string Name { get; set; }
+
+        public NavigationMode NavigationMode { get; set; }
+    }
+
+    public enum NavigationMode
+    {
+        None,
+        Driving,
+        Walking
     }
 
     public static class LocationExtensions
