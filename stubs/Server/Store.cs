@@ -15,6 +15,8 @@ namespace obbeRa.Server
     {
         private readonly Dictionary<string, JToken> tables = new Dictionary<string, JToken>(StringComparer.OrdinalIgnoreCase);
 
+        private static readonly string[] ServerOnly = { "ScheduledDate", "ScheduledTime", "IsPreloaded", "OriginalVehicleCode" };
+
         public readonly object Lock = new object();
 
         /// <summary>
@@ -230,7 +232,7 @@ namespace obbeRa.Server
         /// </summary>
         public JObject FullTrip(JObject trip)
         {
-            var o = new JObject(trip.Properties().Where(p => !p.Name.StartsWith("_") && p.Name != "ScheduledDate" && p.Name != "IsPreloaded").Select(p => new JProperty(p.Name, p.Value.DeepClone())));
+            var o = new JObject(trip.Properties().Where(p => !p.Name.StartsWith("_") && !ServerOnly.Contains(p.Name)).Select(p => new JProperty(p.Name, p.Value.DeepClone())));
             var vehicle = Vehicle(trip["VehicleCode"]);
             var trailer = Vehicle(trip["TrailerCode"]);
             var depot = Find(RefTable("Sites"), "SiteRefId", trip["DepotRefId"]);

@@ -96,7 +96,7 @@ namespace obbeRa.Server
         public static JObject TripDto(Store store, JObject t)
         {
             var start = store.At(t, t["ScheduledTime"] ?? "00:00");
-            var stops = t["load"].Select(s => (s, name: (string)s["TicketId"] ?? "Load")).Concat(t["order"].Select(s => (s, name: (string)s["CustName"])))
+            var stops = t["load"].Select(s => (s, name: (string)Store.Find(store.RefTable("Terminals"), "TerminalRefId", s["TerminalRefId"])?["Name"] ?? "Load")).Concat(t["order"].Select(s => (s, name: (string)s["CustName"])))
                 .Concat(t["Activities"].Select(s => (s, name: (string)s["Description"])));
             var instructions = stops.Select((x, i) => (x.s, x.name, number: (i + 1).ToString())).Where(x => !string.IsNullOrWhiteSpace((string)x.s["Instructions"]))
                 .Select(x => new JObject { ["StopNumber"] = x.number, ["StopName"] = x.name, ["StopInstructions"] = x.s["Instructions"] });
@@ -273,7 +273,7 @@ namespace obbeRa.Server
         }
 
         /// <summary>
-        /// Stores a stop the app posted in place of the trip's copy, or adds it to its trip.
+        /// Stores a stop the app posted over the trip's copy, or adds it to its trip.
         /// </summary>
         public static JObject Replace(Call c, string kind, JObject posted)
         {
@@ -283,7 +283,7 @@ namespace obbeRa.Server
             var copy = (JObject)posted.DeepClone();
             copy["_posted"] = Store.Now();
             if (stop != null)
-                stop.Replace(copy);
+                stop.Merge(copy, new JsonMergeSettings { MergeArrayHandling = MergeArrayHandling.Replace });
             else
                 ((JArray)trip[list]).Add(copy);
             c.Stored();
