@@ -97,7 +97,7 @@ namespace obbeRa.Server
         {
             var start = store.At(t, t["ScheduledTime"] ?? "00:00");
             var stops = t["load"].Select(s => (s, name: (string)Store.Find(store.RefTable("Terminals"), "TerminalRefId", s["TerminalRefId"])?["Name"] ?? "Load")).Concat(t["order"].Select(s => (s, name: (string)s["CustName"])))
-                .Concat(t["Activities"].Select(s => (s, name: (string)s["Description"])));
+                .Concat(t["Activities"].Select(s => (s, name: (string)s["Description"]))).OrderBy(x => (string)x.s["Eta"] ?? "");
             var instructions = stops.Select((x, i) => (x.s, x.name, number: (i + 1).ToString())).Where(x => !string.IsNullOrWhiteSpace((string)x.s["Instructions"]))
                 .Select(x => new JObject { ["StopNumber"] = x.number, ["StopName"] = x.name, ["StopInstructions"] = x.s["Instructions"] });
             return new JObject
