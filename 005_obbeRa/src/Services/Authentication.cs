@@ -1,4 +1,4 @@
-using obbeRa.Models.DataModel.Audit;
+using static obbeRa.Models.DataModel.Audit;
 using obbeRa.Models.DTO;
 using obbeRa.Services.Interfaces;
 using System;

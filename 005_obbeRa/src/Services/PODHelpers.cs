@@ -7,7 +7,7 @@ using obbeRa.Components;
 using obbeRa.Components.Extensions;
 using obbeRa.Models;
 using obbeRa.Models.DataModel;
-using obbeRa.Models.DataModel.Audit;
+using static obbeRa.Models.DataModel.Audit;
 using obbeRa.Models.DTO;
 using obbeRa.Models.Exceptions;
 using obbeRa.Models.Printing;

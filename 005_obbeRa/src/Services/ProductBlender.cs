@@ -1,5 +1,5 @@
 using obbeRa.Models.DataModel;
-using obbeRa.Models.DataModel.Audit;
+using static obbeRa.Models.DataModel.Audit;
 using obbeRa.Models.ViewModels;
 using obbeRa.Services.Interfaces;
 using Newtonsoft.Json;

@@ -2,7 +2,7 @@ using Acr.UserDialogs;
 using obbeRa.Components;
 using obbeRa.Models;
 using obbeRa.Models.DataModel;
-using obbeRa.Models.DataModel.Audit;
+using static obbeRa.Models.DataModel.Audit;
 using obbeRa.Models.ViewModels;
 using obbeRa.Resources;
 using obbeRa.Services.Interfaces;

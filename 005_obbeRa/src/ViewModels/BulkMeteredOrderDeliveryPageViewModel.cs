@@ -2,7 +2,7 @@ using Acr.UserDialogs;
 using solneRen.Mobile.LCMeterService.Mock;
 using obbeRa.Components.Extensions;
 using obbeRa.Models.DataModel;
-using obbeRa.Models.DataModel.Audit;
+using static obbeRa.Models.DataModel.Audit;
 using obbeRa.Models.Exceptions;
 using obbeRa.Models.ViewModels;
 using obbeRa.Resources;

@@ -6,7 +6,7 @@ using obbeRa.Services.Interfaces.Orders;
 using obbeRa.Services.Interfaces.Settings;
 using obbeRa.Models;
 using obbeRa.Models.DataModel;
-using obbeRa.Models.DataModel.Audit;
+using static obbeRa.Models.DataModel.Audit;
 using obbeRa.Models.Interfaces;
 using obbeRa.Models.Printing;
 using obbeRa.Models.UserInterface;

@@ -9,7 +9,7 @@ using obbeRa.Components.Extensions;
 using obbeRa.Resources;
 using obbeRa.Services.Interfaces;
 using obbeRa.Models.DataModel;
-using obbeRa.Models.DataModel.Audit;
+using static obbeRa.Models.DataModel.Audit;
 using Humanizer;
 using Xamarin.Essentials;
 using Xamarin.Forms;

@@ -4,7 +4,7 @@ using obbeRa.Components;
 using obbeRa.Components.Extensions;
 using obbeRa.Extensions;
 using obbeRa.Models;
-using obbeRa.Models.DataModel.Log;
+using static obbeRa.Models.DataModel.Log;
 using obbeRa.Models.Events;
 using obbeRa.Resources;
 using obbeRa.Services.Interfaces;

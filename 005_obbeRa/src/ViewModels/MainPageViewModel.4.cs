@@ -4,7 +4,7 @@ using obbeRa.Extensions;
 using obbeRa.Locator;
 using obbeRa.Models;
 using obbeRa.Models.DataModel;
-using obbeRa.Models.DataModel.Audit;
+using static obbeRa.Models.DataModel.Audit;
 using obbeRa.Models.DataModel.Refs;
 using obbeRa.Models.DTO;
 using obbeRa.Models.Enumerations;

@@ -15,7 +15,7 @@ using Acr.UserDialogs;
 using obbeRa.Services.Interfaces;
 
 using obbeRa.Extensions;
-using obbeRa.Models.DataModel.Log;
+using static obbeRa.Models.DataModel.Log;
 using obbeRa.Resources;
 using obbeRa.Interfaces;
 using obbeRa.Models.DataModel;

@@ -8,7 +8,7 @@ using obbeRa.Components;
 using obbeRa.Components.Extensions;
 using obbeRa.Models.AdditionalData;
 using obbeRa.Models.DataModel;
-using obbeRa.Models.DataModel.Audit;
+using static obbeRa.Models.DataModel.Audit;
 using obbeRa.Models.Exceptions;
 using obbeRa.Resources;
 using obbeRa.Services.Interfaces;

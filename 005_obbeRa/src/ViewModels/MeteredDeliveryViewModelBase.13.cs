@@ -6,7 +6,7 @@ using solneRen.MobileForms.Models;
 using obbeRa.Components.Extensions;
 using obbeRa.Models;
 using obbeRa.Models.DataModel;
-using obbeRa.Models.DataModel.Audit;
+using static obbeRa.Models.DataModel.Audit;
 using obbeRa.Models.Enums;
 using Newtonsoft.Json;
 using obbeRa.Models.ViewModels;

@@ -4,7 +4,7 @@ using obbeRa.Components;
 using obbeRa.Extensions;
 using obbeRa.Models;
 using obbeRa.Models.DataModel;
-using obbeRa.Models.DataModel.Audit;
+using static obbeRa.Models.DataModel.Audit;
 using obbeRa.Models.DTO;
 using obbeRa.Models.Events;
 using obbeRa.Models.Exceptions;

@@ -9,7 +9,7 @@ using obbeRa.Components.Extensions;
 using obbeRa.Extensions;
 using obbeRa.Models;
 using obbeRa.Models.DataModel;
-using obbeRa.Models.DataModel.Audit;
+using static obbeRa.Models.DataModel.Audit;
 using obbeRa.Models.Exceptions;
 using obbeRa.Models.ViewModels;
 using obbeRa.Resources;

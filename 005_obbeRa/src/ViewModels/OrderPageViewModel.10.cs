@@ -16,7 +16,7 @@ using obbeRa.Services.Interfaces;
 using obbeRa.Models.Helpers.Interfaces;
 using obbeRa.MobileForms;
 using Prism.Services;
-using obbeRa.Models.DataModel.Audit;
+using static obbeRa.Models.DataModel.Audit;
 using obbeRa.Models.DTO;
 using obbeRa.Mock.Builders;
 using obbeRa.Resources;

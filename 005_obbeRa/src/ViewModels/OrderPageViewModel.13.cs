@@ -1,5 +1,5 @@
 using MvvmHelpers;
-using obbeRa.Models.DataModel.Audit;
+using static obbeRa.Models.DataModel.Audit;
 using obbeRa.Components.Extensions;
 using obbeRa.Resources;
 using Prism.Commands;

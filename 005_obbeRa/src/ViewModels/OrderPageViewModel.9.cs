@@ -1,7 +1,7 @@
 using Acr.UserDialogs;
 using obbeRa.Components.Extensions;
 using obbeRa.Extensions;
-using obbeRa.Models.DataModel.Audit;
+using static obbeRa.Models.DataModel.Audit;
 using obbeRa.Models.DataModel.Meters;
 using obbeRa.Models.FuelQuest;
 using obbeRa.Models.ViewModels;

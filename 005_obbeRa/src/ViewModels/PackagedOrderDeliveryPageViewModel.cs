@@ -6,7 +6,7 @@ using System.Windows.Input;
 using obbeRa.Extensions;
 using obbeRa.Events;
 using obbeRa.Models.DataModel;
-using obbeRa.Models.DataModel.Audit;
+using static obbeRa.Models.DataModel.Audit;
 using obbeRa.Models.Exceptions;
 using obbeRa.Models.ViewModels;
 using obbeRa.Resources;

@@ -9,7 +9,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
 using obbeRa.Models.DataModel;
-using obbeRa.Models.DataModel.Log;
+using static obbeRa.Models.DataModel.Log;
 using obbeRa.Models.Exceptions;
 using obbeRa.Models.TemplateModels.Order;
 using obbeRa.Components.Extensions;

@@ -13,7 +13,7 @@ using Prism.Events;
 using Prism.Navigation;
 using obbeRa.Models;
 using obbeRa.Models.DataModel;
-using obbeRa.Models.DataModel.Audit;
+using static obbeRa.Models.DataModel.Audit;
 using obbeRa.Models.Exceptions;
 using obbeRa.Models.Printing;
 using obbeRa.Resources;

@@ -1,8 +1,8 @@
 using Acr.UserDialogs;
 using solneRen.MobileForms.Models;
 using obbeRa.Models.DataModel;
-using obbeRa.Models.DataModel.Audit;
-using obbeRa.Models.DataModel.Log;
+using static obbeRa.Models.DataModel.Audit;
+using static obbeRa.Models.DataModel.Log;
 using obbeRa.Models.DTO;
 using obbeRa.Models.ViewModels;
 using obbeRa.Models.Exceptions;

@@ -1,7 +1,7 @@
 using obbeRa.Extensions;
 using obbeRa.Models;
 using obbeRa.Models.DataModel;
-using obbeRa.Models.DataModel.Audit;
+using static obbeRa.Models.DataModel.Audit;
 using obbeRa.Models.DTO;
 using obbeRa.Models.Printing;
 using obbeRa.Models.ViewModels;

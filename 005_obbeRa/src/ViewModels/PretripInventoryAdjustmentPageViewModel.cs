@@ -3,7 +3,7 @@ using System.Windows.Input;
 using obbeRa.Components;
 using obbeRa.Components.Extensions;
 using obbeRa.Models.DataModel;
-using obbeRa.Models.DataModel.Audit;
+using static obbeRa.Models.DataModel.Audit;
 using obbeRa.Models.DTO;
 using obbeRa.Models.ViewModels;
 using obbeRa.Resources;

@@ -4,7 +4,7 @@ using obbeRa.Extensions;
 using obbeRa.Locators;
 using obbeRa.Models;
 using obbeRa.Models.DataModel;
-using obbeRa.Models.DataModel.Log;
+using static obbeRa.Models.DataModel.Log;
 using obbeRa.Models.DTO;
 using obbeRa.Models.Entities;
 using obbeRa.Models.ViewModels;

@@ -7,7 +7,7 @@ using Acr.UserDialogs;
 using obbeRa.Components.Extensions;
 using obbeRa.Extensions;
 using obbeRa.Models.DataModel;
-using obbeRa.Models.DataModel.Audit;
+using static obbeRa.Models.DataModel.Audit;
 using obbeRa.Models.DTO;
 using obbeRa.Resources;
 using obbeRa.Services;

@@ -20,7 +20,7 @@ using System.Windows.Input;
 using Unity;
 using Unity.Resolution;
 using Xamarin.Essentials;
-using obbeRa.Models.DataModel.Audit;
+using static obbeRa.Models.DataModel.Audit;
 using System.Drawing;
 
 namespace obbeRa.ViewModels

@@ -26,7 +26,7 @@ using Unity;
 using Unity.Attributes;
 using Unity.Resolution;
 using Xamarin.Forms;
-using obbeRa.Models.DataModel.Audit;
+using static obbeRa.Models.DataModel.Audit;
 using obbeRa.Services;
 using obbeRa.Services.OrderStatus.Arguments;
 using obbeRa.ViewModels.Stickreadings;

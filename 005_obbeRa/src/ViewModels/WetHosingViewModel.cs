@@ -13,7 +13,7 @@ using Xamarin.Forms;
 using Xamarin.CommunityToolkit.Helpers;
 using Humanizer;
 using Acr.UserDialogs;
-using obbeRa.Models.DataModel.Audit;
+using static obbeRa.Models.DataModel.Audit;
 using obbeRa.Events;
 using Prism.Events;
 

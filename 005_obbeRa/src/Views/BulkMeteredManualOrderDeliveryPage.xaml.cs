@@ -1,7 +1,7 @@
 using System;
 using obbeRa.Extensions;
 using obbeRa.Models;
-using obbeRa.Models.DataModel.Audit;
+using static obbeRa.Models.DataModel.Audit;
 using obbeRa.Services.Interfaces;
 using obbeRa.ViewModels;
 using Prism.Events;

@@ -1,4 +1,4 @@
-using obbeRa.Models.DataModel.Audit;
+using static obbeRa.Models.DataModel.Audit;
 using obbeRa.Resources;
 using obbeRa.Services.Interfaces;
 using obbeRa.ViewModels;

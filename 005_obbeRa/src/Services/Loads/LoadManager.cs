@@ -4,7 +4,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using Acr.UserDialogs;
 using obbeRa.Models.DataModel;
-using obbeRa.Models.DataModel.Log;
+using static obbeRa.Models.DataModel.Log;
 using obbeRa.Models.DTO;
 using obbeRa.Models.Events;
 using obbeRa.Models.Interfaces;

@@ -1,5 +1,5 @@
 using obbeRa.Components.Extensions;
-using obbeRa.Models.DataModel.Log;
+using static obbeRa.Models.DataModel.Log;
 using obbeRa.Resources;
 using obbeRa.Services.Interfaces;
 using obbeRa.Services.Interfaces.Loads;

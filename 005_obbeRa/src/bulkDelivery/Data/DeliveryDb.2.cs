@@ -7,7 +7,7 @@ using obbeRa.Services.Interfaces;
 using obbeRa.Models.DataModel;
 using obbeRa.Components;
 using Xamarin.Forms;
-using obbeRa.Models.DataModel.Audit;
+using static obbeRa.Models.DataModel.Audit;
 using System.Linq.Expressions;
 using obbeRa.Models;
 using obbeRa;

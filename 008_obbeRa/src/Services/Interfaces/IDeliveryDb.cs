@@ -1,6 +1,6 @@
 using obbeRa.Models;
 using obbeRa.Models.DataModel;
-using obbeRa.Models.DataModel.Audit;
+using static obbeRa.Models.DataModel.Audit;
 using obbeRa.Models.DTO;
 using obbeRa.Models.ViewModels;
 using System;
