@@ -1,0 +1,12 @@
+using System;
+
+namespace obbeRa.Models.DTO
+{
+    public class CompartmentInventoryDTO
+    {
+        public Guid ItemRefId { get; set; }
+        public string Location { get; set; }
+        public decimal Quantity { get; set; }
+        public DateTimeOffset LastDeliveredDate { get; set; }
+    }
+}

@@ -1,0 +1,26 @@
+using System;
+using System.Collections.Generic;
+
+namespace obbeRa.Models.DTO
+{
+    /// <summary>
+    /// A trip as the server lists and creates it; JSON keys are the member names.
+    /// </summary>
+    public class TripDTO
+    {
+        public Guid tripRefId { get; set; }
+        public string tripCode { get; set; }
+        public Guid? orgRefId { get; set; }
+        public Guid? depotRefId { get; set; }
+        public double depotLatitude { get; set; }
+        public double depotLongitude { get; set; }
+        public string vehicleCode { get; set; }
+        public string originalVehicleCode { get; set; }
+        public string trailerId { get; set; }
+        public DateTime? scheduledStartDate { get; set; }
+        public bool isPreloaded { get; set; }
+        public List<StopInstructionDTO> stopInstructions { get; set; } = new List<StopInstructionDTO>();
+
+        public DateTime localScheduledStartDate => scheduledStartDate?.ToLocalTime() ?? DateTime.MinValue;
+    }
+}
