@@ -40,7 +40,7 @@ namespace SQLite.Net
 
         public string DatabasePath { get; }
 
-        bool InTransaction => raw.sqlite3_get_autocommit(handle) == 0;
+        int transactionDepth;
 
         public int CreateTable<T>(CreateFlags createFlags = CreateFlags.None)
         {
@@ -185,28 +185,30 @@ namespace SQLite.Net
             return Execute($"delete from \"{TableMapping.Get(typeof(T)).Name}\"");
         }
 
+        // A transaction begun inside another one is a savepoint of it.
         public void BeginTransaction()
         {
-            if (InTransaction)
-            {
-                throw new InvalidOperationException("Cannot begin a transaction while already in a transaction.");
-            }
-            Execute("begin transaction");
+            Execute(transactionDepth == 0 ? "begin transaction" : $"savepoint S{transactionDepth}");
+            transactionDepth++;
         }
 
         public void Commit()
         {
-            if (InTransaction)
+            if (EndTransaction())
             {
-                Execute("commit");
+                Execute(transactionDepth == 0 ? "commit" : $"release S{transactionDepth}");
             }
         }
 
         public void Rollback()
         {
-            if (InTransaction)
+            if (EndTransaction())
             {
-                Execute("rollback");
+                Execute(transactionDepth == 0 ? "rollback" : $"rollback to S{transactionDepth}");
+                if (transactionDepth > 0)
+                {
+                    Execute($"release S{transactionDepth}");
+                }
             }
         }
 
@@ -215,6 +217,18 @@ namespace SQLite.Net
             var backupPath = $"{DatabasePath}.{DateTime.Now:yyyyMMddHHmmss}";
             Execute("vacuum into ?", backupPath);
             return backupPath;
+        }
+
+        // False when no transaction is open, also after SQLite itself has rolled one back.
+        bool EndTransaction()
+        {
+            if (raw.sqlite3_get_autocommit(handle) != 0 || transactionDepth == 0)
+            {
+                transactionDepth = 0;
+                return false;
+            }
+            transactionDepth--;
+            return true;
         }
 
         int InsertCore(object obj, Type objType, string verb)

@@ -1,6 +1,7 @@
 using solneRen.MobileForms.Models;
 using obbeRa.Models.DataModel;
 using System;
+using MobileForm = solneRen.MobileForms.Models.MobileForm;
 
 namespace obbeRa.Models
 {

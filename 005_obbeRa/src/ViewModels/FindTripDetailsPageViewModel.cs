@@ -568,7 +568,7 @@ namespace obbeRa.ViewModels
                 {
                     database.SetPreferenceValue(AppConstants.g_POSTTRIP_REFID_PREFERENCE_KEY, SelectedTrip.tripRefId);
 
-                    TripEntity existing = await database.GetTripByRefIdAsync(SelectedTrip.tripRefId);
+                    Trip existing = await database.GetTripByRefIdAsync(SelectedTrip.tripRefId);
 
                     System.Guid? refId = null;
                     // This match is case-sensitive, unlike the lookup in CanNavigateAsync.

@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.Linq;
 using System.Threading.Tasks;
 using solneRen.MobileForms.Models;
+using MobileForm = solneRen.MobileForms.Models.MobileForm;
 using obbeRa.Components;
 using obbeRa.Extensions;
 using obbeRa.Locator.Extensions;

@@ -7,8 +7,8 @@ namespace obbeRa.Models.DTO
     /// </summary>
     public class InventoryDTO
     {
-        public Guid? inventoryRefId { get; set; }
-        public Guid? inventoryLocationRefId { get; set; }
+        public Guid inventoryRefId { get; set; }
+        public Guid inventoryLocationRefId { get; set; }
         public Guid itemRefId { get; set; }
         public string itemId { get; set; }
         public string itemDescription { get; set; }

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Windows.Input;
 using Acr.UserDialogs;
 using solneRen.MobileForms.Models;
+using MobileForm = solneRen.MobileForms.Models.MobileForm;
 using obbeRa.Models.DataModel;
 using obbeRa.Models.ViewModels;
 using obbeRa.Services.Interfaces;

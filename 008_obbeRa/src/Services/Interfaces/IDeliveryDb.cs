@@ -6,6 +6,7 @@ using obbeRa.Models.ViewModels;
 using System;
 using System.Collections.Generic;
 using System.Linq.Expressions;
+using System.Threading.Tasks;
 
 namespace obbeRa.Services.Interfaces
 {
@@ -237,5 +238,19 @@ namespace obbeRa.Services.Interfaces
         int SaveItem(ProductDTO dto);
 
         #endregion Season 4 compartments, bols, items
+
+        Task<bool> BeginTransactionAsync();
+        void EndTransaction();
+        Task RollbackAsync();
+        Task<Trip> GetTripByRefIdAsync(Guid tripRefId);
+        Task InsertTripAsync(TripDTO trip);
+        void UpdateTripEndTime(DateTimeOffset endTime);
+        IEnumerable<OrderDetail> GetUndeliveredOrderDetails();
+        void SetPreferenceValue(string preferenceKey, object value);
+        void SetSyncPassed(bool passed);
+        Task MarkSyncFailureAsync();
+        InventoryLocation GetInventoryLocation(Guid inventoryLocationRefId);
+        bool TryGetInventoryLocation(Guid inventoryLocationRefId, Action<InventoryLocation> onFound);
+        Task<string> GetItemName(Guid itemRefId);
     }
 }
