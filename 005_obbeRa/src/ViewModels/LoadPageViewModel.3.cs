@@ -1,6 +1,5 @@
 using Acr.UserDialogs;
 using solneRen.MobileForms;
-using solneRen.MobileForms.Shared;
 using obbeRa.Components;
 using obbeRa.Components.Toasts;
 using obbeRa.Constants;

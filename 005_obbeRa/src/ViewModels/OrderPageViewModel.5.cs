@@ -6,7 +6,6 @@ using obbeRa.Models.DataModel;
 using obbeRa.Models.ViewModels;
 using obbeRa.Services.Interfaces;
 using obbeRa.Locator.Extensions;
-using solneRen.MobileForms.Shared;
 using Prism.Navigation;
 using System.Collections.ObjectModel;
 using Acr.UserDialogs;

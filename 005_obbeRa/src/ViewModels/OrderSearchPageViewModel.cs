@@ -8,7 +8,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using obbeRa.Models.DTO;
-using solneRen.MobileForms.Shared.ViewModels;
 using obbeRa.Models.ViewModels;
 using obbeRa.Services.Interfaces;
 using obbeRa.Resources;

@@ -30,7 +30,6 @@ using System.Windows.Input;
 using Unity;
 using Xamarin.Essentials;
 using Xamarin.Forms;
-using solneRen.MobileForms.Shared;
 using System.Text;
 using Humanizer;
 

@@ -15,7 +15,6 @@ namespace obbeRa.Models.Events
     /// </summary>
     public class WorkItemSavedEvent : PubSubEvent<object> { }
     public class TripLifecycleEvent : PubSubEvent<TripLifecycleStep> { }
-    public class ChatMessageReceivedEvent : PubSubEvent<ChatMessage> { }
     public class ChatChannelJoinedEvent : PubSubEvent<string> { }
     public class MessagesReadEvent : PubSubEvent { }
     public class RouteCalculatedEvent : PubSubEvent { }

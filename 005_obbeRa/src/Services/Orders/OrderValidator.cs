@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using solneRen.MobileForms.Shared.Services.Interfaces.Settings;
 using obbeRa.Components.Extensions;
 using obbeRa.Models;
 using obbeRa.Models.DataModel;
