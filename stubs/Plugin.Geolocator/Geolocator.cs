@@ -11,6 +11,7 @@ namespace Plugin.Geolocator.Abstractions
     {
         public double Latitude { get; set; }
         public double Longitude { get; set; }
+        public double Altitude { get; set; }
         public double Heading { get; set; }
         public double Speed { get; set; }
         public DateTimeOffset Timestamp { get; set; }

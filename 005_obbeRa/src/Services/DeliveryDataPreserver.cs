@@ -37,6 +37,7 @@ namespace obbeRa.Services
             set => _orderItemRefID = value;
         }
         public string RegisterName { get; set; }
+        public string OperationToken { get; set; }
         public byte RegisterNumber { get; set;  }
         public IList<StickReadingDataPreserver> StickReadingData { get => _stickReadingData; }
         public IList<WetHosingDataPreserver> WetHosingData { get => _wetHosingData; }

@@ -193,6 +193,10 @@ namespace obbeRa.Services
         private Position lastBreadcrumbPosition = new Position();
 
 
+        public double? Latitude => lastBreadcrumbPosition.IsEmpty() ? (double?)null : lastBreadcrumbPosition.Latitude;
+        public double? Longitude => lastBreadcrumbPosition.IsEmpty() ? (double?)null : lastBreadcrumbPosition.Longitude;
+        public double? Altitude => lastBreadcrumbPosition.IsEmpty() ? (double?)null : lastBreadcrumbPosition.Altitude;
+
         public Position GetLastKnownLocation()
         {
             return lastBreadcrumbPosition;

@@ -22,6 +22,7 @@ namespace obbeRa.Services.Interfaces
 		/// Null when no order item is being preserved.
 		/// </summary>
 		Guid? OrderItemRefID { get; set; }
+		string OperationToken { get; set; }
 		IList<WetHosingDataPreserver> WetHosingData { get; }
 		IList<StickReadingDataPreserver> StickReadingData { get; }
 

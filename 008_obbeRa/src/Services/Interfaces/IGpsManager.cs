@@ -32,6 +32,9 @@ namespace obbeRa.Services.Interfaces
         Position GetLastKnownLocation();
         bool IsGeolocationEnabled { get; }
         bool IsListening { get; }
+        double? Latitude { get; }
+        double? Longitude { get; }
+        double? Altitude { get; }
         Task<bool> Start();
         Task<bool> Stop();
     }
