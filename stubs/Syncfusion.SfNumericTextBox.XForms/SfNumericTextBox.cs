@@ -50,6 +50,7 @@ namespace Syncfusion.SfNumericTextBox.XForms
                     SelectionLength = Text?.Length ?? 0;
                 }
             };
+            Completed += (s, e) => Commit(true);
             Unfocused += (s, e) => Commit(true);
         }
 

@@ -3,7 +3,6 @@ using System.Runtime.CompilerServices;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using Syncfusion.Data.Extensions;
 using Xamarin.Essentials;
 using Prism.Services;
 using XCT.Popups.Prism;

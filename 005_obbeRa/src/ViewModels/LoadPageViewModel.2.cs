@@ -18,7 +18,6 @@ using Prism.Commands;
 using Prism.Events;
 using Prism.Logging;
 using Prism.Navigation;
-using Syncfusion.SfPopupLayout.XForms;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -23,7 +23,6 @@ using Newtonsoft.Json;
 using Prism.Decorators;
 using Prism.Navigation;
 using Syncfusion.ListView.XForms;
-using Syncfusion.ListView.XForms.Control.Helpers;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -49,7 +49,6 @@ using Unity;
 using obbeRa.GPS.Unity;
 using obbeRa.Resources;
 using SignaturePad.Forms;
-using Syncfusion.SfListView.XForms;
 using obbeRa.Components.Extensions;
 using obbeRa.Models.Meter;
 using obbeRa.Views;

@@ -14,8 +14,6 @@ using Syncfusion.ListView.XForms;
 using XCT.Popups.Prism.Navigation;
 
 using Geo = Xamarin.Essentials.Geolocation;
-using ItemTapping = Syncfusion.ListView.XForms.ItemTappedEventArgs;
-using ItemLongPressing = Syncfusion.ListView.XForms.ListViewItemLongPressingEventArgs;
 using static obbeRa.AppConstants;
 using static obbeRa.Models.DataModel.Order;
 using System.ComponentModel;

@@ -1,4 +1,3 @@
-using Syncfusion.SfListView.XForms;
 using System;
 using System.Threading.Tasks;
 using obbeRa.Models.DataModel;

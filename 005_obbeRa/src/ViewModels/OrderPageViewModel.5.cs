@@ -26,16 +26,10 @@ using Prism;
 using Prism.Services;
 using Xamarin.Forms;
 using obbeRa.Models;
-using Syncfusion.DataSource;
-using Syncfusion.ListView.XForms.Control.Helpers;
-using Syncfusion.DataSource.Extensions;
-using Syncfusion.Data.Extensions;
-using Syncfusion.ListView.XForms.Control.Helpers.Cells;
 using obbeRa.Models.DataModel.Extra;
 using MeterService;
 using System.Linq.Expressions;
 using Xamarin.CommunityToolkit.ObjectModel;
-using Xamarin.Forms.Maps.Internals;
 using obbeRa.Models.DTO;
 using obbeRa.Resources;
 

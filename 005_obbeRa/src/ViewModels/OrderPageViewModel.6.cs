@@ -34,7 +34,6 @@ using Prism.Commands;
 using Prism.Events;
 using Prism.Navigation;
 using Prism.Services;
-using Syncfusion.SfListView.XForms;
 using static obbeRa.Models.ViewModels.FormsViewModels.AssetCylinderViewModels.CommonHelpers;
 using obbeRa.ViewModels.EnergyViewModels;
 using TableSpinnerItem = obbeRa.Components.TableSpinnerItem;

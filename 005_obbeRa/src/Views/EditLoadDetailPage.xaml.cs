@@ -3,7 +3,6 @@ using obbeRa.Extensions;
 using obbeRa.ViewModels;
 using Prism.Navigation;
 using Syncfusion.ListView.XForms;
-using Syncfusion.ListView.XForms.Control.Helpers;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -5,7 +5,6 @@ using obbeRa.Services.Database;
 using obbeRa.ViewModels;
 using Plugin.Media.Abstractions;
 using Prism.Navigation;
-using Syncfusion.SfListView.XForms;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -9,7 +9,6 @@ using Xamarin.Forms.Internals;
 using Xamarin.Forms.Xaml;
 using Xamarin.Essentials;
 using Xamarin.CommunityToolkit.Extensions;
-using Syncfusion.XForms.Core;
 using Prism.Navigation;
 using obbeRa.ViewModels;
 using Syncfusion.XForms.Buttons;
@@ -18,7 +17,6 @@ using ZXing.Net.Mobile.Forms;
 using ZXing.Common;
 using ZXing;
 
-using BarcodeWriter = ZXing.Net.Mobile.Forms.BarcodeWriter;
 
 namespace obbeRa.Views
 {

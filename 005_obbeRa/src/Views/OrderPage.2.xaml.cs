@@ -11,7 +11,6 @@ using BarcodeScanning.Components;
 using BarcodeScanning.Components.Helpers;
 using Prism.Navigation;
 using obbeRa.Resources;
-using Syncfusion.ListView.XForms.Control.Helpers;
 using static obbeRa.Views.OrderDetailsViewHelpers.SignatureViewHelper;
 
 namespace obbeRa.Views

@@ -5,7 +5,6 @@ using obbeRa.ViewModels;
 using obbeRa.ViewModels.Orders;
 using MvvmHelpers.Commands;
 using Prism.Navigation;
-using Syncfusion.ListView.XForms.Grouping;
 using Xamarin.CommunityToolkit.Extensions;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

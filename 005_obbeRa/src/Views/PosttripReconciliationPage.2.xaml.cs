@@ -4,7 +4,6 @@ using obbeRa.Services.Interfaces;
 using obbeRa.Services.Interfaces.Settings;
 using obbeRa.ViewModels;
 using obbeRa.Views.Popups;
-using Syncfusion.SfPopupLayout.XForms;
 using Syncfusion.XForms.TextInputLayout;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -1,6 +1,5 @@
 using obbeRa.Views;
 using Prism.Navigation;
-using Syncfusion.SfListView.XForms;
 using Xamarin.CommunityToolkit.Extensions;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
