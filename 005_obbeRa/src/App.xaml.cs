@@ -58,6 +58,116 @@ namespace obbeRa
             new UriValidationBehavior();
         }
 
+        protected override void RegisterTypes(IContainerRegistry containerRegistry)
+        {
+            IocContainer = containerRegistry.GetContainer();
+
+            containerRegistry.RegisterInstance<IUserDialogs>(UserDialogs.Instance);
+            containerRegistry.RegisterSingleton<IAppSettings, AppSettings>();
+            containerRegistry.RegisterSingleton<IDeliveryDb, bulkDelivery.Data.DeliveryDb>();
+            containerRegistry.RegisterSingleton<ISolneRenAPI, solneRenAPI>();
+            containerRegistry.RegisterSingleton<ISyncManager, SyncManager>();
+            containerRegistry.RegisterSingleton<IGpsManager, GpsManager>();
+            containerRegistry.Register<ISyncWorker, SyncWorker>();
+            containerRegistry.Register<IAuthentication, Authentication>();
+            containerRegistry.Register<IPODHelpers, PODHelpers>();
+            containerRegistry.Register<IOrderValidator, Services.Orders.OrderValidator>();
+            containerRegistry.Register<ILoadValidator, Services.Loads.LoadValidator>();
+            containerRegistry.Register<IOrderManager, Services.Orders.OrderManager>();
+            containerRegistry.Register<ILoadManager, Services.Loads.LoadManager>();
+            containerRegistry.Register<IActivityManager, Services.Activities.ActivityManager>();
+            containerRegistry.Register<IMeterHelpers, MeterHelpers>();
+            containerRegistry.Register<IPrintingHelpers, PrintingHelpers>();
+            containerRegistry.Register<IHandlebarsHelper, HandlebarsHelper>();
+            containerRegistry.Register<IReceiptContextBuilder, ReceiptContextBuilder>();
+            containerRegistry.Register<IMobileFormsHelpers, MobileFormsHelpers>();
+            containerRegistry.Register<IStatusColorGenerator, StatusColorGenerator>();
+            containerRegistry.Register<IProductBlender, ProductBlender>();
+            containerRegistry.Register<IBlenderUIHelper, BlenderUIHelper>();
+            containerRegistry.RegisterSingleton<IDeliveryDataPreserver, DeliveryDataPreserver>();
+            containerRegistry.Register<IPhotoCaptureHelpers, PhotoCaptureHelpers>();
+            containerRegistry.Register<IFileHelpers, FileHelpers>();
+            containerRegistry.Register<IEncryptDecrypt, StringEncryptor>();
+            containerRegistry.Register<IStreamUtils, StreamUtils>();
+            containerRegistry.Register<IInventoryManagementHelpers, InventoryManagementHelpers>();
+            containerRegistry.Register<ITokenProvider, Helpers.TokenProvider>();
+            containerRegistry.Register<IUserPrompts, UserPrompts>();
+
+            containerRegistry.Register<IInventoryManager, Services.InventoryManagement.ClearLineInventoryManager>(Models.DataModel.Inventory.INV_OP_CLEAR.OperationName);
+            containerRegistry.Register<IInventoryManager, Services.InventoryManagement.FlushInventoryManager>(Models.DataModel.Inventory.INV_OP_FLUSH.OperationName);
+            containerRegistry.Register<IInventoryManager, Services.InventoryManagement.PumpoutInventoryManager>(Models.DataModel.Inventory.INV_OP_PUMPOUT.OperationName);
+            containerRegistry.Register<IInventoryManager, Services.InventoryManagement.SelfFuelInventoryManager>(Models.DataModel.Inventory.INV_OP_SELF_FUEL.OperationName);
+            containerRegistry.Register<IInventoryManager, Services.InventoryManagement.UnloadInventoryManager>(Models.DataModel.Inventory.INV_OP_UNLOAD.OperationName);
+            containerRegistry.Register<IInventoryManager, Services.InventoryManagement.UnloadInventoryManager>(Models.DataModel.Inventory.INV_OP_BULK_UNLOAD.OperationName);
+            containerRegistry.Register<IInventoryManager, Services.InventoryManagement.OffloadInventoryManager>(Models.DataModel.Inventory.INV_OP_OFFLOAD.OperationName);
+            containerRegistry.Register<IInventoryManager, Services.InventoryManagement.PumpFromDrumInventoryManager>(Models.DataModel.Inventory.INV_OP_PFD.OperationName);
+
+            containerRegistry.RegisterForNavigation<NavigationPage>();
+            containerRegistry.RegisterForNavigation<Views.AboutPage>();
+            containerRegistry.RegisterForNavigation<Views.ActivityPage>();
+            containerRegistry.RegisterForNavigation<Views.AdjustInventoryPage>();
+            containerRegistry.RegisterForNavigation<Views.AppInitPage>();
+            containerRegistry.RegisterForNavigation<Views.BulkMeteredManualOrderDeliveryPage>();
+            containerRegistry.RegisterForNavigation<Views.BulkMeteredOrderDeliveryPage>();
+            containerRegistry.RegisterForNavigation<Views.BulkNonMeteredOrderDeliveryPage>();
+            containerRegistry.RegisterForNavigation<Views.CompleteOrderPage>();
+            containerRegistry.RegisterForNavigation<Views.CustomerSearchPage>();
+            containerRegistry.RegisterForNavigation<Views.DiagnosticsPage>();
+            containerRegistry.RegisterForNavigation<Views.DispatcherChatPage>();
+            containerRegistry.RegisterForNavigation<Views.EditLoadDetailPage>();
+            containerRegistry.RegisterForNavigation<Views.EntityFilesPage>();
+            containerRegistry.RegisterForNavigation<Views.EventLogPage>();
+            containerRegistry.RegisterForNavigation<Views.FindTripDetailsPage>();
+            containerRegistry.RegisterForNavigation<Views.FindTripPage>();
+            containerRegistry.RegisterForNavigation<Views.InvMgmtMainMenuPage>();
+            containerRegistry.RegisterForNavigation<Views.InvMgmtOperationsPage>();
+            containerRegistry.RegisterForNavigation<Views.InventorySummaryPage>();
+            containerRegistry.RegisterForNavigation<Views.LoadPage>();
+            containerRegistry.RegisterForNavigation<Views.LoginPage>();
+            containerRegistry.RegisterForNavigation<Views.MainPage>();
+            containerRegistry.RegisterForNavigation<Views.ManualOffloadPage>();
+            containerRegistry.RegisterForNavigation<Views.MeteredOffloadPage>();
+            containerRegistry.RegisterForNavigation<Views.NewAssetPage>();
+            containerRegistry.RegisterForNavigation<Views.OrderPage>();
+            containerRegistry.RegisterForNavigation<Views.OrderSearchPage>();
+            containerRegistry.RegisterForNavigation<Views.OrderSummaryPage>();
+            containerRegistry.RegisterForNavigation<Views.PackagedOrderDeliveryPage>();
+            containerRegistry.RegisterForNavigation<Views.PaymentPage>();
+            containerRegistry.RegisterForNavigation<Views.PhotoPage>();
+            containerRegistry.RegisterForNavigation<Views.PointOfInterestSearchPage>();
+            containerRegistry.RegisterForNavigation<Views.PostTripLoadSummaryPage>();
+            containerRegistry.RegisterForNavigation<Views.PostTripOffloadSummaryPage>();
+            containerRegistry.RegisterForNavigation<Views.PostTripOrderSummaryPage>();
+            containerRegistry.RegisterForNavigation<Views.PostTripTransferSummaryPage>();
+            containerRegistry.RegisterForNavigation<Views.PosttripOffloadPage>();
+            containerRegistry.RegisterForNavigation<Views.PosttripReconciliationPage>();
+            containerRegistry.RegisterForNavigation<Views.PosttripSummaryPage>();
+            containerRegistry.RegisterForNavigation<Views.PosttripTotalizersPage>();
+            containerRegistry.RegisterForNavigation<Views.PosttripWeightReconciliationPage>();
+            containerRegistry.RegisterForNavigation<Views.PretripInventoryAdjustmentPage>();
+            containerRegistry.RegisterForNavigation<Views.PretripSummaryPage>();
+            containerRegistry.RegisterForNavigation<Views.PretripTotalizersPage>();
+            containerRegistry.RegisterForNavigation<Views.PriorCargoPage>();
+            containerRegistry.RegisterForNavigation<Views.ProductSearchPage>();
+            containerRegistry.RegisterForNavigation<Views.SerializedPackagedOrderDeliveryPage>();
+            containerRegistry.RegisterForNavigation<Views.SettingsPage>();
+            containerRegistry.RegisterForNavigation<Views.SignatureCapture>();
+            containerRegistry.RegisterForNavigation<Views.StickReadingListPage>();
+            containerRegistry.RegisterForNavigation<Views.StickReadingPage>();
+            containerRegistry.RegisterForNavigation<Views.StopListMapPage>();
+            containerRegistry.RegisterForNavigation<Views.StopListPage>();
+            containerRegistry.RegisterForNavigation<Views.TermsOfServicePage>();
+            containerRegistry.RegisterForNavigation<Views.TransportOrderDeliveryPage>();
+            containerRegistry.RegisterForNavigation<Views.TripInstructionsPage>();
+            containerRegistry.RegisterForNavigation<Views.TripSummaryPage>();
+            containerRegistry.RegisterForNavigation<Views.UndeliveredAssetsPage>();
+            containerRegistry.RegisterForNavigation<Views.ViewLogsPage>();
+            containerRegistry.RegisterForNavigation<Views.Misc.CompletedFormsPage>();
+
+            RebindMeter();
+            RebindPrinter();
+        }
+
         protected override async void OnInitialized()
         {
             SyncfusionLicenseProvider.RegisterLicense("YOUR_SYNCFUSION_LICENSE_KEY");
