@@ -14,6 +14,7 @@ using Humanizer;
 using Prism.Commands;
 using Prism.Events;
 using Prism.Navigation;
+using NavigationMode = Prism.Navigation.NavigationMode;
 using Xamarin.CommunityToolkit.Extensions;
 using Xamarin.Essentials;
 using Xamarin.Forms;

@@ -15,6 +15,7 @@ using Newtonsoft.Json;
 using Plugin.DeviceInfo;
 using Prism.Commands;
 using Prism.Navigation;
+using NavigationMode = Prism.Navigation.NavigationMode;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -21,6 +21,7 @@ using Prism.Commands;
 using Prism.Common;
 using Prism.Events;
 using Prism.Navigation;
+using NavigationMode = Prism.Navigation.NavigationMode;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -8,6 +8,7 @@ using BarcodeScanning.Components;
 using Prism.Commands;
 using Prism.Events;
 using Prism.Navigation;
+using NavigationMode = Prism.Navigation.NavigationMode;
 using obbeRa.Models;
 using obbeRa.Models.DataModel;
 using obbeRa.Models.ViewModels;

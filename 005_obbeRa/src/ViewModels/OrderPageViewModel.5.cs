@@ -9,6 +9,7 @@ using obbeRa.Services.Interfaces.Settings;
 using obbeRa.Locator.Extensions;
 using solneRen.MobileForms.Shared;
 using Prism.Navigation;
+using NavigationMode = Prism.Navigation.NavigationMode;
 using System.Collections.ObjectModel;
 using Acr.UserDialogs;
 using Xamarin.Forms.Maps;

@@ -16,6 +16,7 @@ using MeterService.Models;
 using Prism.Commands;
 using Prism.Events;
 using Prism.Navigation;
+using NavigationMode = Prism.Navigation.NavigationMode;
 using Prism.Services;
 using System;
 using System.Collections;
