@@ -3,7 +3,6 @@ using obbeRa.Models.DataEntities;
 using obbeRa.Services.Interfaces;
 using obbeRa.ViewModels;
 using obbeRa.Views.Popups;
-using Syncfusion.SfPopupLayout.XForms;
 using Syncfusion.XForms.TextInputLayout;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
