@@ -10,7 +10,6 @@ using obbeRa.Models.DataModel;
 using obbeRa.Extensions;
 using obbeRa.Models.DTO;
 using obbeRa.Services.Interfaces;
-using obbeRa.Shared.Helpers.Extensions;
 using obbeRa.Models.Events;
 using obbeRa.Events;
 using obbeRa.Services.Interfaces.Loads;

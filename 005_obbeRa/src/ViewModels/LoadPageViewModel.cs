@@ -18,7 +18,6 @@ using obbeRa.Extensions;
 using obbeRa.Models.DataModel;
 using obbeRa.Models.DTO;
 using obbeRa.Models.Exceptions;
-using obbeRa.Services.Database;
 using obbeRa.Services.Interfaces;
 using obbeRa.Services.Interfaces.Loads;
 using obbeRa.Resources;

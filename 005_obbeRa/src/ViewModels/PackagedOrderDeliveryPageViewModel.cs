@@ -11,7 +11,6 @@ using obbeRa.Models.Exceptions;
 using obbeRa.Models.ViewModels;
 using obbeRa.Resources;
 using obbeRa.Services.Interfaces;
-using obbeRa.ViewModels.Orders;
 using Acr.UserDialogs;
 using Prism.Commands;
 using Prism.Events;

@@ -7,7 +7,6 @@ using obbeRa.Models.DTO;
 using obbeRa.Models.ViewModels;
 using obbeRa.Models.Exceptions;
 using obbeRa.Services.Interfaces;
-using obbeRa.Validation;
 using Newtonsoft.Json;
 using Plugin.Geolocator.Abstractions;
 using Prism.Commands;

@@ -17,9 +17,6 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Input;
-using obbeRa.Printing.ZPLPrinter.Functions.FontManipulation;
-using obbeRa.Printing.ZPLPrinter.Functions;
-using obbeRa.Printing.ZPLPrinter;
 using Humanizer;
 using Xamarin.Essentials;
 

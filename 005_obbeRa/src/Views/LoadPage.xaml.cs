@@ -1,7 +1,6 @@
 using System;
 using obbeRa;
 using obbeRa.Models;
-using obbeRa.Services.Database;
 using obbeRa.ViewModels;
 using Plugin.Media.Abstractions;
 using Prism.Navigation;

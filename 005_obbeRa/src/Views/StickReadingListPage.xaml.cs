@@ -1,4 +1,3 @@
-using obbeRa.ViewModels.Orders;
 
 using Xamarin.Forms;
 

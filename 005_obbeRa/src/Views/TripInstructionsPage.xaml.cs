@@ -1,5 +1,4 @@
 using obbeRa.ViewModels;
-using obbeRa.ViewModels.TripsAndStops;
 using Xamarin.Forms;
 
 namespace obbeRa.Views

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-namespace obbeRa.Components.Extensions
+namespace obbeRa.Components.Comparers
 {
     /// <summary>
     /// Compares (item, compartment, quantity) tuples on item and compartment only, the
