@@ -2,6 +2,7 @@ using System;
 using System.Globalization;
 using Acr.UserDialogs;
 using solneRen.MobileForms;
+using obbeRa.Interfaces;
 using obbeRa.Locator.Extensions;
 using obbeRa.Models.Events;
 using obbeRa.Services;
@@ -77,6 +78,7 @@ namespace obbeRa
             containerRegistry.Register<IActivityManager, Services.Activities.ActivityManager>();
             containerRegistry.Register<IMeterHelpers, MeterHelpers>();
             containerRegistry.Register<IPrintingHelpers, PrintingHelpers>();
+            containerRegistry.Register<EvveMex.CPLTemplates.ICPLTranslator, EvveMex.CPLTemplates.CPLTranslator>();
             containerRegistry.Register<IHandlebarsHelper, HandlebarsHelper>();
             containerRegistry.Register<IReceiptContextBuilder, ReceiptContextBuilder>();
             containerRegistry.Register<IMobileFormsHelpers, MobileFormsHelpers>();

@@ -1,4 +1,4 @@
-namespace obbeRa.Services.Interfaces.Loads
+namespace obbeRa.Services.Interfaces
 {
     /// <summary>
     /// Checks whether a load may be completed or rejected (the reason when not).

@@ -1,4 +1,4 @@
-namespace obbeRa.Services.Interfaces.Orders
+namespace obbeRa.Services.Interfaces
 {
     /// <summary>
     /// Checks whether an order may be completed or rejected (the reason when not).

@@ -1,0 +1,74 @@
+using System.Collections;
+using System.Collections.Specialized;
+using System.Linq;
+using obbeRa.Models.ViewModels;
+using Xamarin.Forms;
+using Xamarin.Forms.Maps;
+
+namespace obbeRa.Behaviors
+{
+    /// <summary>
+    /// Keeps a map's pins in step with a list of located items (ILocationViewModel).
+    /// </summary>
+    public class MapBehavior : Behavior<Map>
+    {
+        public static readonly BindableProperty ItemsSourceProperty =
+            BindableProperty.Create(nameof(ItemsSource), typeof(IEnumerable), typeof(MapBehavior), null, propertyChanged: OnItemsSourceChanged);
+
+        private Map map;
+
+        public IEnumerable ItemsSource
+        {
+            get => (IEnumerable)GetValue(ItemsSourceProperty);
+            set => SetValue(ItemsSourceProperty, value);
+        }
+
+        protected override void OnAttachedTo(Map bindable)
+        {
+            base.OnAttachedTo(bindable);
+            map = bindable;
+            BindingContext = bindable.BindingContext;
+            bindable.BindingContextChanged += OnMapBindingContextChanged;
+            UpdatePins();
+        }
+
+        protected override void OnDetachingFrom(Map bindable)
+        {
+            bindable.BindingContextChanged -= OnMapBindingContextChanged;
+            map = null;
+            base.OnDetachingFrom(bindable);
+        }
+
+        private void OnMapBindingContextChanged(object sender, System.EventArgs e)
+        {
+            BindingContext = map.BindingContext;
+        }
+
+        private static void OnItemsSourceChanged(BindableObject bindable, object oldValue, object newValue)
+        {
+            var behavior = (MapBehavior)bindable;
+            if (oldValue is INotifyCollectionChanged oldItems)
+                oldItems.CollectionChanged -= behavior.OnItemsChanged;
+            if (newValue is INotifyCollectionChanged newItems)
+                newItems.CollectionChanged += behavior.OnItemsChanged;
+            behavior.UpdatePins();
+        }
+
+        private void OnItemsChanged(object sender, NotifyCollectionChangedEventArgs e)
+        {
+            UpdatePins();
+        }
+
+        private void UpdatePins()
+        {
+            if (map == null)
+                return;
+
+            map.Pins.Clear();
+            foreach (var item in ItemsSource?.OfType<ILocationViewModel>() ?? Enumerable.Empty<ILocationViewModel>())
+            {
+                map.Pins.Add(new Pin { Label = item.Title, Address = item.Description, Position = item.Location, Type = item.PinType });
+            }
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using Xamarin.Forms;
+
+namespace obbeRa.Controls
+{
+    /// <summary>
+    /// The chat page's grid; the platform lifts it above the on-screen keyboard.
+    /// </summary>
+    public class KeyboardView : Grid
+    {
+    }
+}
