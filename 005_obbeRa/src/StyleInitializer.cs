@@ -4,6 +4,8 @@ namespace obbeRa
 {
     public partial class StyleInitializer
     {
+        public static Color PrimaryColor;
+        public static Color AccentColor;
         static string fontFamily;
         static int _buttonFontSize;
         static int _linkLabelButtonFontSize;
@@ -213,6 +215,9 @@ namespace obbeRa
             appResources.Add("PrimaryColor", PrimaryColor);
             appResources.Add("AccentColor", AccentColor);
             appResources.Add("switchLabel", switchLabel);
+            appResources.Add("cardListGridStyle", InitCardListGridStyle());
+            appResources.Add("settingsGrid", InitSettingsGridStyle());
+            appResources.Add("LinkLabelStyle", InitLinkLabelStyle());
 
             // Merged as a single dictionary. Keys here can clash with keys already in the app
             // resources, and that clash throws.

@@ -1,0 +1,10 @@
+using Xamarin.Forms;
+
+namespace obbeRa.Fonts {
+	public partial class FontIcons : ResourceDictionary {
+		public FontIcons()
+		{
+			InitializeComponent();
+		}
+	}
+}

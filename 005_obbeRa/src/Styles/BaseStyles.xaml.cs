@@ -1,0 +1,10 @@
+using Xamarin.Forms;
+
+namespace obbeRa.Styles {
+	public partial class BaseStyles : ResourceDictionary {
+		public BaseStyles()
+		{
+			InitializeComponent();
+		}
+	}
+}

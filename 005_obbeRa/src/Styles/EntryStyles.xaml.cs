@@ -1,0 +1,10 @@
+using Xamarin.Forms;
+
+namespace obbeRa.Styles {
+	public partial class EntryStyles : ResourceDictionary {
+		public EntryStyles()
+		{
+			InitializeComponent();
+		}
+	}
+}
