@@ -1,0 +1,12 @@
+using Xamarin.Forms;
+
+namespace obbeRa.Views
+{
+    public partial class WetHosingSummaryPage : ContentPage
+    {
+        public WetHosingSummaryPage()
+        {
+            InitializeComponent();
+        }
+    }
+}
