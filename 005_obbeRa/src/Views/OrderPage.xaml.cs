@@ -14,6 +14,7 @@ namespace obbeRa.Views
     public partial class OrderPage : Xamarin.Forms.TabbedPage, Prism.Navigation.IDestructible
     {
         OrderPageViewModel vm;
+        IUserPrompts userPrompts;
 
         public OrderPage()
         {
