@@ -14,7 +14,6 @@ namespace obbeRa.Views
     public partial class OrderPage : Xamarin.Forms.TabbedPage, Prism.Navigation.IDestructible
     {
         OrderPageViewModel vm;
-        IUserPrompts userPrompts;
 
         public OrderPage()
         {

@@ -17,7 +17,6 @@ namespace obbeRa.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SettingsPage : TabbedPage, IDestructible
     {
-        private readonly IUserPrompts userPrompts;
         private readonly IInstrumentation instrumentation;
         private readonly IAppSettings settings;
 
