@@ -30,7 +30,6 @@ using Prism.Events;
 using Prism.Navigation;
 using SkiaSharp;
 using Syncfusion.XForms.Buttons;
-using Xamarin.CommunityToolkit.Effects;
 using Xamarin.Forms;
 using Xamarin.Essentials;
 using Unity;

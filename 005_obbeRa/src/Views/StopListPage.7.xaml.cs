@@ -11,7 +11,6 @@ using Prism.Ioc;
 using Prism.Navigation;
 using ZXing.Net.Mobile.Forms;
 using Device = Xamarin.Forms.Device;
-using PopupAnimation = Xamarin.CommunityToolkit.UI.Views.PopupAnimation;
 using XCT.Popups;
 using obbeRa.Constants;
 using obbeRa.Behaviors;
