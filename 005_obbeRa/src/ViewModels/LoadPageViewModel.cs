@@ -33,7 +33,6 @@ using obbeRa.Models.Events;
 using obbeRa.Models.Events.Loads;
 using obbeRa.Models;
 using obbeRa.Components;
-using XCT.Common;
 using obbeRa.Models.ViewModels;
 
 namespace obbeRa.ViewModels

@@ -22,7 +22,6 @@ using Syncfusion.SfNumericTextBox.XForms;
 using System;
 using System.Threading.Tasks;
 using XCT.Popups.Prism;
-using XCT.Popups.Services;
 using Xamarin.Essentials;
 using CompletionStatus = obbeRa.Models.Enumerations.CompletionStatus;
 using LogLevel = obbeRa.Models.DataModel.Audit.LogLevel;

@@ -31,7 +31,6 @@ using System.Web;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using XCT.Popups;
-using XCT.Popups.Enums;
 using obbeRa;
 using Microsoft.AppCenter;
 using obbeRa.Services.Interfaces.CPL;

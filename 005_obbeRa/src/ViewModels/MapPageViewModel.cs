@@ -11,7 +11,6 @@ using Prism.Navigation;
 
 using Syncfusion.ListView.XForms;
 
-using XCT.Popups.Prism.Navigation;
 
 using Geo = Xamarin.Essentials.Geolocation;
 using ItemTapping = Syncfusion.ListView.XForms.ItemTappedEventArgs;

@@ -16,7 +16,6 @@ using Xamarin.Forms.Maps;
 using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.Xaml;
 using Xamarin.Essentials;
-using XCT.Popups.PopupPages;
 using ZXing.Net.Mobile.Forms;
 using Xamarin.CommunityToolkit.Extensions;
 using MvvmHelpers.Commands;

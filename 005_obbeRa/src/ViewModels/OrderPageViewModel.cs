@@ -36,8 +36,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Maps;
 using Xamarin.Forms.PlatformConfiguration.AndroidSpecific;
 using XCT.Popups;
-using XCT.Popups.Prism.Config;
-using XCT.Popups.Prism.Extensions;
 using ZXing;
 using Position = Xamarin.Forms.Maps.Position;
 using ZXBarcodeFormat = ZXing.BarcodeFormat;
