@@ -20,9 +20,13 @@ namespace Xamarin.CommunityToolkit.Helpers
 
         public event PropertyChangedEventHandler PropertyChanged;
 
-        public void Init(ResourceManager resource) => resourceManager = resource;
+        public void Init(ResourceManager resource)
+        {
+            resourceManager = resource;
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(null));
+        }
 
-        public string this[string text] => resourceManager.GetString(text, currentCulture);
+        public string this[string text] => resourceManager?.GetString(text, currentCulture);
 
         public CultureInfo CurrentCulture
         {
