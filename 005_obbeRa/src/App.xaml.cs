@@ -23,6 +23,7 @@ using obbeRa.Resources;
 using Xamarin.Essentials;
 using Xamarin.CommunityToolkit.Behaviors;
 using Xamarin.CommunityToolkit.Helpers;
+using XCT.Popups.Prism;
 using Microsoft.AppCenter.Crashes;
 using Microsoft.AppCenter.Analytics;
 using Microsoft.AppCenter;
@@ -163,6 +164,16 @@ namespace obbeRa
             containerRegistry.RegisterForNavigation<Views.UndeliveredAssetsPage>();
             containerRegistry.RegisterForNavigation<Views.ViewLogsPage>();
             containerRegistry.RegisterForNavigation<Views.Misc.CompletedFormsPage>();
+
+            containerRegistry.RegisterPopupService();
+            containerRegistry.RegisterPopup<Views.Popups.CompartmentLoadItemPopup, ViewModels.Popups.CompartmentLoadItemPopupViewModel>();
+            containerRegistry.RegisterPopup<Views.Popups.CompartmentSummaryPopup, ViewModels.Popups.CompartmentSummaryPopupViewModel>();
+            containerRegistry.RegisterPopup<Views.Popups.FilterCustomerAssetListPopup, ViewModels.Popups.FilterCustomerAssetListPopupViewModel>();
+            containerRegistry.RegisterPopup<Views.Popups.MobileFormViewerPopup, ViewModels.Popups.MobileFormViewerPageViewModel>();
+            containerRegistry.RegisterPopup<Views.Popups.OnBoardingPopup, ViewModels.Popups.OnBoardingPopupViewModel>();
+            containerRegistry.RegisterPopup<Views.Popups.PriorCargoAddCompartmentPopup, ViewModels.Popups.PriorCargoAddCompartmentPopupViewModel>();
+            containerRegistry.RegisterPopup<Views.Popups.RegisterSelectorPopup, ViewModels.Popups.RegisterSelectorPopupViewModel>();
+            containerRegistry.RegisterPopup<Views.Popups.TransientAssetIdPopup, ViewModels.Popups.TransientAssetIdPopupViewModel>();
 
             RebindMeter();
             RebindPrinter();
