@@ -13,8 +13,6 @@ using Syncfusion.ListView.XForms;
 
 
 using Geo = Xamarin.Essentials.Geolocation;
-using ItemTapping = Syncfusion.ListView.XForms.ItemTappedEventArgs;
-using ItemLongPressing = Syncfusion.ListView.XForms.ListViewItemLongPressingEventArgs;
 using static obbeRa.AppConstants;
 using static obbeRa.Models.DataModel.Order;
 using System.ComponentModel;
