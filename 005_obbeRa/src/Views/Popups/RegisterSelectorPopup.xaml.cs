@@ -1,13 +1,11 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Syncfusion.SfNumericTextBox.XForms;
-using LabeledImageButtons;
 
 using XCT.Popups.Prism;
 using Prism.Services;
 using Prism.Ioc;
 using Xamarin.Essentials;
-using TableResourceDescriptors;
 using ZXing;
 using ZXing.Net.Mobile.Forms;
 
