@@ -1,8 +1,5 @@
 namespace Xamarin.CommunityToolkit.Sample.Models
 {
-    /// <summary>
-    /// A language the user can pick: its display name and its culture code.
-    /// </summary>
     public class Language
     {
         public Language(string name, string ci)
@@ -12,6 +9,7 @@ namespace Xamarin.CommunityToolkit.Sample.Models
         }
 
         public string Name { get; }
+
         public string CI { get; }
     }
 }
