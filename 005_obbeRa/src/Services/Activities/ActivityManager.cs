@@ -30,7 +30,7 @@ namespace obbeRa.Services.Activities
         private readonly Services.Interfaces.IPODHelpers podHelpers;
         private readonly Services.Interfaces.IInstrumentation instrumentation;
         private readonly IUserDialogs userDialogs;
-        private readonly IUserPrompts userPrompts;
+        private readonly Services.Interfaces.IUserPrompts userPrompts;
 
         public ActivityManager(Services.Interfaces.IDeliveryDb database,
             Services.Interfaces.ISolneRenAPI api,
