@@ -11,6 +11,12 @@ namespace obbeRa.Models
         Returned = 3,
         PumpedOut = 4,
         TransferredTo = 5,
-        PumpFromDrum = 6
+        PumpFromDrum = 6,
+        Clear = 7,
+        IssueProduct = 8,
+        Flush = 9,
+        PumpOut = 10,
+        Unload = 11,
+        Transfer = 12
     }
 }

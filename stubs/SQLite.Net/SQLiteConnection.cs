@@ -186,21 +186,23 @@ namespace SQLite.Net
         }
 
         // A transaction begun inside another one is a savepoint of it.
-        public void BeginTransaction()
+        // Each returns how many transactions stay open.
+        public int BeginTransaction()
         {
             Execute(transactionDepth == 0 ? "begin transaction" : $"savepoint S{transactionDepth}");
-            transactionDepth++;
+            return ++transactionDepth;
         }
 
-        public void Commit()
+        public int Commit()
         {
             if (EndTransaction())
             {
                 Execute(transactionDepth == 0 ? "commit" : $"release S{transactionDepth}");
             }
+            return transactionDepth;
         }
 
-        public void Rollback()
+        public int Rollback()
         {
             if (EndTransaction())
             {
@@ -210,6 +212,7 @@ namespace SQLite.Net
                     Execute($"release S{transactionDepth}");
                 }
             }
+            return transactionDepth;
         }
 
         public string CreateDatabaseBackup(ISQLitePlatform platform)

@@ -202,8 +202,8 @@ namespace obbeRa.Tests
             var now = DateTimeOffset.UtcNow;
 
             Assert.Equal(3, db.GetLogs(now.AddMinutes(-1), now.AddMinutes(1), Log.LogLevel.All).Count());
-            var logs = db.GetLogs(now.AddMinutes(-1), now.AddMinutes(1), Log.LogLevel.Warn, "meter off").ToList();
-            Assert.Equal(new[] { "Meter OFFLINE", "meter 7 offline" }, logs.Select(l => l.Msg).OrderBy(m => m));
+            var logs = db.GetLogs(now.AddMinutes(-1), now.AddMinutes(1), Log.LogLevel.Warn, "OffLine").ToList();
+            Assert.Equal(new[] { "Meter OFFLINE", "meter 7 offline" }, logs.Select(l => l.Msg).OrderBy(m => m, StringComparer.Ordinal));
             Assert.Empty(db.GetLogs(now.AddMinutes(1), now.AddMinutes(2), Log.LogLevel.All));
         }
     }

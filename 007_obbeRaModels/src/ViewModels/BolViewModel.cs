@@ -68,6 +68,13 @@ namespace obbeRa.Models.ViewModels
             set => SetProperty(ref _product, value);
         }
 
+        double _quantity;
+        public double Quantity
+        {
+            get => _quantity;
+            set => SetProperty(ref _quantity, value);
+        }
+
         DateTimeOffset _openDate;
         public DateTimeOffset OpenDate
         {

@@ -1,6 +1,7 @@
 using Prism.Mvvm;
 using System;
 using System.Collections.Generic;
+using obbeRa.Models.DataModel;
 
 namespace obbeRa.Models.ViewModels
 {
@@ -43,6 +44,20 @@ namespace obbeRa.Models.ViewModels
         /// 12.3.
         /// </summary>
         public string DisplayString => $"{Compartment} ({Quantity:F1})";
+
+        double _originalQuantity;
+        public double OriginalQuantity
+        {
+            get => _originalQuantity;
+            set => SetProperty(ref _originalQuantity, value);
+        }
+
+        Item _product;
+        public Item Product
+        {
+            get => _product;
+            set => SetProperty(ref _product, value);
+        }
 
         DateTimeOffset _changeStamp;
         public DateTimeOffset ChangeStamp

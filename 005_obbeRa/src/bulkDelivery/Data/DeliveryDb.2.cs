@@ -12,9 +12,6 @@ using System.Linq.Expressions;
 using obbeRa.Models;
 using obbeRa;
 using System.Text;
-using bulkDelivery.Components;
-using solneRen.MobileForms;
-using bulkDelivery.Models;
 using AuditLogLevel = obbeRa.Models.DataModel.Audit.LogLevel;
 using LogLevel = obbeRa.Models.DataModel.Log.LogLevel;
 namespace bulkDelivery.Data

@@ -308,7 +308,7 @@ namespace bulkDelivery.Data
           {
             // This runs inside the transaction opened above, so a failure here also undoes the
             // load and detail writes.
-            _ = ProcessInventoryTransactionsCoreNoDbTxn(transactions, true);
+            ProcessInventoryTransactionsCoreNoDbTxn(transactions, true);
           }
 
           _ = db.Commit();

@@ -9,7 +9,6 @@ using obbeRa.Services.Interfaces;
 using obbeRa.Models.DataModel;
 using obbeRa.Components;
 using obbeRa.Services.Interfaces.Settings;
-using obbeRa.Models.Tracking;
 using obbeRa.Extensions;
 using DataModel = obbeRa.Models.DataModel;
 

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
-using obbeRa.Components.BluetoothScanner;
 using obbeRa.Extensions;
 using obbeRa.Models;
 using obbeRa.Models.DataModel;
