@@ -12,6 +12,11 @@ namespace obbeRa.Models.DataModel
             NotStarted,
             Started,
             Delivered,
-            Rejected
+            Rejected,
+            // The names the code also uses for these states.
+            Complete = Delivered,
+            Completed = Delivered,
+            NotDelivered = NotStarted,
+            Deleted
         }
 }

@@ -270,7 +270,7 @@ namespace obbeRa.Models.DataModel
 
             // Drops the trailing digit from the property name and appends the index, so 3 gives
             // "PostTripTotalizer3".
-            var propertyName = $"{nameof(PostTripTotalizer1)[..^1]}{totalizerIndex}";
+            var propertyName = $"{nameof(PostTripTotalizer1).TrimEnd('1')}{totalizerIndex}";
 
             return GetValueFromProperty<double?>(propertyName);
         }
@@ -290,7 +290,7 @@ namespace obbeRa.Models.DataModel
                 return 0;
             }
 
-            var propertyName = $"{nameof(PreTripTotalizer1)[..^1]}{totalizerIndex}";
+            var propertyName = $"{nameof(PreTripTotalizer1).TrimEnd('1')}{totalizerIndex}";
             return GetValueFromProperty<double?>(propertyName);
         }
 
@@ -309,7 +309,7 @@ namespace obbeRa.Models.DataModel
                 return null;
             }
 
-            var propertyName = $"{nameof(PreTripProduct1)[..^1]}{totalizerIndex}";
+            var propertyName = $"{nameof(PreTripProduct1).TrimEnd('1')}{totalizerIndex}";
             return GetValueFromProperty<string>(propertyName);
         }
 
@@ -329,7 +329,7 @@ namespace obbeRa.Models.DataModel
                 return;
             }
 
-            var propertyName = $"{nameof(PreTripTotalizer1)[..^1]}{index}";
+            var propertyName = $"{nameof(PreTripTotalizer1).TrimEnd('1')}{index}";
 
             try
             {
@@ -350,7 +350,7 @@ namespace obbeRa.Models.DataModel
                 return;
             }
 
-            var propertyName = $"{nameof(PreTripProduct1)[..^1]}{index}";
+            var propertyName = $"{nameof(PreTripProduct1).TrimEnd('1')}{index}";
 
             try
             {
