@@ -13,10 +13,10 @@ namespace obbeRa.Models.DataModel
             Started,
             Delivered,
             Rejected,
+            Deleted,
             // The names the code also uses for these states.
             Complete = Delivered,
             Completed = Delivered,
-            NotDelivered = NotStarted,
-            Deleted
+            NotDelivered = NotStarted
         }
 }
