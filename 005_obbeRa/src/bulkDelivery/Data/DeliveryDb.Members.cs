@@ -142,6 +142,16 @@ namespace bulkDelivery.Data
             }
         }
 
+        public string GetPreferenceValue(string preferenceKey, string defaultValue)
+        {
+            return GetPreferenceValue<string>(preferenceKey, defaultValue);
+        }
+
+        public T GetPreferenceValue<T>(string preferenceKey)
+        {
+            return GetPreferenceValue<T>(preferenceKey, null);
+        }
+
         public void SetSyncPassed(bool passed)
         {
             SaveSetting(SyncPassedSettingKey, passed.ToString());

@@ -247,6 +247,8 @@ namespace obbeRa.Services.Interfaces
         void UpdateTripEndTime(DateTimeOffset endTime);
         IEnumerable<OrderDetail> GetUndeliveredOrderDetails();
         void SetPreferenceValue(string preferenceKey, object value);
+        string GetPreferenceValue(string preferenceKey, string defaultValue);
+        T GetPreferenceValue<T>(string preferenceKey);
         void SetSyncPassed(bool passed);
         Task MarkSyncFailureAsync();
         InventoryLocation GetInventoryLocation(Guid inventoryLocationRefId);
