@@ -15,7 +15,6 @@ using System.Threading;
 using obbeRa.Services.Interfaces;
 using Xamarin.Essentials;
 using obbeRa.Resources;
-using static obbeRa.Extensions.IntegerExtensions;
 using Prism.Events;
 using obbeRa.Models.Events;
 using System.Linq;

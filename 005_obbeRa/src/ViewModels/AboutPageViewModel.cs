@@ -17,12 +17,10 @@ using MvvmHelpers;
 
 using solneRen.MobileForms;
 
-using obbeRa.Localization;
 using obbeRa.Services.Interfaces;
 using obbeRa.Components;
 
 using obbeRa.Models.DataModel;
-using obbeRa.Models.API.Request;
 
 using obbeRa.Components.Extensions;
 

@@ -1,13 +1,9 @@
 using Acr.UserDialogs;
-using solneRen.LocatorConfig;
-using obbeRa.AutoScanConfigFile;
 using obbeRa.Components.Extensions;
 using obbeRa.Extensions;
 using obbeRa.Models.DataModel;
-using obbeRa.Models.DBModel;
 using obbeRa.Resources;
 using obbeRa.Services.Interfaces;
-using MeterService.Enums;
 using MeterService.Models;
 using Prism.Commands;
 using Prism.Common;

@@ -8,7 +8,6 @@ using obbeRa.Models.DataModel;
 using static obbeRa.Models.DataModel.Audit;
 using obbeRa.Models.Interfaces;
 using obbeRa.Models.Printing;
-using obbeRa.Models.UserInterface;
 using MeterService;
 using Newtonsoft.Json;
 using Plugin.DeviceInfo;

@@ -8,7 +8,6 @@ using obbeRa.Events;
 using obbeRa.Models.DTO;
 using obbeRa.Models.ViewModels;
 using obbeRa.Services.Interfaces;
-using obbeRa.ViewModels.Base;
 using MvvmHelpers;
 using Prism.Commands;
 using Prism.Events;

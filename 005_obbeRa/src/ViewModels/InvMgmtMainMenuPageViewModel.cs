@@ -15,7 +15,6 @@ using MeterService.Models;
 using System.Collections.ObjectModel;
 using System.Collections.Generic;
 using System.Linq;
-using obbeRa.Pages.InventoryManagement;
 using System.Runtime.CompilerServices;
 using System.Windows.Input;
 using Prism.Commands;

@@ -20,8 +20,6 @@ using Xamarin.CommunityToolkit.Helpers;
 using Prism.Mvvm;
 
 using Xamarin.Forms;
-using obbeRa.Models.Enums;
-using obbeRa.Services.Interfaces.Inventory;
 
 namespace obbeRa.ViewModels
 {

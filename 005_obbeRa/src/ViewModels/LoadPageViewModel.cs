@@ -21,8 +21,6 @@ using obbeRa.Models.Exceptions;
 using obbeRa.Services.Interfaces;
 using obbeRa.Services.Interfaces.Loads;
 using obbeRa.Resources;
-using obbeRa.Services.Location;
-using obbeRa.Services.Settings;
 using obbeRa.Views;
 using Humanizer.Localisation;
 using MoreLinq.Extensions;

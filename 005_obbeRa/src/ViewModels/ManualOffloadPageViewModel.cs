@@ -19,7 +19,7 @@ using static obbeRa.Models.DataModel.Log;
 using obbeRa.Resources;
 using obbeRa.Interfaces;
 using obbeRa.Models.DataModel;
-using obbeRa.Models.DataModel.Inventory;
+using static obbeRa.Models.DataModel.Inventory;
 using obbeRa.Models;
 using obbeRa.Models.Exceptions;
 

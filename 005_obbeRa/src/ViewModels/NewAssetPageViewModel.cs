@@ -20,7 +20,6 @@ using System.ComponentModel;
 using System.Runtime.InteropServices;
 using obbeRa.Models.Events;
 using obbeRa.Models.Exceptions;
-using obbeRa.Models.ViewModels.UserPrompts;
 using Microsoft.AppCenter.Analytics;
 using Plugin.Media;
 using obbeRa.Components.Extensions;

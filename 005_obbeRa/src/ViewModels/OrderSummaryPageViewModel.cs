@@ -8,7 +8,6 @@ using Prism.Navigation;
 using System;
 using System.Windows.Input;
 using System.Threading.Tasks;
-using obbeRa.Enums;
 
 namespace obbeRa.ViewModels
 {

@@ -11,7 +11,6 @@ using System.Threading.Tasks;
 using obbeRa.Models.DataModel;
 using static obbeRa.Models.DataModel.Log;
 using obbeRa.Models.Exceptions;
-using obbeRa.Models.TemplateModels.Order;
 using obbeRa.Components.Extensions;
 
 namespace obbeRa.ViewModels

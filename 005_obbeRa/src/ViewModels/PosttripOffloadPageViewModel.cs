@@ -3,7 +3,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Acr.UserDialogs;
-using solneRen.Utility;
 using obbeRa.Components;
 using obbeRa.Models.DataModel;
 using obbeRa.Models.DTO;

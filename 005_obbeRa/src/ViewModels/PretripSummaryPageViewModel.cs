@@ -1,12 +1,9 @@
 using Acr.UserDialogs;
-using obbeRa.Components.EventTrigger;
 using obbeRa.Extensions;
-using obbeRa.Locators;
 using obbeRa.Models;
 using obbeRa.Models.DataModel;
 using static obbeRa.Models.DataModel.Log;
 using obbeRa.Models.DTO;
-using obbeRa.Models.Entities;
 using obbeRa.Models.ViewModels;
 using obbeRa.Resources;
 using obbeRa.Services;

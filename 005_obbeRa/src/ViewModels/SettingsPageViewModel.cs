@@ -28,7 +28,6 @@ using obbeRa.Models;
 using obbeRa.Models.DataModel;
 using obbeRa.Models.Events;
 using obbeRa.Models.Printing;
-using obbeRa.Popups;
 using obbeRa.Resources;
 using obbeRa.Services.Interfaces;
 

@@ -8,7 +8,6 @@ using obbeRa.Services.Interfaces;
 using obbeRa.Resources;
 
 using Newtonsoft.Json;
-using obbeRa.Models.Transport.TransportOrder;
 
 namespace obbeRa.ViewModels
 {

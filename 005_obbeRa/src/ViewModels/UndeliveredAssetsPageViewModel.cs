@@ -1,6 +1,5 @@
 using Acr.UserDialogs;
 using BarcodeScanning.Components;
-using obbeRa.ComponentHelpers;
 using obbeRa.Components;
 using obbeRa.Components.Extensions;
 using obbeRa.Locator.Extensions;

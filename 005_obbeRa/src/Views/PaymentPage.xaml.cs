@@ -1,6 +1,4 @@
-using obbeRa.Components.Controls;
 using obbeRa.Components.Extensions;
-using obbeRa.Models.Enumerations;
 using obbeRa.Resources;
 using obbeRa.Services.Interfaces;
 using obbeRa.ViewModels;

@@ -2,7 +2,6 @@ using Acr.UserDialogs;
 using obbeRa.Components;
 using obbeRa.Components.Comparers;
 using obbeRa.Components.Extensions;
-using obbeRa.Extensions.POD;
 using obbeRa.Models.DataModel;
 using obbeRa.Models.DTO;
 using obbeRa.Models.ViewModels;

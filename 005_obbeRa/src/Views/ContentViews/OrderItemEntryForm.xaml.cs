@@ -1,9 +1,5 @@
 using obbeRa.Helpers;
 using obbeRa.Models;
-using obbeRa.Models.SettingsModels;
-using obbeRa.Services.Data;
-using obbeRa.Utilities;
-using obbeRa.ViewModels.Dialogs;
 using Xamarin.CommunityToolkit.UI.Views;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

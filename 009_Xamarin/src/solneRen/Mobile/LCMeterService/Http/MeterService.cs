@@ -1,5 +1,4 @@
 using obbeRa.Components;
-using obbeRa.Models.DomainModels;
 using obbeRa.Models.Events;
 using obbeRa.Services.Interfaces;
 using LiquidControls.LCP02CE;
