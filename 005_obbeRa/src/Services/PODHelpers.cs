@@ -273,6 +273,36 @@ namespace obbeRa.Services {
 		}
 
 		/// <summary>
+		/// The geofence preference; a customer's tag (opt in or out) overrides it.
+		/// </summary>
+		public TriStateSettingsPreferences ShouldTestGeoFence(Guid? customerRefId = null) {
+			var result = GetTriStatePreference(AppConstants.g_ENFORCE_GEOFENCE_FOR_DELIVERY_PREFERENCE_KEY, AppConstants.g_ENFORCE_GEOFENCE_DEFAULT_VALUE);
+			if (customerRefId.HasValue) {
+				var optStatus = database.DoesObjectOptInOrOut(customerRefId.Value, AppConstants.g_ENFORCE_GEOFENCE_FOR_DELIVERY_TAG);
+				if (optStatus.Item1) {
+					result = optStatus.Item2 ? TriStateSettingsPreferences.Always : TriStateSettingsPreferences.Never;
+				}
+			}
+			return result;
+		}
+
+		public TriStateSettingsPreferences ManualDeliveryAuthIsRequired(Guid? userRefId) {
+			return GetTriStatePreference(AppConstants.g_REQUIRE_AUTH_FOR_MANUAL_DELIVERY_PREFERENCE_KEY, AppConstants.g_REQUIRE_AUTH_FOR_MANUAL_DELIVERY_DEFAULT_VALUE);
+		}
+
+		public TriStateSettingsPreferences OutOfRouteAuthIsRequired(Guid? userRefId) {
+			return GetTriStatePreference(AppConstants.g_REQUIRE_AUTH_FOR_OUT_OF_ROUTE_PREFERENCE_KEY, AppConstants.g_REQUIRE_AUTH_FOR_OUT_OF_ROUTE_DEFAULT_VALUE);
+		}
+
+		/// <summary>
+		/// A stored value outside the enum reads as the default.
+		/// </summary>
+		TriStateSettingsPreferences GetTriStatePreference(string key, TriStateSettingsPreferences defaultValue) {
+			var value = database.GetPreferenceValue<int>(key, (int)defaultValue);
+			return Enum.IsDefined(typeof(TriStateSettingsPreferences), value) ? (TriStateSettingsPreferences)value : defaultValue;
+		}
+
+		/// <summary>
 		/// AreAssetReadingsRequired
 		/// </summary>
 		/// <returns><c>true</c>, if asset readings are required, <c>false</c> otherwise.</returns>

@@ -367,7 +367,7 @@ namespace obbeRa.Services.Interfaces
         ///  - if the customer setting is No+(Locked) it means it doesn't need to pass  the geofence arrival test. </remarks>
         /// <param name="order">The order.</param>
         /// <returns>TriStateSettingsPreferences enum value indicating whether order requires arrival geofence test.</returns>
-        TriStateSettingsPreferences ShouldTestGeoFence(Guid? customerRefId);
+        TriStateSettingsPreferences ShouldTestGeoFence(Guid? customerRefId = null);
 
         /// <summary>
         /// Returns the master list of asset readings.
