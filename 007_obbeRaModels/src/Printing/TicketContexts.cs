@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using obbeRa.Models.DataModel;
 using obbeRa.Services.Interfaces;
 
 namespace obbeRa.Models.Printing
@@ -28,19 +27,6 @@ namespace obbeRa.Models.Printing
 		public string PrinterName { get; }
 		public string PrinterAddress { get; }
 		public DateTime PrintDate { get; } = DateTime.Now;
-	}
-
-	/// <summary>
-	/// The trip summary report: loads and orders in printed-column widths, and the inventory.
-	/// </summary>
-	public class TripSummaryData
-	{
-		public DateTime ReportDate { get; set; }
-		public string ShipperName { get; set; }
-		public Trip Trip { get; set; }
-		public List<LoadReportData> Loads { get; set; }
-		public List<OrderReportData> Orders { get; set; }
-		public InventoryReportContext Inventory { get; set; }
 	}
 
 	public class LoadReportData
