@@ -7,14 +7,11 @@ using obbeRa.Services.Interfaces;
 using obbeRa.Models.DataModel;
 using obbeRa.Components;
 using Xamarin.Forms;
-using obbeRa.Models.DataModel.Audit;
+using static obbeRa.Models.DataModel.Audit;
 using System.Linq.Expressions;
 using obbeRa.Models;
 using obbeRa;
 using System.Text;
-using bulkDelivery.Components;
-using solneRen.MobileForms;
-using bulkDelivery.Models;
 using AuditLogLevel = obbeRa.Models.DataModel.Audit.LogLevel;
 using LogLevel = obbeRa.Models.DataModel.Log.LogLevel;
 namespace bulkDelivery.Data
