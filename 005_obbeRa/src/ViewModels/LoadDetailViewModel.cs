@@ -10,20 +10,16 @@ using obbeRa.Models.DataModel;
 using obbeRa.Extensions;
 using obbeRa.Models.DTO;
 using obbeRa.Services.Interfaces;
-using obbeRa.Shared.Helpers.Extensions;
 using obbeRa.Models.Events;
 using obbeRa.Events;
 using obbeRa.Services.Interfaces.Loads;
 using Acr.UserDialogs;
 using obbeRa.Models.Interfaces;
-using obbeRa.Services.Interfaces.Settings;
 using Xamarin.CommunityToolkit.Helpers;
 
 using Prism.Mvvm;
 
 using Xamarin.Forms;
-using obbeRa.Models.Enums;
-using obbeRa.Services.Interfaces.Inventory;
 
 namespace obbeRa.ViewModels
 {
@@ -48,6 +44,7 @@ namespace obbeRa.ViewModels
         private readonly IDeliveryDb database;
         private readonly IEventAggregator eventAggregator;
         private readonly IUserDialogs userDialogs;
+        private readonly IUserPrompts userPrompts;
         private readonly IStatusColorGenerator colorGenerator;
         private readonly IPODHelpers podHelpers;
         private readonly ILoadManager loadManager;

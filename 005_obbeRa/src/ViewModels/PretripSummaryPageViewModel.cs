@@ -1,17 +1,13 @@
 using Acr.UserDialogs;
-using obbeRa.Components.EventTrigger;
 using obbeRa.Extensions;
-using obbeRa.Locators;
 using obbeRa.Models;
 using obbeRa.Models.DataModel;
 using static obbeRa.Models.DataModel.Log;
 using obbeRa.Models.DTO;
-using obbeRa.Models.Entities;
 using obbeRa.Models.ViewModels;
 using obbeRa.Resources;
 using obbeRa.Services;
 using obbeRa.Services.Interfaces;
-using obbeRa.Services.Interfaces.Settings;
 using MeterService;
 using MeterService.Models;
 using MeterService.Models.ViewModels;

@@ -5,11 +5,9 @@ using Prism.Commands;
 
 using obbeRa.Models.DataModel;
 using obbeRa.Services.Interfaces;
-using obbeRa.Services.Interfaces.Settings;
 using obbeRa.Resources;
 
 using Newtonsoft.Json;
-using obbeRa.Models.Transport.TransportOrder;
 
 namespace obbeRa.ViewModels
 {

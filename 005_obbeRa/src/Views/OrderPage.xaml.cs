@@ -6,13 +6,13 @@ using System;
 using System.Linq;
 using Unity;
 using ZXing.Net.Mobile.Forms;
-using obbeRa.Services.Interfaces.Settings;
 using Xamarin.Essentials;
 
 namespace obbeRa.Views
 {
     public partial class OrderPage : Xamarin.Forms.TabbedPage, Prism.Navigation.IDestructible
     {
+        private IUserPrompts userPrompts;
         OrderPageViewModel vm;
 
         public OrderPage()

@@ -3,7 +3,6 @@ using System.Windows.Input;
 using Acr.UserDialogs;
 using obbeRa.Resources;
 using obbeRa.Services.Interfaces;
-using obbeRa.Services.Interfaces.Settings;
 using Prism.Commands;
 using Prism.Mvvm;
 using Prism.Navigation;
@@ -17,6 +16,7 @@ namespace obbeRa.ViewModels.Popups
     {
         private readonly INavigationService navigationService;
         private readonly IUserDialogs userDialogs;
+        private readonly IUserPrompts userPrompts;
         private readonly IInstrumentation instrumentation;
         /// <summary>
         /// Both filters start on, so a caller that passes neither key gets the unfiltered list.
