@@ -269,7 +269,7 @@ namespace obbeRa.Models.DataModel
 
             // Drops the trailing digit from the property name and appends the index, so 3 gives
             // "PostTripTotalizer3".
-            var propertyName = $"{nameof(PostTripTotalizer1).TrimEnd('1')}{totalizerIndex}";
+            var propertyName = $"{nameof(PostTripTotalizer1)[..^1]}{totalizerIndex}";
 
             return GetValueFromProperty<double?>(propertyName);
         }
@@ -289,7 +289,7 @@ namespace obbeRa.Models.DataModel
                 return 0;
             }
 
-            var propertyName = $"{nameof(PreTripTotalizer1).TrimEnd('1')}{totalizerIndex}";
+            var propertyName = $"{nameof(PreTripTotalizer1)[..^1]}{totalizerIndex}";
             return GetValueFromProperty<double?>(propertyName);
         }
 
@@ -308,7 +308,7 @@ namespace obbeRa.Models.DataModel
                 return null;
             }
 
-            var propertyName = $"{nameof(PreTripProduct1).TrimEnd('1')}{totalizerIndex}";
+            var propertyName = $"{nameof(PreTripProduct1)[..^1]}{totalizerIndex}";
             return GetValueFromProperty<string>(propertyName);
         }
 
@@ -328,7 +328,7 @@ namespace obbeRa.Models.DataModel
                 return;
             }
 
-            var propertyName = $"{nameof(PreTripTotalizer1).TrimEnd('1')}{index}";
+            var propertyName = $"{nameof(PreTripTotalizer1)[..^1]}{index}";
 
             try
             {
@@ -349,7 +349,7 @@ namespace obbeRa.Models.DataModel
                 return;
             }
 
-            var propertyName = $"{nameof(PreTripProduct1).TrimEnd('1')}{index}";
+            var propertyName = $"{nameof(PreTripProduct1)[..^1]}{index}";
 
             try
             {

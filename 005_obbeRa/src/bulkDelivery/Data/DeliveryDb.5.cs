@@ -48,7 +48,7 @@ namespace bulkDelivery.Data
                             // Delete the taxes for this order
                             db.Execute(
                                 "delete from lineitemtax where detailrefid in (" +
-                                string.Join(",", orderToDelete.OrderDetails.Select(d => "?")) +
+                                string.Join(',', orderToDelete.OrderDetails.Select(d => "?")) +
                             ")", orderToDelete.OrderDetails.Select(d => (object)d.DetailRefId).ToArray());
 
                             // Delete the remaining details for this order

@@ -193,11 +193,11 @@ namespace bulkDelivery.Data {
                     // "A:1|B:2" gives two entries. A pair that doesn't split into exactly two
                     // parts is skipped, and a repeated key makes Add throw, which returns
                     // default(T).
-                    string[] items = s.Split(new[] { '|' }, StringSplitOptions.RemoveEmptyEntries);
+                    string[] items = s.Split('|', StringSplitOptions.RemoveEmptyEntries);
                     T ret = Activator.CreateInstance<T>();
 
                     foreach (string kvp in items) {
-                        string[] pair = kvp.Split(new[] { ':' }, StringSplitOptions.RemoveEmptyEntries);
+                        string[] pair = kvp.Split(':', StringSplitOptions.RemoveEmptyEntries);
 
                         if (pair.Length == 2) {
                             var key = Convert.ChangeType(pair[0], keyvaluetype1);
@@ -213,7 +213,7 @@ namespace bulkDelivery.Data {
 
                                 // Generic values use "~" between items, so "K:x~y" maps K to a
                                 // list holding "x" and "y".
-                                foreach (string i in pair[1].Split(new[] { '~' }, StringSplitOptions.RemoveEmptyEntries)) {
+                                foreach (string i in pair[1].Split('~', StringSplitOptions.RemoveEmptyEntries)) {
                                     (subCollection as IList).Add(Convert.ChangeType(i, subCollectionType));
                                 }
 
@@ -229,7 +229,7 @@ namespace bulkDelivery.Data {
                 if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) {
                     Type genType = type.GetGenericArguments().First();
                     // "a||b" yields two items because empty entries are removed.
-                    var items = new List<string>(s.Split(new[] { '|' }, StringSplitOptions.RemoveEmptyEntries));
+                    var items = new List<string>(s.Split('|', StringSplitOptions.RemoveEmptyEntries));
 
                     T ret = Activator.CreateInstance<T>();
                     items.ForEach(i => {
