@@ -1,0 +1,26 @@
+// The host's AndroidInitializer: registers this machine's stand-ins of the platform services.
+using obbeRa.Services.Interfaces;
+using Prism;
+using Prism.Ioc;
+
+namespace obbeRa.Host
+{
+    public class HostInitializer : IPlatformInitializer
+    {
+        public void RegisterTypes(IContainerRegistry containerRegistry)
+        {
+            containerRegistry.RegisterSingleton<IInstrumentation, HostInstrumentation>();
+            containerRegistry.Register<IWiFiManager, HostWiFiManager>();
+            containerRegistry.Register<IFileManager, HostFileManager>();
+            containerRegistry.Register<ISQLite, HostSQLite>();
+            containerRegistry.Register<IImageUtils, HostImageUtils>();
+            containerRegistry.Register<INotificationSoundPlayer, HostNotificationSoundPlayer>();
+            containerRegistry.Register<IPlatformSpecific, HostPlatformSpecific>();
+            containerRegistry.Register<IPrinterDiscovery, HostPrinterDiscovery>();
+            containerRegistry.Register<IBluetoothPrinter, HostBluetoothPrinter>("HardwarePrinter");
+            containerRegistry.Register<IAppLifecycle, HostAppLifecycle>();
+            containerRegistry.RegisterSingleton<ITwilioChatHelper, HostChatHelper>();
+            containerRegistry.Register<IAppTrackingTransparency, HostAppTrackingTransparency>();
+        }
+    }
+}
