@@ -55,6 +55,35 @@ namespace obbeRa.ViewModels
 
         DateTime? _sequenceEta;
 
+        public ActivityPageViewModel(INavigationService navigationService, ISolneRenAPI api, IDeliveryDb database, IUserDialogs dialogs, IAppSettings settings,
+            IEventAggregator events, IInstrumentation instrumentation, IGpsManager gpsManager, IDeviceService deviceService, IActivityManager activityManager,
+            IStatusColorGenerator colorGenerator, IPlatformSpecific platform)
+        {
+            this.navigationService = navigationService;
+            this.api = api;
+            this.database = database;
+            this.dialogs = dialogs;
+            this.settings = settings;
+            this.events = events;
+            this.instruments = instrumentation;
+            this.instrumentation = instrumentation;
+            this.gpsManager = gpsManager;
+            this.deviceService = deviceService;
+            this.activityManager = activityManager;
+            this.colorGenerator = colorGenerator;
+            this.platform = platform;
+
+            StartStopCommand = new DelegateCommand(async () => await StartStopCommandHandler(), () => CanStartStop)
+                .ObservesProperty(() => EndTime);
+            AddPhotoCommand = new DelegateCommand(async () => await AddPhotoCommandHandler(), () => CanAddPhoto)
+                .ObservesProperty(() => StartTime)
+                .ObservesProperty(() => EndTime);
+            LaunchMapCommand = new DelegateCommand(async () => await LaunchMapCommandHandler());
+
+            // Route calculation finishing dismisses the loading indicator shown while a map is opened.
+            _navigationToken = events.GetEvent<RouteCalculatedEvent>().Subscribe(dialogs.HideLoading);
+        }
+
 
 
         Color _statusColor;

@@ -78,6 +78,49 @@ namespace obbeRa.ViewModels
         private readonly IBlenderUIHelper blenderUI;
         #endregion
 
+        public MainPageViewModel(INavigationService navigationService, ISolneRenAPI solneRenApi, IAppSettings settings, IEncryptDecrypt encryptor, IDeliveryDb database,
+            ISyncManager syncManager, IPODHelpers podHelper, IDeliveryDataPreserver dataPreserver, IUserDialogs userDialogs, IUserPrompts userPrompts, IGpsManager gpsManager,
+            IInstrumentation instruments, IEventAggregator eventAggregator, IWiFiManager wiFiManager, IPrintingHelpers printingHelpers, ITwilioChatHelper chatHelper,
+            IProductBlender blender, IBlenderUIHelper blenderUI, IMeterHelpers meterHelper)
+        {
+            this.navigationService = navigationService;
+            this.solneRenApi = solneRenApi;
+            this.settings = settings;
+            this.encryptor = encryptor;
+            this.database = database;
+            this.syncManager = syncManager;
+            this.podHelper = podHelper;
+            this.dataPreserver = dataPreserver;
+            this.userDialogs = userDialogs;
+            this.userPrompts = userPrompts;
+            this.gpsManager = gpsManager;
+            this.instruments = instruments;
+            this.eventAggregator = eventAggregator;
+            this.wiFiManager = wiFiManager;
+            this.printingHelpers = printingHelpers;
+            this.chatHelper = chatHelper;
+            this.blender = blender;
+            this.blenderUI = blenderUI;
+            this.meterHelper = meterHelper;
+
+            // A second tap while a handler is still navigating is ignored; each handler sets
+            // _canNavigate back to true when it ends.
+            ToolbarCommand = new DelegateCommand(async () => await MenuClicked(null));
+            StartTripCommand = new DelegateCommand(async () => { if (_canNavigate) { _canNavigate = false; await StartTrip(); } });
+            ViewTripCommand = new DelegateCommand<bool?>(async showInstructions => { if (_canNavigate) { _canNavigate = false; await ViewTrip(showInstructions ?? false); } });
+            InventoryCommand = new DelegateCommand(async () => { if (_canNavigate) { _canNavigate = false; await ShowInventoryPage(); } });
+            EndTripCommand = new DelegateCommand(async () => { if (_canNavigate) { _canNavigate = false; await EndTrip(); } });
+            ReadMessagesCommand = new DelegateCommand(async () => await navigationService.NavigateAsync(nameof(DispatcherChatPage), new NavigationParameters()));
+
+            syncCompleteToken = eventAggregator.GetEvent<Events.SyncCompleteEvent>().Subscribe(ShowTripLabel);
+            tripUpdateToken = eventAggregator.GetEvent<Events.TripUpdatedEvent>().Subscribe(source => ShowTripLabel());
+            tripStartToken = eventAggregator.GetEvent<Events.TripStartedEvent>().Subscribe(() => HasTrip = database.HasTrip());
+            tripCompleteToken = eventAggregator.GetEvent<Events.TripCompletedEvent>().Subscribe(() => HasTrip = database.HasTrip());
+            dbPurgeToken = eventAggregator.GetEvent<Events.DatabasePurgedEvent>().Subscribe(() => HasTrip = database.HasTrip());
+            messageReadToken = eventAggregator.GetEvent<MessagesReadEvent>().Subscribe(() => MainThread.BeginInvokeOnMainThread(() => MessagesWaiting = false));
+            inventoryUpdatedToken = eventAggregator.GetEvent<InventoryUpdatedEvent>().Subscribe(dtoList => MainThread.BeginInvokeOnMainThread(async () => await AllocateTransferedToCompartments(dtoList)));
+        }
+
         #region Prism Initialization
         public override async Task InitializeAsync(INavigationParameters parameters)
         {
@@ -202,6 +245,72 @@ namespace obbeRa.ViewModels
         private async Task HandleInventoryCommand()
         {
             await navigationService.NavigateAsync(nameof(InventoryPage));
+        }
+
+        public async Task MenuClicked(object param)
+        {
+            List<string> btns = new List<string>() 
+            { 
+                AppResources.Global_Settings,
+                AppResources.Global_SyncNow
+            };
+
+            // Chat is listed only while the chat connection is up, so the page is never opened
+            // without one.
+            if (chatHelper.IsConnected)
+            {
+                btns.Add(AppResources.Global_ChatWithDispatch);
+            }
+
+            // Log Out is offered only when no trip is in progress, so a driver cannot leave
+            // mid-trip from this menu.
+            if (!HasTrip)
+            {
+                btns.Add(AppResources.Global_LogOut);
+            }
+
+            btns.Add(AppResources.Global_About);
+
+            var choice = await userDialogs.ActionSheetAsync(AppResources.Global_Menu, AppResources.Global_Cancel, null, null, btns.ToArray());
+
+            INavigationResult result = null;
+
+            if (choice == AppResources.Global_About)
+            {
+                result = await navigationService.NavigateAsync("AboutPage", useModalNavigation: false);
+            }
+
+            else if (choice == AppResources.Global_SyncNow)
+            {
+                await ManualSync();
+            }
+
+            else if (choice == AppResources.Global_Settings)
+            {
+                result = await navigationService.NavigateAsync("SettingsPage", useModalNavigation: false);
+            }
+
+            else if (choice == AppResources.Global_ChatWithDispatch)
+            {
+                result = await navigationService.NavigateAsync("DispatcherChatPage", new NavigationParameters {  });  
+            }
+
+            else if (choice == AppResources.Global_LogOut)
+            {
+                await Logout();
+            }
+
+            // result stays null for Sync Now, Log Out and Cancel, so only a failed navigation
+            // raises the alert; a navigation that succeeded or never ran shows nothing.
+            if (result?.Success == false)
+            {
+                await userPrompts.AlertAsync(
+                    string.Format(AppResources.Global_NavigationErrorMessage, result.Exception.Message),
+                    AppResources.Global_NavigationErrorTitle
+                );
+
+                instruments.Verbose(string.Format("Error Navigating: {0}", result.Exception.Message), "MOBILE");
+            }
         }
 
 
