@@ -21,6 +21,18 @@ namespace obbeRa.ViewModels
 {
     public class BulkMeteredManualOrderDeliveryPageViewModel : MeteredDeliveryViewModelBase
     {
+        private RegisterInfo _register;
+        private bool meterResetWarningDisplayed;
+
+        public BulkMeteredManualOrderDeliveryPageViewModel(INavigationService navigationService, Prism.Events.IEventAggregator eventAggregator, IUserDialogs userDialogs, IUserPrompts userPrompts,
+            IDeliveryDb database, IInstrumentation instrumentation, IPODHelpers podHelpers, IGpsManager gpsManager, IAppSettings appSettings, Prism.Services.IDeviceService deviceService,
+            IDeliveryDataPreserver dataPreserver, Services.Interfaces.Orders.IOrderManager orderManager, IMobileFormsHelpers mobileFormsHelpers, XCT.Popups.Prism.IPopupService popupService,
+            IPhotoCaptureHelpers photoHelpers, IMeterHelpers meterHelpers)
+            : base(navigationService, eventAggregator, userDialogs, userPrompts, database, instrumentation, podHelpers, gpsManager, appSettings, deviceService,
+                   dataPreserver, orderManager, mobileFormsHelpers, popupService, photoHelpers, meterHelpers)
+        {
+        }
+
         public override Task InitializeAsync(INavigationParameters parameters)
         {
             // The register is read only after the base initialization finishes, so any Register
@@ -166,7 +178,7 @@ namespace obbeRa.ViewModels
         /// false when a NullReferenceException is caught. When the order's preset amount is
         /// exceeded, the detail is saved after the base reset succeeds.
         /// </summary>
-        public override async Task<bool> ResetForNextAsset(bool forceEndingValue = false)
+        protected override async Task<bool> ResetForNextAsset(bool force_complete = false, bool forceEndingValue = false)
         {
             bool goodValue = true;
             bool keepTrying = false;
@@ -358,7 +370,7 @@ namespace obbeRa.ViewModels
 
             if (goodValue)
             {
-                var result = await base.ResetForNextAsset(forceEndingValue);
+                var result = await base.ResetForNextAsset(force_complete, forceEndingValue);
 
                 // The detail is saved only when the base reset succeeded. A failed reset returns
                 // false and leaves the detail unsaved.

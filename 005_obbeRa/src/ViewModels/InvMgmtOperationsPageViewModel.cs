@@ -38,6 +38,48 @@ namespace obbeRa.ViewModels
         public event EventHandler<DataEventArgs<string>> CameraScanRequested;
         public event EventHandler<DataEventArgs<Tuple<string, string>>> BarcodeScanRequested;
 
+        private readonly INavigationService navigationService;
+        private readonly IPODHelpers podHelpers;
+        private readonly IPrintingHelpers _printHelper;
+        private SubscriptionToken barcodeToken;
+        private bool _canComplete = true;
+        private List<CompartmentViewModel> _allCompartments;
+        private string _defaultFromCompartmentHelperText;
+        private string _defaultToCompartmentHelperText;
+        private bool _overfillWarning;
+        private string _referenceNumber;
+        private double? _startTotalizer;
+        private double? _stopTotalizer;
+        private Guid _vehicleInvLocationRefId;
+
+        public InvMgmtOperationsPageViewModel(INavigationService navigationService, IEventAggregator eventAggregator, IUserDialogs userDialogs, IDeliveryDb database, IMeterHelpers meterHelper,
+            IMeterService meterService, IUserPrompts userPrompts, IInstrumentation instrumentation, IAppSettings appSettings, IPODHelpers podHelpers, IPrintingHelpers printingHelpers)
+            : base(eventAggregator, userDialogs, database, meterHelper, meterService, userPrompts, instrumentation, appSettings)
+        {
+            this.navigationService = navigationService;
+            this.podHelpers = podHelpers;
+            _printHelper = printingHelpers;
+
+            ControlCommand = new DelegateCommand(async () => await ControlCommandHandler(), () => !IsBusy).ObservesProperty(() => IsBusy);
+            CompleteCommand = new DelegateCommand(async () => await HandleCompleteCommand(), () => CompleteEnabled).ObservesProperty(() => CompleteEnabled);
+            CancelCommand = new DelegateCommand(async () => await HandleCancelCommand(), () => CancelEnabled).ObservesProperty(() => CancelEnabled);
+            CaptureCompartmentCommand = new DelegateCommand<string>(async control => await ScanBarcodeCommandHandler(control));
+            DirectFromCompartmentEntryCommand = new DelegateCommand<string>(async text => { if (!string.IsNullOrEmpty(text)) await ProcessBarcode("from", text); });
+            DirectToCompartmentEntryCommand = new DelegateCommand<string>(async text => { if (!string.IsNullOrEmpty(text)) await ProcessBarcode("to", text); });
+            DirectTargetCompartmentEntryCommand = new DelegateCommand<string>(async text => { if (!string.IsNullOrEmpty(text)) await ProcessBarcode("target", text); });
+
+            PropertyChanged += InvMgmtOperationsPageViewModel_PropertyChanged;
+            MeterConnectionError += InvMgmtOperationsViewModel_MeterConnectionError;
+        }
+
+        public DelegateCommand ControlCommand { get; private set; }
+        public DelegateCommand CompleteCommand { get; private set; }
+        public DelegateCommand CancelCommand { get; private set; }
+        public DelegateCommand<string> CaptureCompartmentCommand { get; private set; }
+        public DelegateCommand<string> DirectFromCompartmentEntryCommand { get; private set; }
+        public DelegateCommand<string> DirectToCompartmentEntryCommand { get; private set; }
+        public DelegateCommand<string> DirectTargetCompartmentEntryCommand { get; private set; }
+
         public async Task HandleCancelCommand()
         {
             await navigationService.GoBackAsync(new NavigationParameters() { { "operation_complete", true } }, true, true);

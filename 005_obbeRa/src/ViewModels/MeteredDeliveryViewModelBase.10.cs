@@ -42,7 +42,7 @@ namespace obbeRa.ViewModels
     {
         #region Service Methods
 
-        public override async Task ScanBarcode()
+        public async Task ScanBarcode()
         {
             _page.NavigatingFromCamera = true;
 

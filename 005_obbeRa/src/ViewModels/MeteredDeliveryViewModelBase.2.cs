@@ -36,62 +36,9 @@ namespace obbeRa.ViewModels
     /// <summary>
     /// Base class for metered asset filling/delivery ViewModels
     /// </summary>
-    public abstract class MeteredDeliveryViewModelBase : DeliveryViewModelBase
+    public abstract partial class MeteredDeliveryViewModelBase : DeliveryViewModelBase
     {
-        protected bool _isTransport;
-        protected OrgAsset _deliveryVehicle;
-        private double? _presetAmount = null;
-
-        protected TriStateSettingsPreferences _stickReadingPreference;
-
-        protected double _assetFillingTotal = 0;
-
-        protected readonly Prism.Services.IDeviceService deviceService;
-
-        protected readonly IDeliveryDataPreserver dataPreserver;
-
         #region ViewModel Properties
-
-        protected string _barcode;
-        protected string _lastBarcode;
-
-        protected CompartmentViewModel _lastCompartment;
-
-        /// <summary>
-        /// Gets whether or not to show the "Take Picture" button. The rules for this are:
-        /// 1. If the AllowWellheadPictures preference is set to 0, always hide.
-        /// 2. If the AllowWellheadPictures preference is set to 1, always show.
-        /// 3. If the AllowWellheadPictures preference is set to 2, show if there are no pictures
-        ///    for the current compartment fill that have Type >= 0 (Wellhead/BOL/Compartment)
-        /// </summary>
-        public bool CanTakePicture
-        {
-            // the rules for this are:
-            // if pref = 0 hide
-            // if pref = 1 show
-            // if pref = 2 and there are no pictures for this compartment fill that are type >= 0 then show
-            get
-            {
-                // Shown only when the preference evaluates true and no picture of Type 0 or above
-                // is attached; a null AssetPictures compares as null to 0 and hides the option.
-                return MiscHelpers.EvaluateStringCondition(SettingsHelper.AllowWellheadPictures, false, false) && AssetPictures?.Count(ap => ap.Type >= 0) == 0;
-            }
-        }
-
-        /// <summary>
-        /// Whether or not this order allows new deliveries/adding new tanks.
-        /// Usually this is a direct value of the OrderDetail object 
-        /// or the order programming settings. If this value is false, 
-        /// then it will also control whether or not various commands 
-        /// can execute and controls if new tanks can be delivered to, etc.
-        /// </summary>
-        public bool AllowNewDeliveries { get; set; }
-
-        /// <summary>
-        /// Gets or sets the Current AssetFillingRecord that is being filled.
-        /// This is a subset of the objects added to the AssetFillingRecords collection.
-        /// </summary>
-        public WetHosingViewModel CurrentAssetFillingRecord { get; set; }
 
         /// <summary>
         /// Gets or sets the Barcode entered
@@ -181,9 +128,6 @@ namespace obbeRa.ViewModels
 
         public virtual RegisterInfo Register { get; set; }
 
-        protected string _assetId;
-        protected string _registerName;
-
         /// <summary>
         /// Gets or sets the collection of AssetFillingRecords
         /// If substitutions exist, only the substitution will be included in the collection.
@@ -202,7 +146,6 @@ namespace obbeRa.ViewModels
                 SetProperty(ref _assetFillingRecords, value);
             }
         }
-        protected FullyObservableCollection<WetHosingViewModel> _assetFillingRecords;
 
         /// <summary>
         /// Gets or Sets the OrderDetail object this VM is handling
@@ -230,7 +173,6 @@ namespace obbeRa.ViewModels
                 SetProperty(ref _useAutoMeters, value);
             }
         }
-        protected bool _useAutoMeters;
 
         /// <summary>
         /// ItemRef for product on the order.... and each wet hosing.
@@ -246,8 +188,6 @@ namespace obbeRa.ViewModels
                 SetProperty(ref _itemRefId, value);
             }
         }
-
-        protected Guid _itemRefId;
 
         /// <summary>
         /// Represents the total amount of unique assets recorded to have been filled,
@@ -265,7 +205,6 @@ namespace obbeRa.ViewModels
                 SetProperty(ref _totalVehiclesFilled, value);
             }
         }
-        private int _totalVehiclesFilled;
 
         /// <summary>
         /// Represents the total amount of unique assets recorded to have been filled transiently this session.
@@ -281,7 +220,6 @@ namespace obbeRa.ViewModels
                 SetProperty(ref _transientVehiclesFilled, value);
             }
         }
-        private int _transientVehiclesFilled;
 
         /// <summary>
         /// Represents the total amount of assets remaining to be filled based on the
@@ -301,7 +239,6 @@ namespace obbeRa.ViewModels
                 SetProperty(ref _vehiclesLeft, value);
             }
         }
-        private int _vehiclesLeft;
 
         /// <summary>
         /// A preset of any value, including 0, turns on the not-to-exceed check in IsItemValid.
@@ -358,7 +295,6 @@ namespace obbeRa.ViewModels
 
         public double LastAssetQuantity => _lastFill?.Quantity ?? 0;
 
-        protected WetHosingViewModel _lastFill;
 
         #endregion
 

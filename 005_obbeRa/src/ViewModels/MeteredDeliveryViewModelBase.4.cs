@@ -33,7 +33,6 @@ namespace obbeRa.ViewModels
     public abstract partial class MeteredDeliveryViewModelBase : DeliveryViewModelBase
     {
         #region Fields
-        private static Stopwatch _repeatScanStopwatch = new Stopwatch();
         protected static bool _isSafeToScan = true;
         #endregion
 

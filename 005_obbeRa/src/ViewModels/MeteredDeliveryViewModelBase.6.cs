@@ -13,12 +13,6 @@ namespace obbeRa.ViewModels
 {
     public abstract partial class MeteredDeliveryViewModelBase
     {
-        // used to track the number of taps made for asset filling creation/mutation
-        private int tapCount = 0;
-
-        // used to track when the user last tapped the command button (there can be a minimum delay between taps)
-        private DateTime? lastTap = null;
-
         private async Task DoEyePopup()
         {
             // When the previous tap is older than tapTolerance by this check, the sequence

@@ -103,7 +103,7 @@ namespace obbeRa.ViewModels
         ///Called right before navigating back.
         ///If this returns false then the Back button press WILL be cancelled.
         ///</summary>
-        public override async Task<bool> OnGoingBackAsync()
+        public async Task<bool> OnGoingBackAsync()
         {
             //  There is some validation to be performed.
             int tankCount = this.AssetFillingRecords.Where(r => r.IsTank).Select(r => r.AssetId).Distinct().Count();

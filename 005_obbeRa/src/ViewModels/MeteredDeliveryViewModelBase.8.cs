@@ -24,7 +24,7 @@ using obbeRa.Components.Extensions;
 
 namespace obbeRa.ViewModels
 {
-    public abstract class MeteredDeliveryViewModelBase : DeliveryViewModelBase
+    public abstract partial class MeteredDeliveryViewModelBase : DeliveryViewModelBase
     {
 
         protected async Task SaveAndCloseScreen(string compartment, Inventory substitute)

@@ -426,55 +426,6 @@ namespace obbeRa.ViewModels
             });
         }
 
-        public async override void OnNavigatedTo(INavigationParameters parameters)
-        {
-            var detail = parameters.GetValue<OrderDetail>("orderDetail");
-
-            Title = $"{AppResources.Global_Order} {detail.OrderNumber}";
-            _detail = detail;
-            // _init stays true until the stored fills are loaded, which holds back the per-record
-            // footer updates.
-            _init = true;
-
-            _captureTankLevelWhenNotFull = database.GetPreferenceValue<bool>(g_CAPTURE_TANK_LEVEL_PREFERENCE_KEY, g_CAPTURE_TANK_LEVEL_DEFAULT_VALUE);
-
-            // When the driver may add assets, no single unit of measure is fixed for the detail,
-            // so None is used.
-            VolumeUnit = _canAddAssets ? VolumeUnit.None : database.GetOrderItemLaborCodeUnitOfMeasure(detail.DetailRefId);
-
-            // Get currently assigned asset fill process records and send them to the page view model
-            _stickReadings = database.GetStickReadings(detail.DetailRefId);
-
-            await PreparePlanningItemAsync();
-
-            if (_assetFillingRecords?.Count() > 0)
-            {
-                // All records on the screen share one operation token. The first record's token is
-                // kept if none is set yet. Otherwise the token already set is written onto every
-                // record.
-                if (string.IsNullOrEmpty(dataPreserver.OperationToken))
-                    dataPreserver.OperationToken = _assetFillingRecords.First().OperationToken;
-                else
-                    _assetFillingRecords.ForEach(a => a.OperationToken = dataPreserver.OperationToken);
-
-                // The list is cleared before filling, so the screen is not left with duplicates
-                // when the page is shown again.
-                AssetFillingRecords.Clear();
-
-                foreach (WetHosingViewModel record in _assetFillingRecords)
-                    AssetFillingRecords.Add(record);
-            }
-
-            _selectedBol = BOLList.FirstOrDefault();
-
-            _init = false;
-            UpdatePageFooter();
-
-            // Scanning is opened only after loading is done, so a scan cannot act on records that
-            // are still half loaded.
-            _isSafeToScan = true;
-        }
-
         /// <summary>
         /// Transient assets are never capped. For others, a positive _maxPickLimit caps how many
         /// times the asset is picked rather than scanned across all details of this order. For
