@@ -26,6 +26,57 @@ namespace obbeRa.ViewModels
     /// </summary>
     public partial class BulkMeteredOrderDeliveryPageViewModel : MeteredDeliveryViewModelBase, IMeterServiceController, IDisposable
     {
+        private readonly MeterService.IMeterService meterService;
+        private SubscriptionToken meterReadingChangedToken, noFlowToken, presetToken, negativeMeterToken;
+        private RegisterInfo _register;
+        private byte registerNumber;
+        private decimal _deliveryTotal;
+        private decimal _grossTotal;
+        private decimal _initialTotalizer;
+        private string _currentProduct;
+        private string _commandText;
+        private bool _commandEnabled;
+        private Color _statusColor;
+        private MeterStates _meterState;
+        private bool _newSession = true;
+        private bool _overfillWarning;
+        private bool _useNonStandardCalibration;
+        private bool _isHandlingMeterConnectionError;
+        private volatile bool _waitingForDeliveryInfoUpdate;
+        private int _noFlowTimer;
+        private Models.NoFlowTimer _noFlowTimerMatrix;
+
+        public BulkMeteredOrderDeliveryPageViewModel(INavigationService navigationService, IEventAggregator eventAggregator, IUserDialogs userDialogs, IUserPrompts userPrompts,
+            IDeliveryDb database, IInstrumentation instrumentation, IPODHelpers podHelpers, IGpsManager gpsManager, IAppSettings appSettings, Prism.Services.IDeviceService deviceService,
+            IDeliveryDataPreserver dataPreserver, Services.Interfaces.Orders.IOrderManager orderManager, IMobileFormsHelpers mobileFormsHelpers, XCT.Popups.Prism.IPopupService popupService,
+            IPhotoCaptureHelpers photoHelpers, IMeterHelpers meterHelpers, MeterService.IMeterService meterService)
+            : base(navigationService, eventAggregator, userDialogs, userPrompts, database, instrumentation, podHelpers, gpsManager, appSettings, deviceService,
+                   dataPreserver, orderManager, mobileFormsHelpers, popupService, photoHelpers, meterHelpers)
+        {
+            this.meterService = meterService;
+            // Dispose puts this default back after a matrix value was used for a delivery.
+            _noFlowTimer = appSettings.NoFlowTimer;
+            _noFlowTimerMatrix = new Models.NoFlowTimer(database.GetPreferenceValue<System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<string, int>>>>(AppConstants.g_NO_FLOW_TIMER_MATRIX_PREFERENCE_KEY, null), _noFlowTimer);
+
+            CommandText = AppResources.Global_Start;
+            CommandEnabled = true;
+            _meterState = MeterStates.Locked;
+
+            meterReadingChangedToken = eventAggregator.GetEvent<MeterReadingChangedEvent>().Subscribe(info =>
+            {
+                DeliveryTotal = info.DeliveryTotal;
+                GrossTotal = info.GrossTotal;
+                _waitingForDeliveryInfoUpdate = false;
+            });
+            // No flow or a reached preset closes the register; a no-flow stop cannot be restarted on this asset.
+            noFlowToken = eventAggregator.GetEvent<NoFlowEvent>().Subscribe(async () =>
+            {
+                NoFlowCondition = true;
+                await TryPause();
+            });
+            presetToken = eventAggregator.GetEvent<PresetEvent>().Subscribe(async presetAmount => await TryPause());
+        }
+
         #region INavigationAware
 
         public override Task InitializeAsync(INavigationParameters parameters)
@@ -586,7 +637,7 @@ namespace obbeRa.ViewModels
                         // Store totalizer 
                         _endingMeterReading = (double)GrossTotal;
                         // The barcode is released only when the reset succeeds.
-                        if (await ResetForNextAsset(true).ConfigureAwait(false))
+                        if (await ResetForNextAsset(forceEndingValue: true).ConfigureAwait(false))
                         {
                             OnBarcodeProcessed();
                         }
@@ -1359,7 +1410,7 @@ namespace obbeRa.ViewModels
                 // the driver entered.
                 CurrentAssetFillingRecord.IsManual = true;
 
-                if (await ResetForNextAsset(true))
+                if (await ResetForNextAsset(forceEndingValue: true))
                 {
                     // When the reset succeeds the detail is saved straight away as a manual
                     // completion, and the flag below is left as it was.
