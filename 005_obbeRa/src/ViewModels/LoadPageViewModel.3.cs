@@ -415,10 +415,8 @@ namespace obbeRa.ViewModels
         #endregion
 
         #region Overrides
-        public override void OnNavigatedTo(INavigationParameters parameters)
+        private void OnLoadChanged()
         {
-            base.OnNavigatedTo(parameters);
-
             if (_load != null)
             {
                 TicketNumber = _load.TicketId;

@@ -459,42 +459,6 @@ namespace obbeRa.ViewModels
 			}
 		}
 
-		public async Task<bool> IsBarcodeValid( string barcode )
-		{
-			if ( string.IsNullOrEmpty( barcode ) )
-				return false;
-
-			// Asks the user to create an item only when a category rule exists for the code; no
-			// rule means invalid with no prompt.
-			List< AssetCatRules > cats = database.GetProductAssetCatRule( barcode );
-			AssetCatRules cat = cats.FirstOrDefault();
-
-			if ( cat != null )
-			{
-				ConfirmConfig config = new ConfirmConfig
-				{
-					Message = "Create " + cat.RuleName + "?",
-					Title = AppResources.OrderPage_ScannedPackageNotFound,
-					OkText = "Yes",
-					CancelText = "No"
-
-				};
-
-				return await userDialogs.ConfirmAsync( config );
-			}
-			else
-			{
-				return false;
-			}
-		}
-
-		async Task CreateNewAsset( string barcode )
-		{
-			// Product number is the first four characters, so a barcode shorter than four throws.
-			var nav = new NavigationParameters { { NavParamConstants.BARCODE, barcode }, { NavParamConstants.PRODUCT_NUMBER, barcode.Substring( 0, 4 ) } };
-			await navigationService.NavigateAsync( nameof( AssetFormPage ), nav );
-		}
-
 		async Task<ObservableCollection<RegisterInfo>> GetRegisters()
 		{
 			try
@@ -620,11 +584,6 @@ namespace obbeRa.ViewModels
 			return result.IsConnected;
 		}
 
-		async Task OnMeterConnectionError()
-		{
-			await meterHelpers.ShowMeterConnectionErrorPage();
-		}
-
 		async Task OnOrderDetailUpdated( OrderDetail orderDetail )
 		{
 		}
@@ -688,12 +647,6 @@ namespace obbeRa.ViewModels
 			return returnValue;
 		}
 
-		private async void CompleteOrder()
-		{
-			_isCompleting = true;
-			await CompleteOrderCommandHandler();
-		}
-
 		private void UpdateRegisterCurrentProduct( RegisterInfo r )
 		{
 			// Blocks on the async lookup by reading Result; calling this on the UI thread can
@@ -723,8 +676,6 @@ namespace obbeRa.ViewModels
 		private bool CanLaunchPhone() => HasPhone;
 
 		private async void AddPhoto() => await HandleAddPhotoCommand();
-
-		private async void ShowInstructions() => await InstructionsCommandHandler();
 
 		/// <summary>
 		/// With no order loaded the order is treated as complete.

@@ -11,12 +11,6 @@ namespace obbeRa.ViewModels
     public partial class OrderPageViewModel : ViewModelBase
     {
         //--------------------------------------------------------------------------------------
-        async void MenuCommand()
-        {
-            // async void wrappers let command and event bindings await the Task-returning
-            // handlers; exceptions from these bypass callers.
-            await MenuCommandHandler();
-        }
 
         async void ItemTapped(OrderDetailViewModel obj)
         {

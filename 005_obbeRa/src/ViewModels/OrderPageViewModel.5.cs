@@ -48,7 +48,7 @@ namespace obbeRa.ViewModels
 		/// is present decide what is loaded. Being async void, exceptions escaping the try block
 		/// would not reach the caller, so every failure is handled locally below.
 		/// </summary>
-		public async override void Initialize(INavigationParameters parameters)
+		public async void Initialize(INavigationParameters parameters)
 		{
 			base.Initialize(parameters);
 

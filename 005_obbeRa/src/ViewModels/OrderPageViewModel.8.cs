@@ -69,7 +69,7 @@ namespace obbeRa.ViewModels
                     {
                         // CompleteOrder is queued on the main thread rather than awaited, so this
                         // method returns before completion runs.
-                        deviceService.BeginInvokeOnMainThread(CompleteOrder);
+                        deviceService.BeginInvokeOnMainThread(async () => await CompleteOrder());
                     }
                 }
             }

@@ -20,7 +20,7 @@ namespace obbeRa.ViewModels
 {
     public partial class TransportOrderDeliveryPageViewModel : DeliveryViewModelBase
     {
-        public override async Task OnAssetFillingSuccess(bool fromClose = false)
+        public async Task OnAssetFillingSuccess(bool fromClose = false)
         {
             try
             {
@@ -86,7 +86,7 @@ namespace obbeRa.ViewModels
             }
         }
 
-        public override async Task SaveOrderDetail(bool recovery = false)
+        public async Task SaveOrderDetail(bool recovery = false)
         {
             #region UPDATE PAGE FOOTER
             try
@@ -193,7 +193,7 @@ namespace obbeRa.ViewModels
             #endregion
         }
 
-        public override async Task ClostThisScreen(bool isFinalSave = false)
+        public async Task ClostThisScreen(bool isFinalSave = false)
         {
             var confirm = await userPrompts.ConfirmAsync(
                 AppResources.Global_SaveChangesConfirmText,
@@ -226,7 +226,7 @@ namespace obbeRa.ViewModels
             }
         }
 
-        public override async Task ProcessAssetBarcode(string barcode)
+        public async Task ProcessAssetBarcode(string barcode)
         {
             var parameters = new NavigationParameters
             {
