@@ -8,7 +8,6 @@ namespace obbeRa.Views
 {
     using ViewModels;
 
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class BulkMeteredOrderDeliveryPage : ContentPage, IDestructible
     {
         /// <summary>

@@ -1,4 +1,5 @@
-using obbeRa.ViewModels.Pods;
+using obbeRa.ViewModels;
+using Unity;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -13,7 +14,7 @@ public partial class CompleteOrderPage : ContentPage
 
         // The view model comes from the container rather than XAML, so the page depends on it
         // being registered.
-        BindingContext = Locator.Container.Resolve<CompleteOrderVm>();
+        BindingContext = App.IocContainer.Resolve<CompleteOrderPageViewModel>();
     }
 
     /// <summary>

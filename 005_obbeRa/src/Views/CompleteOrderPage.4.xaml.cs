@@ -18,7 +18,6 @@ using obbeRa.ViewModels;
 
 namespace obbeRa.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class CompleteOrderPage : ContentPage
     {
         private DataTemplate CreateContactPopupTemplate()
@@ -191,16 +190,6 @@ namespace obbeRa.Views
                 return value;
             }
             return Application.Current.Resources[key];
-        }
-
-        /// <summary>
-        /// TranslateExtension is called from code with a null service provider. The binding it
-        /// returns is applied with SetBinding, so the text follows the current translation.
-        /// </summary>
-        private static BindingBase Translate(string key, string stringFormat = null)
-        {
-            var extension = new TranslateExtension { Text = key, StringFormat = stringFormat };
-            return ((IMarkupExtension<BindingBase>)extension).ProvideValue(null);
         }
     }
 }

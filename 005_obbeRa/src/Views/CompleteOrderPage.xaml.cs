@@ -234,7 +234,7 @@ namespace obbeRa.Views
             };
             contactChipGroup.SetBinding(BindableLayout.ItemsSourceProperty, "CustomerContacts");
             contactChipGroup.SetBinding(BindableLayout.EmptyViewProperty, Translate("CompleteOrderPage_ContactsListEmptyText"));
-            BindableLayout.SetItemTemplate(contactChipGroup, new DataTemplate(new ContactChipTemplate { root = this }.LoadDataTemplate));
+            BindableLayout.SetItemTemplate(contactChipGroup, new DataTemplate(LoadDataTemplate));
             contactsScroll.Content = contactChipGroup;
             contactsGrid.Children.Add(contactsScroll);
             formGrid.Children.Add(contactsGrid);
@@ -369,7 +369,7 @@ namespace obbeRa.Views
                 ShowCloseButton = false,
                 HeightRequest = 600d,
                 PopupStyle = popupStyle,
-                ContentTemplate = new DataTemplate(new ContactPopupTemplate { root = this }.LoadDataTemplate)
+                ContentTemplate = CreateContactPopupTemplate()
             };
             popupView.SetBinding(PopupView.HeaderTitleProperty, Translate("CompleteOrderPage_ContactPopup_Title"));
             popupView.SetBinding(PopupView.AcceptButtonTextProperty, Translate("Global_Ok"));
