@@ -17,8 +17,6 @@ namespace obbeRa.Views
         private Image printerResult;
         private CollectionView preferenceList;
 
-        public DiagnosticsPage() => this.InitializeComponent();
-
         /// <summary>
         /// Builds the whole page in code and then registers the five named controls in the page's
         /// name scope, so lookups by name find them as they would for controls declared in XAML.
@@ -195,10 +193,7 @@ namespace obbeRa.Views
             preferenceList = new CollectionView { StyleId = "preferenceList" };
             preferenceList.SetBinding(ItemsView.ItemsSourceProperty, "PreferenceList");
             preferenceList.SetBinding(ItemsView.EmptyViewProperty, Translate("DiagnosticsPage_EmptyPreferenceList"));
-            // The template is given this page as root, so bindings inside each item can refer to
-            // the page.
-            var preferenceTemplate = new PreferenceItemTemplate { root = this };
-            preferenceList.ItemTemplate = new DataTemplate(preferenceTemplate.LoadDataTemplate);
+            preferenceList.ItemTemplate = CreatePreferenceItemTemplate();
 
             configPage.Content = preferenceList;
             return configPage;

@@ -12,38 +12,6 @@ using Xamarin.Forms.Xaml;
 namespace obbeRa.Views {
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class EditLoadDetailPage : ContentPage, IDestructible {
-        /// <summary>
-        /// Page for editing one load's details; Destroy forwards teardown to the bound
-        /// EditLoadDetailPageVM so it is released with the page.
-        /// </summary>
-        public EditLoadDetailPage() {
-            InitializeComponent();
-        }
-
-        /// <summary>
-        /// Runs the reload off the UI thread so the pull gesture is not blocked; the cast assumes
-        /// BindingContext is an EditLoadDetailPageVM and throws otherwise.
-        /// </summary>
-        void toteListView_PullToRefreshing(object sender, EventArgs e) {
-            Task.Run(() => {
-                ((EditLoadDetailPageVM)BindingContext)
-                    .LoadItemsCommand
-                    ?.Execute(null);
-                // Control properties must be set on the main thread, hence the marshal back after
-                // the background work.
-                Device.BeginInvokeOnMainThread(() => toteListView.IsPullToRefreshEnabled = false);
-            });
-        }
-
-        /// <summary>
-        /// Called on teardown; BindingContext may already be null, so the view model call is
-        /// null-conditional.
-        /// </summary>
-        public void Destroy() {
-            System.Diagnostics.Debug.WriteLine("EditLoadDetailPage.Destroy()");
-            ((EditLoadDetailPageVM)BindingContext)?.Destroy();
-        }
-
         DataTemplate CreateToteListCellTemplate() {
             return new DataTemplate(() => {
                 var hintLabel = new Label {

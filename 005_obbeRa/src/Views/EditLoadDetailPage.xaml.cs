@@ -15,6 +15,10 @@ namespace obbeRa.Views
         public EditLoadDetailPage()
         {
             InitializeComponent();
+            // The XAML's list templates are empty; the cells are built in code.
+            toteListView.HeaderTemplate = CreateToteListCellTemplate();
+            toteListView.ItemTemplate = new DataTemplate(CreateLoadItemCell);
+            toteListView.FooterTemplate = new DataTemplate(LoadDataTemplate);
         }
 
         /// <summary>

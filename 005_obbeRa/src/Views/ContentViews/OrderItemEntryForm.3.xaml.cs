@@ -94,11 +94,6 @@ namespace obbeRa.Views.ContentViews
         }
 #endregion
 
-        public OrderItemEntryForm()
-        {
-            this.InitializeComponent();
-        }
-
 #region BillOfLadingIds
 
         private static void OnBillOfLadingIdsChanging(BindableObject bindable, object oldValue, object newValue)
