@@ -692,7 +692,6 @@ namespace obbeRa.ViewModels
                 }
             }
         }
-
     }
 
 }

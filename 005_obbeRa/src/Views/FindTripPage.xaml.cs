@@ -11,6 +11,8 @@ namespace obbeRa.Views
         {
             // Must run first so XAML bindings and named elements exist.
             InitializeComponent();
+            // The XAML's item template is empty; the trip card is built in code.
+            tripListView.ItemTemplate = new DataTemplate(LoadTripTemplate);
         }
     }
 }

@@ -19,6 +19,7 @@ namespace obbeRa.Views
     public partial class InvMgmtOperationsPage : ContentPage, IDestructible
     {
         private readonly IDeliveryDb database;
+        private InvMgmtOperationsPageViewModel _viewModel;
         public InvMgmtOperationsPage(IDeliveryDb database)
         {
             this.InitializeComponent();

@@ -14,11 +14,6 @@ namespace obbeRa.Views
         /// </summary>
         private CollectionView inventoryListView;
 
-        public InventorySummaryPage()
-        {
-            InitializeComponent();
-        }
-
         /// <summary>
         /// Exposes the by-product list only; the compartment and bill-of-lading lists are locals
         /// and cannot be reached from outside.
@@ -79,7 +74,7 @@ namespace obbeRa.Views
                 ItemsLayout = new LinearItemsLayout(ItemsLayoutOrientation.Vertical) { ItemSpacing = 8 },
                 EmptyView = CreateEmptyView("PriorCargoPage_TruckIsEmptyLabelText"),
                 Header = header,
-                ItemTemplate = new DataTemplate(CreateProductItemView)
+                ItemTemplate = CreateProductSummaryTemplate()
             };
             inventoryListView.SetBinding(ItemsView.ItemsSourceProperty, "InventoryReport.Items");
 
@@ -104,7 +99,7 @@ namespace obbeRa.Views
             {
                 ItemsLayout = new LinearItemsLayout(ItemsLayoutOrientation.Vertical) { ItemSpacing = 8 },
                 EmptyView = CreateEmptyView("PriorCargoPage_TruckIsEmptyLabelText"),
-                ItemTemplate = new DataTemplate(CreateCompartmentItemView)
+                ItemTemplate = new DataTemplate(CreateCompartmentCardView)
             };
             compartmentListView.SetBinding(ItemsView.ItemsSourceProperty, "InventoryByCompartment");
             // SetDynamicResource follows later changes to PageBackgroundColor, such as a theme
@@ -125,7 +120,7 @@ namespace obbeRa.Views
             {
                 ItemsLayout = new LinearItemsLayout(ItemsLayoutOrientation.Vertical) { ItemSpacing = 8 },
                 EmptyView = CreateEmptyView("InventorySummaryPage_ByBOLTab_EmptyTitle"),
-                ItemTemplate = new DataTemplate(CreateBolItemView)
+                ItemTemplate = new DataTemplate(CreateProductSummaryCard)
             };
             bolListView.SetBinding(ItemsView.ItemsSourceProperty, "InventoryByBOL");
             bolListView.SetDynamicResource(VisualElement.BackgroundColorProperty, "PageBackgroundColor");
@@ -194,13 +189,6 @@ namespace obbeRa.Views
             // Throws KeyNotFoundException if the key is missing from the application resources,
             // and the cast fails if the value is not a string.
             return (string)Application.Current.Resources[key];
-        }
-
-        private static BindingBase Translate(string key)
-        {
-            // A null service provider is passed, so the binding is built without a target object
-            // and is then applied with SetBinding.
-            return new TranslateExtension { Text = key }.ProvideValue(null);
         }
     }
 }

@@ -10,11 +10,6 @@ namespace obbeRa.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class InventorySummaryPage : TabbedPage
     {
-        public InventorySummaryPage()
-        {
-            InitializeComponent();
-        }
-
         /// <summary>
         /// Builds the card for one product: a header with description and item code, then a tinted
         /// frame with on-hand, ordered and over/short columns. Each call of the template factory

@@ -184,7 +184,7 @@ namespace obbeRa.Views
 
             // Each product row is created by calling CreateCompartmentProductView once per item in
             // Products.
-            BindableLayout.SetItemTemplate(productsLayout, new DataTemplate(CreateCompartmentProductView));
+            BindableLayout.SetItemTemplate(productsLayout, new DataTemplate(new InventoryTabTemplate.CompartmentItemTemplate { parentValues = new object[] { this } }.LoadDataTemplate));
 
             productsGrid.Children.Add(productsLayout);
             cardGrid.Children.Add(productsGrid);

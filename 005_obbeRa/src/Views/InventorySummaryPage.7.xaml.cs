@@ -10,6 +10,8 @@ namespace obbeRa.Views
         {
             internal sealed partial class CompartmentItemTemplate
             {
+                internal object[] parentValues;
+
                 /// <summary>
                 /// Builds one compartment row in code: a message label shown only when ShowItem is
                 /// false, and a card shown only when it is true, so exactly one of the two is

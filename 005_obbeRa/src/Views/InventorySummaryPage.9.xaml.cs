@@ -88,19 +88,5 @@ namespace obbeRa.Views
                 return value;
             return null;
         }
-
-        /// <summary>
-        /// Binds through the indexer on LocalizationResourceManager.Current, so the caption follows
-        /// the current culture when the language changes, rather than being fixed at build time.
-        /// </summary>
-        private static BindingBase Translate(string key)
-        {
-            return new Binding
-            {
-                Mode = BindingMode.OneWay,
-                Path = $"[{key}]",
-                Source = LocalizationResourceManager.Current
-            };
-        }
     }
 }
