@@ -182,8 +182,7 @@ namespace obbeRa.Views
             // notice only appears for empty compartments.
             BindableLayout.SetEmptyView(productsLayout, emptyLayout);
 
-            // Each product row is created by calling CreateCompartmentProductView once per item in
-            // Products.
+            // Each product row is created by CompartmentItemTemplate once per item in Products.
             BindableLayout.SetItemTemplate(productsLayout, new DataTemplate(new InventoryTabTemplate.CompartmentItemTemplate { parentValues = new object[] { this } }.LoadDataTemplate));
 
             productsGrid.Children.Add(productsLayout);

@@ -8,13 +8,9 @@ using Xamarin.Forms.Xaml;
 
 namespace obbeRa.Views
 {
-    [XamlCompilation ( XamlCompilationOptions.Compile )]
     public partial class LoadPage : TabbedPage, IDestructible
     {
-        public LoadPage()
-        {
-            InitializeComponent();
-        }
+        private ListView loadDetailsListView;
 
         private void InitializeComponent()
         {
@@ -275,9 +271,9 @@ namespace obbeRa.Views
                 HorizontalOptions = LayoutOptions.FillAndExpand,
                 VerticalOptions = LayoutOptions.FillAndExpand,
                 HasUnevenRows = true,
-                SeparatorVisibility = SeparatorVisibility.None,
-                ItemTemplate = new DataTemplate(LoadDataTemplate)
+                SeparatorVisibility = SeparatorVisibility.None
             };
+            loadDetailsListView.ItemTemplate = CreateLoadDetailTemplate(loadDetailsListView);
             loadDetailsListView.SetBinding(ListView.ItemsSourceProperty, "LoadDetails");
             loadDetailsListView.ItemTapped += LoadDetailsList_ItemTapped;
 

@@ -8,58 +8,8 @@ using Xamarin.Forms.Xaml;
 
 namespace obbeRa.Views;
 
-[XamlCompilation(XamlCompilationOptions.Compile)]
 public partial class LoadPage : TabbedPage, IDestructible
 {
-    public LoadPage()
-    {
-        InitializeComponent();
-        BindingContextChanged += OnBindingContextChanged;
-    }
-
-    void OnBindingContextChanged(object sender, EventArgs e)
-    {
-        // Any binding context that is not a LoadPageVM is ignored, and a handler added to an
-        // earlier context is never removed here.
-        if (BindingContext is LoadPageVM lpvm)
-            lpvm.PropertyChanged += lpvm_PropertyChanged;
-    }
-
-    protected override void OnAppearing()
-    {
-        base.OnAppearing();
-    }
-
-    protected override void OnDisappearing()
-    {
-        // The handler is removed here but only added when the binding context changes, so a page
-        // that disappears and reappears without a new context stops following HasLoadedDetail.
-        if (BindingContext is LoadPageVM lpvm)
-            lpvm.PropertyChanged -= lpvm_PropertyChanged;
-        base.OnDisappearing();
-    }
-
-    /// <summary>
-    /// Throws InvalidCastException if the binding context is set but does not implement
-    /// IDestructible; a null context is skipped.
-    /// </summary>
-    public void Destroy() => ((IDestructible)BindingContext)?.Destroy();
-
-    void lpvm_PropertyChanged(object sender, PropertyChangedEventArgs e)
-    {
-        if(e.PropertyName == nameof(LoadPageVM.HasLoadedDetail))
-        {
-            // Only a change to true switches tabs; clearing HasLoadedDetail leaves the current tab
-            // selected.
-            if(sender is LoadPageVM obj && obj.HasLoadedDetail)
-            {
-                // Children[1] is the second tab, so this assumes the XAML declares at least two
-                // child pages; with fewer it throws ArgumentOutOfRangeException.
-                this.SelectedItem = this.Children[1];
-            }
-        }
-    }
-
     /// <summary>
     /// The template builds a fresh view tree for each cell, so every card gets its own labels,
     /// buttons and bindings.
