@@ -25,10 +25,6 @@ namespace obbeRa.Views
             
         }
 
-        public void Destroy()
-        {
-        }
-
         /// <summary>
         /// The template is built once and reused. The list calls CreateOrderDetailCell for every
         /// cell it creates, so each card gets its own views and bindings.

@@ -11,13 +11,8 @@ using Xamarin.Forms.Xaml;
 
 namespace obbeRa.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class OrderPage : TabbedPage, IDestructible
     {
-        public OrderPage () {
-            InitializeComponent();
-        }
-
         private DataTemplate CreatePfdAssetPickerFooterTemplate () {
             // The factory runs each time the footer is created, so every footer gets its own
             // buttons and bindings.
@@ -57,12 +52,6 @@ namespace obbeRa.Views
                 footerLayout.Children.Add(buttonLayout);
                 return footerLayout;
             });
-        }
-
-        private static BindingBase Translate (string key) {
-            // ProvideValue is called with a null service provider, so TranslateExtension must
-            // build its binding from Text alone, without a target object or property.
-            return ((IMarkupExtension<BindingBase>)new TranslateExtension { Text = key }).ProvideValue(null);
         }
 
         /// <summary>

@@ -15,11 +15,6 @@ namespace obbeRa.Views
     {
         OrderPageViewModel vm;
 
-        public OrderPage()
-        {
-            InitializeComponent();
-        }
-
         /// <summary>
         /// Called by Prism when the page is removed, so the view model is disposed along with it.
         /// </summary>
@@ -78,69 +73,10 @@ namespace obbeRa.Views
             }
         }
 
-        async void Vm_CameraScanRequested(object sender, EventArgs e)
+        void Vm_CameraScanRequested(object sender, EventArgs e)
         {
-            var permissionsSvc = App.IocContainer.Resolve<IPermissionsService>();
-            var photoTakingSvc = App.IocContainer.Resolve<IPhotoTakingService>();
-
-            store_forward_settings.Merchant merch;
-            if (App.Current.Properties.Keys.Contains(Constants.FirstMerchantKey))
-                merch = (store_forward_settings.Merchant)App.Current.Properties[Constants.FirstMerchantKey];
-            else
-                merch = null;
-            // Only an explicit UseLegacyScanner = true selects the legacy path; no stored
-            // merchant, no ScanOptions or a null flag all fall back to the scan page without a
-            // permission check.
-            var useMLKit = !(merch?.ScanOptions?.UseLegacyScanner ?? false);
-
-            if (useMLKit)
-            {
-                MainThread.BeginInvokeOnMainThread(async () =>
-                {
-                    PickupOrder order = ((OrderPageViewModel)this.BindingContext).Order;
-                    // A quantity-barcode match takes precedence over the verified-quantity check,
-                    // so only one toast is shown and the scan page is not opened.
-                    if (order.OrderQuantityBarcodesMatch)
-                    {
-                        userPrompts.DisplayToastMsg(App.ResMgr.GetString("OrderPageQuantityMatchesBarcodes"));
-                        return;
-                    }
-
-                    if (order.VerifiedPickupQuantity == order.OrigPickupQuantity)
-                        userPrompts.DisplayToastMsg("This order has already been scanned");
-                    else
-                    {
-                        await Xamarin.Forms.Shell.Current.Navigation.PushModalAsync(new BarcodeScanPage(order.ItemsInOrder));
-                    }
-                });
-            }
-            else
-            {
-                // The legacy path waits for camera permission before touching the order; if it is
-                // denied, only an error box is shown.
-                var permissionGranted = await permissionsSvc.CheckAndRequestCameraPermissions();
-                if (permissionGranted)
-                {
-                    MainThread.BeginInvokeOnMainThread(async () =>
-                    {
-                        PickupOrder order = ((OrderPageViewModel)this.BindingContext).Order;
-                        if (order.OrderQuantityBarcodesMatch)
-                        {
-                            userPrompts.DisplayToastMsg(App.ResMgr.GetString("OrderPageQuantityMatchesBarcodes"));
-                            return;
-                        }
-
-                        if (order.VerifiedPickupQuantity == order.OrigPickupQuantity)
-                            userPrompts.DisplayToastMsg("This order has already been scanned");
-                        else
-                        {
-                            await Xamarin.Forms.Shell.Current.Navigation.PushModalAsync(new BarcodeScanPage(order.ItemsInOrder));
-                        }
-                    });
-                }
-                else
-                    userPrompts.DisplayErrorBox(App.ResMgr.GetString("noCameraPermission"), App.ResMgr.GetString("ErrorCaption"));
-            }
+            // The scan menu's request opens the page's own camera scanner.
+            Camera_Clicked(sender, e);
         }
     }
 }
