@@ -11,11 +11,6 @@ namespace obbeRa.Views
 {
     public partial class PaymentPage : ContentPage
     {
-        public PaymentPage()
-        {
-            InitializeComponent();
-        }
-
         /// <summary>
         /// Builds the whole page in code; labelText must be added to Resources before any
         /// FindResource("labelText") lookup below.
@@ -91,11 +86,7 @@ namespace obbeRa.Views
             itemsListView.ItemSelected += OrderItem_Selected;
             itemsListView.SetBinding(ListView.ItemsSourceProperty, new Binding("PaymentDetails"));
             var itemTemplate = new DataTemplate();
-            var itemTemplateLoader = new OrderItemTemplate
-            {
-                parentValues = new object[] { itemTemplate, itemsListView, mainLayout, rootLayout, this },
-                root = this
-            };
+            var itemTemplateLoader = new ho();
             ((IDataTemplate)itemTemplate).LoadTemplate = itemTemplateLoader.LoadDataTemplate;
             itemsListView.ItemTemplate = itemTemplate;
             mainLayout.Children.Add(itemsListView);
