@@ -17,13 +17,6 @@ namespace obbeRa.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PosttripSummaryPage : ContentPage
     {
-        public PosttripSummaryPage()
-        {
-            this.ApplyLangSetting();
-            InitializeComponent();
-
-        }
-
         /// <summary>
         /// Builds the whole page in code. Bindings name view-model members by string, so renaming a
         /// command or count property there breaks this screen silently, with no compile error.

@@ -8,11 +8,6 @@ namespace obbeRa.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PretripSummaryPage : ContentPage
     {
-        public PretripSummaryPage()
-        {
-            InitializeComponent();
-        }
-
         /// <summary>
         /// Builds one summary row per entry. Item and quantity share the top row, and the
         /// description sits underneath.

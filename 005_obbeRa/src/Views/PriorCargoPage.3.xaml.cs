@@ -15,35 +15,6 @@ namespace obbeRa.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PriorCargoPage : ContentPage, IDestructible
     {
-        public PriorCargoPage()
-        {
-            try
-            {
-                InitializeComponent();
-
-                // Only the first event's first compartment supplies the title; an empty list in
-                // either throws and is caught below, leaving the title unset.
-                Title = StaticData
-                        .IntegratedPretrip
-                        .PretripEvents[0]
-                        .PretripCompartments[0]
-                        .GetLocalizedPretripCompartmentName();
-
-                // Set after the title, so a failure in the title lookup leaves the service
-                // unresolved and both flags at their defaults.
-                MeterServices = DependencyService.Get<IMeterServices>();
-                SaveProductInMeter = false;
-                ToggleButtonTimerRun = false;
-
-            }
-            catch (Exception ex)
-            {
-                // Errors are logged and reported rather than rethrown, so the page still opens
-                // after a failure here.
-                Debug.WriteLine("InstructionsPage Constructor : " + ex.Message + "\n");
-                Crashes.TrackError(ex);
-            }
-        }
 
         /// <summary>
         /// Builds one compartment card in code: header (name, capacity, last product and date), the
@@ -213,9 +184,9 @@ namespace obbeRa.Views
             // items, so the notice and the products are never shown together.
             BindableLayout.SetEmptyView(productsLayout, emptyLayout);
 
-            // LoadProductTemplate is called once per product item, so each row gets its own
+            // The product template is called once per product item, so each row gets its own
             // control tree.
-            BindableLayout.SetItemTemplate(productsLayout, new DataTemplate(LoadProductTemplate));
+            BindableLayout.SetItemTemplate(productsLayout, new DataTemplate(new CompartmentTemplate.CompartmentItemTemplate { parentValues = new object[] { this } }.LoadDataTemplate));
 
             productsGrid.Children.Add(productsLayout);
             mainGrid.Children.Add(productsGrid);

@@ -12,6 +12,8 @@ namespace obbeRa.Views
         {
             internal sealed partial class CompartmentItemTemplate
             {
+                internal object[] parentValues;
+
                 internal object LoadDataTemplate()
                 {
                     // FirstOrDefault leaves page null when no PriorCargoPage is among the parents;

@@ -5,10 +5,9 @@ namespace obbeRa.Views
 {
     public partial class PriorCargoPage : ContentPage, IDestructible
     {
-        public PriorCargoPage()
+        public void Destroy()
         {
-            // Builds the XAML layout; inventoryListView stays null until this runs.
-            InitializeComponent();
+            (BindingContext as System.IDisposable)?.Dispose();
         }
     }
 }
