@@ -15,7 +15,6 @@ namespace obbeRa.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PriorCargoPage : ContentPage, IDestructible
     {
-
         /// <summary>
         /// Builds one compartment card in code: header (name, capacity, last product and date), the
         /// product list, and the two action buttons, stacked in three auto-height rows of a single
