@@ -19,14 +19,7 @@ namespace obbeRa.Views
 {
     public partial class StopListPage : ContentPage, IDestructible
 	{
-		StopListViewModel viewModel;
 		ListView listViewStops;
-
-		public StopListPage()
-		{
-			InitializeComponent();
-            BindingContext = viewModel = new StopListViewModel();
-		}
 
 		private void InitializeComponent()
 		{
@@ -86,8 +79,8 @@ namespace obbeRa.Views
 				HorizontalOptions = LayoutOptions.FillAndExpand,
 				SeparatorVisibility = SeparatorVisibility.None,
 				ItemTemplate = new DataTemplate(LoadStopItemTemplate),
-				GroupHeaderTemplate = new DataTemplate(LoadStopGroupHeaderTemplate),
-				FooterTemplate = new DataTemplate(LoadStopListFooterTemplate)
+				GroupHeaderTemplate = CreateGroupHeaderTemplate(),
+				FooterTemplate = CreateNoStopsFooterTemplate()
 			};
 			listViewStops.SetBinding(ListView.RefreshCommandProperty, "RefreshCommand");
 			listViewStops.SetBinding(ListView.ItemsSourceProperty, "StopList");
@@ -134,42 +127,13 @@ namespace obbeRa.Views
 					ShowCloseButton = false,
 					HeightRequest = 400,
 					HeaderHeight = 75,
-					HeaderTemplate = new DataTemplate(LoadOrderListPopupHeaderTemplate),
-					ContentTemplate = new DataTemplate(LoadOrderListPopupContentTemplate),
-					FooterTemplate = new DataTemplate(LoadOrderListPopupFooterTemplate)
+					HeaderTemplate = new DataTemplate(CreateLoadPopupHeaderTemplate),
+					FooterTemplate = new DataTemplate(new ka().LoadDataTemplate)
 				}
 			};
 			orderListPopup.SetBinding(SfPopupLayout.IsOpenProperty, "ShowOrderListPopup");
 
 			Content = orderListPopup;
 		}
-
-        protected override void OnAppearing()
-		{
-            // Runs the view model's appearing command before the base call, passing this page as
-            // the parameter.
-            viewModel.OnAppearingCommand.Command.Execute(this);
-			base.OnAppearing();
-		}
-
-		async void Handle_ItemTapped(object sender, Xamarin.Forms.ItemTappedEventArgs e)
-		{
-			var listView = sender as ListView;
-			var item = e.Item;
-			// Clearing the selection right after a tap lets the same stop be tapped again; a
-			// still-selected row raises no new tap, and the cleared value also flows back to
-			// SelectedStop.
-			listView.SelectedItem = null;
-            Console.Beep();                                    
-        
-            await viewModel.TapStop(item);
-		}
-
-        public void Destroy()
-        {
-            // Dropping the binding context when Prism destroys the page stops bindings from
-            // keeping the view model alive.
-            BindingContext = null;
-        }
 	}
 }

@@ -12,11 +12,6 @@ namespace obbeRa.Views
 {
 	public partial class StopListPage : ContentPage, IDestructible
 	{
-		public StopListPage ()
-		{
-			InitializeComponent ();
-		}
-
         public void UpdateStopListPage()
         {
             _ = Threading.BackgroundWorkMutex.WaitAsync();
@@ -37,11 +32,6 @@ namespace obbeRa.Views
                 // source throws.
                 _ = Threading.BackgroundWorkMutex.Release();
             }
-        }
-
-        public void Destroy()
-        {
-            (this.Content as Grid).BindingContext = null;
         }
 
         private object FindResource(string key)

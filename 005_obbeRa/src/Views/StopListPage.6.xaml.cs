@@ -6,34 +6,8 @@ using Xamarin.Forms.Xaml;
 
 namespace obbeRa.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class StopListPage : ContentPage, IDestructible
     {
-
-
-        public StopListPage()
-        {
-
-            InitializeComponent();
-
-            // Handlers are attached once, right after InitializeComponent, so stopsList exists and
-            // every swipe on the list reaches them.
-            this.stopsList.ItemSwipeStarting += this.GestureStop;
-            this.stopsList.ItemSwiping += this.ItemSwipeAmount;
-            this.stopsList.ItemSwiped += this.SwipeRestriction;
-            this.stopsList.ItemSwipeEnded += this.ItemSwipeEnded;
-
-
-            // The drag events drive reordering of the stops; they are wired together so a drag is
-            // seen from start to drop.
-            this.stopsList.DragStarting += this.DragStop;
-            this.stopsList.Dragging += this.OnDragging;
-            this.stopsList.Dragged += this.OnDragStop;
-
-
-
-        }
-
         /// <summary>
         /// Builds a new view on each call, so each popup gets its own header and no view is shared
         /// between parents.
