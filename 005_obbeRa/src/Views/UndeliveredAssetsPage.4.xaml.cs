@@ -13,14 +13,8 @@ using Xamarin.CommunityToolkit.Extensions;
 namespace obbeRa.Views
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    [XamlFilePath("Views/Orders/UndeliveredAssetsPage.xaml")]
     public partial class UndeliveredAssetsPage : ContentPage, IDestructible
     {
-        public UndeliveredAssetsPage()
-        {
-            InitializeComponent();
-        }
-
         private sealed partial class AssetItemTemplate
         {
             private readonly UndeliveredAssetsPage ownerPage;

@@ -9,19 +9,8 @@ using Xamarin.Forms.Xaml;
 
 namespace obbeRa.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class UndeliveredAssetsPage : ContentPage, IDestructible
     {
-        readonly UndeliveredAssetsPageModel _viewModel;
-
-        public UndeliveredAssetsPage()
-        {
-            InitializeComponent();
-            // The view model also goes to the manual tracking input, so both share one instance.
-            BindingContext = _viewModel = (UndeliveredAssetsPageModel)BindingContextViewModelFactory.GetViewModelInstance<UndeliveredAssetsPage>();
-            _manualTrackingInputView.ViewModel = _viewModel;
-        }
-
         /// <summary>
         /// Builds a header of a bold title over a small message of three spans, so only the asset
         /// number comes from data.

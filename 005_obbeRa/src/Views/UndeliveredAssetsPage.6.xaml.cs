@@ -7,7 +7,6 @@ using Xamarin.Forms.Xaml;
 
 namespace obbeRa.Views
 {
-    [XamlFilePath("Views/Orders/UndeliveredAssetsPage.xaml")]
     public partial class UndeliveredAssetsPage : ContentPage, IDestructible
     {
         private object LoadAssetBarcodeTemplate()

@@ -39,51 +39,10 @@ namespace obbeRa.Views
                 (sender as ListView).SelectedItem = null;
         }
 
-        private async void Vm_CameraScanRequested(object sender, EventArgs e)
+        private void Vm_CameraScanRequested(object sender, EventArgs e)
         {
-            AnalyticsService.TrackCategorizedEvent("UndeliveredAsset_Events", "Undelivered Assets Camera Scan");
-
-            //Determine which orderAsset has reached the scan request
-            UndeliveredOrderAsset assetToScan = sender as UndeliveredOrderAsset;
-
-            //Fire the Undelivered Camera scan process from this page(Can't do it in the VM as the VM does not have direct access to the BarcodeScanner CPL component)
-            UndeliveredCameraScanTemplate scanTemplate = null;
-
-#if (!DEBUG)
-                AnalyticsService.Track("Special Events - Warranty Lookup");
-#endif
-
-            var scanReq = new CameraScanRequestHelper
-            {
-                PreScanActionsCallback = () => userPrompts.ShowLoading("Scanning...", MaskType.Gradient),
-                PostScanActionsCallback = AdditionalPostScanActionsHandled,
-                CompletedCallback = (res) => scanTemplate = res as UndeliveredCameraScanTemplate,
-            };
-
-            async void AdditionalPostScanActionsHandled()
-            {
-                userPrompts.HideLoading();
-            }
-
-            await ScanHelpers.StartCameraScan(scanReq, () => new UndeliveredCameraScanTemplate() { });
-
-            if (scanTemplate is null || (scanTemplate.TabInfo?.HasKey != true))
-                return;
-
-            var scanValue = scanTemplate.TabInfo?.ScanValue ?? null;
-
-            //Resolve the scanValue to one of the assets and auto fill the reason and qty to ensure it gets added to the Undelivered Assets (Or Update an existing Undelivered record, if necessary)
-            if (!(assetToScan.Asset.AssetNum.Equals(scanValue, StringComparison.InvariantCultureIgnoreCase)))
-            {
-                AnalyticsService.TrackCategorizedEvent("UndeliveredAsset_EventFails", "Undelivered Assets Camera Scan - Wrong Asset");
-                obbeRa.Services.Loggers.Logger.AddLog("Camera Scan was on the wrong asset?  Notify JohnD");
-                userPrompts.ShowAlert("You may have clicked the camera scan on the wrong asset.  Camera scanned asset was: " + scanValue +
-                    " while you expected " + assetToScan.Asset.AssetNum, "Unable to Assign Asset!");
-
-                return;
-            }
-
-            await assetToScan.HandleUndeliveredAssetCameraCapturedValue(scanTemplate.AssetAction);
+            // The view model's scan request opens the page's own camera scanner.
+            CameraButton_Clicked(sender, e);
         }
     }
 #pragma warning restore CA1812
