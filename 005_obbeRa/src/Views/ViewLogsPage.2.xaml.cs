@@ -8,11 +8,6 @@ namespace obbeRa.Views
     [XamlFilePath("Views/Misc/ViewLogsPage.xaml")]
     public partial class ViewLogsPage : Xamarin.Forms.ContentPage
     {
-        [GeneratedCode("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
-        private Entry searchBar;
-        [GeneratedCode("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
-        private ListView logViewList;
-
         private void __InitComponentRuntime()
         {
             this.LoadFromXaml(typeof(ViewLogsPage));

@@ -7,10 +7,6 @@ namespace obbeRa.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ViewLogsPage : ContentPage
     {
-        public ViewLogsPage()
-        {
-            InitializeComponent();
-        }
 
         /// <summary>
         /// Builds the footer template shown under the log filter; each call of the factory creates

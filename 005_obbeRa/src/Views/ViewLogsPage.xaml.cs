@@ -107,7 +107,7 @@ namespace obbeRa.Views
                 VerticalOptions = LayoutOptions.FillAndExpand,
                 HasUnevenRows = true,
                 Margin = new Thickness(0, 8, 0, 0),
-                ItemTemplate = new DataTemplate(LoadLogItemTemplate)
+                ItemTemplate = CreateLogItemTemplate()
             };
             logViewList.SetBinding(ListView.ItemsSourceProperty, "Logs");
 
@@ -138,8 +138,7 @@ namespace obbeRa.Views
                 ShowCloseButton = false,
                 HeightRequest = 275,
                 PopupStyle = popupStyle,
-                ContentTemplate = new DataTemplate(LoadFilterContentTemplate),
-                FooterTemplate = new DataTemplate(LoadFilterFooterTemplate)
+                FooterTemplate = CreateApplyFilterTemplate()
             };
 
             var popupLayout = new SfPopupLayout
