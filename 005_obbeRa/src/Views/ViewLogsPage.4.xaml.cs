@@ -7,7 +7,6 @@ namespace obbeRa.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ViewLogsPage : ContentPage
     {
-
         /// <summary>
         /// Builds the footer template shown under the log filter; each call of the factory creates
         /// a fresh layout and button, so realised views never share controls.
