@@ -399,7 +399,7 @@ namespace obbeRa.ViewModels
                 }
                 else if (action == AppResources.LoadPage_Menu_AddProduct)
                 {
-                    await this.AddProductToLoad();
+                    await this.GoToProductSearchPageCommand();
                 }
                 else if (action == AppResources.LoadPage_Menu_NavigateToTerminal)
                 {
@@ -489,7 +489,7 @@ namespace obbeRa.ViewModels
             // on-board quantity and the compartment, then the page re-renders and may offer to
             // complete.
             this.Load.LoadDetails = this.loadManager.LoadAsOrdered(this.Load.LoadDetails, invLoc, this._currentOnBoardQty, complectId);
-            await PopulateLoadDetails(askComplete: true);
+            await LoadTappedAsync(askComplete: true);
         }
 
         private void OnLoadStarted(WorkItemStartedEventArgs args)

@@ -33,9 +33,9 @@ namespace obbeRa.ViewModels  {
         {
             // The load is completed only when the bill-of-lading image step reports success; a
             // false result leaves the load open.
-            if (await GetImagesForBols())
+            if (await CanPerformLoadAfterBolPhotoCaptureAsync())
             {
-                await CompleteLoadCommandHandler();
+                await CompleteCommandHandler();
             }
         }
         public async Task LaunchPhotoPageCommandHandler()
@@ -68,7 +68,7 @@ namespace obbeRa.ViewModels  {
             if (_canSelectItem) {
                 _canSelectItem = false;
                 if (item != null) {
-                    await DetailSelectedPreHandler(item);
+                    await ExecuteSelectItemCommand(item.Details);
                 }
             }
         }

@@ -86,15 +86,13 @@ namespace obbeRa.ViewModels
                     // just left show up before the details are rebuilt.
                     Load = database.GetLoad(loadId);
 
-                    // isInitialLoad is always true here, because this branch is only entered when
-                    // "loadId" is present.
-                    await PopulateLoadDetails(loadDetailToSelect: null, isInitialLoad: parameters.ContainsKey("loadId"));
+                    await LoadTappedAsync(askComplete: false);
                 }
                 else if (parameters.TryGetValue("bolPhotosValid", out bool bphv) && bphv)
                 {
                     // The load is only completed when the returning page reports its BOL photos as
                     // valid.
-                    await CompleteLoadCommandHandler();
+                    await CompleteCommandHandler();
                 }
             }
 
@@ -202,7 +200,7 @@ namespace obbeRa.ViewModels
                 database.SaveLoadDetail(blendDetail);
             }
 
-            await PopulateLoadDetails(loadDetailToSelect: null, isInitialLoad: false);
+            await LoadTappedAsync(askComplete: false);
 
             // Selects the first displayed group that contains any of the ingredient items, so
             // entry can continue there.
@@ -327,7 +325,7 @@ namespace obbeRa.ViewModels
                         // that runs once for each item entered.
                         _load.LoadDetails.Add(detail); // Pick up the new detail in the list
 
-                        await PopulateLoadDetails(loadDetailToSelect: null, isInitialLoad: false);
+                        await LoadTappedAsync(askComplete: false);
 
                         grossQtyLoaded = null; // Reset for the next item in the list
                     }
@@ -343,7 +341,7 @@ namespace obbeRa.ViewModels
 
                 if (addRemainingResult)
                 {
-                    await AddProductToLoad();
+                    await GoToProductSearchPageCommand();
                 }
             }
         }

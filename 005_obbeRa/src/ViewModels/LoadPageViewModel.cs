@@ -161,9 +161,9 @@ namespace obbeRa.ViewModels
             {
                 // Completion only proceeds once the BOL images check returns true; otherwise the
                 // command ends with nothing saved.
-                var hasImages = await GetImagesForBols();
+                var hasImages = await CanPerformLoadAfterBolPhotoCaptureAsync();
                 if (hasImages)
-                    await CompleteLoadCommandHandler();
+                    await CompleteCommandHandler();
             }, () => !IsBusy && CanCompleteLoad)
                 .ObservesProperty(() => IsBusy)
                 .ObservesProperty(() => CanCompleteLoad);
@@ -234,7 +234,7 @@ namespace obbeRa.ViewModels
 
                 _canSelectItem = false;
                 if (item != null)
-                    await DetailSelectedPreHandler(item);
+                    await ExecuteSelectItemCommand(item.Details);
             });
 
             MenuCommand = new DelegateCommand(async () => await MenuCommandHandler(), () => !(Load?.IsComplete ?? true))
@@ -417,7 +417,7 @@ namespace obbeRa.ViewModels
                 IsNotStarted = !Load.Rta.HasValue || (Load.Rta.HasValue && Load.Rta.Value <= DateTime.MinValue.AddDays(1));
                 // Runs synchronously so the details are filled before _inited is set; a second
                 // InitializeAsync call returns early and would never fill them.
-                PopulateLoadDetails(null, false).Wait();
+                LoadTappedAsync(false).Wait();
 
             }
 
