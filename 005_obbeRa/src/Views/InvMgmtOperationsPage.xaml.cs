@@ -12,7 +12,7 @@ using Prism.Events;
 using Xamarin.CommunityToolkit.ObjectModel;
 using obbeRa.Resources;
 using MeterService.Models;
-using obbeRa.Models.DataModel.Inventory;
+using static obbeRa.Models.DataModel.Inventory;
 
 namespace obbeRa.Views
 {

@@ -12,7 +12,7 @@ using Xamarin.Forms.Xaml;
 namespace obbeRa.Views
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    public partial class OrderPage : TabbedPage, Prism.Navigation.IDestructible
+    public partial class OrderPage : Xamarin.Forms.TabbedPage, Prism.Navigation.IDestructible
     {
         private DataTemplate _orderDetailTemplate;
 

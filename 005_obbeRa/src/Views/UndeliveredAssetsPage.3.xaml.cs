@@ -1,4 +1,3 @@
-using obbeRa.Services.UserPrompts;
 using obbeRa.ViewModels;
 using System;
 using Plugin.Media;
