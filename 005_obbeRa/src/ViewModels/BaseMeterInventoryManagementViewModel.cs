@@ -369,7 +369,7 @@ namespace obbeRa.ViewModels
             }
         }
 
-        private Trip _trip;
+        protected Trip _trip;
         public Trip Trip
         {
             get

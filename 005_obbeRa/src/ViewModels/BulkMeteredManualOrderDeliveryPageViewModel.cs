@@ -26,7 +26,7 @@ namespace obbeRa.ViewModels
 
         public BulkMeteredManualOrderDeliveryPageViewModel(INavigationService navigationService, Prism.Events.IEventAggregator eventAggregator, IUserDialogs userDialogs, IUserPrompts userPrompts,
             IDeliveryDb database, IInstrumentation instrumentation, IPODHelpers podHelpers, IGpsManager gpsManager, IAppSettings appSettings, Prism.Services.IDeviceService deviceService,
-            IDeliveryDataPreserver dataPreserver, Services.Interfaces.Orders.IOrderManager orderManager, IMobileFormsHelpers mobileFormsHelpers, XCT.Popups.Prism.IPopupService popupService,
+            IDeliveryDataPreserver dataPreserver, Services.Interfaces.Orders.IOrderManager orderManager, IMobileFormsHelpers mobileFormsHelpers, global::XCT.Popups.Prism.IPopupService popupService,
             IPhotoCaptureHelpers photoHelpers, IMeterHelpers meterHelpers)
             : base(navigationService, eventAggregator, userDialogs, userPrompts, database, instrumentation, podHelpers, gpsManager, appSettings, deviceService,
                    dataPreserver, orderManager, mobileFormsHelpers, popupService, photoHelpers, meterHelpers)

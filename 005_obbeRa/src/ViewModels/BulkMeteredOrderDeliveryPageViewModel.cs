@@ -26,7 +26,7 @@ namespace obbeRa.ViewModels
     /// </summary>
     public partial class BulkMeteredOrderDeliveryPageViewModel : MeteredDeliveryViewModelBase, IMeterServiceController, IDisposable
     {
-        private readonly MeterService.IMeterService meterService;
+        private readonly global::MeterService.IMeterService meterService;
         private SubscriptionToken meterReadingChangedToken, noFlowToken, presetToken, negativeMeterToken;
         private RegisterInfo _register;
         private byte registerNumber;
@@ -42,14 +42,15 @@ namespace obbeRa.ViewModels
         private bool _overfillWarning;
         private bool _useNonStandardCalibration;
         private bool _isHandlingMeterConnectionError;
+        private bool shouldWatchMeter;
         private volatile bool _waitingForDeliveryInfoUpdate;
         private int _noFlowTimer;
         private Models.NoFlowTimer _noFlowTimerMatrix;
 
         public BulkMeteredOrderDeliveryPageViewModel(INavigationService navigationService, IEventAggregator eventAggregator, IUserDialogs userDialogs, IUserPrompts userPrompts,
             IDeliveryDb database, IInstrumentation instrumentation, IPODHelpers podHelpers, IGpsManager gpsManager, IAppSettings appSettings, Prism.Services.IDeviceService deviceService,
-            IDeliveryDataPreserver dataPreserver, Services.Interfaces.Orders.IOrderManager orderManager, IMobileFormsHelpers mobileFormsHelpers, XCT.Popups.Prism.IPopupService popupService,
-            IPhotoCaptureHelpers photoHelpers, IMeterHelpers meterHelpers, MeterService.IMeterService meterService)
+            IDeliveryDataPreserver dataPreserver, Services.Interfaces.Orders.IOrderManager orderManager, IMobileFormsHelpers mobileFormsHelpers, global::XCT.Popups.Prism.IPopupService popupService,
+            IPhotoCaptureHelpers photoHelpers, IMeterHelpers meterHelpers, global::MeterService.IMeterService meterService)
             : base(navigationService, eventAggregator, userDialogs, userPrompts, database, instrumentation, podHelpers, gpsManager, appSettings, deviceService,
                    dataPreserver, orderManager, mobileFormsHelpers, popupService, photoHelpers, meterHelpers)
         {

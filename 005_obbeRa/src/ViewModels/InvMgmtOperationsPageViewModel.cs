@@ -41,6 +41,8 @@ namespace obbeRa.ViewModels
         private readonly INavigationService navigationService;
         private readonly IPODHelpers podHelpers;
         private readonly IPrintingHelpers _printHelper;
+        private readonly IProductBlender blender;
+        private readonly IBlenderUIHelper blenderUI;
         private SubscriptionToken barcodeToken;
         private bool _canComplete = true;
         private List<CompartmentViewModel> _allCompartments;
@@ -51,14 +53,53 @@ namespace obbeRa.ViewModels
         private double? _startTotalizer;
         private double? _stopTotalizer;
         private Guid _vehicleInvLocationRefId;
+        private Tuple<string, ProductBlendViewModel> finalBlend;
+        private object _selectedDestinationParent;
+        private bool _requireCompartment;
+        private bool _requireBol;
+        private bool _isCompleteEnabled;
+        private InventoryManagementItem _inventory;
+        private string _uom;
+        private string _toCompartmentHelperText;
+        private CompartmentViewModel _toCompartment;
+        private bool _targetVehicleCompartmentRequired;
+        private CompartmentViewModel _targetVehicleCompartment;
+        private bool _startQtyEnabled;
+        private double _startQty;
+        private bool _sourceLocationVisible;
+        private bool _requireToCompartment;
+        private bool _operationQtyEnabled;
+        private double _operationQty;
+        private double _maxOperationQty;
+        private bool _isMetered;
+        private bool _isElectronicMetered;
+        private bool _isCancelEnabled;
+        private string _invMgmtOperation;
+        private string _fromCompartmentHelperText;
+        private CompartmentViewModel _fromCompartment;
+        private bool _endQtyEnabled;
+        private double _endQty;
+        private ObservableCollection<object> _destinationParents;
+        private bool _destinationParentVisible;
+        private Guid _destinationParentRefId;
+        private string _destinationParentDescription;
+        private bool _destinationLocationVisible;
+        private string _destinationLocationDescription;
+        private ObservableCollection<BolViewModel> _bolNumbers;
+        private BolViewModel _bolNumber;
+        private InventoryLocation _vehicleInvLocation;
+        private Guid _vehicleRefId;
 
         public InvMgmtOperationsPageViewModel(INavigationService navigationService, IEventAggregator eventAggregator, IUserDialogs userDialogs, IDeliveryDb database, IMeterHelpers meterHelper,
-            IMeterService meterService, IUserPrompts userPrompts, IInstrumentation instrumentation, IAppSettings appSettings, IPODHelpers podHelpers, IPrintingHelpers printingHelpers)
+            IMeterService meterService, IUserPrompts userPrompts, IInstrumentation instrumentation, IAppSettings appSettings, IPODHelpers podHelpers, IPrintingHelpers printingHelpers,
+            IProductBlender blender, IBlenderUIHelper blenderUI)
             : base(eventAggregator, userDialogs, database, meterHelper, meterService, userPrompts, instrumentation, appSettings)
         {
             this.navigationService = navigationService;
             this.podHelpers = podHelpers;
             _printHelper = printingHelpers;
+            this.blender = blender;
+            this.blenderUI = blenderUI;
 
             ControlCommand = new DelegateCommand(async () => await ControlCommandHandler(), () => !IsBusy).ObservesProperty(() => IsBusy);
             CompleteCommand = new DelegateCommand(async () => await HandleCompleteCommand(), () => CompleteEnabled).ObservesProperty(() => CompleteEnabled);
@@ -72,13 +113,13 @@ namespace obbeRa.ViewModels
             MeterConnectionError += InvMgmtOperationsViewModel_MeterConnectionError;
         }
 
-        public DelegateCommand ControlCommand { get; private set; }
-        public DelegateCommand CompleteCommand { get; private set; }
-        public DelegateCommand CancelCommand { get; private set; }
-        public DelegateCommand<string> CaptureCompartmentCommand { get; private set; }
-        public DelegateCommand<string> DirectFromCompartmentEntryCommand { get; private set; }
-        public DelegateCommand<string> DirectToCompartmentEntryCommand { get; private set; }
-        public DelegateCommand<string> DirectTargetCompartmentEntryCommand { get; private set; }
+        public System.Windows.Input.ICommand ControlCommand { get; private set; }
+        public System.Windows.Input.ICommand CompleteCommand { get; private set; }
+        public System.Windows.Input.ICommand CancelCommand { get; private set; }
+        public System.Windows.Input.ICommand CaptureCompartmentCommand { get; private set; }
+        public System.Windows.Input.ICommand DirectFromCompartmentEntryCommand { get; private set; }
+        public System.Windows.Input.ICommand DirectToCompartmentEntryCommand { get; private set; }
+        public System.Windows.Input.ICommand DirectTargetCompartmentEntryCommand { get; private set; }
 
         public async Task HandleCancelCommand()
         {

@@ -54,7 +54,7 @@ namespace obbeRa.ViewModels  {
             }
         }
         private async void OnWorkItemStarted(object sender, WorkItemStartedEventArgs args) {
-            var load = Database.GetLoad(args.RefId);
+            var load = database.GetLoad(args.RefId);
             // The event can name a load that is not in the local database; in that case the
             // current load and map pins are left unchanged.
             if (load == null) return;

@@ -116,7 +116,7 @@ namespace obbeRa.ViewModels
             // used instead.
             if (itemsToLoad.Count == 1)
             {
-                await DetailSelectedHandler(item.Details);
+                await ExecuteSelectItemCommand(item.Details);
                 return;
             }
 
@@ -208,7 +208,7 @@ namespace obbeRa.ViewModels
 
             if (detailToSelect != null)
             {
-                await DetailSelectedHandler(detailToSelect.Details);
+                await ExecuteSelectItemCommand(detailToSelect.Details);
             }
         }
 

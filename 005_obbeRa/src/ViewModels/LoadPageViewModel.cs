@@ -171,12 +171,12 @@ namespace obbeRa.ViewModels
                 .ObservesProperty(() => SelectedTerminal)
                 .ObservesProperty(() => CanEdit);
 
-            InstructionsCommand = new DelegateCommand(async () => await InstructionsCommandHandler());
+            InstructionsCommand = new DelegateCommand(async () => await SpecialInstructionsHandler());
 
             LaunchMapCommand = new DelegateCommand(async () => await LaunchMapCommandHandler(), () => !string.IsNullOrEmpty(TerminalId))
                 .ObservesProperty(() => TerminalId); //restrict the button clicking until we actually have an address to launch with
 
-            LaunchPhoneCommand = new DelegateCommand(async () => await LaunchPhoneCommandHandler(), () => HasPhone)
+            LaunchPhoneCommand = new DelegateCommand(async () => await CallTerminalCommandHandler(), () => HasPhone)
                 .ObservesProperty(() => HasPhone);
 
             AddPhotoCommand = new DelegateCommand(async () =>

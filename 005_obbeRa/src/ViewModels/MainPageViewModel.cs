@@ -192,38 +192,8 @@ namespace obbeRa.ViewModels
             {
                 instruments.Error($"Could not get chat token and create client", tx);
             }
-            // Every incoming chat message first cancels any pending navigation. After a 500 ms
-            // pause, only the newest message can open the sign-off page. Setting MessagesWaiting
-            // to false also cancels it.
-            messageReceivedToken = eventAggregator.GetEvent<ChatMessageReceivedEvent>().Subscribe(async obj =>
-            {
-                messageWaitingCancellationTokenSource.Cancel();
-                MainThread.BeginInvokeOnMainThread(async () => 
-                { 
-                    MessagesWaiting = true;
-                    try
-                    {
-                        await Task.Delay(500);
-                        await Task.Run(async () => {
-                            if (messageWaitingCancellationTokenSource.IsCancellationRequested)
-                                return;
-                            // The sign-off page handles messages itself, so no navigation is made
-                            // while it is showing.
-                            if (Shell.Current.CurrentPage is CPLSignOffPage)
-                                return; //Handle messages in the CPL Sign Off Page
-                            NavigationParameters navParams = new NavigationParameters
-                                                         {
-                                                            { "ChatMessage", obj }
-                                                         };
-                            await navigationService.NavigateAsync(nameof(CPLSignOffPage));
-                        }, messageWaitingCancellationTokenSource.Token);
-                    }
-                    catch (Exception ex)
-                    {
-                        instruments.Error($"Error sending user to the Message Draw", ex);
-                    }
-                });
-            });
+            // Incoming chat messages alert the driver until they are read.
+            messageReceivedToken = eventAggregator.GetEvent<ChatMessageReceivedEvent>().Subscribe(OnChatMessageReceived);
         }
 
         public override void OnNavigatedFrom(INavigationParameters parameters)
@@ -244,7 +214,7 @@ namespace obbeRa.ViewModels
 
         private async Task HandleInventoryCommand()
         {
-            await navigationService.NavigateAsync(nameof(InventoryPage));
+            await navigationService.NavigateAsync(nameof(InvMgmtMainMenuPage));
         }
 
         public async Task MenuClicked(object param)
@@ -340,7 +310,7 @@ namespace obbeRa.ViewModels
                 return;
             }
 
-            await navigationService.NavigateAsync($"/NavigationPage/{nameof(TripPage)}", new NavigationParameters
+            await navigationService.NavigateAsync($"/NavigationPage/{nameof(StopListPage)}", new NavigationParameters
             {
                 { "EditingTrip", v}
             });

@@ -18,7 +18,7 @@ namespace obbeRa.ViewModels
 {
     public abstract partial class MeteredDeliveryViewModelBase : DeliveryViewModelBase
     {
-        protected async Task<Tuple<bool, bool>> ValidateBarcodeDeliveryScan(string barcode, string entryMethod, Asset asset)
+        protected async Task<Tuple<bool, bool>> ValidateBarcodeDeliveryScan(string barcode, BarcodeEntryMethod entryMethod, Asset asset)
         {
             bool assetFound = false;
             bool newWarning = false;

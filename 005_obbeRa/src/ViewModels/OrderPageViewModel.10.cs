@@ -178,7 +178,7 @@ namespace obbeRa.ViewModels
                                     UseAutoMeters = true;
                             }
 
-                            await PopulateOrderDetails(false);
+                            await RefreshDetailInfo(false);
 
                             success = true;
 
@@ -306,7 +306,7 @@ namespace obbeRa.ViewModels
                     Order.OrderDetails = await orderManager.DeliverAsOrdered(Order.OrderDetails, _requireCompartment);
                     deliverDialog.Hide();
 
-                    await PopulateOrderDetails(true);
+                    await RefreshDetailInfo(true);
                 }
             }
         }

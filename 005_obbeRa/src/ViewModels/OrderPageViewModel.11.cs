@@ -104,7 +104,7 @@ namespace obbeRa.ViewModels
 
                     database.SaveOrderDetailInfo(detail);
 
-                    await PopulateOrderDetails(false);
+                    await RefreshDetailInfo(false);
                     // Details is reloaded above, so the selection is found again by DetailRefId.
                     // SingleOrDefault throws if two rows share that id.
                     _selectedOrderDetail = Details.SingleOrDefault(d => d.Detail.DetailRefId == detail.DetailRefId);
@@ -128,7 +128,7 @@ namespace obbeRa.ViewModels
                     // before it is reselected.
                     _itemId = detail.ResolvedItemId;
                     _itemSubgroupName = detail.ResolvedItemSubGroup;
-                    await DetailSelectedHandler(_selectedOrderDetail.Detail);
+                    await TapActionAsync(_selectedOrderDetail.Detail, false, false);
                 }
             }
         }
@@ -204,7 +204,7 @@ namespace obbeRa.ViewModels
                 var detail = _orderDetails?.FirstOrDefault(d => (d.ItemBarcode ?? "").Equals(barcode ?? "", StringComparison.OrdinalIgnoreCase));
                 if (detail != null)
                 {
-                    await DetailSelectedHandler(detail.Detail);
+                    await TapActionAsync(detail.Detail, false, false);
                 }
                 else
                 {

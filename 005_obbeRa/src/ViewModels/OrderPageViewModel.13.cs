@@ -223,7 +223,7 @@ namespace obbeRa.ViewModels
 
                             // The true argument reopens the line in manual mode after
                             // UseAutoMeters is turned off.
-                            await DetailSelectedHandler(_selectedOrderDetail.Detail, true);
+                            await TapActionAsync(_selectedOrderDetail.Detail, true, false);
                         }                        
                     }
                 }
@@ -234,7 +234,7 @@ namespace obbeRa.ViewModels
                     var registers = await ConnectToMeters();
 
                     if (registers && _selectedOrderDetail != null)
-                        await DetailSelectedHandler(_selectedOrderDetail.Detail);
+                        await TapActionAsync(_selectedOrderDetail.Detail, false, false);
                 }
             }
             else
@@ -260,7 +260,7 @@ namespace obbeRa.ViewModels
                     var registers = await ConnectToMeters();                    
 
                     if (registers && _selectedOrderDetail != null)
-                        await DetailSelectedHandler(_selectedOrderDetail.Detail);
+                        await TapActionAsync(_selectedOrderDetail.Detail, false, false);
                 }
             }
         }

@@ -44,7 +44,7 @@ namespace obbeRa.ViewModels
 			{
 				// Passes false because the order was already reloaded above, so this call must not
 				// reload it again.
-				await PopulateOrderDetails(reloadOrderFromDatabase: false);
+				await RefreshDetailInfo();
 			}
 			catch (Exception e)
 			{

@@ -373,7 +373,7 @@ namespace obbeRa.ViewModels
                 // Scanning from the menu clears pump-from-drum mode, which HandlePumpFromDrumEvent
                 // sets.
                 _scanMode = false;
-                await ScanBarcodeCommandHandler(false);
+                await MODE_ScanRoute(false);
             }
             else if (selection == AppResources.OrderPage_Menu_NavigateToCustomer)
             {
@@ -475,7 +475,7 @@ namespace obbeRa.ViewModels
                 AppConstants.g_AUDITTYPE_MOBILE, Audit.LogLevel.Normal, _order.OrderRefId, "Order");
 
             //Refresh our view...
-            await PopulateOrderDetails();
+            await RefreshDetailInfo();
         }
 
         private async Task HandleAutoSplitDeliveryEvent(List<OrderDetail> obj)
@@ -491,7 +491,7 @@ namespace obbeRa.ViewModels
                 Order.OrderDetails.Add(order);
             }
 
-            await PopulateOrderDetails();
+            await RefreshDetailInfo();
         }
 
         private async Task PerformSplitSubstitution(OrderDetail detail, Inventory inv)
@@ -532,7 +532,7 @@ namespace obbeRa.ViewModels
 
             Order.OrderDetails.Add(substitute);
 
-            await PopulateOrderDetails();
+            await RefreshDetailInfo();
 
             // Details is rebuilt by PopulateOrderDetails, so the selection is looked up again by
             // DetailRefId. SingleOrDefault throws if two rows share that id and gives null if none

@@ -655,7 +655,7 @@ namespace obbeRa.ViewModels
 
 		private void RaiseStartButtonClicked() => StartButtonClicked?.Invoke( this, EventArgs.Empty );
 
-		private async void StartOrder() => await StartOrderCommandHandler();
+		private async void StartOrder() => await OnStartOrderCommand();
 
 		private async void CompleteOrderWhileBusy()
 		{
@@ -663,18 +663,18 @@ namespace obbeRa.ViewModels
 			// Busy is set before completing so CanCompleteOrder turns false and the command cannot
 			// run twice.
 			_isCompleting = true;
-			await CompleteOrderCommandHandler();
+			await CompleteOrder();
 		}
 
 		private bool CanCompleteOrder() => CanComplete && !IsBusy;
 
 		private async void LaunchMap() => await LaunchMapCommandHandler();
 
-		private async void LaunchPhone() => await LaunchPhoneCommandHandler();
+		private async void LaunchPhone() => await OpenPhoneCaller();
 
 		private bool CanLaunchPhone() => HasPhone;
 
-		private async void AddPhoto() => await HandleAddPhotoCommand();
+		private async void AddPhoto() => await AddCustomerPhotos();
 
 		/// <summary>
 		/// With no order loaded the order is treated as complete.

@@ -30,7 +30,7 @@ namespace obbeRa.ViewModels
             var selectedDetail = obj;
             _selectedOrderDetail = selectedDetail;
 
-            await DetailSelectedHandler(selectedDetail.Detail, requireManualConfirmation: false, promote: false);
+            await TapActionAsync(selectedDetail.Detail, manual: false, isDropSale: false);
         }
 
         private async void ShowFilesAndImagesHandler()
@@ -71,7 +71,7 @@ namespace obbeRa.ViewModels
                 cancelText: AppResources.Global_No);
 
             if (confirmed)
-                await DetailSelectedHandler(obj.Detail, true, true);
+                await TapActionAsync(obj.Detail, true, true);
         }
 
 
@@ -137,7 +137,7 @@ namespace obbeRa.ViewModels
                 _selectedOrderDetail = obj;
                 // Manual delivery passes requireManualConfirmation true and promote false, whereas
                 // a confirmed gravity drop passes true for both.
-                await DetailSelectedHandler(obj.Detail, true, false);
+                await TapActionAsync(obj.Detail, true, false);
             }
             else
                 _canSelectItem = true;

@@ -113,7 +113,7 @@ namespace obbeRa.ViewModels
 							_itemSubgroupName = detail.ResolvedItemSubGroup;
 							if (_selectedOrderDetail?.Detail is not null)
 							{
-								await DetailSelectedHandler(_selectedOrderDetail.Detail, false, false);
+								await TapActionAsync(_selectedOrderDetail.Detail, false, false);
 							}
 						}
 					}
@@ -146,7 +146,7 @@ namespace obbeRa.ViewModels
 							// returns early, skipping the reload of order details.
 							if (_isCompleting)
 							{
-								await CompleteOrderCommandHandler();
+								await CompleteOrder();
 								return;
 							}
 						}
@@ -164,7 +164,7 @@ namespace obbeRa.ViewModels
 
 				if (Order != null && recalcOrder)
 				{
-					await PopulateOrderDetails(checkComplete);
+					await RefreshDetailInfo(checkComplete);
 				}
 
 				IsBusy = false;

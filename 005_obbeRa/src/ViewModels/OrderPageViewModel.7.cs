@@ -138,7 +138,7 @@ namespace obbeRa.ViewModels
 
 						// With no photo yet the driver is sent to take one and completion stops;
 						// completing again is needed afterwards.
-						await this.HandleAddPhotoCommand();
+						await this.AddCustomerPhotos();
 						this.IsBusy = false;
 						return;
 					}
@@ -154,7 +154,7 @@ namespace obbeRa.ViewModels
 						// continuing.
 						if (takeAnother)
 						{
-							await this.HandleAddPhotoCommand();
+							await this.AddCustomerPhotos();
 							this.IsBusy = false;
 							return;
 						}

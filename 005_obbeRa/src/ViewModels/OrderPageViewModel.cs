@@ -260,23 +260,23 @@ namespace obbeRa.ViewModels
             // without subscribing to Prism itself.
             this.eventAggregator.GetEvent<StartButtonClickedEvent>().Subscribe(() => StartButtonClicked?.Invoke(this, EventArgs.Empty));
 
-            StartOrderCommand = new DelegateCommand(async () => await StartOrderCommandHandler());
+            StartOrderCommand = new DelegateCommand(async () => await OnStartOrderCommand());
 
             // IsBusy is set before the handler runs. CanExecute watches IsBusy, so the button
             // disables at once and a double tap cannot complete twice.
-            CompleteOrderCommand = new DelegateCommand(async () => { IsBusy = true; _isCompleting = true; await this.CompleteOrderCommandHandler(); },
+            CompleteOrderCommand = new DelegateCommand(async () => { IsBusy = true; _isCompleting = true; await this.CompleteOrder(); },
                 () => CanComplete && !IsBusy).ObservesProperty(() => IsBusy)
                 .ObservesProperty(() => CanComplete);
 
             LaunchMapCommand = new DelegateCommand(async () => await LaunchMapCommandHandler());
 
             // The phone action is available only when the order has a non-blank phone number.
-            LaunchPhoneCommand = new DelegateCommand(async () => await LaunchPhoneCommandHandler(), () => HasPhone)
+            LaunchPhoneCommand = new DelegateCommand(async () => await OpenPhoneCaller(), () => HasPhone)
                 .ObservesProperty(() => HasPhone);
 
-            AddPhotoCommand = new DelegateCommand(async () => await HandleAddPhotoCommand());
+            AddPhotoCommand = new DelegateCommand(async () => await AddCustomerPhotos());
 
-            InstructionsCommand = new DelegateCommand(async () => await InstructionsCommandHandler());
+            InstructionsCommand = new DelegateCommand(async () => await ShowInstructions());
 
             LaunchFilesCommand = new DelegateCommand(async () =>
             {
@@ -306,7 +306,7 @@ namespace obbeRa.ViewModels
                     // A gravity drop goes ahead only after the driver confirms it.
                     if (await userPrompts.ConfirmAsync(AppResources.OrderPage_GravityDropConfirmText))
                     {
-                        await DetailSelectedHandler(obj.Detail, true, true);
+                        await TapActionAsync(obj.Detail, true, true);
                     }
                 });
 
@@ -394,7 +394,7 @@ namespace obbeRa.ViewModels
                         // can refer to the item chosen in manual mode.
                         _selectedOrderDetail = obj;
 
-                        await DetailSelectedHandler(obj.Detail, true);
+                        await TapActionAsync(obj.Detail, true, false);
                     }
                 });
 
@@ -438,7 +438,7 @@ namespace obbeRa.ViewModels
                         {
                             var detailViewModel = obj;
                             _selectedOrderDetail = detailViewModel;
-                            await DetailSelectedHandler(detailViewModel.Detail);
+                            await TapActionAsync(detailViewModel.Detail, false, false);
                         }
                     }
                 })
@@ -449,7 +449,7 @@ namespace obbeRa.ViewModels
             MenuCommand = new DelegateCommand(async () => await MenuCommandHandler(),
                 () => !(Order?.IsComplete ?? true)).ObservesProperty(() => Order);
 
-            ScanBarcodeCommand = new DelegateCommand(async () => await ScanBarcodeCommandHandler(true),
+            ScanBarcodeCommand = new DelegateCommand(async () => await MODE_ScanRoute(true),
                 () => CanUseCamera)
                 .ObservesProperty(() => CanUseCamera);
 

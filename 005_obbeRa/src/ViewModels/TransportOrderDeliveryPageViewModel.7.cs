@@ -6,7 +6,6 @@ using Plugin.Geolocator;
 using obbeRa.Components;
 using obbeRa.Models;
 using obbeRa.Models.DataModel;
-using obbeRa.Models.EventArgs;
 using obbeRa.Models.Helpers;
 using obbeRa.Models.Interfaces.Data;
 using obbeRa.Models.Interfaces.DataEntry;

@@ -2,7 +2,6 @@ using System;
 using obbeRa.Models;
 using obbeRa.Resources;
 using obbeRa.ViewModels;
-using obbeRa.ViewModels.Inventory;
 using obbeRa.Constants;
 using solneRen.MobileForms.UserControls;
 using solneRen.MobileForms.FormControls;

@@ -1,4 +1,3 @@
-using obbeRa.ViewModels.Inventory;
 using obbeRa.Models;
 using System;
 using Xamarin.CommunityToolkit.Extensions;

@@ -1,5 +1,4 @@
 using System;
-using baseObject = obbeRa.Models.Order;
 using obbeRa.Models;
 using obbeRa.Mvvm;
 using obbeRa.Services.Language;
