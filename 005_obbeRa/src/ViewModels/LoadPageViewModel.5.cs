@@ -9,13 +9,12 @@ using obbeRa.Components.Extensions;
 using obbeRa.Resources;
 using obbeRa.Services.Interfaces;
 using obbeRa.Models.DataModel;
-using obbeRa.Models.DataModel.Audit;
+using static obbeRa.Models.DataModel.Audit;
 using Humanizer;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using XCT.Popups.Prism;
 using System.Text.RegularExpressions;
-using obbeRa.Services.Interfaces.Settings;
 using File = System.IO.File;
 
 namespace obbeRa.ViewModels

@@ -15,11 +15,11 @@ using Acr.UserDialogs;
 using obbeRa.Services.Interfaces;
 
 using obbeRa.Extensions;
-using obbeRa.Models.DataModel.Log;
+using static obbeRa.Models.DataModel.Log;
 using obbeRa.Resources;
 using obbeRa.Interfaces;
 using obbeRa.Models.DataModel;
-using obbeRa.Models.DataModel.Inventory;
+using static obbeRa.Models.DataModel.Inventory;
 using obbeRa.Models;
 using obbeRa.Models.Exceptions;
 

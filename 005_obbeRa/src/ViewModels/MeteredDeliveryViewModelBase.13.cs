@@ -6,7 +6,7 @@ using solneRen.MobileForms.Models;
 using obbeRa.Components.Extensions;
 using obbeRa.Models;
 using obbeRa.Models.DataModel;
-using obbeRa.Models.DataModel.Audit;
+using static obbeRa.Models.DataModel.Audit;
 using obbeRa.Models.Enums;
 using Newtonsoft.Json;
 using obbeRa.Models.ViewModels;
@@ -16,7 +16,6 @@ using Plugin.Geolocator.Abstractions;
 using obbeRa.Resources;
 using obbeRa.Services.Interfaces;
 using obbeRa.Views;
-using obbeRa.Services.Interfaces.Settings;
 using obbeRa.Components;
 
 namespace obbeRa.ViewModels

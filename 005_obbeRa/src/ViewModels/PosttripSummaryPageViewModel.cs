@@ -1,13 +1,12 @@
 using Acr.UserDialogs;
 using solneRen.MobileForms.Models;
 using obbeRa.Models.DataModel;
-using obbeRa.Models.DataModel.Audit;
-using obbeRa.Models.DataModel.Log;
+using static obbeRa.Models.DataModel.Audit;
+using static obbeRa.Models.DataModel.Log;
 using obbeRa.Models.DTO;
 using obbeRa.Models.ViewModels;
 using obbeRa.Models.Exceptions;
 using obbeRa.Services.Interfaces;
-using obbeRa.Validation;
 using Newtonsoft.Json;
 using Plugin.Geolocator.Abstractions;
 using Prism.Commands;

@@ -1,7 +1,7 @@
 using obbeRa.Extensions;
 using obbeRa.Models;
 using obbeRa.Models.DataModel;
-using obbeRa.Models.DataModel.Audit;
+using static obbeRa.Models.DataModel.Audit;
 using obbeRa.Models.DTO;
 using obbeRa.Models.Printing;
 using obbeRa.Models.ViewModels;
@@ -17,9 +17,6 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Input;
-using obbeRa.Printing.ZPLPrinter.Functions.FontManipulation;
-using obbeRa.Printing.ZPLPrinter.Functions;
-using obbeRa.Printing.ZPLPrinter;
 using Humanizer;
 using Xamarin.Essentials;
 

@@ -28,10 +28,8 @@ using obbeRa.Models;
 using obbeRa.Models.DataModel;
 using obbeRa.Models.Events;
 using obbeRa.Models.Printing;
-using obbeRa.Popups;
 using obbeRa.Resources;
 using obbeRa.Services.Interfaces;
-using obbeRa.Services.Interfaces.Settings;
 
 using Unity;
 

@@ -13,7 +13,7 @@ using Xamarin.Forms;
 using Xamarin.CommunityToolkit.Helpers;
 using Humanizer;
 using Acr.UserDialogs;
-using obbeRa.Models.DataModel.Audit;
+using static obbeRa.Models.DataModel.Audit;
 using obbeRa.Events;
 using Prism.Events;
 
@@ -62,6 +62,7 @@ namespace obbeRa.ViewModels
         private readonly IDeliveryDb database;
         private readonly IPODHelpers podHelpers;
         private readonly IUserDialogs userDialogs;
+        private readonly IUserPrompts userPrompts;
         private readonly IEventAggregator eventAggregator;
         private List<AssetReading> _assetReadings;
         #endregion

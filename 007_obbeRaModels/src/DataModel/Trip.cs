@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using obbeRa.Models.ViewModels;
 using obbeRa.Models.Interfaces;
-  using obbeRa.Services.Interfaces.Settings;
 using System.Reflection;
 
 namespace obbeRa.Models.DataModel
@@ -270,7 +269,7 @@ namespace obbeRa.Models.DataModel
 
             // Drops the trailing digit from the property name and appends the index, so 3 gives
             // "PostTripTotalizer3".
-            var propertyName = $"{nameof(PostTripTotalizer1)[..^1]}{totalizerIndex}";
+            var propertyName = $"{nameof(PostTripTotalizer1).TrimEnd('1')}{totalizerIndex}";
 
             return GetValueFromProperty<double?>(propertyName);
         }
@@ -290,7 +289,7 @@ namespace obbeRa.Models.DataModel
                 return 0;
             }
 
-            var propertyName = $"{nameof(PreTripTotalizer1)[..^1]}{totalizerIndex}";
+            var propertyName = $"{nameof(PreTripTotalizer1).TrimEnd('1')}{totalizerIndex}";
             return GetValueFromProperty<double?>(propertyName);
         }
 
@@ -309,7 +308,7 @@ namespace obbeRa.Models.DataModel
                 return null;
             }
 
-            var propertyName = $"{nameof(PreTripProduct1)[..^1]}{totalizerIndex}";
+            var propertyName = $"{nameof(PreTripProduct1).TrimEnd('1')}{totalizerIndex}";
             return GetValueFromProperty<string>(propertyName);
         }
 
@@ -329,7 +328,7 @@ namespace obbeRa.Models.DataModel
                 return;
             }
 
-            var propertyName = $"{nameof(PreTripTotalizer1)[..^1]}{index}";
+            var propertyName = $"{nameof(PreTripTotalizer1).TrimEnd('1')}{index}";
 
             try
             {
@@ -350,7 +349,7 @@ namespace obbeRa.Models.DataModel
                 return;
             }
 
-            var propertyName = $"{nameof(PreTripProduct1)[..^1]}{index}";
+            var propertyName = $"{nameof(PreTripProduct1).TrimEnd('1')}{index}";
 
             try
             {

@@ -4,7 +4,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using Acr.UserDialogs;
 using obbeRa.Models.DataModel;
-using obbeRa.Models.DataModel.Log;
+using static obbeRa.Models.DataModel.Log;
 using obbeRa.Models.DTO;
 using obbeRa.Models.Events;
 using obbeRa.Models.Interfaces;
@@ -28,6 +28,7 @@ namespace obbeRa.Services.Loads
         private readonly IGpsManager gpsManager;
         private readonly IPODHelpers podHelpers;
         private readonly IUserDialogs userDialogs;
+        private readonly IUserPrompts userPrompts;
         private readonly IInstrumentation instrumentation;
         private readonly IMobileFormsHelpers mobileForms;
 

@@ -1,9 +1,8 @@
 using obbeRa.Components.Extensions;
-using obbeRa.Models.DataModel.Log;
+using static obbeRa.Models.DataModel.Log;
 using obbeRa.Resources;
 using obbeRa.Services.Interfaces;
 using obbeRa.Services.Interfaces.Loads;
-using obbeRa.Services.Interfaces.Settings;
 using Humanizer;
 using System;
 using System.Collections.Generic;
