@@ -6,11 +6,6 @@ using obbeRa.Extensions;
 using obbeRa.Helpers;
 using obbeRa.Models;
 using obbeRa.Models.DataModel;
-using obbeRa.Models.DataModel.Repo;
-using obbeRa.Models.DataModel.Repo.Interfaces;
-using obbeRa.Models.DTO.ReturnModels;
-using obbeRa.Models.DTO.ReturnModels.Enums;
-using obbeRa.Models.ReturnModels;
 using obbeRa.Resources;
 using obbeRa.Services.Interfaces;
 using obbeRa.Views;
@@ -25,7 +20,6 @@ using Unity;
 using Unity.Resolution;
 using Xamarin.CommunityToolkit.Extensions;
 using Xamarin.Forms;
-using obbeRa.Exceptions;
 
 namespace obbeRa.ViewModels
 {

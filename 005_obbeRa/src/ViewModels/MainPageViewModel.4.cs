@@ -5,10 +5,7 @@ using obbeRa.Locator;
 using obbeRa.Models;
 using obbeRa.Models.DataModel;
 using static obbeRa.Models.DataModel.Audit;
-using obbeRa.Models.DataModel.Refs;
 using obbeRa.Models.DTO;
-using obbeRa.Models.Enumerations;
-using obbeRa.Models.Reporting;
 using obbeRa.Models.ViewModels;
 using obbeRa.Models.ViewModels.DataPreservation;
 using obbeRa.Resources;
@@ -22,7 +19,6 @@ using System;
 using System.Threading.Tasks;
 using XCT.Popups.Prism;
 using Xamarin.Essentials;
-using CompletionStatus = obbeRa.Models.Enumerations.CompletionStatus;
 using LogLevel = obbeRa.Models.DataModel.Audit.LogLevel;
 using static obbeRa.Components.Extensions.StringExtensions;
 

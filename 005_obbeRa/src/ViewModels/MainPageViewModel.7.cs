@@ -23,16 +23,11 @@ using obbeRa.Helpers;
 using obbeRa.Models;
 using obbeRa.Models.DataModel;
 using obbeRa.Models.DTO;
-using obbeRa.Models.JsonModel;
 using obbeRa.Models.ViewModels;
 using obbeRa.Services;
 using obbeRa.Services.Interfaces;
-using obbeRa.Services.Serialization;
 
-using SolneRen.MobileForms.Locator.Enumerations;
-using SolneRen.MobileForms.Locator.Services.Interfaces;
 
-using obbeRa.GPS;
 
 using XCT.Popups;
 
@@ -43,19 +38,12 @@ using Microsoft.AppCenter.Analytics;
 
 using obbeRa.Extensions;
 
-using CPLTemplates.TicketDesign;
 using Unity;
-using obbeRa.GPS.Unity;
 using obbeRa.Resources;
 using SignaturePad.Forms;
 using obbeRa.Components.Extensions;
-using obbeRa.Models.Meter;
 using obbeRa.Views;
 
-using CPLTemplates;
-using CPLTemplates.GenericLabelDesign;
-using obbeRa.Models.Configuration;
-using obbeRa.Services.Interfaces.JobArgs;
 using MoreLinq;
 
 namespace obbeRa.ViewModels

@@ -7,7 +7,6 @@ using obbeRa.Components.Extensions;
 using obbeRa.Models;
 using obbeRa.Models.DataModel;
 using static obbeRa.Models.DataModel.Audit;
-using obbeRa.Models.Enums;
 using Newtonsoft.Json;
 using obbeRa.Models.ViewModels;
 using Humanizer;

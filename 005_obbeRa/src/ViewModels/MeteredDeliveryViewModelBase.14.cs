@@ -1,6 +1,5 @@
 using Acr.UserDialogs;
 using obbeRa.Components;
-using obbeRa.Components.Events;
 using obbeRa.Extensions;
 using obbeRa.Models;
 using obbeRa.Models.DataModel;

@@ -1,15 +1,10 @@
 using Acr.UserDialogs;
 using obbeRa.Components;
 using obbeRa.Events;
-using obbeRa.Events.Popups;
-using obbeRa.Exceptions;
 using obbeRa.Extensions;
 using obbeRa.Models;
 using obbeRa.Models.DataModel;
 using obbeRa.Models.ViewModels;
-using obbeRa.Pages;
-using obbeRa.Pages.Popups.GRPopup;
-using obbeRa.PodMvHelpers;
 using obbeRa.Resources;
 using MeterService.Models;
 using Newtonsoft.Json;
@@ -22,14 +17,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using static obbeRa.AppConstants;
 using static obbeRa.PodMvHelpers.PodDataHelpers;
-using obbeRa.PageInjection.Interfaces;
-using obbeRa.Models.Popup;
-using obbeRa.Models.DataModel.Generic;
-using obbeRa.Events.GenericItemPopup;
-using obbeRa.PageInjection;
-using obbeRa.PageInjection.EventInjection;
-using obbeRa.PageInjection.AttributeInjection;
-using PageAttribute = obbeRa.PageInjection.AttributeInjection.PageAttribute;
 
 namespace obbeRa.ViewModels
 {

@@ -1,5 +1,4 @@
 using Acr.UserDialogs;
-using solneRen.MobileForms.Shared.Extensions;
 using obbeRa.Components;
 using obbeRa.Extensions;
 using obbeRa.Models;

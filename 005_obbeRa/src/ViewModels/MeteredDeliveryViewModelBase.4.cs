@@ -10,7 +10,6 @@ using Acr.UserDialogs;
 using Unity;
 using Unity.Resolution;
 using obbeRa.Services.Interfaces;
-using obbeRa.Services.Interfaces.MobileFormsServices;
 using obbeRa.Models;
 using obbeRa.Models.DataModel;
 using obbeRa.Components;

@@ -13,14 +13,12 @@ using Acr.UserDialogs;
 
 using obbeRa.Models;
 using obbeRa.Models.DataModel;
-using obbeRa.Rules;
 using obbeRa.Extensions;
 using obbeRa.Components.Extensions;
 using obbeRa.Components;
 
 using obbeRa.Resources;
 using obbeRa.Services;
-using obbeRa.ViewModels.Rfid;
 using obbeRa.Views;
 
 using ZXing.Net.Mobile.Forms;
@@ -30,7 +28,6 @@ using Plugin.Media.Abstractions;
 using SQLite.Net;
 using Prism.Events;
 using Prism.Services;
-using obbeRa.ViewModels.DeliveryMeterCountMethodologies;
 using XCT.Popups.Prism;
 using Newtonsoft.Json;
 

@@ -13,8 +13,6 @@ using System.Threading.Tasks;
 using MimeTypes;
 using MoreLinq;
 using Prism.Navigation;
-using obbeRa.Models.Device;
-using obbeRa.Models.Geomapping;
 using obbeRa.Services.Interfaces;
 using Xamarin.CommunityToolkit.Extensions;
 using Xamarin.Essentials;

@@ -6,19 +6,15 @@ using Xamarin.Forms;
 using Prism.Navigation;
 
 using obbeRa.Models.DataModel;
-using obbeRa.Models.DataProviders;
 using obbeRa.ViewModels;
 using Prism;
 using obbeRa.Components.Extensions;
 using Acr.UserDialogs;
 using Xamarin.Essentials;
 using obbeRa.Services.Interfaces;
-using obbeRa.Models.Helpers.Interfaces;
-using obbeRa.MobileForms;
 using Prism.Services;
 using static obbeRa.Models.DataModel.Audit;
 using obbeRa.Models.DTO;
-using obbeRa.Mock.Builders;
 using obbeRa.Resources;
 using MeterService.Models;
 

@@ -20,15 +20,9 @@ using ZXing.Net.Mobile.Forms;
 using Xamarin.CommunityToolkit.Extensions;
 using MvvmHelpers.Commands;
 using BarcodeScanning;
-using obbeRa.Presenters.Flyouts;
 using obbeRa.Models.DataModel;
-using obbeRa.Models.MenuItems;
-using obbeRa.Models.ServiceModel;
 using obbeRa.Models.Exceptions;
-using obbeRa.Views.Pages;
-using obbeRa.Views.Cells;
 using obbeRa.Components;
-using obbeRa.Services.Printing;
 using obbeRa.Resources;
 using MeterService;
 using MeterService.Models;
@@ -39,8 +33,6 @@ using Syncfusion.XForms.Buttons;
 using HandlebarsDotNet;
 using FFImageLoading.Forms;
 using obbeRa.Extensions;
-using obbeRa.ValueConverters;
-using ResultException = obbeRa.Models.DataModel.ResultException;
 using Device = Xamarin.Forms.Device;
 
 namespace obbeRa.ViewModels

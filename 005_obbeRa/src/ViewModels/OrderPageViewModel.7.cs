@@ -1,5 +1,4 @@
 using Acr.UserDialogs;
-using obbeRa.Components.Commands;
 using obbeRa.Components.Extensions;
 using obbeRa.Helpers;
 using obbeRa.Models.DataModel;

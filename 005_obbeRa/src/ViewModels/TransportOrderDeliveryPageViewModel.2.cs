@@ -14,7 +14,6 @@ using System.Text;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Acr.UserDialogs;
-using solneRen.PlatformServices.Interfaces;
 using obbeRa.ViewModels;
 using obbeRa.Components;
 using obbeRa.Components.Extensions;

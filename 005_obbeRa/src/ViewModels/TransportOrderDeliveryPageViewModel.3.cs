@@ -9,9 +9,7 @@ using obbeRa.Services.Interfaces;
 using obbeRa.Resources;
 using Prism.Services;
 using Plugin.Geolocator;
-using obbeRa.Methods;
 using Humanizer;
-using obbeRa.ViewModels.StickReadings;
 using MeterService.Models;
 using Prism.Ioc;
 using obbeRa.Extensions;
@@ -22,16 +20,11 @@ using System.Runtime.CompilerServices;
 using Xamarin.Essentials;
 using Prism.Mvvm;
 using Unity;
-using Unity.Attributes;
 using Unity.Resolution;
 using Xamarin.Forms;
 using static obbeRa.Models.DataModel.Audit;
 using obbeRa.Services;
-using obbeRa.Services.OrderStatus.Arguments;
-using obbeRa.ViewModels.Stickreadings;
-using obbeRa.ViewModels.StickReadings.Rendering;
 using obbeRa.Components.Extensions;
-using obbeRa.Services.Workflow.Contracts;
 
 namespace obbeRa.ViewModels
 {

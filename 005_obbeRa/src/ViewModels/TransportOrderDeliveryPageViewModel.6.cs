@@ -10,14 +10,10 @@ using Xamarin.Forms;
 using Xamarin.Forms.Maps;
 
 using obbeRa.Components;
-using obbeRa.FormsControls.Primitives;
 using obbeRa.Models.DataModel;
 using obbeRa.Services.Interfaces;
-using obbeRa.Mappers;
 using obbeRa.Models;
-using obbeRa.Messages;
 using obbeRa.Models.Exceptions;
-using obbeRa.Models.HelperClasses;
 using obbeRa.Models.ViewModels;
 
 using Prism.Navigation;

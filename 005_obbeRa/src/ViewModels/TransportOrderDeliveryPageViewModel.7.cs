@@ -6,11 +6,6 @@ using Plugin.Geolocator;
 using obbeRa.Components;
 using obbeRa.Models;
 using obbeRa.Models.DataModel;
-using obbeRa.Models.Helpers;
-using obbeRa.Models.Interfaces.Data;
-using obbeRa.Models.Interfaces.DataEntry;
-using obbeRa.Models.Interfaces.Location;
-using obbeRa.Models.Messages;
 using obbeRa.Resources;
 using obbeRa.Services.Interfaces;
 using obbeRa.Extensions;
@@ -21,7 +16,6 @@ using Prism.Services;
 using Unity;
 using Unity.Resolution;
 using obbeRa.Components.Extensions;
-using obbeRa.Models.Interfaces.Services;
 
 namespace obbeRa.ViewModels
 {

@@ -6,13 +6,9 @@ using Syncfusion.XForms.Buttons;
 using Syncfusion.XForms.TextInputLayout;
 
 using obbeRa.Components;
-using obbeRa.Components.Controls;
-using obbeRa.Controller;
 using obbeRa.Extensions;
 using obbeRa.Resources;
-using obbeRa.Services.Dto;
 using obbeRa.Services.Interfaces;
-using obbeRa.Services.Models;
 using obbeRa.ViewModels;
 
 namespace obbeRa.Views

@@ -3,9 +3,7 @@
 using Syncfusion.ListView.XForms;
 using obbeRa.Extensions;
 using obbeRa.Models;
-using obbeRa.Models.Pretrip;
 using obbeRa.Services;
-using obbeRa.ViewModels.Pretrip;
 using obbeRa.Views.ContentViews;
 using MvvmHelpers;
 using Xamarin.CommunityToolkit.Extensions;

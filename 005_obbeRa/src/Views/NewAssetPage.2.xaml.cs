@@ -1,7 +1,5 @@
-using obbeRa.Validation;
 using obbeRa.Extensions;
 using obbeRa.Models;
-using obbeRa.Forms.Extensions;
 using obbeRa.Services.Interfaces;
 using obbeRa.Extensions;
 using Xamarin.Forms;

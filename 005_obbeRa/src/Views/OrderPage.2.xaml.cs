@@ -8,7 +8,6 @@ using Xamarin.Essentials;
 using Xamarin.CommunityToolkit.Extensions;
 using Plugin.Media;
 using BarcodeScanning.Components;
-using BarcodeScanning.Components.Helpers;
 using Prism.Navigation;
 using obbeRa.Resources;
 using static obbeRa.Views.OrderDetailsViewHelpers.SignatureViewHelper;

@@ -1,8 +1,5 @@
 using System;
 using obbeRa.Models;
-using obbeRa.Mvvm;
-using obbeRa.Services.Language;
-using obbeRa.ViewModels.Orders;
 using Xamarin.CommunityToolkit.Extensions;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;

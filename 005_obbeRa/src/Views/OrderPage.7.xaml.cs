@@ -1,8 +1,4 @@
-using obbeRa.Messages;
-using obbeRa.Models.Enumerations;
-using obbeRa.Shared.Constants;
 using obbeRa.ViewModels;
-using obbeRa.ViewModels.Orders;
 using MvvmHelpers.Commands;
 using Prism.Navigation;
 using Xamarin.CommunityToolkit.Extensions;

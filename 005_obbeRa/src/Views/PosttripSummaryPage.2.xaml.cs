@@ -9,7 +9,6 @@ using Syncfusion.SfNumericTextBox.XForms;
 
 using obbeRa.Converters;
 using obbeRa.Extensions;
-using obbeRa.Services.Localize;
 using obbeRa.ViewModels;
 
 namespace obbeRa.Views

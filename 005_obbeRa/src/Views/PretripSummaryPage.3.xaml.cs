@@ -1,4 +1,3 @@
-using obbeRa.ViewModels.Pretrip;
 using Xamarin.CommunityToolkit.Extensions;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

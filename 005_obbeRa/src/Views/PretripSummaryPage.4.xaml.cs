@@ -1,5 +1,4 @@
 using Prism.Navigation;
-using obbeRa.ViewModels.Pretrip;
 using Xamarin.CommunityToolkit.Extensions;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

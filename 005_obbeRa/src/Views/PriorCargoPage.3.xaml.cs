@@ -3,11 +3,8 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using obbeRa.Services.Interfaces;
 using System.Diagnostics;
-using obbeRa.Common;
-using obbeRa.Models.Pretrip;
 using Prism.Navigation;
 using Microsoft.AppCenter.Crashes;
-using obbeRa.Constant;
 using Xamarin.CommunityToolkit.Extensions;
 
 namespace obbeRa.Views

@@ -1,9 +1,6 @@
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using obbeRa.Models.Data;
-using obbeRa.ViewModels.TripsAndStops;
-using obbeRa.Constants;
 using obbeRa.Converters;
 using Syncfusion.ListView.XForms;
 using Syncfusion.XForms.PopupLayout;

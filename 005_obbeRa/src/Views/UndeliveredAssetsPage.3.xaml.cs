@@ -9,7 +9,6 @@ using ZXing.Net.Mobile.Forms;
 using BarcodeFormat = ZXing.BarcodeFormat;
 using BarcodeScanning.Components;
 using System.Runtime;
-using obbeRa.Components.CustomViews;
 using Syncfusion.SfNumericTextBox.XForms;
 using obbeRa.Resources;
 using Syncfusion.ListView.XForms;
@@ -18,7 +17,6 @@ using MvvmHelpers;
 using Command = Xamarin.Forms.Command;
 using Syncfusion.XForms.Buttons;
 using Xamarin.CommunityToolkit.Extensions;
-using Commands.Pagination.Effects;
 
 namespace obbeRa.Views
 {

@@ -1,8 +1,6 @@
 using obbeRa.ViewModels;
-using obbeRa.Views.OrderContainerPage;
 using obbeRa.Extensions;
 using obbeRa.Models;
-using obbeRa.Utilities;
 using Prism.Navigation;
 using System;
 using Xamarin.Forms;

@@ -1,4 +1,3 @@
-using solneRen.MobileForms.Shared;
 using obbeRa.ViewModels;
 using obbeRa.Views.Popups;
 using Prism.Navigation;
