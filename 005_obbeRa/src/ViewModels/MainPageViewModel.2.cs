@@ -20,7 +20,6 @@ using MeterService.Models.Events;
 
 using Acr.UserDialogs;
 using Humanizer;
-using MimeTypes;
 using Newtonsoft.Json;
 using Prism.Commands;
 using Prism.Events;

@@ -1,13 +1,9 @@
 using Acr.UserDialogs;
-using obbeRa.Components.CPL;
 using obbeRa.Components.Extensions;
-using obbeRa.Extensions.Common;
 using obbeRa.Models.DataModel;
 using static obbeRa.Models.DataModel.Audit;
-using obbeRa.Models.DataModel.AuditHelpers;
 using static obbeRa.Models.DataModel.Log;
 using obbeRa.Models.DTO;
-using obbeRa.Models.DTO.Enums;
 using obbeRa.Models.Events;
 using obbeRa.Models.Exceptions;
 using obbeRa.Models.ViewModels;
@@ -33,10 +29,6 @@ using Xamarin.Forms;
 using XCT.Popups;
 using obbeRa;
 using Microsoft.AppCenter;
-using obbeRa.Services.Interfaces.CPL;
-using obbeRa.CPLTemplates;
-using obbeRa.Models.IO.Readers;
-using obbeRa.Models.IO.Writers;
 
 namespace obbeRa.ViewModels
 {

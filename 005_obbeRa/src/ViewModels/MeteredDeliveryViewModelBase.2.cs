@@ -16,7 +16,6 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
 using static obbeRa.AppConstants;
-using static obbeRa.PodMvHelpers.PodDataHelpers;
 
 namespace obbeRa.ViewModels
 {

@@ -19,7 +19,6 @@ using obbeRa.Models.ViewModels.DataPreservation;
 using obbeRa.Resources;
 using obbeRa.Views;
 using BarcodeScanning.Components;
-using static obbeRa.ValidationHelpers;
 using Humanizer;
 using Newtonsoft.Json;
 using MoreLinq;

@@ -10,7 +10,6 @@ using obbeRa.Resources;
 using MeterService.Models;
 using Newtonsoft.Json;
 using System.Threading.Tasks;
-using MimeTypes;
 using MoreLinq;
 using Prism.Navigation;
 using obbeRa.Services.Interfaces;

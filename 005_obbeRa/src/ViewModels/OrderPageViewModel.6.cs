@@ -17,7 +17,6 @@ using Prism.Commands;
 using Prism.Events;
 using Prism.Navigation;
 using Prism.Services;
-using static obbeRa.Models.ViewModels.FormsViewModels.AssetCylinderViewModels.CommonHelpers;
 using obbeRa.Views.Popups;
 using Xamarin.CommunityToolkit.Helpers;
 using Xamarin.Forms;

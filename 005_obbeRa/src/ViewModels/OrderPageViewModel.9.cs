@@ -1,6 +1,7 @@
 using Acr.UserDialogs;
 using obbeRa.Components.Extensions;
 using obbeRa.Extensions;
+using obbeRa.Models.DataModel;
 using static obbeRa.Models.DataModel.Audit;
 using obbeRa.Models.ViewModels;
 using obbeRa.Resources;

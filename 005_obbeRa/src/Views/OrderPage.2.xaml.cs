@@ -10,7 +10,6 @@ using Plugin.Media;
 using BarcodeScanning.Components;
 using Prism.Navigation;
 using obbeRa.Resources;
-using static obbeRa.Views.OrderDetailsViewHelpers.SignatureViewHelper;
 
 namespace obbeRa.Views
 {

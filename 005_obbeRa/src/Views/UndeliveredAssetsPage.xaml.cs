@@ -1,5 +1,4 @@
 using obbeRa.Services.Interfaces;
-using obbeRa.Services.Loggers;
 using obbeRa.ViewModels;
 using Prism.Navigation;
 using System;
