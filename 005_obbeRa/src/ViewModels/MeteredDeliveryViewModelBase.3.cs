@@ -1,5 +1,4 @@
 using Acr.UserDialogs;
-using solneRen.MobileForms.Shared.Extensions;
 using obbeRa.Components;
 using obbeRa.Extensions;
 using obbeRa.Models;
@@ -669,80 +668,6 @@ namespace obbeRa.ViewModels
             await Task.CompletedTask;
         }
 
-        /// <summary>
-        /// Returns (false, false) when the barcode is invalid or the lookup fails, and (false,
-        /// true) when a new asset had to be created. It returns (true, true) otherwise, including
-        /// when an asset was already set.
-        /// </summary>
-        public async Task<Tuple<Boolean, Boolean>> IsBarcodeValid(String barcode, BarcodeEntryMethod entryMethod, Asset asset = null)
-        {
-            TransactionActionType txnAction = TransactionActionType.Filling;
-            String assetId = "";
-
-            if (this.Detail.IsPickup)
-                txnAction = TransactionActionType.Unfilling;
-
-            Boolean validBolType = database.BolTypeIsMeter(this.Detail.BOL);
-
-            // Unlike SetupNewWethosingModel, a supplied asset is applied only when none is already
-            // active.
-            if (this.CurrentAsset == null && asset != null && GlobalSettings.AutoMetersEnabled == true)
-            {
-                this.CurrentAsset = asset;
-            }
-            else if (!BarcodeValidators.ValidateWethosingBarcode(barcode) && (entryMethod == BarcodeEntryMethod.Scanner || (entryMethod == BarcodeEntryMethod.Manual && !(Boolean)this.ManualFillPin)))
-            {
-                String mess = String.Format(AppResources.Global_BarcodeInvalid, AppResources.Global_Asset);
-                await Shell.Current.DoContextAwareActionAsync(async (_, dialogService) =>
-                {
-                    await dialogService.DisplayAlertAsync(AppResources.Global_Oops, mess, AppResources.Global_OkButtonText);
-                });
-
-                return new Tuple<Boolean, Boolean>(false, false);
-            }
-
-            if (this.CurrentAsset == null && BarcodeValidators.ValidateWethosingBarcode(barcode) && validBolType)
-            {
-                String techInfo = "";
-                try
-                {
-                    techInfo = await this.podService.HandleAssetValidationBenchen(this._orderNumber, barcode, validBolType);
-
-                    this.CurrentAsset = JsonConvert.DeserializeObject<Asset>(techInfo);
-                }
-                catch (JsonReaderException e)
-                {
-                    IDisposable ds = DependencyService.Get<IPlayBackSoundService>().StartPlayingSoundPersistent("scanfail");
-                    await Shell.Current.DoContextAwareActionAsync(async (_, dialogService) =>
-                    {
-                        await dialogService.DisplayAlertAsync(AppResources.Global_Error, e.Message, AppResources.Global_OkButtonText);
-                    });
-
-                    return new Tuple<Boolean, Boolean>(false, false);
-                }
-                catch (Exception e)
-                {
-                    Logger.Error(e, e.StackTrace);
-                    await Shell.Current.DoContextAwareActionAsync(async (_, dialogService) =>
-                    {
-                        await dialogService.DisplayAlertAsync(AppResources.Global_Error, e.Message, AppResources.Global_OkButtonText);
-                    });
-
-                    return new Tuple<Boolean, Boolean>(false, false);
-                }
-            }
-
-            if (this.CurrentAsset == null && validBolType)
-            {
-                await this.CreateNewAsset(barcode, entryMethod);
-                // Capacity defaults to the requested delivery quantity, matching setup.
-                this.CurrentAsset.Capacity = this.Detail.RequestedDelivQty;
-                return new Tuple<Boolean, Boolean>(false, true);
-            }
-
-            return new Tuple<Boolean, Boolean>(true, true);
-        }
-
         private async Task CreateNewAsset(String barcode, BarcodeEntryMethod entryMethod)
         {
             using (UserDialogs.Instance.Loading(AppResources.MeteredDeliveryPage_CreatingWethousingActivity))
@@ -765,92 +690,6 @@ namespace obbeRa.ViewModels
                     UserDialogs.Instance.Toast(AppResources.MeteredDeliveryPage_AssetCreationSucceeded);
                 }
             }
-        }
-
-        /// <summary>
-        /// Closes the current filling record on the service. Returns false when the driver must
-        /// stay on this delivery, either to finish entry or because of a substitution.
-        /// </summary>
-        public virtual async Task<Boolean> ResetForNextAsset(Boolean forceEndingValue = false)
-        {
-            Boolean goToNextDelivery = true;
-            // Stays 0 unless a record edit below runs. The check against 3 further down depends on
-            // this.
-            Int16 SetMethodValue = 0;
-            if (CurrentAssetFillingRecord.IsEmptyFill ?? false)
-            {
-                using (UserDialogs.Instance.Loading(AppResources.MeteredDeliveryPage_UpdatingWethousingActivity))
-                {
-                    // An empty fill sends the opening reading as both readings, recording zero
-                    // volume.
-                    await podService.HandleEditWethosingValues(_orderNumber, CurrentAssetFillingRecord.OpeningReading,
-                                                               CurrentAssetFillingRecord.OpeningReading, CurrentAssetFillingRecord.Id);
-
-                    SetMethodValue = CurrentAssetFillingRecord.SetMethodValue;
-                    UserDialogs.Instance.HideLoading();
-                }
-            }
-
-            if (CurrentAssetFillingRecord.IsClosed == false)
-            {
-                using (UserDialogs.Instance.Loading(AppResources.MeteredDeliveryPage_UpdatingWethousingActivity))
-                {
-                    Decimal actualOpeningReading = CurrentAssetFillingRecord.OpeningReading;
-                    Decimal actualClosingReading = CurrentAssetFillingRecord.ClosingReading;
-
-
-                    // For hose-diameter pickups, the readings are sent swapped, because the meter
-                    // runs in reverse.
-                    if (Detail.IsPickup && this.GlobalSettings.Diameter == Models.DiameterType.HoseD)
-                    {
-                        actualOpeningReading = CurrentAssetFillingRecord.ClosingReading;
-                        actualClosingReading = CurrentAssetFillingRecord.OpeningReading;
-                    }
-
-                    await podService.HandleEditWethosingValues(_orderNumber, actualOpeningReading, actualClosingReading, CurrentAssetFillingRecord.Id);
-                    SetMethodValue = CurrentAssetFillingRecord.SetMethodValue;
-                    UserDialogs.Instance.HideLoading();
-                }
-            }
-
-            // An unlocked delivery record keeps the driver here to confirm the entry, and moves on
-            // only when forced.
-            if (!forceEndingValue && CurrentAssetFillingRecord.IsLocked == false && !this.Detail.IsPickup)
-            {
-                CustomFieldEmptyEntryView ed = new CustomFieldEmptyEntryView(new CustomFieldEmptyEntryViewModel()
-                {
-                    AllowOverFill = (Int16)(this._allowOverfill ? 1 : 0),
-                    FillWindow = $"Fill Range: { CurrentAssetFillingRecord.OpeningReading.ToString("F2")} - { AssetMaxFillAmount.ToString("F2")}",
-                    SetMethodValue = (Int16)_maxFillType.ToInt16(),
-                    Reading = Math.Round((decimal)Compartment.Quantity, 3).ToString(),
-                });
-
-                await Shell.Current.DoContextAwareActionAsync(async (_, dialogService) =>
-                {
-                    await dialogService.DisplayAlertAsync(AppResources.Global_Done, AppResources.Global_EntryCompleted, AppResources.Global_OkButtonText);
-                });
-                CurrentAssetFillingRecord.SetMethodValue = SetMethodValue;
-                return false;
-            }
-
-            // A method value of 3 skips the completed-delivery update and the substitution check.
-            if (!this.Detail.IsPickup && SetMethodValue != 3)
-            {
-                podHelpers.UpdateCDT(this);
-                RefreshAssetFillList();
-
-                if (!this.Detail.IsPickup && this.Detail.RemDelivQty > 0 && this._canSubstituteDelivery)
-                {
-                    RefreshSubstitutionInfo();
-
-                    // Substitution method 1 keeps the driver on this line while quantity remains,
-                    // so a substitute can be delivered.
-                    if ((Int16)this.SubstitutionMethod == 1)
-                        goToNextDelivery = false;
-                }
-            }
-
-            return goToNextDelivery;
         }
     }
 

@@ -10,7 +10,6 @@ using Acr.UserDialogs;
 using Unity;
 using Unity.Resolution;
 using obbeRa.Services.Interfaces;
-using obbeRa.Services.Interfaces.MobileFormsServices;
 using obbeRa.Models;
 using obbeRa.Models.DataModel;
 using obbeRa.Components;
@@ -20,7 +19,6 @@ using obbeRa.Models.ViewModels.DataPreservation;
 using obbeRa.Resources;
 using obbeRa.Views;
 using BarcodeScanning.Components;
-using static obbeRa.ValidationHelpers;
 using Humanizer;
 using Newtonsoft.Json;
 using MoreLinq;
@@ -32,7 +30,6 @@ namespace obbeRa.ViewModels
     public abstract partial class MeteredDeliveryViewModelBase : DeliveryViewModelBase
     {
         #region Fields
-        private static Stopwatch _repeatScanStopwatch = new Stopwatch();
         protected static bool _isSafeToScan = true;
         #endregion
 

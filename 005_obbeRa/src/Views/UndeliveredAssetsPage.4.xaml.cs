@@ -1,8 +1,6 @@
 using obbeRa.ViewModels;
-using obbeRa.Views.OrderContainerPage;
 using obbeRa.Extensions;
 using obbeRa.Models;
-using obbeRa.Utilities;
 using Prism.Navigation;
 using System;
 using Xamarin.Forms;
@@ -13,14 +11,8 @@ using Xamarin.CommunityToolkit.Extensions;
 namespace obbeRa.Views
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    [XamlFilePath("Views/Orders/UndeliveredAssetsPage.xaml")]
     public partial class UndeliveredAssetsPage : ContentPage, IDestructible
     {
-        public UndeliveredAssetsPage()
-        {
-            InitializeComponent();
-        }
-
         private sealed partial class AssetItemTemplate
         {
             private readonly UndeliveredAssetsPage ownerPage;
