@@ -10,7 +10,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using ZXing;
 using ZXing.Net.Mobile.Forms;
-using BarcodeScanning = BarcodeScanning.Components;
+using BarcodeScanning.Components;
 
 namespace obbeRa.Views
 {
@@ -52,7 +52,7 @@ namespace obbeRa.Views
 
         private void _viewModel_CameraScanRequested( object sender, EventArgs e )
         {
-            ZXingScannerPage scanPage = new ZXingScannerPage(BarcodeScanning.BarcodeOptions.Create());
+            ZXingScannerPage scanPage = new ZXingScannerPage(BarcodeOptions.Create());
 
             scanPage.AutoFocus();
             scanPage.DefaultOverlayShowFlashButton = true;

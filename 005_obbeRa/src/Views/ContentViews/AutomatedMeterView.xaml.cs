@@ -4,7 +4,6 @@ using MeterService.Models;
 using Unity;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using MockMeterService = solneRen.Mobile.LCMeterService.Mock.MeterService;
 
 namespace obbeRa.Views.ContentViews
 {
@@ -13,6 +12,7 @@ namespace obbeRa.Views.ContentViews
 	{
         #region Fields
         private ImageSource _playImageSource;
+        private BaseMeterInventoryManagementViewModel _viewModel;
         private ImageSource _pauseImageSource;
         #endregion
 
@@ -39,7 +39,7 @@ namespace obbeRa.Views.ContentViews
                     _viewModel.MeterService.IsNozzleOpen = !_viewModel.MeterService.IsNozzleOpen;
 
                     // Notify the user if we are using the mock meter
-                    if (_viewModel.MeterService is MockMeterService)
+                    if (_viewModel.MeterService is solneRen.Mobile.LCMeterService.Mock.MeterService)
                     {
                         App.IocContainer.Resolve<Acr.UserDialogs.IUserDialogs>().Toast(string.Format(AppResources.MeteredDeliveryPage_MockNozzleOpenToastFormat, _viewModel.MeterService.IsNozzleOpen));
                     }

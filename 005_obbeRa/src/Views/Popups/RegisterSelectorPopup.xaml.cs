@@ -10,10 +10,7 @@ using ZXing;
 using ZXing.Net.Mobile.Forms;
 
 using BarcodeScanning;
-using obbeRa.MeterService;
 using obbeRa.Services.Interfaces;
-using obbeRa.Services.Interfaces.FileSystem;
-using obbeRa.Services.Interfaces.DialogService;
 
 namespace obbeRa.Views.Popups
 {
