@@ -104,10 +104,10 @@ namespace obbeRa.Server
             {
                 if (Store.Find(c.Store.Posted(c.Opcode), "InventoryTxnRefID", txn["InventoryTxnRefID"]) != null)
                     continue;
-                var item = c.Store.Item(txn["ItemRefID"]) ?? throw new ServerError($"Unknown item '{txn["ItemRefID"]}' in transaction '{txn["InventoryTxnRefID"]}'");
-                var qty = (double)txn["Qty"];
-                Move(c.Store, txn["FromLocRefID"], item["ItemRefId"], txn["FromCompartment"], -qty, txn["TransDateTime"]);
-                Move(c.Store, txn["ToLocRefID"], item["ItemRefId"], txn["ToCompartment"], qty, txn["TransDateTime"]);
+                var item = c.Store.Item(txn["itemrefid"]) ?? throw new ServerError($"Unknown item '{txn["itemrefid"]}' in transaction '{txn["InventoryTxnRefID"]}'");
+                var qty = (double)txn["qty"];
+                Move(c.Store, txn["fromlocrefid"], item["ItemRefId"], txn["fromCompartment"], -qty, txn["transdatetime"]);
+                Move(c.Store, txn["tolocrefid"], item["ItemRefId"], txn["toCompartment"], qty, txn["transdatetime"]);
                 c.Store.Record(c.Opcode, txn, c.User);
                 applied++;
             }
@@ -121,10 +121,10 @@ namespace obbeRa.Server
         {
             var location = c.Id("inventorylocation");
             var transfers = new JArray();
-            foreach (JObject t in c.Store.Posted("PostInventoryTxns").Where(t => Store.Same(t["ToLocRefID"], location) && !Store.Same(t["TransUserRefID"], c.UserRefId) && t["_picked"] == null))
+            foreach (JObject t in c.Store.Posted("PostInventoryTxns").Where(t => Store.Same(t["tolocrefid"], location) && !Store.Same(t["transuserrefid"], c.UserRefId) && t["_picked"] == null))
             {
                 t["_picked"] = Store.Now();
-                transfers.Add(Transfer(c.Store, t["InventoryTxnRefID"], t["ItemRefID"], t["Qty"], t["Comment"], t["ReferenceNumber"], t["FromLocRefID"], t["ToLocRefID"], t["TransDateTime"], t["TransType"], t["TransUserRefID"], null, t["ToCompartment"]));
+                transfers.Add(Transfer(c.Store, t["InventoryTxnRefID"], t["itemrefid"], t["qty"], t["comment"], t["referenceno"], t["fromlocrefid"], t["tolocrefid"], t["transdatetime"], t["transtype"], t["transuserrefid"], null, t["toCompartment"]));
             }
             foreach (JObject r in c.Store.Posted("RecordTruckToTruckTransfer").Where(r => Store.Same(r["transfer"]["destinationLocationId"], location) && r["_picked"] == null))
             {
