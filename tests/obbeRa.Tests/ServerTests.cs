@@ -1,0 +1,149 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using bulkDelivery.Data;
+using Microsoft.AspNetCore.Builder;
+using obbeRa.Host;
+using obbeRa.Models.DataModel;
+using obbeRa.Services;
+using Prism.Events;
+using Xunit;
+
+namespace obbeRa.Tests
+{
+    /// <summary>
+    /// The app's solneRenAPI and Authentication against the server stand-in on a free loopback port,
+    /// with the app's settings and database in a temp folder. Shares the DeliveryDb tests' collection,
+    /// as the database connection and the settings folder are process-wide.
+    /// </summary>
+    [Collection(nameof(DeliveryDbTests))]
+    public class ServerTests : IAsyncLifetime
+    {
+        static readonly Guid TripRefId = new Guid("3a000000-0000-4000-8000-000000000001");
+        static readonly Guid TruckLocation = new Guid("1c000000-0000-4000-8000-000000000001");
+        static readonly Guid Diesel = new Guid("0d000000-0000-4000-8000-000000000001");
+
+        readonly string folder = Path.Combine(Path.GetTempPath(), "obbeRa-server-" + Guid.NewGuid().ToString("N"));
+        readonly string previousFolder = Environment.GetEnvironmentVariable("OBBERA_DATA");
+        WebApplication server;
+        AppSettings settings;
+        DeliveryDb db;
+        solneRenAPI api;
+        Authentication authentication;
+
+        public async Task InitializeAsync()
+        {
+            Environment.SetEnvironmentVariable("OBBERA_DATA", folder);
+            server = await obbeRa.Server.Program.StartAsync(Path.Combine(AppContext.BaseDirectory, "data"), "http://127.0.0.1:0");
+            var events = new EventAggregator();
+            settings = new AppSettings(events);
+            settings.ServerURL = server.Urls.First();
+            settings.CompanyCode = "LAKESIDE";
+            db = new DeliveryDb(new HostSQLite(), settings, events);
+            db.InitTables();
+            var instrumentation = new HostInstrumentation(db, settings);
+            api = new solneRenAPI(db, settings, instrumentation, events, new HostPlatformSpecific());
+            authentication = new Authentication(api, settings, db, instrumentation, new HostFileManager());
+        }
+
+        public async Task DisposeAsync()
+        {
+            api.Dispose();
+            await server.DisposeAsync();
+            Environment.SetEnvironmentVariable("OBBERA_DATA", previousFolder);
+            Directory.Delete(folder, true);
+        }
+
+        async Task LogIn()
+        {
+            Assert.True((await authentication.CheckLogin("dmiller", "Tanker#42", "LAKESIDE", true)).Item1);
+            settings.UserName = "dmiller";
+            settings.Password = "Tanker#42";
+        }
+
+        async Task<Trip> StartTrip()
+        {
+            await LogIn();
+            var trip = await api.StartTrip(TripRefId, "TRK-101", "TRL-201", 48250, "Tires checked", Guid.NewGuid(), "", "", new Dictionary<int, decimal> { [1] = 1534250m });
+            db.SaveTripWithStops(trip);
+            return trip;
+        }
+
+        [Theory]
+        [InlineData("Tanker#42", true, "Dana")]
+        [InlineData("tanker#42", false, "")]
+        public async Task Log_in_checks_the_password(string password, bool accepted, string firstName)
+        {
+            var (valid, error) = await authentication.CheckLogin("dmiller", password, "LAKESIDE", true);
+
+            Assert.Equal(accepted, valid);
+            Assert.Equal(accepted, error == "");
+            Assert.Equal(firstName, settings.UserFirstName);
+        }
+
+        [Theory]
+        [InlineData("TRK-101", 0, "TRIP-5001")]
+        [InlineData("TRK-102", 0, null)]
+        [InlineData("TRK-101", 1, null)]
+        public async Task Trips_are_listed_for_a_vehicle_and_day(string vehicle, int daysAhead, string tripCode)
+        {
+            await LogIn();
+
+            var trips = await api.ListTrips(vehicle, DateTime.Today.AddDays(daysAhead));
+
+            Assert.Equal(tripCode, trips.SingleOrDefault()?.trip.tripCode);
+        }
+
+        [Fact]
+        public async Task Starting_a_trip_runs_both_phases_and_brings_its_stops()
+        {
+            var trip = await StartTrip();
+
+            Assert.Equal("TRIP-5001", trip.TripCode);
+            Assert.NotNull(trip.StartTime);
+            Assert.Equal(48250, trip.PretripOdometer);
+            Assert.Equal(2, trip.Orders.Count);
+            Assert.Single(trip.Loads);
+        }
+
+        [Fact]
+        public async Task A_posted_order_comes_back_with_the_trip()
+        {
+            var order = (await StartTrip()).Orders.Single(o => o.OrderNo == "SO-2002");
+            order.SignedBy = "Pat Reyes";
+            order.OrderDetails.Single(d => d.ItemID == "DEF25").ResolvedDeliveredQuantity = 10;
+
+            Assert.True(await api.PostOrder(order));
+            var posted = (await api.GetTripUpdates()).Orders.Single(o => o.OrderNo == "SO-2002");
+
+            Assert.Equal("Pat Reyes", posted.SignedBy);
+            Assert.Equal(25, posted.OrderDetails.Single(d => d.ItemID == "DEF25").Qty);
+        }
+
+        [Fact]
+        public async Task A_posted_inventory_transaction_moves_the_truck_stock()
+        {
+            await StartTrip();
+            var txn = new InventoryTxn { InventoryTxnRefID = Guid.NewGuid(), FromLocRefID = TruckLocation, TransType = InventoryTxn.TXN_TYPE_ISSUE, ItemRefID = Diesel, Qty = 100, FromCompartment = "1", TransDateTime = DateTime.Now, TransUserRefID = settings.UserRefId };
+
+            Assert.True(await api.PostInventoryTxns(new[] { txn }));
+            var inventory = await api.GetInventoryForAsset("TRK-101");
+
+            Assert.Equal(200m, inventory.Compartments.Single(c => c.Location == "1").Quantity);
+        }
+
+        [Fact]
+        public async Task The_device_licence_is_refused()
+        {
+            await LogIn();
+            Assert.NotNull((await api.RegisterDevice("dev-7", "Cab tablet", "Tab", "Android")).Key);
+
+            var (licensed, message) = await api.ValidateDeviceLicense("dev-7", "obbera", "1.0.0");
+
+            Assert.False(licensed);
+            Assert.Contains("no licence", message);
+        }
+    }
+}
