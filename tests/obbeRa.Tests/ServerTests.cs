@@ -66,7 +66,7 @@ namespace obbeRa.Tests
         async Task<Trip> StartTrip()
         {
             await LogIn();
-            var trip = await api.StartTrip(TripRefId, "TRK-101", "TRL-201", 48250, "Tires checked", Guid.NewGuid(), "", "", new Dictionary<int, decimal> { [1] = 1534250m });
+            var trip = await api.StartTrip(TripRefId, "TRK-101", "TRL-201", 48250, "Tires checked", settings.DeviceAssetRefId, "", "", new Dictionary<int, decimal> { [1] = 1534250m });
             db.SaveTripWithStops(trip);
             return trip;
         }
@@ -106,6 +106,8 @@ namespace obbeRa.Tests
             Assert.Equal(48250, trip.PretripOdometer);
             Assert.Equal(2, trip.Orders.Count);
             Assert.Single(trip.Loads);
+            // Phase 2 makes the start readings the vehicle's last ones.
+            Assert.Equal(48250, await api.GetLastOdometerReading(trip.VehicleRefId));
         }
 
         [Fact]
