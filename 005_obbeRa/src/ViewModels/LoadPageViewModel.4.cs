@@ -13,16 +13,12 @@ using Xamarin.Essentials;
 using static Xamarin.Essentials.Permissions;
 using Prism.Services;
 using obbeRa.Models.Events;
-using ServiceModels = obbeRa.Models.ServiceModel;
 using obbeRa.Resources;
-using solneRen.MobileForms.BarcodeScanning;
 using System.Linq.Expressions;
 using Plugin.Geolocator.Abstractions;
 using System.Timers;
 using Humanizer;
 using Newtonsoft.Json;
-using MeterService.Conversions;
-using obbeRa.Components.Config;
 using System.Resources;
 using ZXing.Net.Mobile.Forms;
 using Syncfusion.SfNumericTextBox.XForms;
@@ -33,9 +29,9 @@ namespace obbeRa.ViewModels  {
         {
             // The load is completed only when the bill-of-lading image step reports success; a
             // false result leaves the load open.
-            if (await GetImagesForBols())
+            if (await CanPerformLoadAfterBolPhotoCaptureAsync())
             {
-                await CompleteLoadCommandHandler();
+                await CompleteCommandHandler();
             }
         }
         public async Task LaunchPhotoPageCommandHandler()
@@ -54,7 +50,7 @@ namespace obbeRa.ViewModels  {
             }
         }
         private async void OnWorkItemStarted(object sender, WorkItemStartedEventArgs args) {
-            var load = Database.GetLoad(args.RefId);
+            var load = database.GetLoad(args.RefId);
             // The event can name a load that is not in the local database; in that case the
             // current load and map pins are left unchanged.
             if (load == null) return;
@@ -68,7 +64,7 @@ namespace obbeRa.ViewModels  {
             if (_canSelectItem) {
                 _canSelectItem = false;
                 if (item != null) {
-                    await DetailSelectedPreHandler(item);
+                    await ExecuteSelectItemCommand(item.Details);
                 }
             }
         }

@@ -13,14 +13,12 @@ using Acr.UserDialogs;
 
 using obbeRa.Models;
 using obbeRa.Models.DataModel;
-using obbeRa.Rules;
 using obbeRa.Extensions;
 using obbeRa.Components.Extensions;
 using obbeRa.Components;
 
 using obbeRa.Resources;
 using obbeRa.Services;
-using obbeRa.ViewModels.Rfid;
 using obbeRa.Views;
 
 using ZXing.Net.Mobile.Forms;
@@ -30,7 +28,6 @@ using Plugin.Media.Abstractions;
 using SQLite.Net;
 using Prism.Events;
 using Prism.Services;
-using obbeRa.ViewModels.DeliveryMeterCountMethodologies;
 using XCT.Popups.Prism;
 using Newtonsoft.Json;
 
@@ -102,7 +99,7 @@ namespace obbeRa.ViewModels
         ///Called right before navigating back.
         ///If this returns false then the Back button press WILL be cancelled.
         ///</summary>
-        public override async Task<bool> OnGoingBackAsync()
+        public async Task<bool> OnGoingBackAsync()
         {
             //  There is some validation to be performed.
             int tankCount = this.AssetFillingRecords.Where(r => r.IsTank).Select(r => r.AssetId).Distinct().Count();

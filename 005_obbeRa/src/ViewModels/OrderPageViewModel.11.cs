@@ -1,7 +1,4 @@
 using Acr.UserDialogs;
-using solneRen.MobileForms.Enums;
-using solneRen.MobileForms.Results;
-using solneRen.MobileForms.ViewModels;
 using Humanizer;
 using MeterService.Models;
 using MockMeterService;
@@ -13,19 +10,14 @@ using Prism.Navigation;
 using Prism.Services;
 using obbeRa.Components;
 using obbeRa.Controls;
-using obbeRa.Exceptions.Logging;
 using obbeRa.Extensions;
-using obbeRa.FingerprintAuthentication.Interfaces;
 using obbeRa.Locator.Extensions;
 using obbeRa.Models;
 using obbeRa.Models.DataModel;
 using obbeRa.Models.Exceptions;
-using obbeRa.Models.ItemInventory;
-using obbeRa.Models.Tracking;
 using obbeRa.Resources;
 using obbeRa.Services;
 using obbeRa.Services.Interfaces;
-using obbeRa.View.Popups;
 using System;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;
@@ -103,7 +95,7 @@ namespace obbeRa.ViewModels
 
                     database.SaveOrderDetailInfo(detail);
 
-                    await PopulateOrderDetails(false);
+                    await RefreshDetailInfo(false);
                     // Details is reloaded above, so the selection is found again by DetailRefId.
                     // SingleOrDefault throws if two rows share that id.
                     _selectedOrderDetail = Details.SingleOrDefault(d => d.Detail.DetailRefId == detail.DetailRefId);
@@ -127,7 +119,7 @@ namespace obbeRa.ViewModels
                     // before it is reselected.
                     _itemId = detail.ResolvedItemId;
                     _itemSubgroupName = detail.ResolvedItemSubGroup;
-                    await DetailSelectedHandler(_selectedOrderDetail.Detail);
+                    await TapActionAsync(_selectedOrderDetail.Detail, false, false);
                 }
             }
         }
@@ -203,7 +195,7 @@ namespace obbeRa.ViewModels
                 var detail = _orderDetails?.FirstOrDefault(d => (d.ItemBarcode ?? "").Equals(barcode ?? "", StringComparison.OrdinalIgnoreCase));
                 if (detail != null)
                 {
-                    await DetailSelectedHandler(detail.Detail);
+                    await TapActionAsync(detail.Detail, false, false);
                 }
                 else
                 {

@@ -6,18 +6,13 @@ using Syncfusion.XForms.Buttons;
 using Syncfusion.XForms.TextInputLayout;
 
 using obbeRa.Components;
-using obbeRa.Components.Controls;
-using obbeRa.Controller;
 using obbeRa.Extensions;
 using obbeRa.Resources;
-using obbeRa.Services.Dto;
 using obbeRa.Services.Interfaces;
-using obbeRa.Services.Models;
 using obbeRa.ViewModels;
 
 namespace obbeRa.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class CompleteOrderPage : ContentPage
     {
         private DataTemplate CreateContactPopupTemplate()
@@ -190,16 +185,6 @@ namespace obbeRa.Views
                 return value;
             }
             return Application.Current.Resources[key];
-        }
-
-        /// <summary>
-        /// TranslateExtension is called from code with a null service provider. The binding it
-        /// returns is applied with SetBinding, so the text follows the current translation.
-        /// </summary>
-        private static BindingBase Translate(string key, string stringFormat = null)
-        {
-            var extension = new TranslateExtension { Text = key, StringFormat = stringFormat };
-            return ((IMarkupExtension<BindingBase>)extension).ProvideValue(null);
         }
     }
 }

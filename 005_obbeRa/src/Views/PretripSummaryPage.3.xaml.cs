@@ -1,4 +1,3 @@
-using obbeRa.ViewModels.Pretrip;
 using Xamarin.CommunityToolkit.Extensions;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -8,11 +7,6 @@ namespace obbeRa.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PretripSummaryPage : ContentPage
     {
-        public PretripSummaryPage()
-        {
-            InitializeComponent();
-        }
-
         /// <summary>
         /// Builds one summary row per entry. Item and quantity share the top row, and the
         /// description sits underneath.
