@@ -15,7 +15,7 @@ namespace obbeRa.Views
         private void InitializeComponent()
         {
             ViewModelLocator.SetAutowireViewModel(this, true);
-            SetBinding(TitleProperty, "TerminalName");
+            this.SetBinding(TitleProperty, "TerminalName");
 
             double smallFontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label));
             double microFontSize = Device.GetNamedSize(NamedSize.Micro, typeof(Label));

@@ -11,6 +11,17 @@ namespace obbeRa.Views
 {
     public partial class PaymentPage : ContentPage
     {
+        private ListView itemsListView;
+        private Label totalValueLabel;
+        private Label amountPaidLabel;
+        private Label balanceLabel;
+        private Label paymentIdLabel;
+        private Frame paymentDialog;
+        private SfNumericTextBox payAmountEntry;
+        private Entry paymentIdEntry;
+        private Frame unitPriceDialog;
+        private SfNumericTextBox unitPriceAmountEntry;
+
         /// <summary>
         /// Builds the whole page in code; labelText must be added to Resources before any
         /// FindResource("labelText") lookup below.
