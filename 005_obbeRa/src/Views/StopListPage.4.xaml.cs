@@ -12,28 +12,6 @@ namespace obbeRa.Views
 {
 	public partial class StopListPage : ContentPage, IDestructible
 	{
-        public void UpdateStopListPage()
-        {
-            _ = Threading.BackgroundWorkMutex.WaitAsync();
-            try
-            {
-                // The list is replaced only when the view model exposes a Stop array. Any other
-                // value leaves the current items on screen.
-                if (BindingContext is StopListPageViewModel && (BindingContext as StopListPageViewModel).StopList is Stop[] stopList)
-                {
-                    listViewStops.IsRefreshing = true;
-                    listViewStops.ItemsSource = stopList;
-                    listViewStops.IsRefreshing = false;
-                }
-            }
-            finally
-            {
-                // The release is in finally so the mutex is given back even if replacing the items
-                // source throws.
-                _ = Threading.BackgroundWorkMutex.Release();
-            }
-        }
-
         private object FindResource(string key)
         {
             if (Resources != null && Resources.TryGetValue(key, out var value))
