@@ -199,7 +199,7 @@ namespace obbeRa.ViewModels
                                                             AppResources.Global_No);
 
                 if (result) {
-                    await AddProductToOrder();
+                    await AddNonPresetProductCommandExecute();
                 }
 
                 orderdetailRefId = new Guid();

@@ -362,11 +362,11 @@ namespace obbeRa.ViewModels
 
             if (selection == AppResources.OrderPage_Menu_DeliverAsOrdered)
             {
-                await MarkAllItemsAsDelivered();
+                await MarkAllItemsAsDeliveredCommandExecute();
             }
             else if (selection == AppResources.OrderPage_Menu_AddAProduct)
             {
-                await AddProductToOrder();
+                await AddNonPresetProductCommandExecute();
             }
             else if (selection == AppResources.OrderPage_Menu_ScanBarcode)
             {

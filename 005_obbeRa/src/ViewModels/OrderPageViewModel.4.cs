@@ -156,7 +156,7 @@ namespace obbeRa.ViewModels
 
         async void SubstituteDeliveryEvent(OrderDetail obj)
         {
-            await HandleSubstituteDeliveryEvent(obj);
+            await SubstituteComponent(obj);
         }
 
         async void AutoSplitDeliveryEvent(List<OrderDetail> obj)

@@ -72,7 +72,7 @@ namespace obbeRa.ViewModels
 				{
 					if (parameters.TryGetValue<ProductDTO>("newItem", out ProductDTO newItem))
 					{
-						await HandleNewItemAdded(newItem);
+						await AddProductCommandExecute(newItem);
 					}
 					else if (parameters.TryGetValue<string>("barcode", out string barcode))
 					{

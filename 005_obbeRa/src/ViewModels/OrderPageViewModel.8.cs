@@ -38,7 +38,7 @@ namespace obbeRa.ViewModels
                         (Order.OrderDetails
                         .OrderBy(d => d.LineNum)
                         .ToList()
-                        .ConvertAll(ToOrderDetailViewModel));
+                        .ConvertAll(OrderDetailTemplateSelector));
                 }
             }
             finally

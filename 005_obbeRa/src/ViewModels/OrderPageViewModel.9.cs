@@ -277,7 +277,7 @@ namespace obbeRa.ViewModels
 
                             parameters.Add("dropSale", isDropSale);
 
-                            presetAmount = await GetPresetAmountForItem(item);
+                            presetAmount = await ResolveQuantityPresetFromOrderDetailListAsync(item);
 
                             // A not-to-exceed line must have a preset amount. Without one the tap
                             // is abandoned quietly, with no alert.

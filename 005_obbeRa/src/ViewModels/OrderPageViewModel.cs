@@ -402,7 +402,7 @@ namespace obbeRa.ViewModels
                 .Subscribe(async obj => { await HandleSplitDeliveryEvent(obj); });
 
             substituteDeliveryToken = this.eventAggregator.GetEvent<SubstituteDeliveryEvent>()
-                .Subscribe(async obj => { await HandleSubstituteDeliveryEvent(obj); });
+                .Subscribe(async obj => { await SubstituteComponent(obj); });
 
             autoSplitToken = this.eventAggregator.GetEvent<AutoSplitDeliveryEvent>()
                 .Subscribe(async obj => { await HandleAutoSplitDeliveryEvent(obj); });
@@ -450,7 +450,7 @@ namespace obbeRa.ViewModels
                 () => CanUseCamera)
                 .ObservesProperty(() => CanUseCamera);
 
-            PfdAssetPickerAcceptCommand = new DelegateCommand(async () => await PfdAcceptCommandHandler());
+            PfdAssetPickerAcceptCommand = new DelegateCommand(async () => await PfdCommandHandler());
 
             PfdAssetPickerDeclineCommand = new DelegateCommand(PfdDeclineCommandHandler);
 
@@ -559,7 +559,7 @@ namespace obbeRa.ViewModels
                 {
                     Order = (Order) parameters["order"];
 
-                    await InitMapPins();
+                    await CreateMapPinList();
                 }
 
                 if (parameters.ContainsKey("sequenceEta"))
