@@ -36,7 +36,7 @@ namespace obbeRa.ViewModels
         {
             IsBusy = true;
 
-            var pretripResult = await RunPretripTests();
+            var pretripResult = await RunPreTripSafetyChecks();
             // This early return happens before the try block, so the finally below never runs for
             // it. The flags have to be reset here by hand.
             if (!pretripResult.Item1)

@@ -308,17 +308,6 @@ namespace obbeRa.ViewModels
         }
 
 
-        private async Task<Tuple<bool, TripDTO>> RunPretripTests()
-        {
-            using (userDialogs.Loading((AppResources.RunningTests)))
-            {
-                var trip = database.GetTrip();
-                var tripDto = trip.ToTripDto();
-
-                return new Tuple<bool, TripDTO>(true, tripDto);
-            }
-        }
-
         private async Task<bool> TestGeoFence(Trip trip, IProgressDialog dlg)
         {
             return true;
