@@ -4,6 +4,7 @@ using System.IO.Compression;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
+using HandlebarsDotNet;
 using Acr.UserDialogs;
 using obbeRa.Components.Extensions;
 using obbeRa.Locator.Extensions;

@@ -33,7 +33,7 @@ namespace obbeRa.Services
 
         public List<CompartmentGroupViewModel> GetInventoryByBOL()
         {
-            var confirmedBols = database.GetBols(confirmedOnly: false);
+            var confirmedBols = database.GetBols();
             var itemRefIds = new Dictionary<Guid, string>();
 
             return confirmedBols

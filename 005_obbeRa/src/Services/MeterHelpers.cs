@@ -30,6 +30,7 @@ namespace obbeRa.Services
         private readonly IPODHelpers _podHelpers;
         private readonly IDeliveryDb _database;
         private readonly IAppSettings _settings;
+        private readonly IUserPrompts _userPrompts;
         private readonly IInstrumentation _instrumentation;
         private readonly IWiFiManager _wifiManager;
         private readonly IHandlebarsHelper _handlebars;
@@ -1287,7 +1288,7 @@ namespace obbeRa.Services
 
             // The closing totalizer is saved even when saleInfo is null, so every session still
             // gets a Closed reading.
-            await SaveTotalizerReading(register, detailRefId, StickReadingStates.Closed);
+            await SaveTotalizerReading(register, detailRefId, StickReadingStates.After);
 
             // Fillings are stamped only for a real sale number. Stamping 0 would group them under
             // a sale block that BuildMeterTicketProductBodyString skips, because it only prints
@@ -1310,7 +1311,7 @@ namespace obbeRa.Services
         {
             // The Initial reading taken here is the start point that the Closed reading written by
             // CloseMeterSession is compared against.
-            await SaveTotalizerReading(register, detailRefId, StickReadingStates.Initial, initialTotalizerValue);
+            await SaveTotalizerReading(register, detailRefId, StickReadingStates.Before, initialTotalizerValue);
         }
 
         private async Task SaveTotalizerReading(RegisterInfo register, Guid detailRefId, StickReadingStates state, decimal? initialTotalizerValue = null)
@@ -1372,7 +1373,7 @@ namespace obbeRa.Services
         /// </summary>
         /// <param name="totalizerReading">The totalizer reading to save</param>
         /// <param name="state">The state of the totalizer</param>
-        public void SaveTotalizerReading(TotalizerReading totalizerReading, StickReadingStates state = StickReadingStates.Closed)
+        public void SaveTotalizerReading(TotalizerReading totalizerReading, StickReadingStates state = StickReadingStates.After)
         {
             Trip existingTrip = _database.GetTrip();
 

@@ -357,7 +357,7 @@ namespace obbeRa.Services
 									context = database.GetTable<OrderDetail>().SingleOrDefault(l => l.DetailRefId == refId);
 									break;
 
-								case MobileFormHook.Asset:
+								case MobileFormHook.UnitFilling:
 									context = database.GetTable<Asset>().SingleOrDefault(l => l.AssetRefId == refId);
 									break;
 

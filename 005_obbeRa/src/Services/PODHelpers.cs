@@ -1046,7 +1046,7 @@ namespace obbeRa.Services {
 				foreach (var it in invTxns) {
 					// Fuel sales count every transaction. Other types count only bulk units of
 					// measure, so packaged items do not affect a comparison with the meter.
-					if (type != MeterTxnType.Fuel_Sale) {
+					if (type != MeterTxnType.IssueProduct) {
 						var isBulk          = false;
 						if (!string.IsNullOrEmpty(it.UOM)) {
 							// Bulk lookups are cached per unit of measure for this call, so each
@@ -1427,7 +1427,7 @@ namespace obbeRa.Services {
 			var items = database.GetTable<Item>().ToList();
 
             var result = database.GetLoads()
-				.Where(l => l.LoadStatus == LoadStatuses.NotStarted && l.LoadStatus != LoadStatuses.Deleted)
+				.Where(l => l.LoadStatus == LoadStatuses.NotStarted && l.LoadStatus != LoadStatuses.Rejected)
 				.OrderBy(l => l.Eta)
 				.SelectMany(l => l.LoadDetails, (load, detail) => {
 					var item = items.FirstOrDefault(i => i.ItemRefId == detail.ItemRefId);

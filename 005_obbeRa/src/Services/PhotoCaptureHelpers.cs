@@ -88,6 +88,16 @@ namespace obbeRa.Services
             }
         }
 
+        public Task<FileResult> CapturePhotoAsync()
+        {
+            return MediaPicker.CapturePhotoAsync();
+        }
+
+        public Task<FileResult> PickPhotoAsync()
+        {
+            return MediaPicker.PickPhotoAsync();
+        }
+
         /// <summary>
         /// Rotation runs on the full-size bytes first, using the file path, and the resize to 2000
         /// comes after.

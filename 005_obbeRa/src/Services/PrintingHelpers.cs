@@ -546,8 +546,8 @@ namespace obbeRa.Services
                 // 15-character ticket ID keeps only its first 12 characters.
                 loadsForReport.Add(new LoadReportData
                 {
-                    LoadTicket = load.TicketId.Truncate(12, TruncateFrom.Right),
-                    Terminal = (terminal?.Name ?? AppResources.PrintingHelpers_TripSummary_NoTerminalName).Truncate(20, TruncateFrom.Right),
+                    LoadTicket = load.TicketId.Truncate(12, "", TruncateFrom.Right),
+                    Terminal = (terminal?.Name ?? AppResources.PrintingHelpers_TripSummary_NoTerminalName).Truncate(20, "", TruncateFrom.Right),
                     Address = terminal?.AddressForGeocoding ?? AppResources.PrintingHelpers_TripSummary_NoTerminalSpecified,
                     ETA = load.Eta?.ToLocalTime().ToString(AppResources.PrintingHelpers_TripSummary_DateFormatString),
                     RTA = rta
@@ -566,14 +566,14 @@ namespace obbeRa.Services
 
                 ordersForReport.Add(new OrderReportData
                 {
-                    OrderNumber = order.OrderNumberDisplay.Truncate(12, TruncateFrom.Right),
+                    OrderNumber = order.OrderNumberDisplay.Truncate(12, "", TruncateFrom.Right),
                     Address = order.AddressForGeocoding,
-                    Customer = order.CustName.Truncate(20, TruncateFrom.Right),
+                    Customer = order.CustName.Truncate(20, "", TruncateFrom.Right),
                     ETA = order.Eta?.ToLocalTime().ToString(AppResources.PrintingHelpers_TripSummary_DateFormatString),
                     RTA = rta,
                     Details = order.OrderDetails.ConvertAll(d => new OrderReportDataDetail
                     {
-                        Product = d.ItemDesc.Truncate(25, TruncateFrom.Right),
+                        Product = d.ItemDesc.Truncate(25, "", TruncateFrom.Right),
                         Qty = d.ResolvedOrderedQuanity
                     })
                 });

@@ -71,11 +71,11 @@ namespace obbeRa.Services
             UpdateCompartmentForBlend(compartment, recipe.FromItem.ItemRefId, recipe.AddItem.ItemRefId, recipe.BecomesItem.ItemRefId, fromItemQty, addItemQty);
 
             List<InventoryTxn> xactions = new List<InventoryTxn>();
-            xactions.Add(podHelpers.BuildInvTxn("issue", recipe.FromItem.ItemRefId, truckInventoryLocation, default, fromItemQty, trip.TripCode, reason: $"Blended with {recipe.AddItem.ItemId} to make {recipe.BecomesItem.ItemId}"));
-            xactions.Add(podHelpers.BuildInvTxn("issue", recipe.AddItem.ItemRefId, truckInventoryLocation, default, addItemQty, trip.TripCode, reason: $"Blended with {recipe.FromItem.ItemId} to make {recipe.BecomesItem.ItemId}"));
+            xactions.Add(podHelpers.BuildInvTxn("issue", recipe.FromItem.ItemRefId, truckInventoryLocation, default, fromItemQty, trip.TripCode, null, null, comment: $"Blended with {recipe.AddItem.ItemId} to make {recipe.BecomesItem.ItemId}"));
+            xactions.Add(podHelpers.BuildInvTxn("issue", recipe.AddItem.ItemRefId, truckInventoryLocation, default, addItemQty, trip.TripCode, null, null, comment: $"Blended with {recipe.FromItem.ItemId} to make {recipe.BecomesItem.ItemId}"));
 
 
-            xactions.Add(podHelpers.BuildInvTxn("receive", recipe.BecomesItem.ItemRefId, default, truckInventoryLocation, totalBlendedQty, trip.TripCode, reason: $"Blended from {recipe.FromItem.ItemId} and {recipe.AddItem.ItemId}"));
+            xactions.Add(podHelpers.BuildInvTxn("receive", recipe.BecomesItem.ItemRefId, default, truckInventoryLocation, totalBlendedQty, trip.TripCode, null, null, comment: $"Blended from {recipe.FromItem.ItemId} and {recipe.AddItem.ItemId}"));
 
 
             // All three transactions go together in one call, so the two issues and the receipt
@@ -108,11 +108,11 @@ namespace obbeRa.Services
             UpdateCompartmentForBlend(compartment.Key, fromItem.ItemRefId, addItem.ItemRefId, recipe.BecomesItem.ItemRefId, fromItem.Quantity, addItem.Quantity);
 
             List<InventoryTxn> xactions = new List<InventoryTxn>();
-            xactions.Add(podHelpers.BuildInvTxn("issue", fromItem.ItemRefId, truckInventoryLocation, default, fromItem.Quantity, trip.TripCode, reason: $"Blended with {addItem.ProductCode} to make {recipe.BecomesItem.ItemId}"));
-            xactions.Add(podHelpers.BuildInvTxn("issue", addItem.ItemRefId, truckInventoryLocation, default, addItem.Quantity, trip.TripCode, reason: $"Blended with {fromItem.ProductCode} to make {recipe.BecomesItem.ItemId}"));
+            xactions.Add(podHelpers.BuildInvTxn("issue", fromItem.ItemRefId, truckInventoryLocation, default, fromItem.Quantity, trip.TripCode, null, null, comment: $"Blended with {addItem.ProductCode} to make {recipe.BecomesItem.ItemId}"));
+            xactions.Add(podHelpers.BuildInvTxn("issue", addItem.ItemRefId, truckInventoryLocation, default, addItem.Quantity, trip.TripCode, null, null, comment: $"Blended with {fromItem.ProductCode} to make {recipe.BecomesItem.ItemId}"));
             // This reason text names the recipe's items, not the compartment rows, so it can
             // differ from the issue reasons above.
-            xactions.Add(podHelpers.BuildInvTxn("receive", recipe.BecomesItem.ItemRefId, default, truckInventoryLocation, totalBlendedQty, trip.TripCode, reason: $"Blended from {recipe.FromItem.ItemId} and {recipe.AddItem.ItemId}"));
+            xactions.Add(podHelpers.BuildInvTxn("receive", recipe.BecomesItem.ItemRefId, default, truckInventoryLocation, totalBlendedQty, trip.TripCode, null, null, comment: $"Blended from {recipe.FromItem.ItemId} and {recipe.AddItem.ItemId}"));
 
             database.ProcessInventoryTransactions(xactions, true);
 

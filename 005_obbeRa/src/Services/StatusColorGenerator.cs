@@ -51,7 +51,7 @@ namespace obbeRa.Services
 
         public Color GetColorForStatus(LoadStatuses status)
         {
-            if (status == LoadStatuses.Complete)
+            if (status == LoadStatuses.Loaded)
             {
                 return COLOR_GREEN;
             }
@@ -69,7 +69,7 @@ namespace obbeRa.Services
 
         public Color GetTextColorForStatus(LoadStatuses status)
         {
-            if (status == LoadStatuses.Complete || status == LoadStatuses.Rejected)
+            if (status == LoadStatuses.Loaded || status == LoadStatuses.Rejected)
             {
                 return Color.White;
             }

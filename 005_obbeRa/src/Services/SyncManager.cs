@@ -66,7 +66,7 @@ namespace obbeRa.Services
 
         public Task Start()
         {
-            State = SyncState.Started;
+            State = SyncState.Waiting;
             _syncing = true;
             _skip = false;
 
@@ -87,7 +87,7 @@ namespace obbeRa.Services
 
         public void Stop()
         {
-            State = SyncState.Unstarted;
+            State = SyncState.Disabled;
             _syncing = false;
             _skip = false;
         }
@@ -96,7 +96,7 @@ namespace obbeRa.Services
         {
             return Task.Run(async () =>
             {
-                if (State == SyncState.Unstarted)
+                if (State == SyncState.Disabled)
                 {
                     _instruments.Info("Manual Sync cancelled because sync is disabled");
                     return false;
@@ -104,7 +104,7 @@ namespace obbeRa.Services
 
                 _skip = false;
 
-                while (State == SyncState.Running)
+                while (State == SyncState.Syncing)
                 {
                     await Task.Delay(100);
                 }
@@ -117,7 +117,7 @@ namespace obbeRa.Services
         {
             return Task.Run(async () =>
             {
-                if (State == SyncState.Unstarted)
+                if (State == SyncState.Disabled)
                 {
                     _instruments.Info("Upload Sync cancelled because sync is disabled");
                     return false;
@@ -125,7 +125,7 @@ namespace obbeRa.Services
 
                 _skip = false;
 
-                while (State == SyncState.Running)
+                while (State == SyncState.Syncing)
                 {
                     await Task.Delay(100);
                 }
@@ -144,7 +144,7 @@ namespace obbeRa.Services
         {
             while (_syncing)
             {
-                if (State == SyncState.Started)
+                if (State == SyncState.Waiting)
                 {
                     if (_settings.LastSync.CompareTo(new DateTime(2000, 1, 1)) > 0)
                     {
@@ -158,7 +158,7 @@ namespace obbeRa.Services
 
                 if (_syncing)
                 {
-                    State = SyncState.Started;
+                    State = SyncState.Waiting;
                 }
             }
 
@@ -171,7 +171,7 @@ namespace obbeRa.Services
 
             try
             {
-                if (await _api.IsConnected() && State == SyncState.Started)
+                if (await _api.IsConnected() && State == SyncState.Waiting)
                 {
                     State = SyncState.Syncing;
 
@@ -181,7 +181,7 @@ namespace obbeRa.Services
                     }
                     finally
                     {
-                        State = SyncState.Started;
+                        State = SyncState.Waiting;
                     }
                 }
                 else
@@ -204,7 +204,7 @@ namespace obbeRa.Services
 
             try
             {
-                if (await _api.IsConnected() && State == SyncState.Started)
+                if (await _api.IsConnected() && State == SyncState.Waiting)
                 {
                     State = SyncState.Syncing;
 
@@ -270,7 +270,7 @@ namespace obbeRa.Services
                                 }
                             }
 
-                            State = SyncState.Started;
+                            State = SyncState.Waiting;
                             _settings.LastSync = DateTime.UtcNow;
                         }
                         else if (loginStatus.Item2.EndsWith("403", StringComparison.OrdinalIgnoreCase))
@@ -280,7 +280,7 @@ namespace obbeRa.Services
                     }
                     finally
                     {
-                        State = SyncState.Started;
+                        State = SyncState.Waiting;
                     }
                 }
                 else

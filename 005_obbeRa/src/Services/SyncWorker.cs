@@ -293,7 +293,7 @@ namespace obbeRa.Services
                 if (status)
                 {
                     readingsList.ForEach(r => r.IsSynced = true);
-                    _database.BulkUpdate(readingsList);
+                    _database.BulkUpdate(readingsList, true);
                 }
             }
 
@@ -331,7 +331,7 @@ namespace obbeRa.Services
                         if (!status) break;
 
                         gpsEventsList.ForEach(e => e.IsSynced = true);
-                        _database.BulkUpdate(gpsEventsList);
+                        _database.BulkUpdate(gpsEventsList, true);
 
                         // set up for next loop iteration
                         gpsEvents = _database

@@ -8,7 +8,7 @@ namespace obbeRa.Models.DataModel
     /// One product line of a load: what is to be loaded and what was loaded, by BOL and
     /// compartment.
     /// </summary>
-    public class LoadDetail
+    public class LoadDetail : Interfaces.IFormsObjectContext
     {
         [PrimaryKey, AutoIncrement]
         public int ID { get; set; }
@@ -45,5 +45,14 @@ namespace obbeRa.Models.DataModel
 
         [JsonIgnore]
         public string ResolvedServerCompartment => ServerCompartment ?? Compartment;
+
+        [JsonIgnore]
+        public Guid ObjectRefId => DetailRefId;
+
+        [JsonIgnore]
+        string Interfaces.IFormsObjectContext.AssociatedObjectType => nameof(LoadDetail);
+
+        [JsonIgnore]
+        public string ObjectId => ItemId;
     }
 }

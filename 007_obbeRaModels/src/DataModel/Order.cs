@@ -137,6 +137,9 @@ namespace obbeRa.Models.DataModel
         [JsonIgnore]
         public string ObjectId => OrderNo;
 
+        [JsonIgnore]
+        public string PositionString => Latitude == null || Longitude == null ? string.Empty : $"{Latitude:F5},{Longitude:F5}";
+
         public Order()
         {
             OrderDetails = new List<OrderDetail>();

@@ -24,6 +24,15 @@ namespace obbeRa.Locator.Extensions
             return unit == DistanceUnitEnum.Feet ? meters * 3.28084 : meters;
         }
 
+        /// <summary>
+        /// Inside when the distance to the fence's centre, in feet, is within its radius.
+        /// </summary>
+        public static bool IsPositionWithinGeofence(this Plugin.Geolocator.Abstractions.Position position, obbeRa.Models.GeoFence geoFence, ref double distanceFt)
+        {
+            distanceFt = position.DistanceTo(geoFence, DistanceUnitEnum.Feet);
+            return distanceFt <= geoFence.Radius;
+        }
+
         public static bool IsEmpty(this Plugin.Geolocator.Abstractions.Position position)
         {
             // Exact comparison: both coordinates must be exactly zero, so a position near the

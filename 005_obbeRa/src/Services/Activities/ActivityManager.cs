@@ -8,7 +8,6 @@ using Prism.Events;
 using obbeRa.Models.Events;
 using obbeRa.Models.DTO;
 using obbeRa.Models;
-using System.Diagnostics;
 using Plugin.Geolocator.Abstractions;
 using Newtonsoft.Json;
 using obbeRa.Services.Interfaces.Activities;
@@ -342,7 +341,7 @@ namespace obbeRa.Services.Activities
                 }
 
                 // Does this order have instructions from HQ about a geofence?
-                GeoFence geoFence = podHelpers.BuildGeofence(order.Latitude, order.Longitude);
+                GeoFence geoFence = podHelpers.BuildGeofence(order.Latitude, order.Longitude, null);
 
                 if (geoFence != null)
                 {

@@ -59,8 +59,8 @@ namespace obbeRa.Services.Loads
             var success = true;
             progressDialog?.Hide();
 
-            var (res, _) = await mobileForms.ShowMobileForm(MobileFormHook.FUEL,
-                MobileFormCompletionSequence.START, load, true);
+            var (res, _) = await mobileForms.ShowMobileForm(MobileFormHook.Load,
+                MobileFormCompletionSequence.Before, load, true);
 
             progressDialog?.Show();
             if (!res)
@@ -234,8 +234,8 @@ namespace obbeRa.Services.Loads
         {
             try
             {
-                var (res, _) = await mobileForms.ShowMobileForm(MobileFormHook.FUEL,
-                    MobileFormCompletionSequence.END, load, true);
+                var (res, _) = await mobileForms.ShowMobileForm(MobileFormHook.Load,
+                    MobileFormCompletionSequence.After, load, true);
                 if (!res)
                 {
                     return new Tuple<bool, string>(false, AppResources.LoadManager_CompleteLoad_FormNotCompleted_Error);
@@ -426,7 +426,7 @@ namespace obbeRa.Services.Loads
                             AppResources.Global_EnterPIN,
                             AppResources.StopManager_CanStartStop_GoOutOfRouteButtonText, AppResources.Global_Cancel,
                             AppResources.Global_PinNumber,
-                            InputType.Number);
+                            (int)InputType.Number);
                         if (outOfRoutePinResult.Ok)
                         {
                             enteredOutOfRoutePin = outOfRoutePinResult.Text.Trim();

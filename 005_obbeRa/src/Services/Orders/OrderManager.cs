@@ -190,17 +190,17 @@ namespace obbeRa.Services.Orders
                             {
                                 // A TaxRate row keeps its stored amount as it is. The amount is
                                 // not scaled to the new quantity.
-                                case LineItemTax.TaxCalculationMethods.TaxRate:
+                                case LineItemTax.TaxCalculationMethods.Flat:
                                     tax_amount = t.TaxAmount;
                                     break;
 
-                                case LineItemTax.TaxCalculationMethods.PerUnit:
+                                case LineItemTax.TaxCalculationMethods.QuantityBased:
                                     // PerUnit is rate times delivered quantity. For example, 0.18
                                     // per unit on 100 units gives 18.
                                     tax_amount = t.TaxRate * od.ResolvedDeliveredQuantity.GetValueOrDefault();
                                     break;
                                 
-                                case LineItemTax.TaxCalculationMethods.PriorTotal:
+                                case LineItemTax.TaxCalculationMethods.ValueBased:
                                     // PriorTotal compounds on the goods value plus earlier taxable
                                     // parts with a lower priority. For example, qty 100 at 2.00
                                     // gives goods of 200. With 10 of taxable earlier parts and a
@@ -335,7 +335,7 @@ namespace obbeRa.Services.Orders
             progressDialog.Hide();
             // Item1 is the completion flag of the form result. The progress dialog is shown again
             // whatever the outcome.
-            var result = (await mobileForms.ShowMobileForm(MobileFormHook.ArriveStop, MobileFormCompletionSequence.BeforeHookAction, order)).Item1;
+            var result = (await mobileForms.ShowMobileForm(MobileFormHook.Order, MobileFormCompletionSequence.Before, order)).Item1;
             progressDialog.Show();
             if (!result)
             {
@@ -913,7 +913,7 @@ namespace obbeRa.Services.Orders
                                 AppResources.Global_EnterPIN,
                                 AppResources.StopManager_CanStartStop_GoOutOfRouteButtonText,
                                 AppResources.Global_Cancel,
-                                AppResources.Global_PinNumber, maxLength: 3);
+                                AppResources.Global_PinNumber);
 
                             if (result1.Ok)
                             {
@@ -1257,7 +1257,7 @@ namespace obbeRa.Services.Orders
             {
                 var orderNo = database.GetOrder(d.OrderRefId)?.OrderNo;
 
-                var bols = database.GetBolNumbers(d.ItemRefId);
+                var bols = database.GetBolNumbers(d.ItemRefId, false);
                 if (bols.Any())
                 {
                     d.BOL = bols.FirstOrDefault()?.BOLNumber;

@@ -19,7 +19,7 @@ namespace obbeRa.Services.Interfaces
         /// <param name="associatedObjectRefId"></param>
         /// <param name="comment"></param>
         void CreateGpsEvent(Position position, string eventCode, string eventType,
-                            string associatedObjctType, Guid associatedObjectRefId, string comment);
+                            string associatedObjctType, Guid associatedObjectRefId, string comment = null);
 
         /// <summary>
         /// The timeout is in whatever unit the implementation passes to the geolocator; may return

@@ -135,7 +135,7 @@ namespace solneRen.Mobile.LCMeterService.Http
             {
                 // Disconnect is run on a pool thread and blocked on, so Dispose waits for the
                 // forced shutdown to finish.
-                Task.Run(async () => await Disconnect(forceDisconnection: true, MeterDisconnectionReason.Shutdown)).Wait();
+                Task.Run(async () => await Disconnect(forceDisconnection: true, MeterDisconnectionReason.Disposal)).Wait();
             }
 
             Stopwatch sw = new Stopwatch();
@@ -358,7 +358,7 @@ namespace solneRen.Mobile.LCMeterService.Http
         {
             // A public disconnect is always graceful, so it fails while any register is open.
             // Check LastError for the reason.
-            await Disconnect(false, MeterDisconnectionReason.TripEnded);
+            await Disconnect(false, MeterDisconnectionReason.Other);
 
             if (!_isConnected)
             {
@@ -397,7 +397,7 @@ namespace solneRen.Mobile.LCMeterService.Http
                         if (_registerReadings[regNum].IsOpen)
                         {
                             _registerReadings[regNum].IsOpen = false;
-                            OnMeterRunningChanged(regNum, MeterOpenChangedReason.Normal);
+                            OnMeterRunningChanged(regNum, MeterOpenChangedReason.Internal);
                         }
                     }
 
@@ -620,7 +620,7 @@ namespace solneRen.Mobile.LCMeterService.Http
                     // and an event is raised as if the close had happened.
                     if (callback != null)
                         await callback.Invoke();
-                    OnMeterRunningChanged(registerNumber, MeterOpenChangedReason.NotNeeded);
+                    OnMeterRunningChanged(registerNumber, MeterOpenChangedReason.Internal);
 
                 }
                 return success;
@@ -1192,7 +1192,7 @@ namespace solneRen.Mobile.LCMeterService.Http
                 {
                     Register = register,
                     Open = open,
-                    Reason = MeterOpenChangedReason.NotNeeded
+                    Reason = MeterOpenChangedReason.Internal
                 };
 
                 eventAggregator.GetEvent<MeterOpenChangedEvent>().Publish(ripcInfo);

@@ -249,7 +249,7 @@ namespace solneRen.Mobile.LCMeterService.Mock
         /// <returns>True if the device disconnected; false otherwise.</returns>
 		public async Task<bool> Disconnect(Func<Task> disconnectSuccessCallback, Func<string, Task> disconnectFailureCallback)
         {
-            await Disconnect(false, MeterDisconnectionReason.UserAction);
+            await Disconnect(false, MeterDisconnectionReason.Other);
 
             if (_isConnected == false)
                 await disconnectSuccessCallback();
@@ -277,7 +277,7 @@ namespace solneRen.Mobile.LCMeterService.Mock
                         foreach (var meterReg in _registerReadings.Keys)
                         {
                             if (_registerReadings[meterReg].IsOpen == true)
-                                throw new MeterException($"Meter {_registerReadings[meterReg].Name} is still open", userActionRequired: true);
+                                throw new MeterException($"Meter {_registerReadings[meterReg].Name} is still open", promptUserForDisconnection: true);
                         }
                     }
 
@@ -287,7 +287,7 @@ namespace solneRen.Mobile.LCMeterService.Mock
                         if (_registerReadings[meterReg].IsOpen == true)
                         {
                             _registerReadings[meterReg].IsOpen = false;
-                            OnMeterRunningChanged(meterReg, MeterOpenChangedReason.Disconnection);
+                            OnMeterRunningChanged(meterReg, MeterOpenChangedReason.Internal);
                         }
                     }
                     _disconnectionReason = reason;
@@ -436,7 +436,7 @@ namespace solneRen.Mobile.LCMeterService.Mock
 			}
 			else
 			{
-				throw new MeterException($"Register '{registerNumber}' is no longer in the _registerReadings dictionary", userActionRequired: true);
+				throw new MeterException($"Register '{registerNumber}' is no longer in the _registerReadings dictionary", promptUserForDisconnection: true);
 			}
         }
 
@@ -481,14 +481,14 @@ namespace solneRen.Mobile.LCMeterService.Mock
                     // Already closed
                     if (callback != null)
                         await callback();
-                    OnMeterRunningChanged(registerNumber, MeterOpenChangedReason.UserAction);
+                    OnMeterRunningChanged(registerNumber, MeterOpenChangedReason.User);
 
                 }
                 return true;
 			}
 			else
 			{
-				throw new MeterException($"Register '{registerNumber}' is no longer in the _registerReadings dictionary", userActionRequired: true);
+				throw new MeterException($"Register '{registerNumber}' is no longer in the _registerReadings dictionary", promptUserForDisconnection: true);
 			}
         }
 
@@ -507,7 +507,7 @@ namespace solneRen.Mobile.LCMeterService.Mock
                 // Get status of r to see if it's delivering or in a fault condition
                 if (response.Success == false)
                 {
-                    throw new MeterException($"Error getting status for register '{registerNumber}'", userActionRequired: true);
+                    throw new MeterException($"Error getting status for register '{registerNumber}'", promptUserForDisconnection: true);
                 }
 
                 // A second independent simulated call, so with error frequency f the chance of
@@ -515,7 +515,7 @@ namespace solneRen.Mobile.LCMeterService.Mock
                 response = this.SimulateApiCall(-1);
                 if (response.Success == false)
                 {
-                    throw new MeterException($"Error issuing 'end' command to register, rc = {"API Error"}.", userActionRequired: true);
+                    throw new MeterException($"Error issuing 'end' command to register, rc = {"API Error"}.", promptUserForDisconnection: true);
                 }
                 this.IsNozzleOpen = false;
 
@@ -571,14 +571,14 @@ namespace solneRen.Mobile.LCMeterService.Mock
 				if (response.Success == false)
 				{
 					this.LastError = "API Error";
-					throw new MeterException($"Error performing SHIFT function for register '{registerNumber}'", userActionRequired: true);
+					throw new MeterException($"Error performing SHIFT function for register '{registerNumber}'", promptUserForDisconnection: true);
 				}
 				else
 					return true;
 			}
 			else
 			{
-				throw new MeterException($"Register '{registerNumber}' is no longer in the _registerReadings dictionary", userActionRequired: true);
+				throw new MeterException($"Register '{registerNumber}' is no longer in the _registerReadings dictionary", promptUserForDisconnection: true);
 			}
         }
 
@@ -594,14 +594,14 @@ namespace solneRen.Mobile.LCMeterService.Mock
                 if (response.Success == false)
                 {
                     this.LastError = "API Error";
-                    throw new MeterException($"Error printing user string on printer attached to register '{(byte)1}': {"Error"}", userActionRequired: true);
+                    throw new MeterException($"Error printing user string on printer attached to register '{(byte)1}': {"Error"}", promptUserForDisconnection: true);
                 }
                 else
                     return true;
             }
             else
 			{
-				throw new MeterException($"Register '{registerNumber}' is no longer in the _registerReadings dictionary", userActionRequired: true);
+				throw new MeterException($"Register '{registerNumber}' is no longer in the _registerReadings dictionary", promptUserForDisconnection: true);
 			}
         }
 
@@ -627,7 +627,7 @@ namespace solneRen.Mobile.LCMeterService.Mock
             }
             else
 			{
-				throw new MeterException($"Register '{registerNumber}' is no longer in the _registerReadings dictionary", userActionRequired: true);
+				throw new MeterException($"Register '{registerNumber}' is no longer in the _registerReadings dictionary", promptUserForDisconnection: true);
 			}
         }
 
@@ -642,7 +642,7 @@ namespace solneRen.Mobile.LCMeterService.Mock
 			}
 			else
 			{
-				throw new MeterException($"Register '{registerNumber}' is no longer in the _registerReadings dictionary", userActionRequired: true);
+				throw new MeterException($"Register '{registerNumber}' is no longer in the _registerReadings dictionary", promptUserForDisconnection: true);
 			}
         }
         private decimal GetCurrentDeliveryTotalCore(byte registerNumber)
@@ -663,7 +663,7 @@ namespace solneRen.Mobile.LCMeterService.Mock
             }
 			else
 			{
-				throw new MeterException($"Register '{registerNumber}' is no longer in the _registerReadings dictionary", userActionRequired: true);
+				throw new MeterException($"Register '{registerNumber}' is no longer in the _registerReadings dictionary", promptUserForDisconnection: true);
 			}
         }
 
@@ -691,7 +691,7 @@ namespace solneRen.Mobile.LCMeterService.Mock
             }
             else
             {
-                throw new MeterException($"Register '{registerNumber}' is no longer in the _registerReadings dictionary", userActionRequired: true);
+                throw new MeterException($"Register '{registerNumber}' is no longer in the _registerReadings dictionary", promptUserForDisconnection: true);
             }
         }
 
@@ -733,7 +733,7 @@ namespace solneRen.Mobile.LCMeterService.Mock
 				}
 				else
 				{
-					throw new MeterException($"Register '{registerNumber}' is no longer in the _registerReadings dictionary", userActionRequired: true);
+					throw new MeterException($"Register '{registerNumber}' is no longer in the _registerReadings dictionary", promptUserForDisconnection: true);
 				}
             });
         }
@@ -748,7 +748,7 @@ namespace solneRen.Mobile.LCMeterService.Mock
 			}
 			else
 			{
-				throw new MeterException($"Register '{registerNumber}' is no longer in the _registerReadings dictionary", userActionRequired: true);
+				throw new MeterException($"Register '{registerNumber}' is no longer in the _registerReadings dictionary", promptUserForDisconnection: true);
 			}
         }
 
@@ -762,7 +762,7 @@ namespace solneRen.Mobile.LCMeterService.Mock
 			}
 			else
 			{
-				throw new MeterException($"Register '{registerNumber}' is no longer in the _registerReadings dictionary", userActionRequired: true);
+				throw new MeterException($"Register '{registerNumber}' is no longer in the _registerReadings dictionary", promptUserForDisconnection: true);
 			}
         }
 
@@ -772,7 +772,7 @@ namespace solneRen.Mobile.LCMeterService.Mock
             {
                 // Forced disconnect, so open registers do not block disposal. Wait blocks the
                 // calling thread for at least the 1-second simulated delay.
-                Task.Run(async () => await Disconnect(forceDisconnection: true, MeterDisconnectionReason.ConnectionLost)).Wait();
+                Task.Run(async () => await Disconnect(forceDisconnection: true, MeterDisconnectionReason.Disposal)).Wait();
             }
             
             var stopWatch = new Stopwatch();
@@ -906,7 +906,7 @@ namespace solneRen.Mobile.LCMeterService.Mock
             _noflowStopwatch.Stop();
             _noflowStopwatch.Reset();
 
-            if (await IssueCmd(MeterCmd.Open, register))
+            if (await IssueCmd(MeterCmd.Start, register))
             {
                 if (callback != null) await callback();
                 return true;
@@ -926,7 +926,7 @@ namespace solneRen.Mobile.LCMeterService.Mock
             // The nozzle is stopped before the close command, so flow stops counting even if the
             // close then fails.
             IsNozzleOpen = false;
-            if (await IssueCmd(MeterCmd.Close, register))
+            if (await IssueCmd(MeterCmd.Stop, register))
             {
                 if (callback != null) await callback();
                 return true;
@@ -935,7 +935,7 @@ namespace solneRen.Mobile.LCMeterService.Mock
             {
                 // A failed close throws instead of returning false, and CloseRequestPending is
                 // left set.
-                throw new MeterException($"Could not close the register with ID '{register}'", userActionRequired: true); 
+                throw new MeterException($"Could not close the register with ID '{register}'", promptUserForDisconnection: true); 
             }
         }
 
@@ -947,14 +947,14 @@ namespace solneRen.Mobile.LCMeterService.Mock
             var bRes = false;
             switch (cmd)
             {
-                case MeterCmd.Open:
+                case MeterCmd.Start:
                     // Addd a 2 sec wait
                     await Task.Delay(2000); //  delay to simulate api call
 
                     var result = SimulateApiCall(errFrequency);
                     bRes = result.Success;
                     break;
-                case MeterCmd.Close:  // close
+                case MeterCmd.Stop:  // close
                     // Addd a 2 sec wait
                     await Task.Delay(2000); // delay to simulate api call
                     result = SimulateApiCall(errFrequency);
@@ -999,7 +999,7 @@ namespace solneRen.Mobile.LCMeterService.Mock
         private void ThrowIfNotConnected()
         {
             if (!_isConnected)
-                throw new MeterException("Meter not connected.", userActionRequired: true);
+                throw new MeterException("Meter not connected.", promptUserForDisconnection: true);
         }
 
         /// <summary>
@@ -1031,7 +1031,7 @@ namespace solneRen.Mobile.LCMeterService.Mock
             using (new StopwatchTest($"HttpMeterService::ApplyPresetToMeter (registerNumber='{registerNumber}', preset='{preset}')"))
             {
                 _registerReadings[registerNumber].Preset = preset;
-                return ApplyPresetResult.PresetApplied;
+                return ApplyPresetResult.Success;
             }
         }
 
