@@ -38,6 +38,89 @@ namespace obbeRa.ViewModels
         public event EventHandler<DataEventArgs<string>> CameraScanRequested;
         public event EventHandler<DataEventArgs<Tuple<string, string>>> BarcodeScanRequested;
 
+        private readonly INavigationService navigationService;
+        private readonly IPODHelpers podHelpers;
+        private readonly IPrintingHelpers _printHelper;
+        private readonly IProductBlender blender;
+        private readonly IBlenderUIHelper blenderUI;
+        private SubscriptionToken barcodeToken;
+        private bool _canComplete = true;
+        private List<CompartmentViewModel> _allCompartments;
+        private string _defaultFromCompartmentHelperText;
+        private string _defaultToCompartmentHelperText;
+        private bool _overfillWarning;
+        private string _referenceNumber;
+        private double? _startTotalizer;
+        private double? _stopTotalizer;
+        private Guid _vehicleInvLocationRefId;
+        private Tuple<string, ProductBlendViewModel> finalBlend;
+        private object _selectedDestinationParent;
+        private bool _requireCompartment;
+        private bool _requireBol;
+        private bool _isCompleteEnabled;
+        private InventoryManagementItem _inventory;
+        private string _uom;
+        private string _toCompartmentHelperText;
+        private CompartmentViewModel _toCompartment;
+        private bool _targetVehicleCompartmentRequired;
+        private CompartmentViewModel _targetVehicleCompartment;
+        private bool _startQtyEnabled;
+        private double _startQty;
+        private bool _sourceLocationVisible;
+        private bool _requireToCompartment;
+        private bool _operationQtyEnabled;
+        private double _operationQty;
+        private double _maxOperationQty;
+        private bool _isMetered;
+        private bool _isElectronicMetered;
+        private bool _isCancelEnabled;
+        private string _invMgmtOperation;
+        private string _fromCompartmentHelperText;
+        private CompartmentViewModel _fromCompartment;
+        private bool _endQtyEnabled;
+        private double _endQty;
+        private ObservableCollection<object> _destinationParents;
+        private bool _destinationParentVisible;
+        private Guid _destinationParentRefId;
+        private string _destinationParentDescription;
+        private bool _destinationLocationVisible;
+        private string _destinationLocationDescription;
+        private ObservableCollection<BolViewModel> _bolNumbers;
+        private BolViewModel _bolNumber;
+        private InventoryLocation _vehicleInvLocation;
+        private Guid _vehicleRefId;
+
+        public InvMgmtOperationsPageViewModel(INavigationService navigationService, IEventAggregator eventAggregator, IUserDialogs userDialogs, IDeliveryDb database, IMeterHelpers meterHelper,
+            IMeterService meterService, IUserPrompts userPrompts, IInstrumentation instrumentation, IAppSettings appSettings, IPODHelpers podHelpers, IPrintingHelpers printingHelpers,
+            IProductBlender blender, IBlenderUIHelper blenderUI)
+            : base(eventAggregator, userDialogs, database, meterHelper, meterService, userPrompts, instrumentation, appSettings)
+        {
+            this.navigationService = navigationService;
+            this.podHelpers = podHelpers;
+            _printHelper = printingHelpers;
+            this.blender = blender;
+            this.blenderUI = blenderUI;
+
+            ControlCommand = new DelegateCommand(async () => await ControlCommandHandler(), () => !IsBusy).ObservesProperty(() => IsBusy);
+            CompleteCommand = new DelegateCommand(async () => await HandleCompleteCommand(), () => CompleteEnabled).ObservesProperty(() => CompleteEnabled);
+            CancelCommand = new DelegateCommand(async () => await HandleCancelCommand(), () => CancelEnabled).ObservesProperty(() => CancelEnabled);
+            CaptureCompartmentCommand = new DelegateCommand<string>(async control => await ScanBarcodeCommandHandler(control));
+            DirectFromCompartmentEntryCommand = new DelegateCommand<string>(async text => { if (!string.IsNullOrEmpty(text)) await ProcessBarcode("from", text); });
+            DirectToCompartmentEntryCommand = new DelegateCommand<string>(async text => { if (!string.IsNullOrEmpty(text)) await ProcessBarcode("to", text); });
+            DirectTargetCompartmentEntryCommand = new DelegateCommand<string>(async text => { if (!string.IsNullOrEmpty(text)) await ProcessBarcode("target", text); });
+
+            PropertyChanged += InvMgmtOperationsPageViewModel_PropertyChanged;
+            MeterConnectionError += InvMgmtOperationsViewModel_MeterConnectionError;
+        }
+
+        public System.Windows.Input.ICommand ControlCommand { get; private set; }
+        public System.Windows.Input.ICommand CompleteCommand { get; private set; }
+        public System.Windows.Input.ICommand CancelCommand { get; private set; }
+        public System.Windows.Input.ICommand CaptureCompartmentCommand { get; private set; }
+        public System.Windows.Input.ICommand DirectFromCompartmentEntryCommand { get; private set; }
+        public System.Windows.Input.ICommand DirectToCompartmentEntryCommand { get; private set; }
+        public System.Windows.Input.ICommand DirectTargetCompartmentEntryCommand { get; private set; }
+
         public async Task HandleCancelCommand()
         {
             await navigationService.GoBackAsync(new NavigationParameters() { { "operation_complete", true } }, true, true);

@@ -85,15 +85,13 @@ namespace obbeRa.ViewModels
                     // just left show up before the details are rebuilt.
                     Load = database.GetLoad(loadId);
 
-                    // isInitialLoad is always true here, because this branch is only entered when
-                    // "loadId" is present.
-                    await PopulateLoadDetails(loadDetailToSelect: null, isInitialLoad: parameters.ContainsKey("loadId"));
+                    await LoadTappedAsync(askComplete: false);
                 }
                 else if (parameters.TryGetValue("bolPhotosValid", out bool bphv) && bphv)
                 {
                     // The load is only completed when the returning page reports its BOL photos as
                     // valid.
-                    await CompleteLoadCommandHandler();
+                    await CompleteCommandHandler();
                 }
             }
 
@@ -117,7 +115,7 @@ namespace obbeRa.ViewModels
             // used instead.
             if (itemsToLoad.Count == 1)
             {
-                await DetailSelectedHandler(item.Details);
+                await ExecuteSelectItemCommand(item.Details);
                 return;
             }
 
@@ -201,7 +199,7 @@ namespace obbeRa.ViewModels
                 database.SaveLoadDetail(blendDetail);
             }
 
-            await PopulateLoadDetails(loadDetailToSelect: null, isInitialLoad: false);
+            await LoadTappedAsync(askComplete: false);
 
             // Selects the first displayed group that contains any of the ingredient items, so
             // entry can continue there.
@@ -209,7 +207,7 @@ namespace obbeRa.ViewModels
 
             if (detailToSelect != null)
             {
-                await DetailSelectedHandler(detailToSelect.Details);
+                await ExecuteSelectItemCommand(detailToSelect.Details);
             }
         }
 
@@ -326,7 +324,7 @@ namespace obbeRa.ViewModels
                         // that runs once for each item entered.
                         _load.LoadDetails.Add(detail); // Pick up the new detail in the list
 
-                        await PopulateLoadDetails(loadDetailToSelect: null, isInitialLoad: false);
+                        await LoadTappedAsync(askComplete: false);
 
                         grossQtyLoaded = null; // Reset for the next item in the list
                     }
@@ -342,7 +340,7 @@ namespace obbeRa.ViewModels
 
                 if (addRemainingResult)
                 {
-                    await AddProductToLoad();
+                    await GoToProductSearchPageCommand();
                 }
             }
         }

@@ -10,11 +10,8 @@ using obbeRa.Resources;
 using MeterService.Models;
 using Newtonsoft.Json;
 using System.Threading.Tasks;
-using MimeTypes;
 using MoreLinq;
 using Prism.Navigation;
-using obbeRa.Models.Device;
-using obbeRa.Models.Geomapping;
 using obbeRa.Services.Interfaces;
 using Xamarin.CommunityToolkit.Extensions;
 using Xamarin.Essentials;
@@ -23,7 +20,7 @@ using obbeRa.Components.Extensions;
 
 namespace obbeRa.ViewModels
 {
-    public abstract class MeteredDeliveryViewModelBase : DeliveryViewModelBase
+    public abstract partial class MeteredDeliveryViewModelBase : DeliveryViewModelBase
     {
 
         protected async Task SaveAndCloseScreen(string compartment, Inventory substitute)

@@ -1,24 +1,14 @@
 using Acr.UserDialogs;
 using BarcodeScanning.Components;
-using solneRen.MobileForms.Interfaces;
-using solneRen.MobileForms.Shared.Models;
 using obbeRa.Components;
-using obbeRa.Constants;
 using obbeRa.Converters;
 using obbeRa.Events;
-using obbeRa.Exceptions;
 using obbeRa.Extensions;
-using obbeRa.Models.ControlModels;
 using obbeRa.Models.DataModel;
 using obbeRa.Models.Events;
-using obbeRa.Models.OrderObjects;
-using obbeRa.Models.ProductObjects;
 using obbeRa.Resources;
 using obbeRa.Services;
 using obbeRa.Services.Interfaces;
-using obbeRa.Services.Interfaces.Maui;
-using obbeRa.Services.Interfaces.RecordData;
-using obbeRa.Utils;
 using obbeRa.Views;
 using MeterService.Models;
 using MoreLinq;
@@ -458,42 +448,6 @@ namespace obbeRa.ViewModels
 			}
 		}
 
-		public async Task<bool> IsBarcodeValid( string barcode )
-		{
-			if ( string.IsNullOrEmpty( barcode ) )
-				return false;
-
-			// Asks the user to create an item only when a category rule exists for the code; no
-			// rule means invalid with no prompt.
-			List< AssetCatRules > cats = database.GetProductAssetCatRule( barcode );
-			AssetCatRules cat = cats.FirstOrDefault();
-
-			if ( cat != null )
-			{
-				ConfirmConfig config = new ConfirmConfig
-				{
-					Message = "Create " + cat.RuleName + "?",
-					Title = AppResources.OrderPage_ScannedPackageNotFound,
-					OkText = "Yes",
-					CancelText = "No"
-
-				};
-
-				return await userDialogs.ConfirmAsync( config );
-			}
-			else
-			{
-				return false;
-			}
-		}
-
-		async Task CreateNewAsset( string barcode )
-		{
-			// Product number is the first four characters, so a barcode shorter than four throws.
-			var nav = new NavigationParameters { { NavParamConstants.BARCODE, barcode }, { NavParamConstants.PRODUCT_NUMBER, barcode.Substring( 0, 4 ) } };
-			await navigationService.NavigateAsync( nameof( AssetFormPage ), nav );
-		}
-
 		async Task<ObservableCollection<RegisterInfo>> GetRegisters()
 		{
 			try
@@ -619,11 +573,6 @@ namespace obbeRa.ViewModels
 			return result.IsConnected;
 		}
 
-		async Task OnMeterConnectionError()
-		{
-			await meterHelpers.ShowMeterConnectionErrorPage();
-		}
-
 		async Task OnOrderDetailUpdated( OrderDetail orderDetail )
 		{
 		}
@@ -687,12 +636,6 @@ namespace obbeRa.ViewModels
 			return returnValue;
 		}
 
-		private async void CompleteOrder()
-		{
-			_isCompleting = true;
-			await CompleteOrderCommandHandler();
-		}
-
 		private void UpdateRegisterCurrentProduct( RegisterInfo r )
 		{
 			// Blocks on the async lookup by reading Result; calling this on the UI thread can
@@ -702,7 +645,7 @@ namespace obbeRa.ViewModels
 
 		private void RaiseStartButtonClicked() => StartButtonClicked?.Invoke( this, EventArgs.Empty );
 
-		private async void StartOrder() => await StartOrderCommandHandler();
+		private async void StartOrder() => await OnStartOrderCommand();
 
 		private async void CompleteOrderWhileBusy()
 		{
@@ -710,20 +653,18 @@ namespace obbeRa.ViewModels
 			// Busy is set before completing so CanCompleteOrder turns false and the command cannot
 			// run twice.
 			_isCompleting = true;
-			await CompleteOrderCommandHandler();
+			await CompleteOrder();
 		}
 
 		private bool CanCompleteOrder() => CanComplete && !IsBusy;
 
 		private async void LaunchMap() => await LaunchMapCommandHandler();
 
-		private async void LaunchPhone() => await LaunchPhoneCommandHandler();
+		private async void LaunchPhone() => await OpenPhoneCaller();
 
 		private bool CanLaunchPhone() => HasPhone;
 
-		private async void AddPhoto() => await HandleAddPhotoCommand();
-
-		private async void ShowInstructions() => await InstructionsCommandHandler();
+		private async void AddPhoto() => await AddCustomerPhotos();
 
 		/// <summary>
 		/// With no order loaded the order is treated as complete.

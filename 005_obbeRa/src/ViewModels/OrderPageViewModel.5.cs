@@ -17,7 +17,6 @@ using obbeRa.Extensions;
 using Xamarin.Essentials;
 using obbeRa.Views;
 using Humanizer;
-using obbeRa.Models.Receiving;
 using MvvmHelpers.Commands;
 using Plugin.DeviceInfo;
 using Plugin.DeviceInfo.Abstractions;
@@ -25,7 +24,6 @@ using Prism;
 using Prism.Services;
 using Xamarin.Forms;
 using obbeRa.Models;
-using obbeRa.Models.DataModel.Extra;
 using MeterService;
 using System.Linq.Expressions;
 using Xamarin.CommunityToolkit.ObjectModel;
@@ -41,7 +39,7 @@ namespace obbeRa.ViewModels
 		/// is present decide what is loaded. Being async void, exceptions escaping the try block
 		/// would not reach the caller, so every failure is handled locally below.
 		/// </summary>
-		public async override void Initialize(INavigationParameters parameters)
+		public async void Initialize(INavigationParameters parameters)
 		{
 			base.Initialize(parameters);
 
@@ -111,7 +109,7 @@ namespace obbeRa.ViewModels
 							_itemSubgroupName = detail.ResolvedItemSubGroup;
 							if (_selectedOrderDetail?.Detail is not null)
 							{
-								await DetailSelectedHandler(_selectedOrderDetail.Detail, false, false);
+								await TapActionAsync(_selectedOrderDetail.Detail, false, false);
 							}
 						}
 					}
@@ -144,7 +142,7 @@ namespace obbeRa.ViewModels
 							// returns early, skipping the reload of order details.
 							if (_isCompleting)
 							{
-								await CompleteOrderCommandHandler();
+								await CompleteOrder();
 								return;
 							}
 						}
@@ -162,7 +160,7 @@ namespace obbeRa.ViewModels
 
 				if (Order != null && recalcOrder)
 				{
-					await PopulateOrderDetails(checkComplete);
+					await RefreshDetailInfo(checkComplete);
 				}
 
 				IsBusy = false;
