@@ -671,5 +671,9 @@ namespace obbeRa.ViewModels
                 }
             }
         }
+
+        public override void Dispose()
+        {
+        }
     }
 }

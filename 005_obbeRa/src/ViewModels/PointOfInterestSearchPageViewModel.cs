@@ -118,6 +118,7 @@ namespace obbeRa.ViewModels
         private Placemark aroundPosition = null;
         private int _radius = 5;
         private string _radiusText = "5 miles";
+        private enum PoiSearchModes { MyLocation, StopLocation, OnRoute }
         private PoiSearchModes _searchMode;
         private string _searchTypeText = Resources.AppResources.POISearchPage_MyLocation;
         private SubscriptionToken pinClickedToken;
