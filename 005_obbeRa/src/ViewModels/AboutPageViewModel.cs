@@ -197,7 +197,7 @@ namespace obbeRa.ViewModels
                                                                                  ResX.Global_Ok, 
                                                                                  ResX.Global_Cancel,
                                                                                  ResX.Global_Password,
-                                                                                 KeyboardType.Password.AsInt());
+                                                                                 (int)KeyboardType.Password);
 
                         if (passwordPromptResult.Ok)
                             password = passwordPromptResult.Text;

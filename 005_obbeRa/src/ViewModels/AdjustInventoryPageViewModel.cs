@@ -403,7 +403,7 @@ namespace obbeRa.ViewModels
             {
                 await userPrompts.AlertAsync(string.Format(AppResources.Global_GenericCloseErrorFormat, "adjust inventory", back.Exception.Message));
 
-                instrumentation.Error(message: $"Could not close adjust inventory page:\n\n{back.Exception}");
+                instrumentation.Error(msg: $"Could not close adjust inventory page:\n\n{back.Exception}");
             }
         }
 
@@ -427,7 +427,7 @@ namespace obbeRa.ViewModels
                 {
                     await userPrompts.AlertAsync(string.Format(AppResources.Global_GenericCloseErrorFormat, "adjust inventory", back.Exception.Message));
 
-                    instrumentation.Verbose(message: $"Could not close adjust inventory page:\n\n{back.Exception}");
+                    instrumentation.Verbose(msg: $"Could not close adjust inventory page:\n\n{back.Exception}");
                 }
             }
         }

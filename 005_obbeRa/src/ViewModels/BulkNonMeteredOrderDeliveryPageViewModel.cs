@@ -461,7 +461,7 @@ namespace obbeRa.ViewModels
             catch (Exception ex)
             {
                 var context = BuildErrorContext();
-                instrumentation.ReportError(ex, $"Error saving order detail for item '{this._detail.ItemID}' on order '{this._orderNumber}'", context, relatedEntityKey: this._detail.DetailRefId, relatedEntityType: "OrderDetail");
+                instrumentation.ReportError(ex, $"Error saving order detail for item '{this._detail.ItemID}' on order '{this._orderNumber}'", context, parentRefId: this._detail.DetailRefId, parentType: "OrderDetail");
                 userDialogs.Toast(new ToastConfig(AppResources.MeteredDeliveryPage_SaveErrorToastMessage)
                 {
                     BackgroundColor = System.Drawing.Color.Red,
@@ -506,7 +506,7 @@ namespace obbeRa.ViewModels
                 Detail.ItemTotal = ItemTotal;
                 Detail.BackorderQuantity = _backorderQty ?? 0;
                 Detail.BOL = _bolNumber?.BOLNumber;
-                database.CreateAuditRecord($"{DeliverQty}{_uom} delivered on line '{_detail.LineNum}' for product '{_productCode}' in order '{_orderNumber}'", AppConstants.g_AUDITTYPE_MOBILE, Audit.LogLevel.Info, relatedEntityKey: _detail.DetailRefId, entityType: "OrderDetail");
+                database.CreateAuditRecord($"{DeliverQty}{_uom} delivered on line '{_detail.LineNum}' for product '{_productCode}' in order '{_orderNumber}'", AppConstants.g_AUDITTYPE_MOBILE, Audit.LogLevel.Info, parentRefId: _detail.DetailRefId, parentType: "OrderDetail");
 
                 if (!String.IsNullOrEmpty(_bolNumber?.BOLNumber))
                 {

@@ -411,6 +411,12 @@ namespace obbeRa.ViewModels
             EmailIsInEditMode = !EmailIsInEditMode;
         }
 
+        public ICommand SignatureCommand { get; private set; }
+        private async Task SignatureCommandHandler()
+        {
+            await this.navigationService.NavigateAsync("SignatureCapture");
+        }
+
         public ICommand CustomerNotAvailableCommand { get; private set; }
         public async Task CustomerNotAvailableCommandHandler()
         {
@@ -664,7 +670,7 @@ namespace obbeRa.ViewModels
 
                 try
                 {
-                    progressDialog = this.userDialogs.Loading($"{AppResources.CompletingOrdersLoadingMessageResource()}...", null, null, true);
+                    progressDialog = this.userDialogs.Loading($"{AppResources.CompleteOrderPage_CompletingOrdersLoadingMessage}...", null, null, true);
                 }
                 finally
                 {

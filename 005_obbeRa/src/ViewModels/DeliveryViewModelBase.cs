@@ -158,7 +158,7 @@ namespace obbeRa.ViewModels
 		private async Task ManualBOLCommandHandler()
 		{
 			var res = await userPrompts.PromptAsync(AppResources.DeliveryPage_EnterRetainBOLPromptText.UnescapeFormattingCharacters(), AppResources.MainPage_T2T_EnterBOLPromptTitle,
-				AppResources.Global_Ok, AppResources.Global_Cancel, _retainBol, _bolKeyboardType == "alpha" ? InputType.Default : InputType.Number);
+				AppResources.Global_Ok, AppResources.Global_Cancel, _retainBol, (int)(_bolKeyboardType == "alpha" ? InputType.Default : InputType.Number));
 
 			if (res.Ok)
 			{

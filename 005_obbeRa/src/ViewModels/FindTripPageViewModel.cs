@@ -154,7 +154,7 @@ namespace obbeRa.ViewModels
             {
                 PlannedVehicle = tripToUse.vehicleCode;
                 // Throws if the passed trip has no scheduled start date.
-                ScheduledStartDate = tripToUse.scheduledStartDate.Value.DateTime;
+                ScheduledStartDate = tripToUse.scheduledStartDate.Value;
                 ActualVehicle = tripToUse.vehicleCode;
                 // TripList is set after PlannedVehicle and ScheduledStartDate, whose setters reset
                 // the list and selection; reversing the order would wipe this trip.

@@ -120,7 +120,7 @@ namespace obbeRa.ViewModels
             set => SetProperty(ref _showFutureLoads, value, () =>
             {
                 // Mobile printer data is left out here as on first load.
-                var rpt = podHelpers.GetInventoryReportContext(includeMobilePrinterData: false);
+                var rpt = podHelpers.GetInventoryReportContext(includeEmpty: false);
                 rpt.Items.ForEach(x => x.ShowFutureLoads = _showFutureLoads);
                 rpt.ShowFutureLoads = _showFutureLoads;
                 InventoryReport = rpt;
@@ -247,7 +247,7 @@ namespace obbeRa.ViewModels
             Task.Run(() =>
             {
                 InventoryReport = podHelpers.GetInventoryReportContext(
-                    includeMobilePrinterData: false);
+                    includeEmpty: false);
 
                 InventoryByCompartment = new ObservableRangeCollection<PriorCargoCompartmentViewModel>(
                     inventoryManagement.GetProductsByCompartment(_asset));

@@ -208,6 +208,7 @@ namespace obbeRa.ViewModels
             set => SetProperty(ref _invLocations, value);
         }
 
+        private Xamarin.Forms.Color _statusColor;
         public Xamarin.Forms.Color StatusColor
         {
             get => _statusColor;

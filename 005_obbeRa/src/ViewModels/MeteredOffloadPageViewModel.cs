@@ -508,7 +508,7 @@ namespace obbeRa.ViewModels
             {
                 try
                 {
-                    res = await userPrompts.PromptAsync("There was a problem communicating with the truck computer.  Please enter the number on the display for the meter you were using.", "Error", AppResources.Global_Ok, null, "Meter Reading", InputType.DecimalNumber);
+                    res = await userPrompts.PromptAsync("There was a problem communicating with the truck computer.  Please enter the number on the display for the meter you were using.", "Error", AppResources.Global_Ok, null, "Meter Reading", (int)InputType.DecimalNumber);
                 }
                 catch
                 {

@@ -130,7 +130,7 @@ namespace obbeRa.ViewModels
 
 			// The optional forms are checked once, so forms added later do not enable the forms
 			// action for this view model.
-			_formsAvailable = this.mobileForms.GetOptionalFormsForObjectType(MobileFormHook.Assets).Any();
+			_formsAvailable = this.mobileForms.GetOptionalFormsForObjectType(MobileFormHook.Asset).Any();
 
 			UpdateDataBindings();
 		}
@@ -352,6 +352,7 @@ namespace obbeRa.ViewModels
 			set { SetProperty(ref _lineNotes, value); }
 		}
 
+		private Color _statusColor;
 		public Color StatusColor
 		{
 			get { return _statusColor; }

@@ -204,7 +204,7 @@ namespace obbeRa.ViewModels
                     // (0, 0) is what the search receives when nearby search is off.
                     var location = new Position() { Latitude = 0, Longitude = 0 };
                     if (SearchNearby)
-                        location = await gpsManager.GetLocationAsync();
+                        location = await gpsManager.GetLocationAsync(10000);
                     // Results are appended to _all and never cleared here, so repeated searches
                     // add to the earlier results.
                     foreach (var order in await solneRenAPI.SearchForOrders(location))

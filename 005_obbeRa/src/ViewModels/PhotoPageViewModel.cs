@@ -280,7 +280,7 @@ namespace obbeRa.ViewModels
                 }
                 catch (Exception ex)
                 {
-                    errorReporter.ReportError(ex, "SavePhoto error", parentRefId: ParentRefId, delType: ParentType);
+                    errorReporter.ReportError(ex, "SavePhoto error", parentRefId: ParentRefId, parentType: ParentType);
 
                     // The progress dialog is hidden before the alert so the alert is not covered
                     // by it.

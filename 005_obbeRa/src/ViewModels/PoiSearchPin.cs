@@ -74,6 +74,7 @@ namespace obbeRa.ViewModels
             set => SetProperty(ref _pinType, value);
         }
 
+        private Color _pinColor;
         /// <summary>
         /// Changing the colour raises PropertyChanged through SetProperty, so a bound map pin can
         /// redraw itself.

@@ -388,8 +388,8 @@ namespace obbeRa.ViewModels
             await base.InitializeAsync(parameters);
 
             // Auto-print defaults to off. Odometer validation defaults to on.
-            _autoPrintPostTripSummary = database.GetPreferenceValue(AppConstants.g_AUTO_PRINT_POSTTRIP_SUMMARY_PREFERENCE_KEY, false);
-            OdometerIsRequired = database.GetPreferenceValue(AppConstants.g_VALIDATE_PREPOSTTRIP_ODOMETER_PREFERENCE_KEY, true);
+            _autoPrintPostTripSummary = database.GetPreferenceValue<bool>(AppConstants.g_AUTO_PRINT_POSTTRIP_SUMMARY_PREFERENCE_KEY, false);
+            OdometerIsRequired = database.GetPreferenceValue<bool>(AppConstants.g_VALIDATE_PREPOSTTRIP_ODOMETER_PREFERENCE_KEY, true);
 
             _hasDigitalMeters = meterHelpers.GetHasDigitalMeters(this.appSettings.IsVehicleMetered);
 
@@ -794,17 +794,17 @@ namespace obbeRa.ViewModels
                     // scale).
                     location = await gpsManager.GetLocationAsync(10000);
 
-                    gpsManager.CreateGpsEvent(location, "TRIP-END", null, "TripEntity", trip.TripRefId);
+                    gpsManager.CreateGpsEvent(location, "TRIP-END", null, "TripEntity", trip.TripRefId, null);
                 }
                 else
                 {
-                    database.SaveLog("Location services are not enabled");
+                    database.SaveLog("Location services are not enabled", Log.LogLevel.Error);
                 }
             }
             catch (Exception e)
             {
                 location = new Position();
-                database.SaveLog($"Unable to get location:D {e}");
+                database.SaveLog($"Unable to get location:D {e}", Log.LogLevel.Error);
             }
 
             // Update log with totalizer values for debugging

@@ -567,7 +567,7 @@ namespace obbeRa.ViewModels
                     throw new InvalidOperationException();
                 }
 
-                var result = await meterHelpers.Connect(connectBeginning: true);
+                var result = await meterHelpers.Connect(forceRefresh: true);
                 if (result.IsConnected)
                 {
                     var readTotalizers = false;

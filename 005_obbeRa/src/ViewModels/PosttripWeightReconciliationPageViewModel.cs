@@ -234,7 +234,7 @@ namespace obbeRa.ViewModels
                 }
                 catch (Exception ex)
                 {
-                    this.instrumentation.ReportError(ex, $"Error getting light weight for trip {this._trip.TripCode} and truck {this._trip.VehicleCode}", operationRefId: this._trip.TripRefId);
+                    this.instrumentation.ReportError(ex, $"Error getting light weight for trip {this._trip.TripCode} and truck {this._trip.VehicleCode}", parentRefId: this._trip.TripRefId);
                     // A failed fetch is treated like an unsuccessful result so the driver is asked
                     // for the weight by hand instead of the page failing.
                     poTotal = new Tuple<bool, PosttripWeightTotalsDTO>(false, null);

@@ -522,7 +522,7 @@ namespace obbeRa.ViewModels
                 float dialogQty = obj.QtyOH;
                 var qtyResult = await userPrompts.PromptAsync(string.Format(AppResources.PretripInventoryPage_AdjustInventoryPromptTextFormat, obj.ItemDescription),
                                                               AppResources.PretripInventoryPage_AdjustInventoryPromptTitle, AppResources.Global_Ok, AppResources.Global_Cancel,
-                                                              obj.QtyOH.ToString("F1"), Acr.UserDialogs.InputType.DecimalNumber);
+                                                              obj.QtyOH.ToString("F1"), (int)Acr.UserDialogs.InputType.DecimalNumber);
                 if (qtyResult.Ok)
                 {
                     // new Quantity

@@ -566,7 +566,7 @@ namespace obbeRa.ViewModels
                         // This waits at most 10000 ms for a position. A timeout or error is logged
                         // as a warning and never stops the trip start.
                         location = await gpsManager.GetLocationAsync(10000);
-                        gpsManager.CreateGpsEvent(location, "TRIP-START", null, "TripEntity", trip.TripRefId);
+                        gpsManager.CreateGpsEvent(location, "TRIP-START", null, "TripEntity", trip.TripRefId, null);
                     }
                     catch (Exception ex)
                     {
@@ -645,7 +645,7 @@ namespace obbeRa.ViewModels
             if (!(meterService is NullMeterService) && _isMeteredVehicle && _hasDigitalMeters)
             {
                 var vehicle = database.GetTable<OrgAsset>().SingleOrDefault(a => a.AssetRefId == trip.ActiveTripAssetRefId);
-                await meterHelpers.Connect(null, null, vehicle?.RegisterCount, pollStatusOnly: false);
+                await meterHelpers.Connect(null, null, vehicle?.RegisterCount, forceRefresh: false);
 
                 var retVal = await meterHelpers.IssueShiftPrint();
                 if (!retVal)

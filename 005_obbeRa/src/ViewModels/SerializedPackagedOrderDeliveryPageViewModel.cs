@@ -90,7 +90,7 @@ namespace obbeRa.ViewModels
             // Hardware and camera scans arrive through the event aggregator. The tokens are kept
             // so Dispose can unsubscribe, since the subscriptions would otherwise keep delivering
             // scans to this page.
-            this.barcodeToken = this.eventAggregator.GetEvent<BarcodeEvent>().Subscribe<BarcodeEventArgs>(async e =>
+            this.barcodeToken = this.eventAggregator.GetEvent<BarcodeEvent>().Subscribe(async e =>
             {
                 await ProcessBarcode(e.Barcode);
             });

@@ -203,7 +203,7 @@ namespace obbeRa.ViewModels
                     IsBelowGround = _reading.IsBelowGround;
                     switch (_state)
                     {
-                        case StickReadingStates.BeforeOnly:
+                        case StickReadingStates.Before:
                             {
                                 BeforeReadingString = "0";
                                 AfterReadingString = "0";
@@ -266,12 +266,12 @@ namespace obbeRa.ViewModels
         /// </summary>
         public bool BeforeOrAll
         {
-            get { return (_state & StickReadingStates.BeforeOnly) == StickReadingStates.BeforeOnly; }
+            get { return (_state & StickReadingStates.Before) == StickReadingStates.Before; }
         }
 
         public bool AfterOrAll
         {
-            get { return (_state & StickReadingStates.AfterOnly) == StickReadingStates.AfterOnly; }
+            get { return (_state & StickReadingStates.After) == StickReadingStates.After; }
         }
 
         public bool All
@@ -483,7 +483,7 @@ namespace obbeRa.ViewModels
                 // The parsed values go straight into the backing fields, with no change
                 // notification. The direction check below reads them back through BeforeReading
                 // and AfterReading.
-                if (_state == StickReadingStates.All || _state == StickReadingStates.BeforeOnly)
+                if (_state == StickReadingStates.All || _state == StickReadingStates.Before)
                 {
                     try
                     {
@@ -496,7 +496,7 @@ namespace obbeRa.ViewModels
                     }
                 }
 
-                if (_state == StickReadingStates.All || _state == StickReadingStates.AfterOnly)
+                if (_state == StickReadingStates.All || _state == StickReadingStates.After)
                 {
                     try
                     {
@@ -511,7 +511,7 @@ namespace obbeRa.ViewModels
 
                 // In AfterOnly state the before value is not re-parsed here. The comparison uses
                 // whatever _beforeReading already holds.
-                if (_state == StickReadingStates.All || _state == StickReadingStates.AfterOnly)
+                if (_state == StickReadingStates.All || _state == StickReadingStates.After)
                 {
                     // A pickup takes product out, so the after reading must not be above the
                     // before reading. A delivery needs the reverse. Equal readings pass either

@@ -433,7 +433,7 @@ namespace obbeRa.ViewModels
                     if (String.IsNullOrEmpty(activityReason))
                         return;
 
-                    Activity activity = database.GetActivity(RefId);
+                    Models.DataModel.Activity activity = database.GetActivity(RefId);
                     rejectResult = activityManager.RejectActivity(activity, activityReason);
 
                     if (rejectResult.Item1)

@@ -122,7 +122,7 @@ namespace obbeRa.ViewModels
                     StopName = i.StopName,
                     StopInstructions = i.StopInstructions.Replace("<br>", Environment.NewLine,StringComparison.OrdinalIgnoreCase),
                 }
-            }), System.Collections.Specialized.NotifyCollectionChangedAction.Add);
+            }));
 
             // The instruction list changed, so bound views re-read CanClose, which stays false
             // until every item has been viewed.

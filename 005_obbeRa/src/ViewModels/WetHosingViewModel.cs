@@ -104,7 +104,7 @@ namespace obbeRa.ViewModels
         private async Task OverrideDeliveredQuantityCommandHandler()
         {
             IPromptResult result = await userPrompts.PromptAsync(AppResources.WethosingViewModel_OverridePromptText, AppResources.WethosingViewModel_OverridePromptTitle,
-                                        AppResources.Global_Update, AppResources.Global_Cancel, AppResources.Global_Quantity, inputType: Acr.UserDialogs.InputType.DecimalNumber);
+                                        AppResources.Global_Update, AppResources.Global_Cancel, AppResources.Global_Quantity, inputType: (int)Acr.UserDialogs.InputType.DecimalNumber);
             if (result.Ok)
             {
                 // Captured before Quantity is set, because the setter also moves EndAmount and the

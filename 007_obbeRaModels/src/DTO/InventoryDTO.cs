@@ -16,5 +16,13 @@ namespace obbeRa.Models.DTO
         public string itemSubGroup { get; set; }
         public string uom { get; set; }
         public float qtyoh { get; set; }
+        public string epaCode { get; set; }
+        public string dotCode { get; set; }
+        public decimal multiplier { get; set; }
+        public decimal msrp { get; set; }
+        public string pkgDesc { get; set; }
+        public string calibrationNumber { get; set; }
+        public string itemNotes { get; set; }
+        public string barcode { get; set; }
     }
 }

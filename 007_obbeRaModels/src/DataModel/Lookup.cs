@@ -16,5 +16,6 @@ namespace obbeRa.Models.DataModel
         public string DataValue { get; set; }
         public string Description { get; set; }
         public int DisplaySequence { get; set; }
+        public bool Default { get; set; }
     }
 }

@@ -29,7 +29,10 @@ namespace obbeRa.Models.DataModel
         Order,
         OrderDetail,
         UnitFilling,
-        General
+        General,
+        Asset,
+        Odometer,
+        Posttrip
     }
 
     /// <summary>
@@ -39,6 +42,9 @@ namespace obbeRa.Models.DataModel
     {
         Any,
         Before,
-        After
+        After,
+        Normal,
+        Pretrip,
+        OnSubmit
     }
 }

@@ -66,7 +66,7 @@ namespace obbeRa.Models.DataModel
         public decimal? AmountPaid { get; set; }
         public string PaymentId { get; set; }
         public string SignedBy { get; set; }
-        public string b64Signature { get; set; }
+        public byte[] b64Signature { get; set; }
         public int GeofenceWarnings { get; set; }
 
         public DateTime ChangeStamp { get; set; }

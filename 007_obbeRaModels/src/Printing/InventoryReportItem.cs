@@ -94,7 +94,7 @@ namespace obbeRa.Models.Printing
 				if (BOLs.Any())
 				{
 					builder.Append($"{AppResources.InventoryReportItem_InBOLString}: ");
-					var converted = BOLs.ConvertAll(c => $"{c.BOLNumber} ({c.GrossQuantity:F1}/{c.NetQuantity:F1})").ToArray();
+					var converted = BOLs.ConvertAll(c => $"{c.BOLNumber} ({c.Quantity:F1}/{c.Quantity:F1})").ToArray();
 					builder.Append(String.Join(", ", converted));
 				}
 

@@ -185,6 +185,6 @@ namespace obbeRa.Models.ViewModels
         /// <summary>
         /// Sums gross quantities, not net. An empty list gives 0.
         /// </summary>
-        public double TotalBolInventory => _bolInventory.Sum(i => i.GrossQuantity);
+        public double TotalBolInventory => _bolInventory.Sum(i => i.Quantity);
     }
 }

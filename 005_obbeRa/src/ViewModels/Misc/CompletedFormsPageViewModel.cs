@@ -49,13 +49,13 @@ namespace obbeRa.ViewModels.Misc
 
 			if (!parameters.TryGetValue<MobileFormHook>("objectType", out var type))
 			{
-				attempts = mobileForms.GetCompletedForms();
+				attempts = mobileForms.GetCompletedForms(null, null);
 			}
 			else
 			{
 				if (!parameters.TryGetValue<Guid>("objectRefId", out var refId))
 				{
-					attempts = mobileForms.GetCompletedForms(type);
+					attempts = mobileForms.GetCompletedForms(type, null);
 				}
 				else
 				{
@@ -85,7 +85,7 @@ namespace obbeRa.ViewModels.Misc
 							var odetIds = database.GetTable<OrderDetail>(ld => ld.OrderRefId == refId).Select(ld => ld.DetailRefId).ToList();
 							odetIds.ForEach(d =>
 							{
-								attempts.AddRange(mobileForms.GetCompletedForms(MobileFormHook.AssetFilling, d));
+								attempts.AddRange(mobileForms.GetCompletedForms(MobileFormHook.UnitFilling, d));
 							});
 							// Distinct means an asset filled more than once shows its forms only
 							// once.
@@ -95,9 +95,9 @@ namespace obbeRa.ViewModels.Misc
 								attempts.AddRange(mobileForms.GetCompletedForms(MobileFormHook.Asset, f));
 							});
 							break;
-						case MobileFormHook.AssetFilling:
+						case MobileFormHook.UnitFilling:
 
-							attempts = mobileForms.GetCompletedForms(MobileFormHook.AssetFilling, refId);
+							attempts = mobileForms.GetCompletedForms(MobileFormHook.UnitFilling, refId);
 							// Only the rows whose OrderDetailRefId equals refId are taken to find
 							// the assets.
 							var refIds = database.GetTable<AssetFillingRecord>().Where(r => r.OrderDetailRefId == refId).Select(f => f.AssetRefId).Distinct().ToList();
