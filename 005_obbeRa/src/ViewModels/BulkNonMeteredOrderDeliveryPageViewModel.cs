@@ -23,6 +23,12 @@ namespace obbeRa.ViewModels
 {
     public class BulkNonMeteredOrderDeliveryPageViewModel : DeliveryViewModelBase
     {
+        private List<StickReading> _stickReadings;
+        private TriStateSettingsPreferences _stickReadingPreference;
+        private Guid _itemRefId;
+
+        public DelegateCommand MenuCommand { get; private set; }
+
         public BulkNonMeteredOrderDeliveryPageViewModel(INavigationService navigationService, IEventAggregator eventAggregator, IDeliveryDb database, 
             IUserDialogs userDialogs, IUserPrompts userPrompts, IPODHelpers podHelpers,
             IInstrumentation instrumentation, IAppSettings appSettings)
@@ -226,7 +232,7 @@ namespace obbeRa.ViewModels
             {
                 // Whether a shortfall needs a reason is decided by the helper from ordered,
                 // delivered and back-ordered amounts.
-                if (podHelpers.ShouldGetUnderDeliverWarning(absOrdered, absDelivered, _backorderQty ?? 0))
+                if (podHelpers.ShouldGetUnderDeliverWarning(absOrdered, absDelivered, _backorderQty ?? 0, IsBulk))
                 {
                     var prompt = AppResources.MeteredDeliveryPage_Validation_UnderDeliverPartialDelivery;
                     if (absDelivered == 0)
@@ -414,7 +420,7 @@ namespace obbeRa.ViewModels
 
                             // Split lines are returned to the caller through the event rather than
                             // saved here.
-                            var newDetails = podHelpers.AutoSplitBOLs(Detail, Convert.ToDecimal(splitQuantity), bolNumbers: newBols, orderedBolRefId: BOL?.BOLNumber);
+                            var newDetails = podHelpers.AutoSplitBOLs(Detail, Convert.ToDecimal(splitQuantity), null, BOL?.BOLNumber, newBols);
                             if (newDetails.Any())
                             {
                                 eventAggregator.GetEvent<AutoSplitDeliveryEvent>().Publish(newDetails);

@@ -157,9 +157,9 @@ namespace obbeRa.ViewModels
             {
                 // Completion only proceeds once the BOL images check returns true; otherwise the
                 // command ends with nothing saved.
-                var hasImages = await GetImagesForBols();
+                var hasImages = await CanPerformLoadAfterBolPhotoCaptureAsync();
                 if (hasImages)
-                    await CompleteLoadCommandHandler();
+                    await CompleteCommandHandler();
             }, () => !IsBusy && CanCompleteLoad)
                 .ObservesProperty(() => IsBusy)
                 .ObservesProperty(() => CanCompleteLoad);
@@ -168,12 +168,12 @@ namespace obbeRa.ViewModels
                 .ObservesProperty(() => SelectedTerminal)
                 .ObservesProperty(() => CanEdit);
 
-            InstructionsCommand = new DelegateCommand(async () => await InstructionsCommandHandler());
+            InstructionsCommand = new DelegateCommand(async () => await SpecialInstructionsHandler());
 
             LaunchMapCommand = new DelegateCommand(async () => await LaunchMapCommandHandler(), () => !string.IsNullOrEmpty(TerminalId))
                 .ObservesProperty(() => TerminalId); //restrict the button clicking until we actually have an address to launch with
 
-            LaunchPhoneCommand = new DelegateCommand(async () => await LaunchPhoneCommandHandler(), () => HasPhone)
+            LaunchPhoneCommand = new DelegateCommand(async () => await CallTerminalCommandHandler(), () => HasPhone)
                 .ObservesProperty(() => HasPhone);
 
             AddPhotoCommand = new DelegateCommand(async () =>
@@ -230,7 +230,7 @@ namespace obbeRa.ViewModels
 
                 _canSelectItem = false;
                 if (item != null)
-                    await DetailSelectedPreHandler(item);
+                    await ExecuteSelectItemCommand(item.Details);
             });
 
             MenuCommand = new DelegateCommand(async () => await MenuCommandHandler(), () => !(Load?.IsComplete ?? true))
@@ -413,7 +413,7 @@ namespace obbeRa.ViewModels
                 IsNotStarted = !Load.Rta.HasValue || (Load.Rta.HasValue && Load.Rta.Value <= DateTime.MinValue.AddDays(1));
                 // Runs synchronously so the details are filled before _inited is set; a second
                 // InitializeAsync call returns early and would never fill them.
-                PopulateLoadDetails(null, false).Wait();
+                LoadTappedAsync(false).Wait();
 
             }
 

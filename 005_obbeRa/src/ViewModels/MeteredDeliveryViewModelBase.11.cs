@@ -6,7 +6,6 @@ using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using obbeRa.Components;
 using obbeRa.Components.Extensions;
-using obbeRa.Models.AdditionalData;
 using obbeRa.Models.DataModel;
 using static obbeRa.Models.DataModel.Audit;
 using obbeRa.Models.Exceptions;
@@ -18,7 +17,7 @@ namespace obbeRa.ViewModels
 {
     public abstract partial class MeteredDeliveryViewModelBase : DeliveryViewModelBase
     {
-        protected async Task<Tuple<bool, bool>> ValidateBarcodeDeliveryScan(string barcode, string entryMethod, Asset asset)
+        protected async Task<Tuple<bool, bool>> ValidateBarcodeDeliveryScan(string barcode, BarcodeEntryMethod entryMethod, Asset asset)
         {
             bool assetFound = false;
             bool newWarning = false;

@@ -1,16 +1,11 @@
 using Acr.UserDialogs;
 using obbeRa.Components.Extensions;
 using obbeRa.Extensions;
+using obbeRa.Models.DataModel;
 using static obbeRa.Models.DataModel.Audit;
-using obbeRa.Models.DataModel.Meters;
-using obbeRa.Models.FuelQuest;
 using obbeRa.Models.ViewModels;
-using obbeRa.Models.ViewModels.Metering;
-using obbeRa.Pages;
 using obbeRa.Resources;
 using obbeRa.Services.Interfaces;
-using obbeRa.Services.Interfaces.FuelQuest;
-using obbeRa.Services.Interfaces.Locator;
 using MeterService.Models;
 using MvvmHelpers.Commands;
 using Plugin.Connectivity.Abstractions;
