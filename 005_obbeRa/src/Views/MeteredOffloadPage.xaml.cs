@@ -8,6 +8,7 @@ namespace obbeRa.Views
     public partial class MeteredOffloadPage : ContentPage, IDestructible
     {
         #region Properties
+        private MeteredOffloadPageViewModel viewModel;
 
         #endregion
 

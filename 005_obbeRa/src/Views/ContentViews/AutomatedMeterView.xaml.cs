@@ -68,7 +68,7 @@ namespace obbeRa.Views.ContentViews
                 _viewModel.MeterStateChanged += (object sender, MeterStateChangedEventArgs e) =>
                 {
                     // Only the Active state shows stop; every other state shows play.
-                    if (e.MeterState == MeterStates.Active)
+                    if (e.MeterState == MeterStates.Flowing)
                     {
                         controlImage.Source = _pauseImageSource;
                     }
