@@ -1,22 +1,17 @@
 using Acr.UserDialogs;
 using solneRen.MobileForms;
 using obbeRa.Components;
-using obbeRa.Components.Toasts;
-using obbeRa.Constants;
 using obbeRa.Controls;
 using obbeRa.Events;
 using obbeRa.Extensions;
 using obbeRa.Helpers;
 using obbeRa.Models.DataModel;
-using obbeRa.Models.DataModel.BlendRules;
 using obbeRa.Models.Events;
 using obbeRa.Models.Events.Loads;
 using obbeRa.Models.ViewModels;
-using obbeRa.ProofOfDelivery.Wire;
 using obbeRa.Resources;
 using obbeRa.Services.Interfaces;
 using obbeRa.Views;
-using obbeRa.XCT.Popups;
 using MoreLinq;
 using Newtonsoft.Json;
 using Prism.Decorators;
@@ -150,28 +145,6 @@ namespace obbeRa.ViewModels
             return null;
         }
 
-        private async Task InstructionsCommandHandler()
-        {
-            try
-            {
-                popupService.DismissAll();
-
-                // The detail area is given a larger height on iOS than on other platforms.
-                int detailHeightRequest =  Device.RuntimePlatform == Device.iOS ? 276 : 250;
-
-                var options = new InstructionsPopupOptions(_load?.Instructions, detailHeightRequest);
-
-                await popupService.SendAsync(new InstructionsPopup(options));
-            }
-            catch (Exception ex)
-            {
-                string actualCtx = $"Instructions: {_load?.Instructions}\nComments: {_load?.Comments}";
-                // The instructions and comments are sent with the error to show what text the
-                // popup failed on.
-                instrumentation.ReportError(ex, "LoadPageViewModel.InstructionsCommandHandler", new Dictionary<string, string> { { "content", actualCtx } }, _load.LoadRefId, nameof(Load));
-            }
-        }
-
         private async Task LaunchMapCommandHandler()
         {
             // Navigation is skipped entirely when there is no address to show, even if coordinates
@@ -240,22 +213,6 @@ namespace obbeRa.ViewModels
                 var context = BuildErrorContext();
 
                 instrumentation.ReportError(ex, "LoadMasterPageViewModel.LaunchMapCommandHandler", context, _load.LoadRefId, nameof(Load));
-            }
-        }
-
-        private async Task LaunchPhoneCommandHandler()
-        {
-            if (HasPhone)
-            {
-                // The number is formatted first; if formatting leaves it empty no dial prompt is
-                // shown.
-                var number = Load.TerminalPhone.FormatForCoreLocationImplementation();
-
-                if (!string.IsNullOrEmpty(number)
-                    && await userDialogs.ConfirmAsync($"{AppResources.LoadPage_DialPromptText} {number}?"))
-                {
-                    device.OpenTelUrl(number);
-                }
             }
         }
 
@@ -413,10 +370,8 @@ namespace obbeRa.ViewModels
         #endregion
 
         #region Overrides
-        public override void OnNavigatedTo(INavigationParameters parameters)
+        private void OnLoadChanged()
         {
-            base.OnNavigatedTo(parameters);
-
             if (_load != null)
             {
                 TicketNumber = _load.TicketId;
@@ -484,248 +439,5 @@ namespace obbeRa.ViewModels
             }
         }
         #endregion
-
-        private sealed partial class CommandHandlers
-        {
-            public LoadPageViewModel viewModel;
-            public Prism.Navigation.INavigationService navigationService;
-            public IDeliveryDb database;
-
-            internal void OnStartButton()
-            {
-                viewModel.StartButtonClicked?.Invoke(viewModel, EventArgs.Empty);
-            }
-
-            internal void OnCompleteButton()
-            {
-                // Completability is checked again right before the event fires, so the handler
-                // sees current state. An empty Guid is passed when there is no load.
-                viewModel.EvaluateForCompletability(viewModel.Load?.LoadRefId ?? Guid.Empty);
-
-                viewModel.CompleteButtonClicked?.Invoke(viewModel, EventArgs.Empty);
-            }
-
-            /// <summary>
-            /// These handlers are async void, so an exception they do not catch is not returned to
-            /// the command that called them.
-            /// </summary>
-            internal async void OnStartLoad()
-            {
-                await viewModel.StartLoadCommandHandler();
-            }
-
-            internal async void OnSignLoad()
-            {
-                await viewModel.SignLoadCommandHandler();
-            }
-
-            internal bool CanCompleteLoad()
-            {
-                return this.viewModel.IsBusy != true &&
-                       this.viewModel.CanCompleteLoad == true;
-            }
-
-            internal async void OnChangeTerminalPhone()
-            {
-                try
-                {
-                    Terminal terminal = await viewModel.GetTerminal(AppResources.LoadPage_GetTerminalForPhonePickerTitle);
-
-                    if (terminal == null)
-                    {
-                        await viewModel.userDialogs.AlertAsync(AppResources.Global_NotValidResult, AppResources.Global_Error_Title);
-                        return;
-                    }
-
-                    viewModel.FillTerminalInfo(terminal);
-                    // The change notices are raised by hand after the fill so the bound fields
-                    // refresh.
-                    viewModel.RaisePropertyChanged(nameof(TerminalName));
-                    viewModel.RaisePropertyChanged(nameof(TerminalId));
-                    viewModel.RaisePropertyChanged(nameof(FullAddress));
-                    viewModel.RaisePropertyChanged(nameof(TerminalPhone));
-                }
-                catch (Exception ex)
-                {
-                    var context = viewModel.BuildErrorContext();
-
-                    viewModel.instrumentation.ReportError(ex,
-                                                     "LoadPageViewModel.ChangeTerminalPhoneCommandHandler",
-                                                     context, viewModel._load.LoadRefId, nameof(Load));
-                }
-            }
-
-            internal bool CanChangeTerminal()
-            {
-                return viewModel.SelectedTerminal != null &&
-                       viewModel.CanEdit == true;
-            }
-
-            internal async void OnChangeTerminalAddress()
-            {
-                try
-                {
-                    Terminal terminal = await viewModel.GetTerminal(AppResources.LoadPage_GetTerminalForAddressPickerTitle);
-
-                    if (terminal == null)
-                    {
-                        await viewModel.userDialogs.AlertAsync(AppResources.Global_NotValidResult, AppResources.Global_Error_Title);
-                        return;
-                    }
-
-                    viewModel.FillTerminalInfo(terminal);
-
-                    viewModel.RaisePropertyChanged(nameof(TerminalName));
-
-                    viewModel.RaisePropertyChanged(nameof(TerminalId));
-
-                    viewModel.RaisePropertyChanged(nameof(FullAddress));
-
-                    viewModel.RaisePropertyChanged(nameof(TerminalPhone));
-
-                    // The map and phone commands depend on the terminal id and phone, so their
-                    // enabled state is rechecked after the change.
-                    viewModel.MapComand.RaiseCanExecuteChanged();
-
-                    viewModel.LaunchPhoneCommand.RaiseCanExecuteChanged();
-                }
-                catch (Exception ex)
-                {
-                    var context = viewModel.BuildErrorContext();
-
-                    viewModel.instrumentation.ReportError(ex,
-                                                     "LoadPageViewModel.ChangeTerminalAddressCommandHandler",
-                                                      context, viewModel._load.LoadRefId, nameof(Load));
-                }
-            }
-
-            internal async void OnBlendProducts()
-            {
-                await viewModel.BlendProducts();
-
-                // Load contents are refilled after blending so the list shows the blended
-                // quantities.
-                viewModel.FillLoadContents();
-            }
-
-            internal bool CanLaunchMap()
-            {
-                return !string.IsNullOrEmpty(viewModel.TerminalId);
-            }
-
-            internal async void OnLaunchMap()
-            {
-                await viewModel.LaunchMapCommandHandler();
-            }
-
-            internal bool CanLaunchPhone()
-            {
-                return viewModel.HasPhone;
-            }
-
-            internal async void OnLaunchPhone()
-            {
-                await viewModel.LaunchPhoneCommandHandler();
-            }
-
-            internal async void OnWorkItemStarted(WorkItemStartedEventArgs args)
-            {
-                // The event is ignored unless one of the started loads is this page's load.
-                if (!args.Loads.Any(l => l.LoadRefId == viewModel.Load?.LoadRefId))
-                {
-                    return;
-                }
-
-                viewModel.TabLabel = AppResources.LoadPage_Title;
-
-                viewModel.FillTerminalInfo(viewModel.SelectedTerminal);
-                viewModel.FillLoadContents();
-                await viewModel.UpdateOnBoardQty().ConfigureAwait(false);
-            }
-
-            internal void OnOnBoardQtyChanged(Tuple<Guid, float> obj)
-            {
-                // The last quantity reported for each key is kept, and a later report overwrites
-                // it; this cache is passed to the detail page when it opens.
-                viewModel._currentOnBoardQty[obj.Item1] = obj.Item2;
-            }
-
-            internal void OnLoadDetailEdited(LoadDetail obj)
-            {
-                viewModel.EvaluateForCompletability(obj.LoadRefId);
-            }
-
-            internal async void OnEditLoadDetail(LoadDetailViewModel item)
-            {
-                Load selectedLoad = viewModel.Load;
-
-                var para = new NavigationParameters
-                {
-                    { nameof(Load), selectedLoad },
-                    { nameof(LoadDetail), item.ToLoadDetail() },
-                    { nameof(selectedLoad.IsComplete), viewModel.Load?.IsComplete ?? true },
-                    { "allowDelete", true },
-                    { "allowEdit", true },
-                    { "LoadDetailViewModel", item },
-                    { nameof(viewModel.CachedOnBoardQty), viewModel._currentOnBoardQty }
-                };
-
-                await navigationService.PushModal(nameof(LoadDetailPage), para);
-            }
-
-            internal bool IsLoadIncomplete()
-            {
-                // A missing load counts as complete, so the commands guarded by this stay
-                // disabled.
-                return !(viewModel.Load?.IsComplete ?? true);
-            }
-
-            internal void OnLoadTerminalChanged(Terminal arg)
-            {
-                if (viewModel.Load != null)
-                {
-                    // Locations are reset first so that a null terminal leaves the details with an
-                    // empty list, not the old terminal's locations.
-                    viewModel._inventoryLocations = new List<InventoryLocation>();
-
-                    if (arg != null)
-                    {
-                        viewModel._inventoryLocations = database.GetInventoryLocationsForAssociatedObject(arg.TerminalRefId).OrderBy(i => i.Name).ToList();
-                    }
-
-                    // Storage locations chosen on the details are cleared only when a different
-                    // terminal replaces one that was already set, because they belong to the old
-                    // terminal.
-                    if (viewModel.Load.TerminalRefId.HasValue && viewModel.Load.TerminalRefId != arg?.TerminalRefId)
-                    {
-                        viewModel.loadManager.ClearInventoryLocation(viewModel.Load.LoadDetails);
-                    }
-
-                    viewModel.Load.TerminalRefId = arg?.TerminalRefId;
-
-                    viewModel.FillTerminalInfo(arg);
-
-                    foreach (var detail in viewModel.LoadDetails)
-                    {
-                        detail.InventoryLocations = viewModel._inventoryLocations;
-                    }
-                }
-            }
-
-            internal async void OnLoadDetailUpdated(LoadDetail arg)
-            {
-                // An update from another trip is rejected; a null detail compares as an empty trip
-                // code and is rejected unless the current trip code is empty too.
-                if (string.Compare(arg?.TripCode ?? "", viewModel.settings.TripCode, StringComparison.OrdinalIgnoreCase) != 0)
-                {
-                    await viewModel.userDialogs.AlertAsync(AppResources.Message_ActiveTripDoesNotMatchSelectedLoad, AppResources.Global_Error_Title);
-                    return;
-                }
-
-                viewModel.FillTerminalInfo(viewModel.SelectedTerminal);
-                viewModel.FillLoadContents();
-                await viewModel.UpdateOnBoardQty().ConfigureAwait(false);
-            }
-        }
     }
 }

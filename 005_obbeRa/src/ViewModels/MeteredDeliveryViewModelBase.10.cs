@@ -4,16 +4,13 @@ using System.Linq;
 using System.Net.Http;
 using System.Threading.Tasks;
 using obbeRa.Extensions;
-using obbeRa.Helper;
 using obbeRa.Models;
 using obbeRa.Models.DataModel;
 using obbeRa.Models.Exceptions;
 using obbeRa.Models.ViewModels;
 using obbeRa.Models.ViewModels.DataPreservation;
-using obbeRa.Models.ViewModels.Miscellaneous;
 using obbeRa.Resources;
 using obbeRa.Services.Interfaces;
-using obbeRa.Storage;
 using solneRen.MobileForms.Models;
 using MeterService;
 using MeterService.Models;
@@ -41,7 +38,7 @@ namespace obbeRa.ViewModels
     {
         #region Service Methods
 
-        public override async Task ScanBarcode()
+        public async Task ScanBarcode()
         {
             _page.NavigatingFromCamera = true;
 

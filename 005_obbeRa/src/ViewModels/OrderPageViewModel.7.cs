@@ -1,5 +1,4 @@
 using Acr.UserDialogs;
-using obbeRa.Components.Commands;
 using obbeRa.Components.Extensions;
 using obbeRa.Helpers;
 using obbeRa.Models.DataModel;
@@ -137,7 +136,7 @@ namespace obbeRa.ViewModels
 
 						// With no photo yet the driver is sent to take one and completion stops;
 						// completing again is needed afterwards.
-						await this.HandleAddPhotoCommand();
+						await this.AddCustomerPhotos();
 						this.IsBusy = false;
 						return;
 					}
@@ -153,7 +152,7 @@ namespace obbeRa.ViewModels
 						// continuing.
 						if (takeAnother)
 						{
-							await this.HandleAddPhotoCommand();
+							await this.AddCustomerPhotos();
 							this.IsBusy = false;
 							return;
 						}

@@ -3,10 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Acr.UserDialogs;
-using obbeRa.Components.Prism.Forms.UserDialogs;
 using obbeRa.Models;
 using obbeRa.Models.DataModel;
-using obbeRa.Models.DataModel.Actions;
 using obbeRa.Models.Exceptions;
 using obbeRa.Resources;
 using obbeRa.Services.Interfaces;
@@ -19,7 +17,7 @@ namespace obbeRa.ViewModels
 {
     public partial class TransportOrderDeliveryPageViewModel : DeliveryViewModelBase
     {
-        public override async Task OnAssetFillingSuccess(bool fromClose = false)
+        public async Task OnAssetFillingSuccess(bool fromClose = false)
         {
             try
             {
@@ -85,7 +83,7 @@ namespace obbeRa.ViewModels
             }
         }
 
-        public override async Task SaveOrderDetail(bool recovery = false)
+        public async Task SaveOrderDetail(bool recovery = false)
         {
             #region UPDATE PAGE FOOTER
             try
@@ -192,7 +190,7 @@ namespace obbeRa.ViewModels
             #endregion
         }
 
-        public override async Task ClostThisScreen(bool isFinalSave = false)
+        public async Task ClostThisScreen(bool isFinalSave = false)
         {
             var confirm = await userPrompts.ConfirmAsync(
                 AppResources.Global_SaveChangesConfirmText,
@@ -225,7 +223,7 @@ namespace obbeRa.ViewModels
             }
         }
 
-        public override async Task ProcessAssetBarcode(string barcode)
+        public async Task ProcessAssetBarcode(string barcode)
         {
             var parameters = new NavigationParameters
             {

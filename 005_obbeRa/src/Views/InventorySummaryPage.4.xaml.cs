@@ -1,4 +1,3 @@
-using obbeRa.ViewModels.Inventory;
 using obbeRa.Models;
 using System;
 using Xamarin.CommunityToolkit.Extensions;
@@ -10,11 +9,6 @@ namespace obbeRa.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class InventorySummaryPage : TabbedPage
     {
-        public InventorySummaryPage()
-        {
-            InitializeComponent();
-        }
-
         /// <summary>
         /// Builds the card for one product: a header with description and item code, then a tinted
         /// frame with on-hand, ordered and over/short columns. Each call of the template factory

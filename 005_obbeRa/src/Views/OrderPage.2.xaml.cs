@@ -8,10 +8,8 @@ using Xamarin.Essentials;
 using Xamarin.CommunityToolkit.Extensions;
 using Plugin.Media;
 using BarcodeScanning.Components;
-using BarcodeScanning.Components.Helpers;
 using Prism.Navigation;
 using obbeRa.Resources;
-using static obbeRa.Views.OrderDetailsViewHelpers.SignatureViewHelper;
 
 namespace obbeRa.Views
 {

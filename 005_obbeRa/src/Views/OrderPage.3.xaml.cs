@@ -1,9 +1,5 @@
 using System;
-using baseObject = obbeRa.Models.Order;
 using obbeRa.Models;
-using obbeRa.Mvvm;
-using obbeRa.Services.Language;
-using obbeRa.ViewModels.Orders;
 using Xamarin.CommunityToolkit.Extensions;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
@@ -12,7 +8,7 @@ using Xamarin.Forms.Xaml;
 namespace obbeRa.Views
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    public partial class OrderPage : TabbedPage, Prism.Navigation.IDestructible
+    public partial class OrderPage : Xamarin.Forms.TabbedPage, Prism.Navigation.IDestructible
     {
         private DataTemplate _orderDetailTemplate;
 
@@ -23,10 +19,6 @@ namespace obbeRa.Views
             //Mix in transparent translucency for a frosted glassy look
             On<Xamarin.Forms.PlatformConfiguration.iOS>().SetTranslucencyMode(TranslucencyMode.Translucent);
             
-        }
-
-        public void Destroy()
-        {
         }
 
         /// <summary>
