@@ -66,7 +66,7 @@ namespace obbeRa.Models.DataModel
         public decimal? AmountPaid { get; set; }
         public string PaymentId { get; set; }
         public string SignedBy { get; set; }
-        public string b64Signature { get; set; }
+        public byte[] b64Signature { get; set; }
         public int GeofenceWarnings { get; set; }
 
         public DateTime ChangeStamp { get; set; }
@@ -136,6 +136,9 @@ namespace obbeRa.Models.DataModel
 
         [JsonIgnore]
         public string ObjectId => OrderNo;
+
+        [JsonIgnore]
+        public string PositionString => Latitude == null || Longitude == null ? string.Empty : $"{Latitude:F5},{Longitude:F5}";
 
         public Order()
         {
