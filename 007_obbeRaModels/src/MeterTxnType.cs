@@ -17,6 +17,15 @@ namespace obbeRa.Models
         Flush = 9,
         PumpOut = 10,
         Unload = 11,
-        Transfer = 12
+        Transfer = 12,
+        Receive = 13,
+        Exchange = 14,
+        Test = 15,
+        Adjustment = 16,
+        PumpOutToDest = 17,
+        PumpInFromSupplier = 18,
+        Recovery = 19,
+        DeliveryToTrailer = 20,
+        BalanceToTrailer = 21
     }
 }

@@ -30,6 +30,18 @@ namespace obbeRa.ViewModels
 	/// </summary>
 	public class ManualOffloadPageViewModel : BaseInventoryManagementViewModel
 	{
+		private Terminal _destinationTerminal;
+		private ObservableCollection<Terminal> _terminals;
+		private string _referenceNumber;
+		private float _quantityOnHand;
+		private List<InventoryLocation> _allInventoryLocations;
+		private readonly IPrintingHelpers printHelper;
+		private readonly IDeliveryDb database;
+		private readonly INavigationService navigationService;
+
+		public DelegateCommand ManualOffloadCommand { get; private set; }
+		public DelegateCommand SelectTerminalCommand { get; private set; }
+
 		/// <summary>
 		/// The destination terminal.
 		/// </summary>

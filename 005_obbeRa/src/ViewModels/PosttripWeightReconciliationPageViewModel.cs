@@ -248,7 +248,7 @@ namespace obbeRa.ViewModels
                     // The loading dialog is hidden while the prompt is open and shown again only
                     // for the retried fetch.
                     dialog.Hide();
-                    var promptResult = await this.userPrompts.PromptAsync(AppResources.PostTripWeightPage_EnterWeightPromptText, AppResources.PostTripWeightPage_EnterWeightPromptTitle, ok: AppResources.Global_Ok, cancel: AppResources.Global_Cancel, placeholder: AppResources.Global_Weight, keyboard: Keyboard.Numeric);
+                    var promptResult = await this.userPrompts.PromptAsync(AppResources.PostTripWeightPage_EnterWeightPromptText, AppResources.PostTripWeightPage_EnterWeightPromptTitle, okText: AppResources.Global_Ok, cancelText: AppResources.Global_Cancel, placeholder: AppResources.Global_Weight, inputType: (int)KeyboardType.Numeric);
                     if(promptResult.Ok)
                     {
                         try
@@ -332,7 +332,7 @@ namespace obbeRa.ViewModels
         {
             ObservableCollection<TxnStatsViewModel> txns = new ObservableCollection<TxnStatsViewModel>
             {
-                new TxnStatsViewModel { MeterTxnType = MeterTxnType.Deliver },
+                new TxnStatsViewModel { MeterTxnType = MeterTxnType.Delivered },
                 new TxnStatsViewModel { MeterTxnType = MeterTxnType.Transfer },
                 new TxnStatsViewModel { MeterTxnType = MeterTxnType.Receive },
                 new TxnStatsViewModel { MeterTxnType = MeterTxnType.Exchange },

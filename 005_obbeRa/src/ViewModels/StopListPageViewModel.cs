@@ -813,7 +813,7 @@ namespace obbeRa.ViewModels
                 parms.Add("objectRefId", stop.RefId);
             }
 
-            await this.navigationService.NavigateAsync(nameof(CompletedFormsPage), parms, useModalNavigation: false);
+            await this.navigationService.NavigateAsync(nameof(Views.Misc.CompletedFormsPage), parms, useModalNavigation: false);
         }
 
         private async Task HandleFormsCommand(Trip trip)
@@ -1211,7 +1211,7 @@ namespace obbeRa.ViewModels
                         stop.Status = load.LoadStatus switch
                         {
                             LoadStatuses.Started => StopViewModel.StopStatus.Started,
-                            LoadStatuses.Completed => StopViewModel.StopStatus.Delivered,
+                            LoadStatuses.Loaded => StopViewModel.StopStatus.Delivered,
                             _ => StopViewModel.StopStatus.NotStarted
                         };
                         stop.Location = new Xamarin.Forms.Maps.Position(load.TerminalLatitude ?? 0, load.TerminalLongitude ?? 0);
@@ -1250,7 +1250,7 @@ namespace obbeRa.ViewModels
                         stop.Status = activity.ActivityStatus switch
                         {
                             ActivityStatuses.Started => StopViewModel.StopStatus.Started,
-                            ActivityStatuses.Completed => StopViewModel.StopStatus.Delivered,
+                            ActivityStatuses.Complete => StopViewModel.StopStatus.Delivered,
                             _ => StopViewModel.StopStatus.NotStarted
                         };
                         stop.StopSubType = stop.ItemTypeName;
