@@ -231,7 +231,7 @@ namespace obbeRa.ViewModels
                     {
                         _ = mapsEx;
 
-                        instrumentation.Error("Commercial TBT navigation app not installed", category: "NAVIGATION", refId: _activity.ActivityRefId, parentType: "Activity");
+                        instrumentation.Error("Commercial TBT navigation app not installed", category: "NAVIGATION", parentRefId: _activity.ActivityRefId, parentType: "Activity");
 
                         await OpenViaMapsApp(destination);
                     }
@@ -273,7 +273,7 @@ namespace obbeRa.ViewModels
             {
                 var context = BuildErrorContext();
 
-                instrumentation.ReportError(err, $"{nameof(ActivityPageViewModel)}.{nameof(LaunchMapCommandHandler)}", context, refId: _activity.ActivityRefId, parentType: "Activity");
+                instrumentation.ReportError(err, $"{nameof(ActivityPageViewModel)}.{nameof(LaunchMapCommandHandler)}", context, parentRefId: _activity.ActivityRefId, parentType: "Activity");
             }
         }
        

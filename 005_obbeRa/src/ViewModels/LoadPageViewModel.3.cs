@@ -134,7 +134,7 @@ namespace obbeRa.ViewModels
 
                 string action = await userDialogs.ActionSheetAsync($"{AppResources.LoadPage_InvLocPickerTitle} {selectedInventoryLocation?.Name}", AppResources.Global_Yes, null, null, locations);
 
-                if (!action.IsNullOrEmpty())
+                if (!string.IsNullOrEmpty(action))
                 {
                     // Single throws if two locations share a name, because the choice is matched
                     // back by name only.
@@ -176,7 +176,7 @@ namespace obbeRa.ViewModels
                     }
                     catch
                     {
-                        instrumentation.Error("Commercial TBT navigation app not installed", source: "NAVIGATION", id: _load.LoadRefId, entityType: nameof(Load));
+                        instrumentation.Error("Commercial TBT navigation app not installed", category: "NAVIGATION", parentRefId: _load.LoadRefId, parentType: nameof(Load));
 
                         await OpenViaMapsApp(destination);
                     }
@@ -433,7 +433,7 @@ namespace obbeRa.ViewModels
                 }
 
                 // Any status other than Completed leaves the load editable.
-                CanEdit = !(_load.LoadStatus == LoadStatuses.Completed);
+                CanEdit = !(_load.LoadStatus == LoadStatuses.Loaded);
 
                 EvaluateForCompletability(_load.LoadRefId);
             }

@@ -55,8 +55,8 @@ namespace obbeRa.ViewModels
 
                         // Rows can be edited only while the load is in progress. Before start or
                         // after completion they are read-only.
-                        itemListViewModel.CanEdit = Load.LoadStatus == LoadStatuses.InProgress;
-                        itemListViewModel.IsLoadComplete = Load.LoadStatus == LoadStatuses.Complete;
+                        itemListViewModel.CanEdit = Load.LoadStatus == LoadStatuses.Started;
+                        itemListViewModel.IsLoadComplete = Load.LoadStatus == LoadStatuses.Loaded;
                         itemListViewModel.InventoryLocations = _inventoryLocations;
                         itemListViewModel.StatusColor =
                             colorGenerator.GetStatusColorForLoadDetail(item.ToList());

@@ -42,7 +42,7 @@ namespace obbeRa.ViewModels
                                                                  AppResources.Global_EnterCommentsAddCommentButtonText,
                                                                  AppResources.Global_EnterCommentsNoCommentButtonText,
                                                                  $"{AppResources.Global_EnterCommentsPlaceholderText}...",
-                                                                 InputType.Default);
+                                                                 (int)InputType.Default);
 
                 // Comments changes only when the driver chooses to add one, so a dismissed prompt
                 // keeps any earlier text.

@@ -68,6 +68,8 @@ namespace obbeRa.ViewModels
         double _imageHeight;
         bool _canEdit;
         string _ticketNumber;
+        Color _statusColor;
+        Color _statusTextColor;
         bool _completeButtonVisible;
         string _startTimeInfo;
         ObservableCollection<ILocationViewModel> _mapPinList;

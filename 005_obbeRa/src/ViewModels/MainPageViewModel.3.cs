@@ -28,7 +28,7 @@ namespace obbeRa.ViewModels
             if (obj.Author.Equals(settings.UserName, StringComparison.OrdinalIgnoreCase))
                 return;
 
-            if (obj.MessagePriority == ChatMessagePriority.Urgent)
+            if (obj.MessagePriority == ChatMessagePriority.High)
             {
                 // An urgent message is marked read only after the driver closes the alert.
                 await userPrompts.AlertAsync(obj.MessageBody, string.Format(AppResources.MainPage_UrgentChatMessageAlertText, obj.Author), AppResources.Global_Ok);

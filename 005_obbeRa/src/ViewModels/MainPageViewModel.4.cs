@@ -167,7 +167,7 @@ namespace obbeRa.ViewModels
                                     AppResources.Global_Ok,
                                     AppResources.Global_Cancel,
                                     AppResources.MainPage_EndTrip_EnterOdometerPromptTitle,
-                                    inputType: KeyboardType.Numeric
+                                    inputType: (int)KeyboardType.Numeric
                                 );
 
                                 if (!odometerResult.Ok)

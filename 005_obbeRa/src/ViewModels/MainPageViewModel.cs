@@ -156,7 +156,7 @@ namespace obbeRa.ViewModels
                 // immediately.
                 if (!HasTrip)
                 {
-                    TripStatus = TripStatus.Pending;
+                    TripStatus = TripStatus.NotStarted;
                     IsBusy = false;
                     StartTripCommand.Execute();
                 }
@@ -376,12 +376,12 @@ namespace obbeRa.ViewModels
             if (trip?.StartTime != null)
             {
                 TripLabel = string.Format(AppResources.MainPage_TripLabel_TripStartedOn.UnescapeFormattingCharacters(), trip.TripCode ?? string.Empty, trip.StartTime.GetValueOrDefault(DateTimeOffset.Now).LocalDateTime);
-                TripStatus = database.AllOrdersOnTripAreComplete() ? TripStatus.Completed : TripStatus.Active;
+                TripStatus = database.AllOrdersOnTripAreComplete() ? TripStatus.Completed : TripStatus.InProgress;
             }
             else
             {
                 TripLabel = AppResources.MainPage_TripLabel_TripNotStarted;
-                TripStatus = TripStatus.Pending;
+                TripStatus = TripStatus.NotStarted;
             }
         }
         #endregion

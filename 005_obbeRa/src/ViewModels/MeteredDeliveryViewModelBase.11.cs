@@ -6,6 +6,7 @@ using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using obbeRa.Components;
 using obbeRa.Components.Extensions;
+using obbeRa.Models;
 using obbeRa.Models.DataModel;
 using static obbeRa.Models.DataModel.Audit;
 using obbeRa.Models.Exceptions;

@@ -69,6 +69,10 @@ namespace obbeRa.ViewModels
 
         private bool _scanMode;
 
+        private Color _statusColor;
+
+        private Color _statusTextColor;
+
         private bool _inited;
 
         private bool _isRecovery;

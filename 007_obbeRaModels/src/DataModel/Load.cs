@@ -27,6 +27,7 @@ namespace obbeRa.Models.DataModel
         public string Comments { get; set; }
         public string Instructions { get; set; }
         public Guid? TerminalRefId { get; set; }
+        public Guid? InventoryLocationRefId { get; set; }
 
         /// <summary>
         /// The Terminal* fields are local copies of terminal data kept for display and navigation.
