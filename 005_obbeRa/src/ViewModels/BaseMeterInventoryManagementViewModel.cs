@@ -25,6 +25,12 @@ namespace obbeRa.ViewModels
     public abstract class BaseMeterInventoryManagementViewModel : MeterWatcher, IMeterServiceController, IInventoryManagementViewModel
     {
         protected IUserPrompts userPrompts;
+        protected IUserDialogs userDialogs;
+        protected IDeliveryDb database;
+        protected IMeterHelpers meterHelper;
+        protected IInstrumentation instrumentation;
+        protected IAppSettings appSettings;
+        private SubscriptionToken noFlowToken;
         public event MeterStateChangedEventHandler MeterStateChanged;
         public event EventHandler ProductFlowed;
         public event EventHandler MeterConnectionError;
@@ -43,7 +49,7 @@ namespace obbeRa.ViewModels
             CommandEnabled = true;
             // The backing field is set directly, so no MeterStateChanged event or TxnRequired
             // change happens during construction.
-            _meterState = MeterStates.Locked;
+            _meterState = MeterStates.NotStarted;
             // Because the field defaults to false, this is a real change, and it also sets
             // RegisterNameEntryVisible to false.
             CanSelectRegister = true;
@@ -715,7 +721,7 @@ namespace obbeRa.ViewModels
                         // Device.BeginInvokeOnMainThread.
                         await HandleRegisterOpenChanged(this, meterChangedInfo).ConfigureAwait(false);
 
-                        MeterState = MeterStates.Open;
+                        MeterState = MeterStates.Flowing;
                         return true;
                     }
                     else
@@ -837,7 +843,7 @@ namespace obbeRa.ViewModels
                             // HandleRegisterOpenChanged has already run while _meterState was
                             // still Open, so the button reads "Resume". The state only becomes
                             // Loaded after that, and keeping this order keeps that text.
-                            MeterState = MeterStates.Loaded;
+                            MeterState = MeterStates.Paused;
                             StatusColor = Color.Red;
                             success = true;
                             break;
@@ -896,9 +902,9 @@ namespace obbeRa.ViewModels
             {
                 // The text is picked from the state before the caller updates it. Locked gives
                 // "Start" and Open gives "Resume". Any other state leaves CommandText as it was.
-                if (_meterState == MeterStates.Locked)
+                if (_meterState == MeterStates.NotStarted)
                     CommandText = AppResources.Global_Start;
-                else if (_meterState == MeterStates.Open)
+                else if (_meterState == MeterStates.Flowing)
                     CommandText = AppResources.Global_Resume;
 
                 if (shouldWatchMeter)
@@ -940,7 +946,7 @@ namespace obbeRa.ViewModels
         /// </summary>
         protected virtual void OnMeterStateChanged()
         {
-            if (MeterState == MeterStates.Open)
+            if (MeterState == MeterStates.Flowing)
             {
                 TxnRequired = true;
                 // This runs on every change to Open. ProductFlowed is still raised only once,

@@ -61,7 +61,7 @@ namespace obbeRa.ViewModels
 
             CommandText = AppResources.Global_Start;
             CommandEnabled = true;
-            _meterState = MeterStates.Locked;
+            _meterState = MeterStates.NotStarted;
 
             meterReadingChangedToken = eventAggregator.GetEvent<MeterReadingChangedEvent>().Subscribe(info =>
             {
@@ -358,7 +358,7 @@ namespace obbeRa.ViewModels
         {
             get
             {
-                if (MeterState == MeterStates.Open)
+                if (MeterState == MeterStates.Flowing)
                 {
                     return ImageSource.FromFile("stop.png");
                 }
@@ -1018,7 +1018,7 @@ namespace obbeRa.ViewModels
                         await HandleRegisterOpenChanged(this, meterChangedInfo).ConfigureAwait(false);
                         // MeterState is set after HandleRegisterOpenChanged, so that handler still
                         // sees the earlier state when it sets the button text.
-                        MeterState = MeterStates.Open;
+                        MeterState = MeterStates.Flowing;
 
                         //Vibrate once for 250ms to let the user know meter was enabled
                         Vibration.Vibrate(TimeSpan.FromMilliseconds(250));
@@ -1167,7 +1167,7 @@ namespace obbeRa.ViewModels
                             Register = Register.RegisterNumber,
                             Reason = MeterOpenChangedReason.DispenseOpened
                         }).ConfigureAwait(false);
-                        MeterState = MeterStates.Closed;
+                        MeterState = MeterStates.Paused;
                         StatusColor = Color.Red;   // close
                         success = true;                       
                     }
@@ -1230,7 +1230,7 @@ namespace obbeRa.ViewModels
                 {
                     CommandText = AppResources.Global_Start;
                 }
-                else if (_meterState == MeterStates.Open)
+                else if (_meterState == MeterStates.Flowing)
                 {
                     CommandText = AppResources.Global_Resume;
                 }

@@ -1283,7 +1283,7 @@ namespace obbeRa.ViewModels
 
             // A running meter is stopped before the delivery is ended, so the delivery info
             // reflects the final reading.
-            if (MeterState == MeterStates.Running && shouldWatchMeter)
+            if (MeterState == MeterStates.Flowing && shouldWatchMeter)
             {
                 using (userDialogs.Loading($"{AppResources.Global_Working}..."))
                 {

@@ -714,7 +714,7 @@ namespace obbeRa.ViewModels
                 {
                     podHelper.UpdateCompartmentInventory(lastAssetFillingRecord.ItemRefId, lastAssetFillingRecord.Compartment,
                         Math.Round(lastAssetFillingRecord.Quantity, 2) * (-1),
-                        orderDetailRefId: lastAssetFillingRecord.OrderDetailRefId, orderDetailStatus: "OrderDetail");
+                        associatedObject: lastAssetFillingRecord.OrderDetailRefId, objectType: "OrderDetail");
                 }
                 List<AssetFillingRecord> fillingRecords = new List<AssetFillingRecord>();
                 // Readings are saved under each record's own filling record id before that record

@@ -162,14 +162,14 @@ namespace obbeRa.ViewModels
                                 string.Format("New detail '{0}' added to order '{1}'", product.ItemId, this._order.OrderNo),
                                 AppConstants.g_AUDITTYPE_MOBILE,
                                 LogLevel.Info,
-                                refId: this._order.OrderRefId);
+                                parentRefId: this._order.OrderRefId);
 
                             // A meter connection is tried only for a bulk line, and only once
                             // while automatic meters are off; after a successful connect later
                             // bulk lines skip this.
                             if(_detail.IsBulk && meterHelpers.IsMeterConnectionSupported() && settings.IsVehicleMetered && !settings.GlobalManualMode && !UseAutoMeters)
                             {
-                                var meterInterface = await meterHelpers.Connect(activityDone: null);
+                                var meterInterface = await meterHelpers.Connect();
                                 if (meterInterface.IsConnected)
                                     UseAutoMeters = true;
                             }

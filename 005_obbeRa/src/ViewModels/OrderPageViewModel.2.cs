@@ -332,7 +332,7 @@ namespace obbeRa.ViewModels
 
             menuOptions.Add(AppResources.OrderPage_Menu_NavigateToCustomer);
 
-            var forms = mobileForms.GetOptionalFormsForObjectType(MobileFormHook.OrderForm);
+            var forms = mobileForms.GetOptionalFormsForObjectType(MobileFormHook.Order);
             if (forms.Any())
             {
                 menuOptions.Add(AppResources.StopViewModel_Menu_FormsGallery);
@@ -381,13 +381,13 @@ namespace obbeRa.ViewModels
             }
             else if (selection == AppResources.StopViewModel_Menu_FormsGallery)
             {
-                await HandleFormsCommand(Order, MobileFormHook.OrderForm);
+                await HandleFormsCommand(Order, MobileFormHook.Order);
             }
         }
 
         private async Task HandleFormsCommand(OrderDetailViewModel item)
         {
-            await HandleFormsCommand(item.Detail, MobileFormHook.OrderDetailForm);
+            await HandleFormsCommand(item.Detail, MobileFormHook.OrderDetail);
         }
 
         private async Task HandleFormsCommand(IFormsObjectContext context, MobileFormHook formObjectType)

@@ -178,7 +178,7 @@ namespace obbeRa.ViewModels
                 // Scanners may append CR or LF; these are stripped from the end only, so the
                 // logged and processed codes match.
                 var sanitizedBarcode = obj.Barcode.TrimEnd('\r', '\n');
-                instrumentation.Info($"Product barcode '{sanitizedBarcode}' scanned", logCateg: AppConstants.g_AUDITTYPE_MOBILE, guidForAssocRefId: _order.OrderRefId, refId: "Order");
+                instrumentation.Info($"Product barcode '{sanitizedBarcode}' scanned", category: AppConstants.g_AUDITTYPE_MOBILE, parentRefId: _order.OrderRefId, parentType: "Order");
                 await ProcessBarcode(sanitizedBarcode);
             }
         }

@@ -20,6 +20,7 @@ using obbeRa.Services;
 using obbeRa.Services.Interfaces;
 using obbeRa.Services.Interfaces.Loads;
 using obbeRa.Services.Interfaces.Orders;
+using obbeRa.Views;
 using MeterService;
 using MeterService.Models;
 using Microsoft.AppCenter.Analytics;

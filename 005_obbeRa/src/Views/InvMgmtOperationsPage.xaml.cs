@@ -119,7 +119,7 @@ namespace obbeRa.Views
         {
             // Once the meter is ready, the operation can no longer be cancelled, and Complete
             // depends on whether the required items are selected.
-            if (e.MeterState == MeterStates.Ready)
+            if (e.MeterState == MeterStates.Paused)
             {
                 _viewModel.CancelEnabled = false;
                 _viewModel.CompleteEnabled = _viewModel.AreRequiredItemsSelected();

@@ -28,7 +28,7 @@ namespace obbeRa.Services.Interfaces
         /// <summary>
         /// Returns the user's choice.
         /// </summary>
-        Task<bool> ConfirmAsync(string messsage, string title = null, string okText = null, string cancelText = null, CancellationToken? cancelToken = null);
+        Task<bool> ConfirmAsync(string message, string title = null, string okText = null, string cancelText = null, CancellationToken? cancelToken = null);
         /// <summary>
         /// inputType is a raw int. The placeholder defaults to empty.
         /// </summary>
