@@ -2,9 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using bulkDelivery.Data;
+using Microsoft.AspNetCore.Builder;
+using Newtonsoft.Json;
 using obbeRa.Host;
 using obbeRa.Models.DataModel;
+using obbeRa.Models.DTO;
 using obbeRa.Services;
 using obbeRa.Services.InventoryManagement;
 using obbeRa.Services.Interfaces;
@@ -101,6 +105,63 @@ namespace obbeRa.Tests
 
             Assert.Equal(0, db.GetCompartmentInventoriesForItem(item).Single().Quantity);
             Assert.Equal(new[] { 0d, 300d }, db.GetBolInventoriesForItem(item).Select(b => b.Quantity));
+        }
+    }
+
+    /// <summary>
+    /// SyncWorker posting the queued messages to the server stand-in on a free loopback port, with the
+    /// settings and database in a temp folder.
+    /// </summary>
+    [Collection(nameof(DeliveryDbTests))]
+    public class SyncWorkerTests : IAsyncLifetime
+    {
+        readonly string folder = Path.Combine(Path.GetTempPath(), "obbeRa-sync-" + Guid.NewGuid().ToString("N"));
+        readonly string previousFolder = Environment.GetEnvironmentVariable("OBBERA_DATA");
+        WebApplication server;
+        AppSettings settings;
+        DeliveryDb db;
+        solneRenAPI api;
+        SyncWorker worker;
+
+        public async Task InitializeAsync()
+        {
+            Environment.SetEnvironmentVariable("OBBERA_DATA", folder);
+            server = await obbeRa.Server.Program.StartAsync(Path.Combine(AppContext.BaseDirectory, "data"), "http://127.0.0.1:0");
+            var events = new EventAggregator();
+            settings = new AppSettings(events);
+            settings.ServerURL = server.Urls.First();
+            settings.CompanyCode = "LAKESIDE";
+            settings.UserName = "dmiller";
+            settings.Password = "Tanker#42";
+            settings.LogLevel = "Info";
+            db = new DeliveryDb(new HostSQLite(), settings, events);
+            db.InitTables();
+            var instrumentation = new HostInstrumentation(db, settings);
+            api = new solneRenAPI(db, settings, instrumentation, events, new HostPlatformSpecific());
+            worker = new SyncWorker(api, db, new HostFileManager(), events, settings, instrumentation, null);
+        }
+
+        public async Task DisposeAsync()
+        {
+            api.Dispose();
+            await server.DisposeAsync();
+            Environment.SetEnvironmentVariable("OBBERA_DATA", previousFolder);
+            Directory.Delete(folder, true);
+        }
+
+        [Fact]
+        public async Task Posted_messages_leave_the_queue_and_a_refused_one_stays_with_an_attempt()
+        {
+            db.CreateAuditRecord("Pre-trip inspection done", "MOBILE", Audit.LogLevel.Info);
+            var refused = solneRenMsg.CreatePODMessage(settings, Msgs.PostEvent);
+            refused.messageData.Add("event", new Dictionary<string, object> { ["eventCode"] = "" });
+            db.SaveMessageQ(new MessageQ { MsgType = Msgs.PostEvent, MsgData = JsonConvert.SerializeObject(new TransportMessage { msg = refused }) });
+
+            Assert.False(await worker.PostMessages());
+
+            var queued = db.GetMessageQtoProcess();
+            Assert.DoesNotContain(queued, m => m.MsgData.Contains("Pre-trip inspection done"));
+            Assert.Equal(1, Assert.Single(queued, m => m.MsgType == Msgs.PostEvent).Attempts);
         }
     }
 }

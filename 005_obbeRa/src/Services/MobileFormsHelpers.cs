@@ -357,7 +357,7 @@ namespace obbeRa.Services
 									context = database.GetTable<OrderDetail>().SingleOrDefault(l => l.DetailRefId == refId);
 									break;
 
-								case MobileFormHook.UnitFilling:
+								case MobileFormHook.Asset:
 									context = database.GetTable<Asset>().SingleOrDefault(l => l.AssetRefId == refId);
 									break;
 
