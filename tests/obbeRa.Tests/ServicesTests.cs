@@ -42,6 +42,7 @@ namespace obbeRa.Tests
 
         readonly Guid item = Guid.NewGuid();
         readonly Guid truckLocation = Guid.NewGuid();
+        readonly Guid tripRefId = Guid.NewGuid();
         readonly AppSettings settings = new AppSettings(new EventAggregator());
         readonly string[] savedLogin;
         readonly DeliveryDb db;
@@ -50,7 +51,7 @@ namespace obbeRa.Tests
         public ServicesTests()
         {
             // Audits and snapshots are queued only for a signed-in user.
-            savedLogin = new[] { settings.UserName, settings.Password, settings.CompanyCode, settings.LogLevel };
+            savedLogin = new[] { settings.UserName, settings.Password, settings.CompanyCode, settings.LogLevel, settings.ServerURL };
             settings.UserName = "driver";
             settings.Password = "secret";
             settings.CompanyCode = "ACME";
@@ -61,7 +62,7 @@ namespace obbeRa.Tests
 
             var truck = Guid.NewGuid();
             db.BulkInsert(new List<InventoryLocation> { new InventoryLocation { InventoryLocationRefId = truckLocation, Name = "TRK-1", AssociatedObjectRefId = truck } }, true);
-            db.SaveTripWithStops(new Trip { TripRefId = Guid.NewGuid(), TripCode = "T-300", VehicleCode = "TRK-1", VehicleRefId = truck, ChangeStamp = DateTime.UtcNow });
+            db.SaveTripWithStops(new Trip { TripRefId = tripRefId, TripCode = "T-300", VehicleCode = "TRK-1", VehicleRefId = truck, ChangeStamp = DateTime.UtcNow });
             podHelpers = new PODHelpers(db, null, new HostInstrumentation(db, settings), settings, new OrderValidator(db), null, events);
         }
 
@@ -71,6 +72,7 @@ namespace obbeRa.Tests
             settings.Password = savedLogin[1];
             settings.CompanyCode = savedLogin[2];
             settings.LogLevel = savedLogin[3];
+            settings.ServerURL = savedLogin[4];
         }
 
         [Fact]
@@ -105,6 +107,31 @@ namespace obbeRa.Tests
 
             Assert.Equal(0, db.GetCompartmentInventoriesForItem(item).Single().Quantity);
             Assert.Equal(new[] { 0d, 300d }, db.GetBolInventoriesForItem(item).Select(b => b.Quantity));
+        }
+
+        [Fact]
+        public async Task Offline_a_lines_taxes_are_rebuilt_from_its_stored_rows_each_by_its_method()
+        {
+            // Nothing listens on this port, so the pricing calls fail as they do with no connection.
+            settings.ServerURL = "http://127.0.0.1:9";
+            var order = new Order { OrderRefId = Guid.NewGuid(), TripRefId = tripRefId, OrderNo = "SO-9", CustName = "Customer", CustomerRefId = Guid.NewGuid(), Eta = DateTime.UtcNow };
+            var detail = new OrderDetail { DetailRefId = Guid.NewGuid(), OrderRefId = order.OrderRefId, ItemRefId = item, ItemID = "DSL", ItemDesc = "Diesel", Uom = "GAL", LineNum = 1, OrderQty = 100, ItemPrice = 2m, ResolvedDeliveredQuantity = 100 };
+            order.OrderDetails.Add(detail);
+            db.SaveOrder(order);
+            db.AddTaxItem(new LineItemTax { DetailRefId = detail.DetailRefId, TaxType = "Per gallon", TaxRate = 0.18, Priority = 0, IsTaxable = true, CalculationMethod = LineItemTax.TaxCalculationMethods.QuantityBased });
+            db.AddTaxItem(new LineItemTax { DetailRefId = detail.DetailRefId, TaxType = "Inspection", TaxAmount = 10, Priority = 1, IsTaxable = true, CalculationMethod = LineItemTax.TaxCalculationMethods.Flat });
+            db.AddTaxItem(new LineItemTax { DetailRefId = detail.DetailRefId, TaxType = "Sales", TaxRate = 0.05, Priority = 2, CalculationMethod = LineItemTax.TaxCalculationMethods.ValueBased });
+            var instrumentation = new HostInstrumentation(db, settings);
+            var api = new solneRenAPI(db, settings, instrumentation, new EventAggregator(), new HostPlatformSpecific());
+            var manager = new OrderManager(db, api, new EventAggregator(), new OrderValidator(db), settings, null, podHelpers, null, null, instrumentation, null);
+
+            var priced = await manager.GetOrderTaxesAndFees(order);
+
+            // 100 x 0.18 = 18, then 10 as stored, then 0.05 x (200 + 18 + 10) = 11.4.
+            var line = priced.OrderDetails.Single();
+            Assert.Equal(39.4, line.ItemTotalTax.Value, 6);
+            Assert.Equal(239.4, line.ItemTotal.Value, 6);
+            Assert.True(priced.PricingError);
         }
     }
 
