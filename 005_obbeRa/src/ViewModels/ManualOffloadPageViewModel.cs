@@ -143,7 +143,7 @@ namespace obbeRa.ViewModels
 					SourceInvLocation.InventoryLocationRefId,
 					DestinationInvLocation?.InventoryLocationRefId,
 					Convert.ToDouble(_changedQty.Value),
-					_referenceNumber);
+					_referenceNumber, null, null, null);
 			}
 			catch(Exception e)
 			{
