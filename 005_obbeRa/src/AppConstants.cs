@@ -516,5 +516,14 @@ namespace obbeRa
         public static readonly string g_AUDITTYPE_SALE_QTY_MISMATCH = "SALE_QUANTITY_MISMATCH";
         public static readonly string g_AUDITTYPE_DRIVER_RESPONSE = "DRIVER_RESPONSE";
         public static readonly string g_AUDITTYPE_COMPARTMENT_INVENTORY_UPDATE = "COMPARTMENT_INVENTORY_UPDATE";
+
+        public static readonly string NavParamKey_isMetered = "isMetered";
+        public static readonly string NavParamKey_vehicle = "vehicle";
+        public static readonly string NavParamKey_trailer = "trailer";
+        public static readonly string NavParamKey_tripCode = "tripCode";
+        public static readonly string NavParamKey_primaryVehicle = "primaryVehicle";
+        public static readonly string NavParamKey_totalizers = "totalizers";
+        public static readonly string NavParamKey_hasDigitalMeters = "hasDigitalMeters";
+        public static readonly string NavPageKey_PretripSummaryPage = "PretripSummaryPage";
     }
 }
