@@ -31,6 +31,8 @@ namespace obbeRa.ViewModels
         protected IInstrumentation instrumentation;
         protected IAppSettings appSettings;
         private SubscriptionToken noFlowToken;
+        protected bool _useNonstandardCalibration;
+        protected bool _overfillWarning;
         public event MeterStateChangedEventHandler MeterStateChanged;
         public event EventHandler ProductFlowed;
         public event EventHandler MeterConnectionError;
@@ -649,7 +651,7 @@ namespace obbeRa.ViewModels
                 {
                     try
                     {
-                        openRegSuccess = await MeterService.OpenRegister(Register.RegisterNumber, calibrationNumber);
+                        openRegSuccess = await MeterService.OpenRegister(Register.RegisterNumber, calibrationNumber, null);
 
                         // A false result and an exception both lead to the same retry prompt and
                         // audit text.
@@ -699,7 +701,7 @@ namespace obbeRa.ViewModels
                         MeterOpenChangedInfo meterChangedInfo = new MeterOpenChangedInfo
                         {
                             Open = true,
-                            Reason = MeterOpenChangedReason.OpenRequested,
+                            Reason = MeterOpenChangedReason.User,
                             Register = Register.RegisterNumber
                         };
 
@@ -794,7 +796,7 @@ namespace obbeRa.ViewModels
                     {
                         try
                         {
-                            closeRegSuccess = await MeterService.CloseRegister(Register.RegisterNumber).ConfigureAwait(false);
+                            closeRegSuccess = await MeterService.CloseRegister(Register.RegisterNumber, false, null).ConfigureAwait(false);
 
                             if (!closeRegSuccess)
                             {
@@ -838,7 +840,7 @@ namespace obbeRa.ViewModels
                             // Closing goes through the same handler as opening. That handler sets
                             // the colour to red, stops meter watching and refreshes the totals
                             // before the state changes.
-                            await HandleRegisterOpenChanged(this, new MeterOpenChangedInfo { Open = false, Register = Register.RegisterNumber, Reason = MeterOpenChangedReason.OpenRequested }).ConfigureAwait(false);
+                            await HandleRegisterOpenChanged(this, new MeterOpenChangedInfo { Open = false, Register = Register.RegisterNumber, Reason = MeterOpenChangedReason.User }).ConfigureAwait(false);
 
                             // HandleRegisterOpenChanged has already run while _meterState was
                             // still Open, so the button reads "Resume". The state only becomes

@@ -79,7 +79,7 @@ namespace obbeRa.ViewModels
                                                                             AppResources.Global_No);
 
                         database.CreateAuditRecord($"Driver answered '{(resetMeter ? "Yes" : "No")}' when asked to confirm resetting the register before making a manual metered delivery",
-                                                       AppConstants.g_AUDITTYPE_DRIVER_RESPONSE, detailRefId: _detail.DetailRefId);
+                                                       AppConstants.g_AUDITTYPE_DRIVER_RESPONSE, Audit.LogLevel.Info, _detail.DetailRefId);
 
                         if (!resetMeter)
                         {
@@ -88,7 +88,7 @@ namespace obbeRa.ViewModels
                                                                                     AppResources.Global_Ok,
                                                                                     AppResources.Global_Cancel,
                                                                                     AppResources.ManualMeteredDeliveryPage_StartingMeterPlaceholderText,
-                                                                                    keyboard: Acr.UserDialogs.InputType.DecimalNumber);
+                                                                                    inputType: (int)Acr.UserDialogs.InputType.DecimalNumber);
 
                             if (promptResult.Ok)
                             {
@@ -204,12 +204,12 @@ namespace obbeRa.ViewModels
                             promptText = AppResources.ManualMeteredDeliveryPage_DropSaleMeterReadingPromptText;
                         }
 
-                        var result = await userPrompts.PromptAsync(promptText,
-                                                                    AppResources.MainPage_StartupRecovery_GetMeterReadingPromptPlaceholder,
-                                                                    ok: AppResources.Global_Go,
-                                                                    cancel: AppResources.Global_Cancel,
-                                                                    text: $"{MeterEndValue ?? default:F1}",
-                                                                    keyboard: Acr.UserDialogs.InputType.DecimalNumber);
+                        var result = await userDialogs.PromptAsync(new PromptConfig { Message = promptText,
+                                                                    Title = AppResources.MainPage_StartupRecovery_GetMeterReadingPromptPlaceholder,
+                                                                    OkText = AppResources.Global_Go,
+                                                                    CancelText = AppResources.Global_Cancel,
+                                                                    Text = $"{MeterEndValue ?? default:F1}",
+                                                                    InputType = Acr.UserDialogs.InputType.DecimalNumber });
 
                         if (result.Ok)
                         {
@@ -225,7 +225,7 @@ namespace obbeRa.ViewModels
                                                                                           AppResources.Global_No);
 
                                 database.CreateAuditRecord($"Driver answered '{(confirmNoGallons ? "Yes" : "No")}' when asked to confirm no product was dispensed into unit {_asset.AssetID}",
-                                                               AppConstants.g_AUDITTYPE_DRIVER_RESPONSE, detailRefId: _detail.DetailRefId);
+                                                               AppConstants.g_AUDITTYPE_DRIVER_RESPONSE, Audit.LogLevel.Info, _detail.DetailRefId);
 
                                 goodValue = confirmNoGallons;
                             }
@@ -299,7 +299,7 @@ namespace obbeRa.ViewModels
                                         goodValue = true;
                                         keepTrying = false;
                                         database.CreateAuditRecord($"'Not to exceed' quantity of {_detail.OrderQty}{_detail.Uom} exceeded on line {_detail.LineNum} of order {_order.OrderNo}. " +
-                                                                       $"Total Quantity delivered is {_assetFillingRecords.Sum(a => a.Quantity) + Convert.ToDouble(assetTotal):F1}", "PRESET_OVERFILL", LogLevel.Warning, detailRefId: _detail.DetailRefId);
+                                                                       $"Total Quantity delivered is {_assetFillingRecords.Sum(a => a.Quantity) + Convert.ToDouble(assetTotal):F1}", "PRESET_OVERFILL", Audit.LogLevel.Warning, _detail.DetailRefId);
                                         shouldClose = true;
                                     }
 
@@ -319,7 +319,7 @@ namespace obbeRa.ViewModels
                                                                                               AppResources.MeteredDeliveryPage_AssetOverfilledAlertTitle);
                                             goodValue = true;
                                             keepTrying = false;
-                                            database.CreateAuditRecord($"Asset with barcode {CurrentAsset.AssetBarcode ?? "'N/A'"} was overfilled. Capacity={tankCapacity:F1}; Current Fill Amount={assetTotal:F1}; Previous Total Fill Amount={prevAssetTotal:F1}", "OVERFILL", LogLevel.Warning, Detail?.DetailRefId);
+                                            database.CreateAuditRecord($"Asset with barcode {CurrentAsset.AssetBarcode ?? "'N/A'"} was overfilled. Capacity={tankCapacity:F1}; Current Fill Amount={assetTotal:F1}; Previous Total Fill Amount={prevAssetTotal:F1}", "OVERFILL", Audit.LogLevel.Warning, Detail?.DetailRefId);
                                         }
                                         else
                                         {

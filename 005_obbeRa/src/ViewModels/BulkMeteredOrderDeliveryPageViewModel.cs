@@ -32,7 +32,7 @@ namespace obbeRa.ViewModels
         private byte registerNumber;
         private decimal _deliveryTotal;
         private decimal _grossTotal;
-        private decimal _initialTotalizer;
+        private decimal? _initialTotalizer;
         private string _currentProduct;
         private string _commandText;
         private bool _commandEnabled;
@@ -1003,7 +1003,7 @@ namespace obbeRa.ViewModels
                         var meterChangedInfo = new MeterOpenChangedInfo
                         {
                             Open = true,
-                            Reason = MeterOpenChangedReason.DispenseOpened,
+                            Reason = MeterOpenChangedReason.User,
                             Register = Register.RegisterNumber
                         };
 
@@ -1113,7 +1113,7 @@ namespace obbeRa.ViewModels
                     {
                         // The close is not forced, so the meter service decides whether it can
                         // close now. The driver is asked to retry after each failure.
-                        closeRegSuccess = await meterService.CloseRegister(Register.RegisterNumber, force : false).ConfigureAwait(false);
+                        closeRegSuccess = await meterService.CloseRegister(Register.RegisterNumber, forceClose : false, callback : null).ConfigureAwait(false);
                         if (!closeRegSuccess)
                         {
                             keepTrying = await userPrompts.ConfirmAsync(string.Format(AppResources.AutomatedMeterDeliveryPage_CantStopDeliveryConfirmTextFormat.UnescapeFormattingCharacters(), Register.Name), AppResources.Global_Confirm, AppResources.Global_Yes, AppResources.Global_No);
@@ -1165,7 +1165,7 @@ namespace obbeRa.ViewModels
                         {
                             Open = false,
                             Register = Register.RegisterNumber,
-                            Reason = MeterOpenChangedReason.DispenseOpened
+                            Reason = MeterOpenChangedReason.User
                         }).ConfigureAwait(false);
                         MeterState = MeterStates.Paused;
                         StatusColor = Color.Red;   // close
@@ -1415,7 +1415,7 @@ namespace obbeRa.ViewModels
                 {
                     // When the reset succeeds the detail is saved straight away as a manual
                     // completion, and the flag below is left as it was.
-                    await SaveOrderDetail(manualCompletion: true);
+                    await SaveOrderDetail();
                     return;
                 }
 

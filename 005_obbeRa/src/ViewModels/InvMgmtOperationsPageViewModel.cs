@@ -48,7 +48,6 @@ namespace obbeRa.ViewModels
         private List<CompartmentViewModel> _allCompartments;
         private string _defaultFromCompartmentHelperText;
         private string _defaultToCompartmentHelperText;
-        private bool _overfillWarning;
         private string _referenceNumber;
         private double? _startTotalizer;
         private double? _stopTotalizer;
@@ -578,7 +577,7 @@ namespace obbeRa.ViewModels
 
         public List<CompartmentViewModel> Compartments
         {
-            get => new List<CompartmentViewModel>(_allCompartments.Where(arg => arg.ItemRefId == _itemRefId));
+            get => new List<CompartmentViewModel>(_allCompartments.Where(arg => arg.ItemRefId == ItemRefId));
         }
 
         #endregion property -- Compartments
@@ -1346,14 +1345,14 @@ namespace obbeRa.ViewModels
                     return;
                 }
 
-                ITransactionData transaction = null;
+                InventoryTxn transaction = null;
 
                 using (var progressDialog = userDialogs.Loading($"{AppResources.Global_Working}..."))
                 {
                     if (InvMgmtOperation == Models.DataModel.Inventory.INV_OP_UNLOAD.OperationName || InvMgmtOperation == Models.DataModel.Inventory.INV_OP_BULK_UNLOAD.OperationName)
                     {
                         var inventoryManager = App.IocContainer.Resolve<IInventoryManager>(InvMgmtOperation);
-                        var bolNumbers = database.GetBolNumbers(Inventory.ItemRefID, bolRequired: true);
+                        var bolNumbers = database.GetBolNumbers(Inventory.ItemRefID, getEmptyBols: true);
                         if (bolNumbers != null && bolNumbers.Any(b => b.Quantity > 0))
                         {
                             var qtyToMove = OperationQty;
@@ -1439,7 +1438,7 @@ namespace obbeRa.ViewModels
 
                         var inventoryManager = App.IocContainer.Resolve<IInventoryManager>(InvMgmtOperation);
 
-                        var bolNumbers = database.GetBolNumbers(Inventory.ItemRefID, bolRequired: true);
+                        var bolNumbers = database.GetBolNumbers(Inventory.ItemRefID, getEmptyBols: true);
                         if (bolNumbers != null && bolNumbers.Any(b => b.Quantity > 0))
                         {
                             var qtyToMove = OperationQty;
@@ -1681,7 +1680,7 @@ namespace obbeRa.ViewModels
 
         public void BuildBolList(Guid itemRefId)
         {
-            BOLList = new ObservableCollection<BolViewModel>(database.GetBolNumbers(itemRefId));
+            BOLList = new ObservableCollection<BolViewModel>(database.GetBolNumbers(itemRefId, false));
         }
 
         #endregion method -- BuildBolList
