@@ -41,7 +41,7 @@ namespace obbeRa.ViewModels
 		/// </summary>
 		public async void Initialize(INavigationParameters parameters)
 		{
-			base.Initialize(parameters);
+			await base.InitializeAsync(parameters);
 
 			try
 			{
@@ -84,7 +84,7 @@ namespace obbeRa.ViewModels
 						// The substitution path rebuilds the selected detail itself, so the
 						// general detail population at the end is skipped.
 						recalcOrder = false;
-						Order = database.GetOrder((Guid)parameters["orderId"], showEdits: false);
+						Order = database.GetOrder((Guid)parameters["orderId"]);
 
 						if (parameters.TryGetValue<Guid>("detailRefId", out Guid detailRefId))
 						{
@@ -115,7 +115,7 @@ namespace obbeRa.ViewModels
 					}
 					else if (parameters.ContainsKey("orderId"))
 					{
-						Order = database.GetOrder((Guid)parameters["orderId"], showEdits: false);
+						Order = database.GetOrder((Guid)parameters["orderId"]);
 						// A freshly opened order checks completion by default unless the caller
 						// passes "checkComplete" explicitly.
 						checkComplete = true;
@@ -136,7 +136,7 @@ namespace obbeRa.ViewModels
 									EntityRefId = Order.OrderRefId,
 									EntityId = Order.OrderNo
 								}
-							});
+							}, false);
 
 							// Returning from the photo page mid-completion resumes completion and
 							// returns early, skipping the reload of order details.
@@ -170,7 +170,7 @@ namespace obbeRa.ViewModels
 				// The loading dialog may still be shown by an earlier step, so it is hidden before
 				// alerting and navigating away.
 				userDialogs.HideLoading();
-				instrumentation.ReportError(ex, $"Error loading details for order '{_order?.OrderNo}'", BuildErrorContext(), orderId: _order?.OrderRefId, "Order");
+				instrumentation.ReportError(ex, $"Error loading details for order '{_order?.OrderNo}'", BuildErrorContext(), parentRefId: _order?.OrderRefId, "Order");
 				await userPrompts.AlertAsync(AppResources.OrderPage_ProblemOpeningOrder, AppResources.Global_NavigationErrorTitle);
 				// The absolute URI resets the navigation stack to the stop list.
 				await navigationService.NavigateAsync("/NavigationPage/MainPage/StopListPage");

@@ -88,7 +88,7 @@ namespace obbeRa.ViewModels
                     // given.
                     bool canMeterVehicle = meterHelpers.GetIsVehicleMetered(null);
 
-                    bool isTank = podHelpers.IsStickReadingRequiredForTankAssets(_order.CustomerRefId);
+                    var isTank = podHelpers.IsStickReadingRequiredForTankAssets(_order.CustomerRefId);
 
                     bool isSerializedPackagedItem = podHelpers.IsProductSerializedPackaged(item.ItemGroupName);
 
@@ -157,7 +157,7 @@ namespace obbeRa.ViewModels
                                 string entry = "NOBOL";
 
                                 var keyboard = (language == "alpha") ? InputType.Default : InputType.Number;
-                                var response = await userPrompts.PromptAsync(AppResources.MeteredDeliveryPage_HaveBolPromptText, AppResources.MainPage_T2T_HaveBolConfirmTitle, AppResources.Global_Next, AppResources.Global_Cancel, "NOBOL", keyboard);
+                                var response = await userPrompts.PromptAsync(AppResources.MeteredDeliveryPage_HaveBolPromptText, AppResources.MainPage_T2T_HaveBolConfirmTitle, AppResources.Global_Next, AppResources.Global_Cancel, "NOBOL", (int)keyboard);
                                 if (response.Ok)
                                 {
                                     var t = (response.Text ?? "").Trim();
@@ -172,7 +172,7 @@ namespace obbeRa.ViewModels
                                 double remainingQty = 99999;
                                 if (entry != "NOBOL")
                                 {
-                                    response = await userPrompts.PromptAsync(AppResources.MeteredDeliveryPage_BolRemainingQuantityPromptText, AppResources.MeteredDeliveryPage_BolRemainingQuantityPromptTitle, AppResources.Global_Ok, AppResources.Global_Cancel, "0", InputType.DecimalNumber);
+                                    response = await userPrompts.PromptAsync(AppResources.MeteredDeliveryPage_BolRemainingQuantityPromptText, AppResources.MeteredDeliveryPage_BolRemainingQuantityPromptTitle, AppResources.Global_Ok, AppResources.Global_Cancel, "0", (int)InputType.DecimalNumber);
                                     var qty = response.Ok ? (response.Text ?? "").Trim() : "99999";
                                     if (double.TryParse(qty, out var rq))
                                         remainingQty = rq;
