@@ -157,7 +157,7 @@ namespace obbeRa.ViewModels
                         }
                     }
 
-                    var blendsWithProduct = blender.GetBlendingRecipes(x => x.ProductCode == dto.itemrefid.ToString());
+                    var blendsWithProduct = blender.GetBlendingRecipes(x => x.AddItemRefId == dto.itemrefid);
                     // 2. Allocate T2T to compartments for bulk items.
                     if (isCompartmentRequired)
                     {
@@ -213,7 +213,7 @@ namespace obbeRa.ViewModels
                                     // The action sheet labels blend compartments with a " (blend)"
                                     // suffix; it is stripped so the name matches the stored
                                     // compartment.
-                                    compartment = compartment.TrimEnd(" (blend)");
+                                    compartment = compartment.Replace(" (blend)", string.Empty);
                                 }
                             }
 
@@ -271,7 +271,7 @@ namespace obbeRa.ViewModels
                             var isBlendInCompartment =
                                 productCompartments.Any(c =>
                                     c.Compartment.Equals(compartment,
-                                        StringComparison.OrdinalIgnoreCase) && c.IsBlend == 1);
+                                        StringComparison.OrdinalIgnoreCase) && !c.ItemRefId.Equals(dto.itemrefid));
 
                             PromptResult qtyPromptResult;
                             var qty = 0d;

@@ -493,7 +493,7 @@ namespace obbeRa.ViewModels
                 database.SetSyncPassed(false);
                 // A sync that is already running is not waited for. It is recorded as a failure
                 // and the switch is refused.
-                if (syncManager.IsRunning)
+                if (syncManager.State == Models.SyncState.Syncing)
                 {
                     instruments.Warn(obbeRa.Resources.AppResources.Trip_EndTripSync_StillRunning);
                     await database.MarkSyncFailureAsync();
@@ -503,10 +503,10 @@ namespace obbeRa.ViewModels
 
                 instruments.Info("About to try continuous sync");
 
-                SyncResults syncIterations = await syncManager.StartSynchronization();
+                bool synced = await syncManager.StartManualSync(false);
                 // A null result, or one with no iterations, counts as a failed sync even though no
                 // exception was thrown.
-                if (syncIterations?.Results == null || syncIterations.Results.Count == 0)
+                if (!synced)
                 {
                     instruments.Warn($"The synchronization for end the trip failed. Please try again in a few minutes");
                     return false;
@@ -801,7 +801,7 @@ namespace obbeRa.ViewModels
 
                                 fillingRecords.ForEach(fr => meterHelper.SaveMeterSaleInfo(new MeterSaleInfo
                                 {
-                                    SaleAmount = fr.Quantity,
+                                    SaleAmount = (decimal)fr.Quantity,
                                     SaleNumber = saleNumber,
                                     TicketString = lastSaleInfo.TicketString?.FirstOrDefault(),
                                     OrderDetailRefId = fr.OrderDetailRefId,
@@ -833,7 +833,7 @@ namespace obbeRa.ViewModels
                                 TotalizerValue = Convert.ToDouble(meterShiftTotal?.Item1 ?? 0),
                                 RegisterName = register.Name,
                                 MeterNumber = (int)register.RegisterNumber
-                            }, StickReadingStates.AutoPreR); //Save any auto-postpopulated number prior to this one
+                            }, StickReadingStates.Before); //Save any auto-postpopulated number prior to this one
                         }
                     }
                     else if (!string.IsNullOrEmpty(settings.MeterURL) && fillingRecords.Any())
@@ -885,7 +885,7 @@ namespace obbeRa.ViewModels
             {
                 meterHelper.SaveMeterSaleInfo(new MeterSaleInfo
                 {
-                    SaleAmount = record.Quantity,
+                    SaleAmount = (decimal)record.Quantity,
                     SaleNumber = numeric,
                     TicketString = AppResources.MobileCalculated,
                     OrderDetailRefId = record.OrderDetailRefId,

@@ -55,7 +55,7 @@ namespace obbeRa.ViewModels
                     // The lookup runs off the UI thread so the loading dialog can render. The
                     // dialog is disposed before any prompt below is shown, including when GetAsset
                     // throws into a catch block.
-                    asset = await Task.Run(() => barcodeHelpers.GetAsset(barcode));
+                    asset = await Task.Run(() => podHelpers.GetCustomerAssetFromBarcode(barcode, _order.CustomerRefId, _order.CustAccountNo, _order.ParentAccountNumber, _itemSubgroupName, _itemId, _detailRefId ?? Guid.Empty));
                 }
 
                 if (asset == null)
