@@ -112,10 +112,7 @@ namespace obbeRa
             containerRegistry.RegisterForNavigation<Views.ActivityPage>();
             containerRegistry.RegisterForNavigation<Views.AdjustInventoryPage>();
             containerRegistry.RegisterForNavigation<Views.AppInitPage>();
-            containerRegistry.RegisterForNavigation<Views.BulkMeteredManualOrderDeliveryPage>();
-            containerRegistry.RegisterForNavigation<Views.BulkMeteredOrderDeliveryPage>();
             containerRegistry.RegisterForNavigation<Views.BulkNonMeteredOrderDeliveryPage>();
-            containerRegistry.RegisterForNavigation<Views.CompleteOrderPage>();
             containerRegistry.RegisterForNavigation<Views.CustomerSearchPage>();
             containerRegistry.RegisterForNavigation<Views.DiagnosticsPage>();
             containerRegistry.RegisterForNavigation<Views.DispatcherChatPage>();
@@ -125,15 +122,11 @@ namespace obbeRa
             containerRegistry.RegisterForNavigation<Views.FindTripDetailsPage>();
             containerRegistry.RegisterForNavigation<Views.FindTripPage>();
             containerRegistry.RegisterForNavigation<Views.InvMgmtMainMenuPage>();
-            containerRegistry.RegisterForNavigation<Views.InvMgmtOperationsPage>();
             containerRegistry.RegisterForNavigation<Views.InventorySummaryPage>();
-            containerRegistry.RegisterForNavigation<Views.LoadPage>();
             containerRegistry.RegisterForNavigation<Views.LoginPage>();
             containerRegistry.RegisterForNavigation<Views.MainPage>();
             containerRegistry.RegisterForNavigation<Views.ManualOffloadPage>();
-            containerRegistry.RegisterForNavigation<Views.MeteredOffloadPage>();
             containerRegistry.RegisterForNavigation<Views.NewAssetPage>();
-            containerRegistry.RegisterForNavigation<Views.OrderPage>();
             containerRegistry.RegisterForNavigation<Views.OrderSearchPage>();
             containerRegistry.RegisterForNavigation<Views.OrderSummaryPage>();
             containerRegistry.RegisterForNavigation<Views.PackagedOrderDeliveryPage>();
@@ -154,7 +147,6 @@ namespace obbeRa
             containerRegistry.RegisterForNavigation<Views.PretripTotalizersPage>();
             containerRegistry.RegisterForNavigation<Views.PriorCargoPage>();
             containerRegistry.RegisterForNavigation<Views.ProductSearchPage>();
-            containerRegistry.RegisterForNavigation<Views.SerializedPackagedOrderDeliveryPage>();
             containerRegistry.RegisterForNavigation<Views.SettingsPage>();
             containerRegistry.RegisterForNavigation<Views.SignatureCapture>();
             containerRegistry.RegisterForNavigation<Views.StickReadingListPage>();
@@ -162,11 +154,9 @@ namespace obbeRa
             containerRegistry.RegisterForNavigation<Views.StopListMapPage>();
             containerRegistry.RegisterForNavigation<Views.StopListPage>();
             containerRegistry.RegisterForNavigation<Views.TermsOfServicePage>();
-            containerRegistry.RegisterForNavigation<Views.TransportOrderDeliveryPage>();
             containerRegistry.RegisterForNavigation<Views.TripInstructionsPage>();
             containerRegistry.RegisterForNavigation<Views.TripSummaryPage>();
             containerRegistry.RegisterForNavigation<Views.UndeliveredAssetsPage>();
-            containerRegistry.RegisterForNavigation<Views.ViewLogsPage>();
             containerRegistry.RegisterForNavigation<Views.Misc.CompletedFormsPage>();
 
             containerRegistry.RegisterPopupService();
