@@ -201,8 +201,8 @@ namespace obbeRa.Host
     }
 
     /// <summary>
-    /// Follows the page on top (the main page, its navigation stack and the modal stack), sends it
-    /// Appearing as the phone's renderers do, and tells who listens which page is shown.
+    /// Follows the page on top (the main page, its navigation stack and the modal stack), enables it and
+    /// sends it Appearing as the phone's renderers do, and tells who listens which page is shown.
     /// </summary>
     public class PageWatcher
     {
@@ -243,6 +243,10 @@ namespace obbeRa.Host
             }
             shown?.SendDisappearing();
             shown = top;
+            for (Element element = top; element is VisualElement visualElement; element = element.Parent)
+            {
+                ((IVisualElementController)visualElement).IsPlatformEnabled = true;
+            }
             Shown?.Invoke(top);
             top.SendAppearing();
 

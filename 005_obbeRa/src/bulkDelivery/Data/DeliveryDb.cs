@@ -418,6 +418,7 @@ namespace bulkDelivery.Data
             this.eventAggregator = eventAggregator;
 
             db = sQLite.GetConnection();
+            InitTables();
 
             // An unparseable log level falls back to Info, both at startup and when the
             // "log_level" setting changes.
