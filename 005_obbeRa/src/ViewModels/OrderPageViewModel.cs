@@ -20,6 +20,7 @@ using obbeRa.Services;
 using obbeRa.Services.Interfaces;
 using obbeRa.Services.Interfaces.Loads;
 using obbeRa.Services.Interfaces.Orders;
+using obbeRa.Views;
 using MeterService;
 using MeterService.Models;
 using Microsoft.AppCenter.Analytics;
@@ -68,6 +69,10 @@ namespace obbeRa.ViewModels
         private readonly Prism.Events.SubscriptionToken mobileFormsToken;
 
         private bool _scanMode;
+
+        private Color _statusColor;
+
+        private Color _statusTextColor;
 
         private bool _inited;
 
