@@ -1,0 +1,90 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using obbeRa.Host;
+using Prism.Mvvm;
+using Unity;
+using Xamarin.Forms;
+using Xunit;
+
+namespace obbeRa.Tests
+{
+    /// <summary>
+    /// Starts the App as the host does, through HostInitializer, with the app's data in a temp folder
+    /// and no server URL set.
+    /// </summary>
+    [Collection(nameof(DeliveryDbTests))]
+    public class AppStartTests : IDisposable
+    {
+        readonly string folder = Path.Combine(Path.GetTempPath(), "obbeRa-app-" + Guid.NewGuid().ToString("N"));
+        readonly string previousFolder = Environment.GetEnvironmentVariable("OBBERA_DATA");
+        readonly List<string> shown = new List<string>();
+        readonly MainThread mainThread;
+        App app;
+
+        public AppStartTests()
+        {
+            Environment.SetEnvironmentVariable("OBBERA_DATA", folder);
+            mainThread = MainThread.Start();
+            HostForms.Init(mainThread);
+            MessagingCenter.Subscribe<Page, Xamarin.Forms.Internals.AlertArguments>(this, Page.AlertSignalName, (page, alert) => alert.SetResult(true));
+            var watcher = new PageWatcher();
+            watcher.Shown += page => { lock (shown) shown.Add(page.GetType().Name); };
+            mainThread.Run(() =>
+            {
+                app = new App(new HostInitializer());
+                watcher.Watch(app);
+                app.SendStart();
+                return System.Threading.Tasks.Task.FromResult(app);
+            });
+        }
+
+        public void Dispose()
+        {
+            MessagingCenter.Unsubscribe<Page, Xamarin.Forms.Internals.AlertArguments>(this, Page.AlertSignalName);
+            Environment.SetEnvironmentVariable("OBBERA_DATA", previousFolder);
+        }
+
+        [Fact]
+        public void WithNoServerUrlTheAppShowsAppInitThenSettings()
+        {
+            var deadline = DateTime.UtcNow.AddSeconds(60);
+            while (DateTime.UtcNow < deadline && !Shown().Contains("SettingsPage"))
+            {
+                Thread.Sleep(100);
+            }
+
+            Assert.Equal("AppInitPage", Shown().First());
+            Assert.Contains("SettingsPage", Shown());
+        }
+
+        [Fact]
+        public void EveryRegisteredPageLoadsWithItsViewModel()
+        {
+            var pages = App.IocContainer.Registrations
+                .Where(r => r.RegisteredType == typeof(object) && typeof(Page).IsAssignableFrom(r.MappedToType) && r.MappedToType != typeof(NavigationPage))
+                .ToList();
+            Assert.NotEmpty(pages);
+            foreach (var registration in pages)
+            {
+                var page = mainThread.Run(() => System.Threading.Tasks.Task.FromResult((Page)App.IocContainer.Resolve<object>(registration.Name)));
+                mainThread.Run(() =>
+                {
+                    ViewModelLocator.SetAutowireViewModel(page, true);
+                    return System.Threading.Tasks.Task.FromResult(0);
+                });
+                Assert.True(page.BindingContext != null, $"{registration.Name} has no view model");
+            }
+        }
+
+        List<string> Shown()
+        {
+            lock (shown)
+            {
+                return shown.ToList();
+            }
+        }
+    }
+}
