@@ -67,6 +67,7 @@ namespace obbeRa.Tests
                 .Where(r => r.RegisteredType == typeof(object) && typeof(Page).IsAssignableFrom(r.MappedToType) && r.MappedToType != typeof(NavigationPage))
                 .ToList();
             Assert.NotEmpty(pages);
+            var withoutViewModel = new List<string>();
             foreach (var registration in pages)
             {
                 var page = mainThread.Run(() => System.Threading.Tasks.Task.FromResult((Page)App.IocContainer.Resolve<object>(registration.Name)));
@@ -75,8 +76,12 @@ namespace obbeRa.Tests
                     ViewModelLocator.SetAutowireViewModel(page, true);
                     return System.Threading.Tasks.Task.FromResult(0);
                 });
-                Assert.True(page.BindingContext != null, $"{registration.Name} has no view model");
+                if (page.BindingContext == null)
+                {
+                    withoutViewModel.Add(registration.Name);
+                }
             }
+            Assert.Empty(withoutViewModel);
         }
 
         List<string> Shown()
