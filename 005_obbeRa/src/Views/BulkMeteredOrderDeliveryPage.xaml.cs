@@ -72,7 +72,7 @@ namespace obbeRa.Views
             {
                 // The order may be missing, so the audit text falls back to an empty order number.
                 var order = database.GetOrder(viewModel.Detail.OrderRefId, false);
-                database.CreateAuditRecord($"MeteredItemDeliveryPage.OnBackButtonPressed: Order '{order?.OrderNo}'", "MOBILE");
+                database.CreateAuditRecord($"MeteredItemDeliveryPage.OnBackButtonPressed: Order '{order?.OrderNo}'", "MOBILE", Models.DataModel.Audit.LogLevel.Info);
 
                 Device.BeginInvokeOnMainThread(async () =>
                 {

@@ -88,7 +88,7 @@ namespace obbeRa.Views
         {
             // The audit record is written before the asynchronous cancel/complete work, so every
             // back press is logged even when it causes no action.
-            database.CreateAuditRecord(nameof(InvMgmtOperationsPage) + "." + "OnBackButtonPressed");
+            database.CreateAuditRecord(nameof(InvMgmtOperationsPage) + "." + "OnBackButtonPressed", "MOBILE", Models.DataModel.Audit.LogLevel.Info);
             Device.BeginInvokeOnMainThread(async () =>
             {
                 if (_viewModel.CancelEnabled)
