@@ -869,7 +869,7 @@ namespace obbeRa.ViewModels
             Detail.ItemTotal = ItemTotal;
 
             // Actually save it
-            database.CreateAuditRecord($"{_detail.Qty:F1}{_uom} {(IsPickup ? "picked up" : "delivered")} on line '{_detail.LineNum}' for product '{_detail.ItemID}' in order '{_orderNumber}'", g_AUDITTYPE_MOBILE, logCategory: "OrderDetail", orderDetailRefId: _detail.DetailRefId);
+            database.CreateAuditRecord($"{_detail.Qty:F1}{_uom} {(IsPickup ? "picked up" : "delivered")} on line '{_detail.LineNum}' for product '{_detail.ItemID}' in order '{_orderNumber}'", g_AUDITTYPE_MOBILE, Models.DataModel.Audit.LogLevel.Info, _detail.DetailRefId, "OrderDetail");
             database.SaveOrderDetailInfo(_detail);
 
             try
@@ -984,7 +984,7 @@ namespace obbeRa.ViewModels
         /// <returns></returns>
         public async Task SelectUndeliveredAsset(Asset asset)
         {
-            database.CreateAuditRecord($"Undelivered asset on order '{_orderNumber}' with barcode '{asset.AssetBarcode}' selected", g_AUDITTYPE_MOBILE, logCategory: "OrderDetail", orderDetailRefId: _detail.DetailRefId);
+            database.CreateAuditRecord($"Undelivered asset on order '{_orderNumber}' with barcode '{asset.AssetBarcode}' selected", g_AUDITTYPE_MOBILE, Models.DataModel.Audit.LogLevel.Info, _detail.DetailRefId, "OrderDetail");
             await ProcessBarcode(asset.AssetBarcode, BarcodeEntryMethod.UndeliveredAssets, false, asset);
         }
 
@@ -995,7 +995,7 @@ namespace obbeRa.ViewModels
         /// <returns></returns>
         public async Task RefillAsset(Asset asset)
         {
-            database.CreateAuditRecord($"Previously filled asset on order '{_orderNumber}' with barcode '{asset.AssetBarcode}' selected", g_AUDITTYPE_MOBILE, logCategory: "OrderDetail", orderDetailRefId: _detail.DetailRefId);
+            database.CreateAuditRecord($"Previously filled asset on order '{_orderNumber}' with barcode '{asset.AssetBarcode}' selected", g_AUDITTYPE_MOBILE, Models.DataModel.Audit.LogLevel.Info, _detail.DetailRefId, "OrderDetail");
             await ProcessBarcode(asset.AssetBarcode, BarcodeEntryMethod.AlreadyFilledAssets, false, asset);
         }
 
@@ -1004,7 +1004,7 @@ namespace obbeRa.ViewModels
         /// </summary>
         public async Task SelectNewAsset(string barcode, BarcodeEntryMethod entryMethod)
         {
-            database.CreateAuditRecord($"New asset on order '{_orderNumber}' with barcode '{barcode}' created with '{entryMethod}' and selected", g_AUDITTYPE_MOBILE, logCategory: "OrderDetail", orderDetailRefId: _detail.DetailRefId);
+            database.CreateAuditRecord($"New asset on order '{_orderNumber}' with barcode '{barcode}' created with '{entryMethod}' and selected", g_AUDITTYPE_MOBILE, Models.DataModel.Audit.LogLevel.Info, _detail.DetailRefId, "OrderDetail");
             // Auto meters are prepared before the reset, so the reset works from the meter state
             // meant for the new asset.
             if (UseAutoMeters)
@@ -1053,7 +1053,7 @@ namespace obbeRa.ViewModels
             // Scans that come in before a detail is loaded are dropped without an audit record.
             if (_detail is object)
             {
-                database.CreateAuditRecord($"Scanned barcode '{barcode}' with camera", g_AUDITTYPE_MOBILE, logCategory: "OrderDetail", orderDetailRefId: _detail.DetailRefId);
+                database.CreateAuditRecord($"Scanned barcode '{barcode}' with camera", g_AUDITTYPE_MOBILE, Models.DataModel.Audit.LogLevel.Info, _detail.DetailRefId, "OrderDetail");
                 await ProcessBarcode(barcode, BarcodeEntryMethod.Camera, scanType == CameraScanTypes.Compartment);
             }
         }

@@ -147,14 +147,14 @@ namespace obbeRa.ViewModels
                 if (!AssetFillingRecords.Any())
                 {
                     shouldSave = !await this.userPrompts.ConfirmAsync(string.Format(AppResources.MeteredDeliveryPage_CloseConfirmPromptTextFormat.UnescapeFormattingCharacters(), ItemDesc),
-                        AppResources.MeteredDeliveryPage_CloseConfirmPromptTitle, yesConfirmationText: AppResources.Global_Yes,
-                        noConfirmationText: AppResources.Global_No);
+                        AppResources.MeteredDeliveryPage_CloseConfirmPromptTitle, okText: AppResources.Global_Yes,
+                        cancelText: AppResources.Global_No);
                 }
                 else if (!AssetFillingRecords.Any(f => f.IsNew) && !_overridesOccurred)
                 {
                     shouldSave = await this.userPrompts.ConfirmAsync(AppResources.Global_SaveChangesConfirmText,
-                        AppResources.Global_SaveChangesConfirmTitle, yesConfirmationText: AppResources.Global_Yes,
-                        noConfirmationText: AppResources.Global_No);
+                        AppResources.Global_SaveChangesConfirmTitle, okText: AppResources.Global_Yes,
+                        cancelText: AppResources.Global_No);
                 }
 
                 // Stays true when new records or overrides exist, so real changes are saved
