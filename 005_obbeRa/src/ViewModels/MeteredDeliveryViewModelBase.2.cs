@@ -806,7 +806,7 @@ namespace obbeRa.ViewModels
 
             await SaveOrderDetailCore();
 
-            await navigation.GoBackAsync();
+            await navigationService.GoBackAsync();
         }
 
         /// <summary>
@@ -911,7 +911,7 @@ namespace obbeRa.ViewModels
             // During recovery the screen stays open and is not navigated away from.
             if (!recovery)
             {
-                await navigation.GoBackAsync();
+                await navigationService.GoBackAsync();
             }
         }
 
@@ -949,7 +949,7 @@ namespace obbeRa.ViewModels
             bool result = await userDialogs.ConfirmAsync(prompt, AppResources.Global_Confirmation, AppResources.Global_ContinueText, AppResources.Global_Cancel);
             if (result)
             {
-                await navigation.GoBackAsync();
+                await navigationService.GoBackAsync();
             }
         }
 
