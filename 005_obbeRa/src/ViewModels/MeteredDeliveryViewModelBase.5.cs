@@ -186,7 +186,7 @@ namespace obbeRa.ViewModels
                         // Only the BeginReading state starts the automatic meters. Other states
                         // just select the reading.
                         if (parameters.TryGetValue<StickReadingStates>("state", out var selectedState) &&
-                            selectedState == StickReadingStates.BeginReading)
+                            selectedState == StickReadingStates.Before)
                         {
                             await StartAutoMeters(true);
                         }

@@ -186,7 +186,7 @@ namespace obbeRa.ViewModels
         /// </summary>
         private async Task AssetBarcodeProcessed(Asset asset)
         {
-            var testResult = await orderManager.TestGeoFenceForAssetFill(_order, asset.AssetBarcode, enforce: true);
+            var testResult = await orderManager.TestGeoFenceForAssetFill(_order, asset.AssetBarcode, showWarning: true);
             
             if (!testResult.Ok)
             {

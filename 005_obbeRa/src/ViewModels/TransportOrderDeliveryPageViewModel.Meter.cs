@@ -241,7 +241,7 @@ namespace obbeRa.ViewModels
                             if (coords != null)
                             {
                                 // AssetRefId.Value throws if the record has no asset reference.
-                                this.gpsManager.CreateGpsEvent(coords, "CUSTOMER_ASSET_LOCATION", eventKey: null, "AssetsEntity", record.AssetRefId.Value, this._orderNumber);
+                                this.gpsManager.CreateGpsEvent(coords, "CUSTOMER_ASSET_LOCATION", eventType: null, "AssetsEntity", record.AssetRefId.Value, this._orderNumber);
                             }
                         }
 

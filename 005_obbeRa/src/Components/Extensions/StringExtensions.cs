@@ -20,6 +20,11 @@ namespace obbeRa.Components.Extensions
             return value?.Replace("\\r", "\r").Replace("\\n", "\n").Replace("\\t", "\t");
         }
 
+        public static string RemoveNonAlphanumericCharacters(this string value)
+        {
+            return value == null ? null : new string(value.Where(char.IsLetterOrDigit).ToArray());
+        }
+
         public static string SafeSubstring(this string value, int length)
         {
             return value.SafeSubstring(0, length);
