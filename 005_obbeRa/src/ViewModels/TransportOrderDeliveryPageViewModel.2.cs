@@ -121,7 +121,7 @@ namespace obbeRa.ViewModels {
                     });
 
                     config.Add(AppResources.TransportDeliveryPage_Menu_UndeliveredTanks, async () => {
-                        await UndeliveredAssetsHandler();
+                        await UndeliveredAssetsHandler(null);
                     });
                 }
 
@@ -593,7 +593,7 @@ namespace obbeRa.ViewModels {
         }
 
         private async void ExecuteUndeliveredAssetsCommand() {
-            await UndeliveredAssetsHandler();
+            await UndeliveredAssetsHandler(null);
         }
 
         #endregion

@@ -181,7 +181,7 @@ namespace obbeRa.ViewModels
             // Tanks can only be browsed before a compartment is chosen. The command disables
             // itself once a compartment is set.
             ShowTanksCommand = new DelegateCommand(async () =>
-             await UndeliveredAssetsHandler(),
+             await UndeliveredAssetsHandler(null),
                 () => CanScanBarcode && Compartment == null && AllowNewDeliveries == true).ObservesProperty(() => CanScanBarcode).ObservesProperty(() => Compartment).ObservesProperty(() => AllowNewDeliveries);
 
             AssetFillingRecords = new FullyObservableCollection<WetHosingViewModel>();
@@ -276,7 +276,7 @@ namespace obbeRa.ViewModels
             _assetReadingRequired = podHelpers.AreAssetReadingsRequired(CustomerRefId);
 
             _minimumOtherLength = (database.GetPreferenceValue<int>(AppConstants.g_MINIMUM_OTHER_REASON_LENGTH_PREFERENCE_KEY, AppConstants.g_MINIMUM_OTHER_REASON_LENGTH_DEFAULT_VALUE));
-            BuildBolList(orderDetail.ItemRefId);
+            BuildBolList(orderDetail.ItemRefId, orderDetail.IsPickup);
 
             _orderType = _order?.OrderType;
             _stickReadingPreference = default;
