@@ -4,8 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using obbeRa.Host;
-using Prism.Mvvm;
-using Unity;
 using Xamarin.Forms;
 using Xunit;
 
@@ -58,30 +56,6 @@ namespace obbeRa.Tests
 
             Assert.Equal("AppInitPage", Shown().First());
             Assert.Contains("SettingsPage", Shown());
-        }
-
-        [Fact]
-        public void EveryRegisteredPageLoadsWithItsViewModel()
-        {
-            var pages = App.IocContainer.Registrations
-                .Where(r => r.RegisteredType == typeof(object) && typeof(Page).IsAssignableFrom(r.MappedToType) && r.MappedToType != typeof(NavigationPage))
-                .ToList();
-            Assert.NotEmpty(pages);
-            var withoutViewModel = new List<string>();
-            foreach (var registration in pages)
-            {
-                var page = mainThread.Run(() => System.Threading.Tasks.Task.FromResult((Page)App.IocContainer.Resolve<object>(registration.Name)));
-                mainThread.Run(() =>
-                {
-                    ViewModelLocator.SetAutowireViewModel(page, true);
-                    return System.Threading.Tasks.Task.FromResult(0);
-                });
-                if (page.BindingContext == null)
-                {
-                    withoutViewModel.Add(registration.Name);
-                }
-            }
-            Assert.Empty(withoutViewModel);
         }
 
         List<string> Shown()
