@@ -156,7 +156,7 @@ namespace obbeRa.Host
             }
         }
 
-        public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException();
+        public IIsolatedStorageFile GetUserStoreForApplication() => new HostStorage(Xamarin.Essentials.FileSystem.CacheDirectory);
 
         public void OpenUriAction(Uri uri) => Xamarin.Essentials.Launcher.Requested?.Invoke(uri.ToString());
 
@@ -184,6 +184,37 @@ namespace obbeRa.Host
 
             protected override void DisableTimer() => timer?.Dispose();
         }
+    }
+
+    /// <summary>
+    /// The app's isolated storage (the image cache of UriImageSource) in a folder of this machine.
+    /// </summary>
+    public class HostStorage : IIsolatedStorageFile
+    {
+        private readonly string root;
+
+        public HostStorage(string root)
+        {
+            this.root = root;
+        }
+
+        private string Full(string path) => Path.Combine(root, path);
+
+        public Task CreateDirectoryAsync(string path)
+        {
+            Directory.CreateDirectory(Full(path));
+            return Task.CompletedTask;
+        }
+
+        public Task<bool> GetDirectoryExistsAsync(string path) => Task.FromResult(Directory.Exists(Full(path)));
+
+        public Task<bool> GetFileExistsAsync(string path) => Task.FromResult(File.Exists(Full(path)));
+
+        public Task<DateTimeOffset> GetLastWriteTimeAsync(string path) => Task.FromResult(new DateTimeOffset(File.GetLastWriteTimeUtc(Full(path))));
+
+        public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access) => Task.FromResult<Stream>(File.Open(Full(path), mode, access));
+
+        public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access, FileShare share) => Task.FromResult<Stream>(File.Open(Full(path), mode, access, share));
     }
 
     public class HostDeviceInfo : DeviceInfo
