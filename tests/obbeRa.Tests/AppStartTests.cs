@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using obbeRa.Host;
+using Unity;
 using Xamarin.Forms;
 using Xunit;
 
@@ -56,6 +57,29 @@ namespace obbeRa.Tests
 
             Assert.Equal("AppInitPage", Shown().First());
             Assert.Contains("SettingsPage", Shown());
+        }
+
+        [Fact]
+        public void EveryRegisteredPageBuilds()
+        {
+            var failed = new List<string>();
+            var pages = App.IocContainer.Registrations
+                .Where(r => r.RegisteredType == typeof(object) && typeof(Page).IsAssignableFrom(r.MappedToType))
+                .Select(r => r.Name)
+                .ToList();
+            Assert.NotEmpty(pages);
+            foreach (var name in pages)
+            {
+                try
+                {
+                    mainThread.Run(() => System.Threading.Tasks.Task.FromResult(App.IocContainer.Resolve<object>(name)));
+                }
+                catch (Exception ex)
+                {
+                    failed.Add($"{name}: {ex.GetBaseException().Message}");
+                }
+            }
+            Assert.Empty(failed);
         }
 
         List<string> Shown()

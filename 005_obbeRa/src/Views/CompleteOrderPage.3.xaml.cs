@@ -91,7 +91,7 @@ public partial class CompleteOrderPage : ContentPage
         // A page-level IconCancelCircle wins; otherwise the application resource is used, and the
         // indexer throws if neither defines it.
         if (!Resources.TryGetValue("IconCancelCircle", out var glyph))
-            glyph = Application.Current.Resources["IconCancelCircle"];
+            glyph = Application.Current.Resources.FindResource("IconCancelCircle");
 
         var icon = new FontImageSource
         {

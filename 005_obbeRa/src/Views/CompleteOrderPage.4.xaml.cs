@@ -184,7 +184,7 @@ namespace obbeRa.Views
             {
                 return value;
             }
-            return Application.Current.Resources[key];
+            return Application.Current.Resources.FindResource(key);
         }
     }
 }

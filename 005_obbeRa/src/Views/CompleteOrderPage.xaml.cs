@@ -27,7 +27,7 @@ namespace obbeRa.Views
         {
             // The indexer throws if the key is missing from the application resources, and the
             // cast throws if the stored value is not a T.
-            return (T)Application.Current.Resources[key];
+            return (T)Application.Current.Resources.FindResource(key);
         }
 
         /// <summary>

@@ -277,6 +277,6 @@ namespace obbeRa.Views
         /// Casts directly, so a key that is missing or holds the wrong type throws at the point the
         /// page is built.
         /// </summary>
-        private static T Resource<T>(string key) => (T)Application.Current.Resources[key];
+        private static T Resource<T>(string key) => (T)Application.Current.Resources.FindResource(key);
     }
 }

@@ -183,7 +183,7 @@ namespace obbeRa.Views
             // Falls back to application resources; the indexer throws KeyNotFoundException when
             // the key is in neither dictionary, so every key used by the cell must exist in one of
             // them.
-            return Application.Current.Resources[key];
+            return Application.Current.Resources.FindResource(key);
         }
     }
 }

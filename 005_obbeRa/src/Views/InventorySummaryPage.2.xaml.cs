@@ -188,7 +188,7 @@ namespace obbeRa.Views
         {
             // Throws KeyNotFoundException if the key is missing from the application resources,
             // and the cast fails if the value is not a string.
-            return (string)Application.Current.Resources[key];
+            return (string)Application.Current.Resources.FindResource(key);
         }
     }
 }

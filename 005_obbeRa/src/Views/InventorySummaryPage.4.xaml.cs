@@ -175,7 +175,7 @@ namespace obbeRa.Views
             // in neither makes the application dictionary indexer throw.
             if (Resources != null && Resources.TryGetValue(key, out object value))
                 return value;
-            return Application.Current.Resources[key];
+            return Application.Current.Resources.FindResource(key);
         }
     }
 }

@@ -211,7 +211,7 @@ namespace obbeRa.Views
         {
             if (Resources != null && Resources.TryGetValue(key, out var value))
                 return value;
-            return Application.Current.Resources[key];
+            return Application.Current.Resources.FindResource(key);
         }
     }
 }

@@ -291,7 +291,7 @@ namespace obbeRa.Views
         /// </summary>
         private static T GetResource<T>(string key)
         {
-            return (T)Application.Current.Resources[key];
+            return (T)Application.Current.Resources.FindResource(key);
         }
 
         private static BindingBase TranslateBinding(string text, string stringFormat = null)

@@ -220,7 +220,7 @@ public partial class LoadPage : TabbedPage, IDestructible
     /// throws KeyNotFoundException.
     /// </summary>
     object FindResource(string key) =>
-        Resources != null && Resources.TryGetValue(key, out var value) ? value : Application.Current.Resources[key];
+        Resources != null && Resources.TryGetValue(key, out var value) ? value : Application.Current.Resources.FindResource(key);
 
     Style FindStyle(string key) => (Style)FindResource(key);
 }

@@ -58,7 +58,7 @@ namespace obbeRa.Views
         private object FindStaticResource (string key) {
             if (Resources != null && Resources.TryGetValue(key, out var value))
                 return value;
-            return Application.Current.Resources[key];
+            return Application.Current.Resources.FindResource(key);
         }
     }
 }

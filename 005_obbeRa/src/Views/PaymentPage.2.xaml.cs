@@ -32,7 +32,7 @@ namespace obbeRa.Views
                 ((IMarkupExtension<BindingBase>)new TranslateExtension { Text = text, StringFormat = stringFormat }).ProvideValue(null);
 
             object FindResource(string key) =>
-                Resources.TryGetValue(key, out var value) ? value : Application.Current.Resources[key];
+                Resources.TryGetValue(key, out var value) ? value : Application.Current.Resources.FindResource(key);
 
             double smallSize = Device.GetNamedSize(NamedSize.Small, typeof(Label));
             double mediumSize = Device.GetNamedSize(NamedSize.Medium, typeof(Label));

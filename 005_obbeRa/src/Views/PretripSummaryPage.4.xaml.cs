@@ -15,7 +15,7 @@ namespace obbeRa.Views
         {
             var meterTitleLabel = new Label
             {
-                Style = (Style)Application.Current.Resources["summaryHeaderLabel"],
+                Style = (Style)Application.Current.Resources.FindResource("summaryHeaderLabel"),
             };
             // The translated heading is bound through the extension's result rather than set once
             // as text, so it follows the localisation source instead of a fixed string.
@@ -23,19 +23,19 @@ namespace obbeRa.Views
 
             var meterNameLabel = new Label
             {
-                Style = (Style)Application.Current.Resources["smallHeaderLabel"],
+                Style = (Style)Application.Current.Resources.FindResource("smallHeaderLabel"),
             };
             meterNameLabel.SetBinding(Label.TextProperty, "MeterName");
 
             var totalizerTitleLabel = new Label
             {
-                Style = (Style)Application.Current.Resources["summaryHeaderLabel"],
+                Style = (Style)Application.Current.Resources.FindResource("summaryHeaderLabel"),
             };
             totalizerTitleLabel.SetBinding(Label.TextProperty, new TranslateExtension { Text = "PretripSummaryPage_TotalizerLabelText" }.ProvideValue(null));
 
             var totalizerLabel = new Label
             {
-                Style = (Style)Application.Current.Resources["smallHeaderLabel"],
+                Style = (Style)Application.Current.Resources.FindResource("smallHeaderLabel"),
             };
             // "{0:n1}" gives one decimal place with the culture's group separators, so 12345.67
             // shows as "12,345.7" under an English culture.
@@ -43,13 +43,13 @@ namespace obbeRa.Views
 
             var productTitleLabel = new Label
             {
-                Style = (Style)Application.Current.Resources["summaryHeaderLabel"],
+                Style = (Style)Application.Current.Resources.FindResource("summaryHeaderLabel"),
             };
             productTitleLabel.SetBinding(Label.TextProperty, new TranslateExtension { Text = "TotalizerListItem_ProductLabelText" }.ProvideValue(null));
 
             var productLabel = new Label
             {
-                Style = (Style)Application.Current.Resources["smallHeaderLabel"],
+                Style = (Style)Application.Current.Resources.FindResource("smallHeaderLabel"),
                 LineBreakMode = LineBreakMode.TailTruncation
             };
             // Tail truncation keeps a long product name on one line, cut off at the end, instead

@@ -235,7 +235,7 @@ namespace obbeRa.Views
 
             // The cast assumes every key passed in names a Style; any other resource type throws
             // here.
-            return (Style)Application.Current.Resources[key];
+            return (Style)Application.Current.Resources.FindResource(key);
         }
 
         private static BindingBase Translate(string key, string stringFormat = null)

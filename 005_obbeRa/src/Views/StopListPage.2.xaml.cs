@@ -37,7 +37,7 @@ namespace obbeRa.Views
 				Priority = 0,
 				IconImageSource = new FontImageSource
 				{
-					Glyph = (string)Application.Current.Resources["IconMore"],
+					Glyph = (string)Application.Current.Resources.FindResource("IconMore"),
 					FontFamily = "FA-R",
 					Size = 24
 				}
@@ -48,7 +48,7 @@ namespace obbeRa.Views
 
 			var grid = new Grid
 			{
-				Style = (Style)Application.Current.Resources["cardListGridStyle"],
+				Style = (Style)Application.Current.Resources.FindResource("cardListGridStyle"),
 				Padding = new Thickness(8, 8, 8, 0),
 				RowDefinitions =
 				{
@@ -59,7 +59,7 @@ namespace obbeRa.Views
 
 			var tripLabel = new Label
 			{
-				Style = (Style)Application.Current.Resources["cardHeaderLabel"],
+				Style = (Style)Application.Current.Resources.FindResource("cardHeaderLabel"),
 				HorizontalTextAlignment = TextAlignment.Center
 			};
 			tripLabel.SetBinding(Label.TextProperty, "TripCode");

@@ -20,7 +20,7 @@ namespace obbeRa.Views
             }
             // If the key is in neither the page nor the application resources, the indexer throws.
             // A misspelled style or converter key therefore fails when the template is built.
-            return Application.Current.Resources[key];
+            return Application.Current.Resources.FindResource(key);
         }
 
         private ImageButton CreateActionButton(string commandPath, string glyphKey, int column)

@@ -339,7 +339,7 @@ namespace obbeRa.Views
                     return value;
                 // Falls back to application-wide resources when the page has no entry; the indexer
                 // throws KeyNotFoundException if neither dictionary holds the key.
-                return Application.Current.Resources[key];
+                return Application.Current.Resources.FindResource(key);
             }
         }
     }

@@ -163,7 +163,7 @@ namespace obbeRa.Views
             var icon = new FontImageSource
             {
                 FontFamily = fontFamily,
-                Glyph = (string)Application.Current.Resources[glyphKey],
+                Glyph = (string)Application.Current.Resources.FindResource(glyphKey),
                 Size = size
             };
             // A null colorKey leaves the icon without a dynamic colour, so toolbar icons keep the
