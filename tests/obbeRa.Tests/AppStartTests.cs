@@ -4,6 +4,8 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using obbeRa.Host;
+using obbeRa.Models.DataModel;
+using obbeRa.Services.Interfaces;
 using Unity;
 using Xamarin.Forms;
 using Xunit;
@@ -80,6 +82,23 @@ namespace obbeRa.Tests
                 }
             }
             Assert.Empty(failed);
+        }
+
+        [Fact]
+        public void ReportTemplatesRenderForAnOrderAndItsTrip()
+        {
+            var trip = DeliveryDbTests.NewTrip("Lakeside Farm");
+            var db = App.IocContainer.Resolve<IDeliveryDb>();
+            db.BulkInsert(new List<Organization> { new Organization { Name = "Lakeside Fuels", Addr1 = "1 Harbour Road" } }, false);
+            db.SaveTripWithStops(trip);
+            var printing = App.IocContainer.Resolve<IPrintingHelpers>();
+
+            var orderSummary = mainThread.Run(() => System.Threading.Tasks.Task.FromResult(printing.GenerateOrderSummaryHtml(trip.Orders[0])));
+            var tripSummary = mainThread.Run(() => System.Threading.Tasks.Task.FromResult(printing.GenerateTripSummaryHtml()));
+
+            Assert.Contains("SO-1", orderSummary);
+            Assert.Contains("Lakeside Farm", orderSummary);
+            Assert.Contains("T-100", tripSummary);
         }
 
         List<string> Shown()

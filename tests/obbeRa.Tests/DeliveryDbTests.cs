@@ -63,7 +63,7 @@ namespace obbeRa.Tests
             settings.LogLevel = savedLogin[3];
         }
 
-        static Trip NewTrip(string customer)
+        internal static Trip NewTrip(string customer)
         {
             var trip = new Trip { TripRefId = Guid.NewGuid(), TripCode = "T-100", VehicleCode = "TRUCK1", ChangeStamp = DateTime.UtcNow };
             var order = new Order { OrderRefId = Guid.NewGuid(), TripRefId = trip.TripRefId, OrderNo = "SO-1", CustName = customer, Eta = DateTime.UtcNow.AddHours(1) };
