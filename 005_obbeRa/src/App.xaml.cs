@@ -113,6 +113,7 @@ namespace obbeRa
             containerRegistry.RegisterForNavigation<Views.AdjustInventoryPage>();
             containerRegistry.RegisterForNavigation<Views.AppInitPage>();
             containerRegistry.RegisterForNavigation<Views.BulkNonMeteredOrderDeliveryPage>();
+            containerRegistry.RegisterForNavigation<Views.CompleteOrderPage>();
             containerRegistry.RegisterForNavigation<Views.CustomerSearchPage>();
             containerRegistry.RegisterForNavigation<Views.DiagnosticsPage>();
             containerRegistry.RegisterForNavigation<Views.DispatcherChatPage>();
@@ -122,7 +123,9 @@ namespace obbeRa
             containerRegistry.RegisterForNavigation<Views.FindTripDetailsPage>();
             containerRegistry.RegisterForNavigation<Views.FindTripPage>();
             containerRegistry.RegisterForNavigation<Views.InvMgmtMainMenuPage>();
+            containerRegistry.RegisterForNavigation<Views.InvMgmtOperationsPage>();
             containerRegistry.RegisterForNavigation<Views.InventorySummaryPage>();
+            containerRegistry.RegisterForNavigation<Views.LoadPage>();
             containerRegistry.RegisterForNavigation<Views.LoginPage>();
             containerRegistry.RegisterForNavigation<Views.MainPage>();
             containerRegistry.RegisterForNavigation<Views.ManualOffloadPage>();

@@ -539,7 +539,7 @@ namespace obbeRa.ViewModels
 
             // The operation page is opened inside a new NavigationPage; on failure the user is
             // alerted and the exception is logged.
-            var resultNav = await navigationService.NavigateAsync($"{nameof(Xamarin.Forms.NavigationPage)}/{nameof(InvMgmtOperationsPage)}", navParameters, true, true);
+            var resultNav = await navigationService.NavigateAsync($"{nameof(Xamarin.Forms.NavigationPage)}/{nameof(Views.InvMgmtOperationsPage)}", navParameters, true, true);
             if (!resultNav.Success)
             {
                 await userPrompts.AlertAsync(AppResources.InventoryMgmtMainMenuPage_InventoryOperationNavigationErrorMessage, AppResources.Global_NavigationErrorTitle);
