@@ -25,7 +25,7 @@ namespace obbeRa.Tests
     [Collection(nameof(DeliveryDbTests))]
     public class DeliveryDbTests : IDisposable
     {
-        class TempSQLite : ISQLite
+        internal class TempSQLite : ISQLite
         {
             public readonly string Folder = Path.Combine(Path.GetTempPath(), "obbeRa-db-" + Guid.NewGuid().ToString("N"));
 

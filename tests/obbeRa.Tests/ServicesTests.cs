@@ -27,19 +27,6 @@ namespace obbeRa.Tests
     [Collection(nameof(DeliveryDbTests))]
     public class ServicesTests : IDisposable
     {
-        class TempSQLite : ISQLite
-        {
-            readonly string folder = Path.Combine(Path.GetTempPath(), "obbeRa-services-" + Guid.NewGuid().ToString("N"));
-
-            public SQLiteConnection GetConnection()
-            {
-                Directory.CreateDirectory(folder);
-                return new SQLiteConnection(null, Path.Combine(folder, "solneRen.db3"), SQLiteOpenFlags.ReadWrite | SQLiteOpenFlags.Create | SQLiteOpenFlags.FullMutex);
-            }
-
-            public string CreateDatabaseBackup(SQLiteConnection connection) => connection.CreateDatabaseBackup(null);
-        }
-
         readonly Guid item = Guid.NewGuid();
         readonly Guid truckLocation = Guid.NewGuid();
         readonly Guid tripRefId = Guid.NewGuid();
@@ -57,7 +44,7 @@ namespace obbeRa.Tests
             settings.CompanyCode = "ACME";
             settings.LogLevel = "Info";
             var events = new EventAggregator();
-            db = new DeliveryDb(new TempSQLite(), settings, events);
+            db = new DeliveryDb(new DeliveryDbTests.TempSQLite(), settings, events);
             db.InitTables();
 
             var truck = Guid.NewGuid();

@@ -24,19 +24,6 @@ namespace obbeRa.Tests
     [Collection("DeliveryDbTests")]
     public class ValidatorTests
     {
-        class TempSQLite : ISQLite
-        {
-            readonly string folder = Path.Combine(Path.GetTempPath(), "obbeRa-validator-" + Guid.NewGuid().ToString("N"));
-
-            public SQLiteConnection GetConnection()
-            {
-                Directory.CreateDirectory(folder);
-                return new SQLiteConnection(null, Path.Combine(folder, "solneRen.db3"), SQLiteOpenFlags.ReadWrite | SQLiteOpenFlags.Create | SQLiteOpenFlags.FullMutex);
-            }
-
-            public string CreateDatabaseBackup(SQLiteConnection connection) => connection.CreateDatabaseBackup(null);
-        }
-
         static readonly ResourceManager texts = new ResourceManager("obbeRa.Resources.AppResources", typeof(AppSettings).Assembly);
 
         static string Text(string key, string item) => string.Format(texts.GetString(key).UnescapeFormattingCharacters(), item);
@@ -51,7 +38,7 @@ namespace obbeRa.Tests
         public ValidatorTests()
         {
             var settings = new AppSettings(new EventAggregator());
-            db = new DeliveryDb(new TempSQLite(), settings, new EventAggregator());
+            db = new DeliveryDb(new DeliveryDbTests.TempSQLite(), settings, new EventAggregator());
             db.InitTables();
             var trip = new Trip { TripRefId = Guid.NewGuid(), TripCode = "T-200", VehicleCode = "TRUCK2", ChangeStamp = DateTime.UtcNow };
             order = new Order { OrderRefId = Guid.NewGuid(), TripRefId = trip.TripRefId, OrderNo = "SO-7", CustName = "Customer", Eta = DateTime.UtcNow };
