@@ -6,6 +6,7 @@ using System.Threading;
 using obbeRa.Host;
 using obbeRa.Models.DataModel;
 using obbeRa.Services.Interfaces;
+using obbeRa.ViewModels;
 using Unity;
 using Xamarin.Forms;
 using Xunit;
@@ -62,19 +63,19 @@ namespace obbeRa.Tests
         }
 
         [Fact]
-        public void EveryRegisteredPageBuilds()
+        public void EveryRegisteredPageAndPopupBuilds()
         {
             var failed = new List<string>();
-            var pages = App.IocContainer.Registrations
-                .Where(r => r.RegisteredType == typeof(object) && typeof(Page).IsAssignableFrom(r.MappedToType))
-                .Select(r => r.Name)
+            var views = App.IocContainer.Registrations
+                .Where(r => (r.RegisteredType == typeof(object) && typeof(Page).IsAssignableFrom(r.MappedToType)) || r.RegisteredType == typeof(XCT.Popups.Prism.PrismPopup))
                 .ToList();
-            Assert.NotEmpty(pages);
-            foreach (var name in pages)
+            Assert.NotEmpty(views);
+            foreach (var view in views)
             {
+                var name = view.Name;
                 try
                 {
-                    mainThread.Run(() => System.Threading.Tasks.Task.FromResult(App.IocContainer.Resolve<object>(name)));
+                    mainThread.Run(() => System.Threading.Tasks.Task.FromResult(App.IocContainer.Resolve(view.RegisteredType, name)));
                 }
                 catch (Exception ex)
                 {
@@ -99,6 +100,44 @@ namespace obbeRa.Tests
             Assert.Contains("SO-1", orderSummary);
             Assert.Contains("Lakeside Farm", orderSummary);
             Assert.Contains("T-100", tripSummary);
+        }
+
+        [Fact]
+        public void LoadPageOpensALoadGroupedByProductAndStartsIt()
+        {
+            var trip = DeliveryDbTests.NewTrip("Lakeside Farm");
+            trip.VehicleRefId = Guid.NewGuid();
+            var load = trip.Loads[0];
+            load.TerminalRefId = Guid.NewGuid();
+            var diesel = load.LoadDetails[0].ItemRefId = Guid.NewGuid();
+            load.LoadDetails.Add(new LoadDetail { DetailRefId = Guid.NewGuid(), LoadRefId = load.LoadRefId, ItemRefId = diesel, ItemDesc = "Diesel", QtyToLoad = 100 });
+            var db = App.IocContainer.Resolve<IDeliveryDb>();
+            db.SaveTripWithStops(trip);
+            var truckStock = new InventoryLocation { InventoryLocationRefId = Guid.NewGuid(), AssociatedObjectRefId = trip.VehicleRefId };
+            db.BulkInsert(new List<InventoryLocation> { truckStock }, false);
+            db.BulkInsert(new List<OrgAsset> { new OrgAsset { AssetRefId = trip.VehicleRefId } }, false);
+            db.SaveInventory(new Inventory { ItemRefID = diesel, InventoryLocationRefID = truckStock.InventoryLocationRefId, QtyOH = -3 });
+
+            var vm = App.IocContainer.Resolve<LoadPageViewModel>();
+            mainThread.Run(async () =>
+            {
+                await vm.InitializeAsync(new Prism.Navigation.NavigationParameters { { "load", db.GetLoadsWithDetails().Single() } });
+                return vm;
+            });
+            var row = Assert.Single(vm.LoadDetails);
+            Assert.Equal(2, row.Details.Count());
+            Assert.Equal(0, row.OnBoardQty);
+            Assert.True(vm.IsNotStarted);
+
+            mainThread.Invoke(() => vm.StartLoadCommand.Execute(null));
+            var deadline = DateTime.UtcNow.AddSeconds(30);
+            while (DateTime.UtcNow < deadline && vm.IsNotStarted)
+            {
+                Thread.Sleep(100);
+            }
+
+            Assert.False(vm.IsNotStarted);
+            Assert.NotNull(db.GetLoad(load.LoadRefId).Rta);
         }
 
         List<string> Shown()
