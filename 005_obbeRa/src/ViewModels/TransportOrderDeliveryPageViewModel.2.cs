@@ -258,7 +258,7 @@ namespace obbeRa.ViewModels {
             // Transient tanks are the filled assets not owned by this customer.
             var transientAssetCount = AssetFillingRecords.Count(f => customerAssetRefIdList.Contains(f.AssetRefId));
             // Remaining customer tanks exclude every asset already filled on this delivery.
-            var availableAssetCount = podHelpers.GetUndeliveredAssets(_customerRefId, _detail.ItemSubGroupName, AssetFillingRecords.Select(w => w.AssetRefId).Distinct(), showAllTanksOnLookup: true).Count();
+            var availableAssetCount = podHelpers.GetUndeliveredAssets(_customerRefId, _detail.ItemSubGroupName, AssetFillingRecords.Select(w => w.AssetRefId).Distinct()).Count();
 
             TotalAssetsFilled = filledAssetCount;
             TransientAssetsFilled = filledAssetCount - transientAssetCount;

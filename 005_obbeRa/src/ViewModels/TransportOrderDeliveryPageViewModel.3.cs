@@ -303,7 +303,7 @@ namespace obbeRa.ViewModels
             }
         }
 
-        private async Task TransitNextBarcodeAssetCapture()
+        private async Task ScanBarcodeCommandHandler()
         {
             // A camera scan is requested only on a physical device that has a camera able to take
             // photos; otherwise, for example on an emulator, the user sees a no-camera alert.

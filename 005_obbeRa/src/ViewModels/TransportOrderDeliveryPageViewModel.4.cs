@@ -17,7 +17,7 @@ namespace obbeRa.ViewModels
 {
     public partial class TransportOrderDeliveryPageViewModel : DeliveryViewModelBase
     {
-        public async Task OnAssetFillingSuccess(bool fromClose = false)
+        public async Task Save(bool fromClose)
         {
             try
             {
@@ -36,7 +36,7 @@ namespace obbeRa.ViewModels
                     // validation. If either check fails, the page stays open for further filling.
                     if (shouldClosNow)
                     {
-                        var validate = await IsItemValid();
+                        var validate = await ValidateRequiredFields();
 
                         // close this if the item is valid and they wanted to close
                         if (validate)
@@ -223,7 +223,7 @@ namespace obbeRa.ViewModels
             }
         }
 
-        public async Task ProcessAssetBarcode(string barcode)
+        public async Task CreateNewAsset(string barcode)
         {
             var parameters = new NavigationParameters
             {

@@ -25,7 +25,7 @@ namespace obbeRa.ViewModels
         /// Item3: the asset or null). The incoming asset argument is always overwritten before it
         /// is read.
         /// </summary>
-        public async Task<Tuple<bool, bool, Asset>> GetValidatedAssetFromBarcode(string barcode, Asset asset)
+        public async Task<Tuple<bool, bool, Asset>> IsBarcodeValid(string barcode, Asset asset)
         {
             var createdNewAsset = false;
             var unregisteredAsset = false;
@@ -37,7 +37,7 @@ namespace obbeRa.ViewModels
                     // The dialog is disposed before any prompt below is shown.
                     asset = await Task.Run(async () =>
                     {
-                        return await GetAssetAndValidateByBarcode();
+                        return await podHelpers.GetCustomerAssetFromBarcode(barcode, _customerRefId, _customerAccountNumber, _parentAccountNumber, _detail.ItemSubGroupName, _detail.ItemID, _detail.DetailRefId);
                     });
                 }
 
@@ -72,7 +72,7 @@ namespace obbeRa.ViewModels
                     // Totals the quantities of filling records already made against this tank in
                     // this delivery. A null record list counts as zero, so the first fill is never
                     // blocked.
-                    var fillingRecordCapacity = AssetFillingRecords?.Where(a => Asset.CheckAssetMatch(AssetBarcode, a.AssetBarcode))
+                    var fillingRecordCapacity = AssetFillingRecords?.Where(a => string.Equals(asset.AssetBarcode, a.Barcode, StringComparison.OrdinalIgnoreCase))
                                                                                   .Select(a => a.Quantity)
                                                                                   .Sum() ?? 0.0;
 

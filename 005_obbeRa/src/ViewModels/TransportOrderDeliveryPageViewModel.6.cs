@@ -99,7 +99,7 @@ namespace obbeRa.ViewModels
 		/// With an asset but no compartment, it may be a compartment or a different asset. With
 		/// both, it may be another compartment.
 		/// </summary>
-		private async Task OnBarcodeAsset(string rawBarcode, Asset asset)
+		private async Task ProcessBarcode(string rawBarcode, Asset asset = null)
 		{
 			var barcode = podHelpers.GetBarcodeWithoutPrefix(rawBarcode);
 
@@ -156,7 +156,7 @@ namespace obbeRa.ViewModels
 								// compartment is assigned and its filling model is built.
 								await ResetForNextCompartment(false, false);
 								Compartment = result.Item2;
-								await SetupNewWethosingModel(CurrentAsset);
+								await AssetBarcodeProcessed(CurrentAsset);
 							}
 							else
 							{
@@ -231,7 +231,7 @@ namespace obbeRa.ViewModels
 									Compartment = result.Item2;
 									// The new filling model is built only after the compartment
 									// and meter values are set.
-									await SetupNewWethosingModel(CurrentAsset);
+									await AssetBarcodeProcessed(CurrentAsset);
 								}
 								else
 								{

@@ -23,7 +23,7 @@ namespace obbeRa.ViewModels
         /// after the quantity updates runs. When newAsset is true, the all-tanks-full check is
         /// skipped.
         /// </summary>
-        public async Task ProcessManualPumpArm(bool saving = false, bool newAsset = false)
+        public async Task ResetForNextCompartment(bool saving = false, bool newAsset = false)
         {
             // Without both an asset and a compartment, the method does nothing and shows no
             // message.

@@ -530,6 +530,7 @@ namespace obbeRa.ViewModels
                 SetProperty(ref _detail, value,
                 () =>
                 {
+                    LoadData();
                 });
             }
         }

@@ -8,7 +8,9 @@ using obbeRa.Helpers;
 using obbeRa.Resources;
 using Syncfusion.XForms.PopupLayout;
 using Syncfusion.XForms.TextInputLayout;
+using obbeRa.ViewModels;
 using obbeRa.ViewModels.Misc;
+using Unity;
 using Xamarin.CommunityToolkit.Extensions;
 
 namespace obbeRa.Views
@@ -26,7 +28,8 @@ namespace obbeRa.Views
 
             // The page's view model is shared by the search entry and the list, so the search text
             // and the shown logs come from the same instance.
-            searchBar.BindingContext = BindingContext = new ViewLogsPageViewModel();
+            Prism.Mvvm.ViewModelLocator.SetAutowireViewModel(this, false);
+            searchBar.BindingContext = BindingContext = App.IocContainer.Resolve<ViewLogsPageViewModel>();
             logViewList.BindingContext = BindingContext;
         }
 
