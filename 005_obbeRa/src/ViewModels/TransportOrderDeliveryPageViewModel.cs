@@ -162,6 +162,7 @@ namespace obbeRa.ViewModels
             });
 
             MenuCommand = new DelegateCommand(MenuCommandHandler);
+            EnterAssetCommand = new DelegateCommand(ManualEntryHandler);
             // ObservesProperty re-evaluates CanExecute whenever any listed property changes. A
             // property left out here would leave the button state stale.
             DropCommand = new DelegateCommand(async () => await DropCommandHandler(), () => CanDropProduct).ObservesProperty(() => CanShowDeliveryInfo)
@@ -308,6 +309,7 @@ namespace obbeRa.ViewModels
 
                     // Don't allow manual BOL entry on split deliveries
                     CanChangeBol = string.IsNullOrEmpty(detail.BOL);
+                    BuildCompartmentList();
                 });
             }
             else

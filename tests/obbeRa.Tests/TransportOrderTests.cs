@@ -1,0 +1,164 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using obbeRa.Host;
+using obbeRa.Models.DataModel;
+using obbeRa.Services.Interfaces;
+using obbeRa.ViewModels;
+using obbeRa.Views;
+using Prism.Navigation;
+using Unity;
+using Xamarin.Forms;
+using Xamarin.Forms.Internals;
+using Xunit;
+
+namespace obbeRa.Tests
+{
+    /// <summary>
+    /// The transport delivery and the log viewer, opened through the app's navigation in the App
+    /// started as the host starts it; every dialog is answered as the driver would.
+    /// </summary>
+    [Collection(nameof(DeliveryDbTests))]
+    public class TransportOrderTests : IDisposable
+    {
+        readonly string previousFolder = Environment.GetEnvironmentVariable("OBBERA_DATA");
+        readonly MainThread mainThread = MainThread.Start();
+        readonly PageWatcher watcher = new PageWatcher();
+        readonly List<string> alerts = new List<string>();
+        readonly IDeliveryDb db;
+
+        public TransportOrderTests()
+        {
+            Environment.SetEnvironmentVariable("OBBERA_DATA", Path.Combine(Path.GetTempPath(), "obbeRa-app-" + Guid.NewGuid().ToString("N")));
+            HostForms.Init(mainThread);
+            MessagingCenter.Subscribe<Page, AlertArguments>(this, Page.AlertSignalName, (page, alert) =>
+            {
+                lock (alerts) alerts.Add(alert.Title);
+                alert.SetResult(true);
+            });
+            MessagingCenter.Subscribe<Page, ActionSheetArguments>(this, Page.ActionSheetSignalName, (page, sheet) => sheet.SetResult(sheet.Buttons.Last()));
+            MessagingCenter.Subscribe<Page, PromptArguments>(this, Page.PromptSignalName, (page, prompt) => prompt.SetResult("30"));
+            mainThread.Run(() =>
+            {
+                var app = new App(new HostInitializer());
+                watcher.Watch(app);
+                app.SendStart();
+                return Task.FromResult(app);
+            });
+            WaitFor(() => watcher.Current is SettingsPage);
+            App.IocContainer.RegisterType<object, TransportOrderDeliveryPage>(nameof(TransportOrderDeliveryPage));
+            App.IocContainer.RegisterType<object, ViewLogsPage>(nameof(ViewLogsPage));
+            db = App.IocContainer.Resolve<IDeliveryDb>();
+        }
+
+        public void Dispose()
+        {
+            MessagingCenter.Unsubscribe<Page, AlertArguments>(this, Page.AlertSignalName);
+            MessagingCenter.Unsubscribe<Page, ActionSheetArguments>(this, Page.ActionSheetSignalName);
+            MessagingCenter.Unsubscribe<Page, PromptArguments>(this, Page.PromptSignalName);
+            Environment.SetEnvironmentVariable("OBBERA_DATA", previousFolder);
+        }
+
+        static void WaitFor(Func<bool> condition)
+        {
+            var deadline = DateTime.UtcNow.AddSeconds(60);
+            while (!condition())
+            {
+                Assert.True(DateTime.UtcNow < deadline, "timed out");
+                Thread.Sleep(50);
+            }
+        }
+
+        void OnMain(Func<Task> action) => mainThread.Run(async () => { await action(); return true; });
+
+        T Open<T>(string name, NavigationParameters parameters) where T : class
+        {
+            var result = mainThread.Run(() => App.IocContainer.Resolve<INavigationService>().NavigateAsync(name, parameters, true, false));
+            Assert.True(result.Success, result.Exception?.ToString());
+            return watcher.Current.BindingContext as T;
+        }
+
+        // A transport truck's trip with one order whose diesel line goes into the customer's tank TANK1,
+        // loaded on BOL B-1.
+        TransportOrderDeliveryPageViewModel OpenTransportDelivery(out OrderDetail detail)
+        {
+            var trip = DeliveryDbTests.NewTrip("Lakeside Farm");
+            var order = trip.Orders[0];
+            order.CustomerRefId = Guid.NewGuid();
+            detail = order.OrderDetails[0];
+            detail.ItemID = "D1";
+            detail.ItemSubGroupName = "DIESEL";
+            trip.VehicleRefId = Guid.NewGuid();
+            db.BulkInsert(new List<OrgAsset> { new OrgAsset { AssetRefId = trip.VehicleRefId, AssetID = "TRUCK1", IsTransport = true } }, false);
+            db.SaveTripWithStops(trip);
+            db.UpdateBolInventory(new BolInventory { ItemRefId = detail.ItemRefId, BOLNumber = "B-1", Quantity = 1000, OpenDate = DateTimeOffset.Now });
+            db.SaveAsset(new Asset { AssetRefId = Guid.NewGuid(), AssetBarcode = "TANK1", AssetID = "T1", CustomerRefId = order.CustomerRefId, AssetType = "tank", AssetClass = "DIESEL", LastDeliveredProductId = "D1", Capacity = 500, IsInService = true });
+
+            var vm = Open<TransportOrderDeliveryPageViewModel>("NavigationPage/TransportOrderDeliveryPage", new NavigationParameters
+            {
+                { "orderDetail", detail }, { "customerRefId", order.CustomerRefId }, { "orderNumber", order.OrderNo }, { "canEdit", true }
+            });
+            WaitFor(() => vm.Compartments.Any());
+            return vm;
+        }
+
+        [Fact]
+        public void TransportDropIntoATankIsSavedWithItsBolAndStickReading()
+        {
+            var vm = OpenTransportDelivery(out var detail);
+            Assert.Equal("B-1", vm.BOL.BOLNumber);
+
+            OnMain(() => vm.ProcessCameraScan("TANK1"));
+            Assert.Equal("T1", vm.AssetId);
+            vm.BeforeReadingString = "20";
+            // The compartment sheet offers only "Other": the truck has no compartment loaded.
+            mainThread.Invoke(() => vm.PickCompartmentCommand.Execute(null));
+            WaitFor(() => vm.CurrentAssetFillingRecord != null);
+            vm.DropQuantity = 120;
+            Assert.True(vm.DropCommand.CanExecute(null));
+            // Drop; the tank is full, the delivery complete and saved, the after reading 30.
+            mainThread.Invoke(() => vm.DropCommand.Execute(null));
+            WaitFor(() => watcher.Current is SettingsPage);
+
+            var saved = db.GetOrder(detail.OrderRefId).OrderDetails.Single(d => d.DetailRefId == detail.DetailRefId);
+            Assert.True(saved.IsDelivered);
+            Assert.Equal("B-1", saved.BOL);
+            Assert.Equal(120, saved.ResolvedDeliveredQuantity);
+            Assert.Equal(880, db.GetBolInventoriesForItem(detail.ItemRefId).Single().Quantity);
+            var reading = db.GetTable<StickReading>().Single();
+            Assert.Equal((20d, 30d, "T1"), (reading.BeforeReading, reading.AfterReading, reading.TankID));
+        }
+
+        [Fact]
+        public void ATankIsNotTakenUntilABolIsChosen()
+        {
+            var vm = OpenTransportDelivery(out _);
+            vm.BOL = null;
+            alerts.Clear();
+
+            OnMain(() => vm.ProcessCameraScan("TANK1"));
+
+            // One alert (BOL required) and no tank; with a BOL the tank is taken (test above).
+            Assert.Single(alerts);
+            Assert.Null(vm.CurrentAsset);
+        }
+
+        [Fact]
+        public void ViewLogsListsTheSavedLogsAndSearchesTheirText()
+        {
+            db.SaveLog("Meter OFFLINE", Models.DataModel.Log.LogLevel.Error);
+            db.SaveLog("printer ready", Models.DataModel.Log.LogLevel.Error);
+
+            var vm = Open<ViewLogsPageViewModel>("ViewLogsPage", null);
+            WaitFor(() => vm.Logs.Count >= 2);
+            vm.Filter = "offline";
+            mainThread.Invoke(() => vm.SearchButtonPressedCommand.Execute(null));
+            WaitFor(() => vm.Logs.Count == 1);
+
+            Assert.Equal("Meter OFFLINE", vm.Logs.Single().LogMsg);
+        }
+    }
+}
