@@ -158,8 +158,10 @@ namespace obbeRa
             containerRegistry.RegisterForNavigation<Views.StopListPage>();
             containerRegistry.RegisterForNavigation<Views.TermsOfServicePage>();
             containerRegistry.RegisterForNavigation<Views.TripInstructionsPage>();
+            containerRegistry.RegisterForNavigation<Views.TransportOrderDeliveryPage>();
             containerRegistry.RegisterForNavigation<Views.TripSummaryPage>();
             containerRegistry.RegisterForNavigation<Views.UndeliveredAssetsPage>();
+            containerRegistry.RegisterForNavigation<Views.ViewLogsPage>();
             containerRegistry.RegisterForNavigation<Views.Misc.CompletedFormsPage>();
 
             containerRegistry.RegisterPopupService();

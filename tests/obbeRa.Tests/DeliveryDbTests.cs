@@ -133,6 +133,7 @@ namespace obbeRa.Tests
             db.UpdateCompartmentInventory(compartment);
 
             Assert.Equal(120.5, db.GetCompartmentInventoriesForItem(item).Single().Quantity);
+            Assert.Equal(item, db.GetCompartments().Single().ItemRefId);
             db.ClearCompartments(item);
             Assert.Empty(db.GetCompartmentInventoriesForItem(item));
         }

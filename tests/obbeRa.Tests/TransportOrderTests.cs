@@ -49,8 +49,6 @@ namespace obbeRa.Tests
                 return Task.FromResult(app);
             });
             WaitFor(() => watcher.Current is SettingsPage);
-            App.IocContainer.RegisterType<object, TransportOrderDeliveryPage>(nameof(TransportOrderDeliveryPage));
-            App.IocContainer.RegisterType<object, ViewLogsPage>(nameof(ViewLogsPage));
             db = App.IocContainer.Resolve<IDeliveryDb>();
         }
 

@@ -27,7 +27,7 @@ namespace bulkDelivery.Data
                        i => i.ItemRefId,
                        (ld, ldi) => new { ld, ldi })
                    .Where(a => a.ld.Quantity >= 0)
-                   .SelectMany(a => a.ldi.DefaultIfEmpty(), (a, subitem) => new CompartmentViewModel() { Compartment = a.ld.Compartment, Product = subitem, Quantity = a.ld.Quantity, OriginalQuantity = a.ld.Quantity })
+                   .SelectMany(a => a.ldi.DefaultIfEmpty(), (a, subitem) => new CompartmentViewModel() { ItemRefId = a.ld.ItemRefId, Compartment = a.ld.Compartment, Product = subitem, Quantity = a.ld.Quantity, OriginalQuantity = a.ld.Quantity })
                  .Where(c => !string.IsNullOrWhiteSpace(c.Compartment)) // Due to the LEFT OUTER JOIN above, sometimes we get entries with an empty compartment
                                                                         .Where(c => includeEmpty || c.Quantity > 0)
                                                                         .Distinct()
