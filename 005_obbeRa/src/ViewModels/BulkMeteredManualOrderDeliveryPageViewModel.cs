@@ -162,7 +162,7 @@ namespace obbeRa.ViewModels
                 var newFillingRecords = _assetFillingRecords.Where(r => r.IsNew).Select(r => r.GetFillingRecord()).ToList();
 
                 if (newFillingRecords.Any())
-                    await GetManualSaleNumber(newFillingRecords);
+                    await SaveManualSaleNumber(newFillingRecords);
             }
         }
 

@@ -1345,7 +1345,7 @@ namespace obbeRa.ViewModels
             else
             {
                 // In manual mode the sale number comes from the driver instead of the meter.
-                await GetManualSaleNumber(newAssetFillingRecords);
+                await SaveManualSaleNumber(newAssetFillingRecords);
             }
         }
 

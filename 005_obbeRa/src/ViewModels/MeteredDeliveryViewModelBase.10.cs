@@ -11,6 +11,7 @@ using obbeRa.Models.ViewModels;
 using obbeRa.Models.ViewModels.DataPreservation;
 using obbeRa.Resources;
 using obbeRa.Services.Interfaces;
+using obbeRa.Views;
 using solneRen.MobileForms.Models;
 using MeterService;
 using MeterService.Models;
@@ -38,18 +39,11 @@ namespace obbeRa.ViewModels
     {
         #region Service Methods
 
-        public async Task ScanBarcode()
-        {
-            _page.NavigatingFromCamera = true;
-
-            await OpenBarcodeReader(_fillBarcodeScanRequestId);
-        }
-
         public async Task CheckBarcodeAsync(string barcode, BarcodeEntryMethod entryMethod, Asset asset = null)
         {
             // The fill may go on past a failed geofence only while the order has at most one
             // geofence warning. After that the failure stops the scan here.
-            var testResult = await orderManager.TestGeoFenceForAssetFill(_order, barcode, shouldContinueOnFailedGeoFence: _order.GeofenceWarnings <= 1);
+            var testResult = await orderManager.TestGeoFenceForAssetFill(_order, barcode, showWarning: _order.GeofenceWarnings <= 1);
 
             if (!testResult.Ok)
             {
@@ -65,7 +59,7 @@ namespace obbeRa.ViewModels
 
             if (barcodeIsValidOrFromCustomerAssetsTable)
             {
-                var detection = await mobileFormsHelpers.ShowMobileForm(MobileFormHook.AssetScan, MobileFormCompletionSequence.AssetOrItemOnly, CurrentAsset);
+                var detection = await mobileFormsHelpers.ShowMobileForm(MobileFormHook.Asset, MobileFormCompletionSequence.Before, CurrentAsset);
 
                 // If the asset-scan mobile form is cancelled or fails, the scan is dropped before
                 // any fill record is created.
@@ -259,7 +253,7 @@ namespace obbeRa.ViewModels
                         { "isPickup", IsPickup },
                         {
                             "state",
-                            StickReadingStates.Opening
+                            StickReadingStates.Before
                         }
                     };
 
@@ -295,177 +289,6 @@ namespace obbeRa.ViewModels
             {
                 OnBarcodeProcessed();
             }
-        }
-
-        /// <summary>
-        /// Returns (Item1, Item2). Item1 means the fill may go ahead. Item2 tells CheckBarcodeAsync
-        /// that the scan was already handled here (a loan asset was downloaded and the meters
-        /// reloaded), so OnBarcodeProcessed is skipped. (false, false) means rejected, and the
-        /// caller clears the scan state itself.
-        /// </summary>
-        public virtual async Task<Tuple<bool, bool>> IsBarcodeValid(string barcode, BarcodeEntryMethod entryMethod, Asset asset = null)
-        {
-            var asyncResult = await userDialogs.AsyncLoadAsync(() => podHelpers.GetCustomerAssetFromBarcode(
-                    barcode, _customerRefId, _customerAccountNumber, _parentAccountNumber,
-                    _detail.ItemSubGroupName, _detail.ItemID, _detail.DetailRefId, 
-                    asset: asset
-                ));
-
-            var result = asyncResult;
-
-            // Out-of-service assets are shown on their own page and always rejected, whatever
-            // other flags they have.
-            if (result != null && result.IsOutOfService)
-            {
-                var nav = new NavigationParameters
-                {
-                    {"asset", result},
-                    {"barcode", result.AssetBarcode}
-                };
-
-                await navigationService.NavigateAsync(nameof(AssetOutOfServicePage), nav);
-                return new Tuple<bool, bool>(false, false);
-            }
-
-            else if (result is not null && result.IsLoan && !hasPreviousAssetFill)
-            {
-                try
-                {
-                    // Progress dialog
-                    var dialog = new Acr.UserDialogs.ProgressDialogConfig
-                    {
-                        Title = AppResources.solneRenASM_LoanedAssetStatusMessage,
-                        IsDeterministic = false
-                    };
-
-                    // Assignable progress dialog
-                    var progressAssign = userDialogs.Progress(dialog);
-
-                    // Service assigns customer asset.
-                    var deliveredItemEqualsOnboardItem = await asmHelpers.AssignCustomerLoanedAsset(result.AssetRefId, _detail.DetailRefId);
-                    var isReplacementEnough = orderManager.IsReplacementForDelivered(_detail.DetailRefId, result, variables);
-
-                    // The asset is rejected only when it is neither the same item as ordered nor
-                    // an accepted replacement for it.
-                    if (!deliveredItemEqualsOnboardItem && !isReplacementEnough)
-                    {
-                        logger.Verbose("Wrong asset. Different items. Delivered: {0} Ordered: {1}", await database.GetItemName(result.AssetItemRefId), await database.GetItemName(_detail.ItemRefId));
-                        // This exception, like every other in the try block, is caught below and
-                        // ends as (false, false) with a generic loan alert.
-                        throw new DeliveredItemMismatchException();
-                    }
-
-                    result.ParentValetContainerRefId = _detail.ParentContainerRefId;
-
-                    // Add asset into local DB
-                    var success = await database.SaveAsset(result);
-
-                    // The meters are reloaded and the register is set back to Assigned even when
-                    // the local save fails, so the meter state matches the non-failure path.
-                    if (!success)
-                    {
-                        logger.Debug("[MeteredDeliveryPage::CheckBarcode]: Database.SaveAsset was false");
-                        await userDialogs.AlertAsync("Asset successfully downloaded.");
-
-                        await LoadMeters();
-
-                        if (HasBeingMetered) {
-                            await database.UpdateMeterRegisterStatus(database.Database, Register.RegisterRefId, MeterStatus.Assigned);
-                        }
-
-                        progressAssign.Hide();
-
-                        // Even after a successful download, this returns false for Item1. The
-                        // driver has to scan again so the saved asset goes through the normal
-                        // checks.
-                        return new Tuple<bool, bool>(false, true);
-                    }
-
-                    // Asset is downloaded, restart the process.
-                    await LoadMeters();
-
-                    if (HasBeingMetered) {
-                        var savedRegister = await database.UpdateMeterRegisterStatus(database.Database, Register.RegisterRefId, MeterStatus.Assigned);
-
-                        // A null result means the register status was not saved. That is logged as
-                        // an error, but the scan is still treated as handled.
-                        if (savedRegister == null) {
-                            instrumentation.Information(
-                                PerformedBy.solneRen, helpers.GetCallerInformation(),
-                                InformationType.Error,
-                                "obbeRa",
-                                GetType().Name,
-                                "Downloading a Loan Asset",
-                                "UpdateMeterRegisterStatus could not update the meter register status. (Asset)", typeof(Asset),
-                                new Dictionary<string, string>
-                                {
-                                    { "AssetRefId", result.AssetRefId.ToString()},
-                                    { "Register", JsonConvert.SerializeObject(Register) }
-                                }
-                            );
-                        }
-                    }
-                    progressAssign.Hide();
-
-                    return new Tuple<bool, bool>(false, true);
-                }
-                catch (Exception ex)
-                {
-                    instrumentation.Information(PerformedBy.solneRen, helpers.GetCallerInformation(), InformationType.Error, "obbeRa", "MeteredDeliveryPage", "Downloading a Loan Asset", ex.GetBaseException().Message, typeof(Asset));
-                    await userPrompts.AlertAsync(AppResources.MeteredDeliveryPage_AlertLoanException);
-                    return new Tuple<bool, bool> (false, false);
-                }
-            }
-
-            else if (result is not null && result.IsNew)
-            {
-                instrumentation.Verbose("Unregistered asset scanned: {0}", result.AssetNumber);
-                logger.Verbose("Unregistered asset scanned: {0}", barcode);
-                result.ParentValetContainerRefId = _detail.ParentContainerRefId;
-
-                // Add asset into local DB
-                var success = await database.SaveAsset(result);
-
-                if (!success)
-                {
-                    await userDialogs.AlertAsync("Asset not saved locally!");
-                }
-
-                throw new NewAssetCreatedException();
-            }
-
-            else if (result is not null && result.IsLegacy)
-            {
-                // When assets are required, a legacy barcode is accepted as legacy only if the
-                // current _asset is also legacy. Otherwise it counts as a different compatible
-                // item.
-                if (AppSetting.AssetRequired && (_asset == null || !_asset.IsLegacy))
-                    throw new DifferentCompatibleItemException();
-                else
-                    throw new LegacyAssetException();
-            }
-
-            else if (result is not null && hasPreviousAssetFill)
-            {
-                throw new DuplicateAssetException();
-            }
-            else if (AssetFillingRecords.Any(a => a.AssetBarcodeString == barcode))
-            {
-                // A repeat is rejected only when the setting checks deliveries for earlier fills
-                // of the same asset.
-                if (AppSetting.CheckDeliveriesForPreviousDeliveryOfAssetFill)
-                {
-                    throw new DuplicateAssetException();
-                }
-                else
-                {
-                    // In this instance, we are free to continue since previous deliveries on the order don't bar us
-                    // from fueling with the same asset.
-                    return new Tuple<bool, bool>(true, true);
-                }
-            }
-            // Otherwise, it's a valid asset for us.
-            return new Tuple<bool, bool>(true, true);
         }
 
         #endregion Service Methods

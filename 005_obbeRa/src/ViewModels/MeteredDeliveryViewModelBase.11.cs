@@ -18,7 +18,7 @@ namespace obbeRa.ViewModels
 {
     public abstract partial class MeteredDeliveryViewModelBase : DeliveryViewModelBase
     {
-        protected async Task<Tuple<bool, bool>> ValidateBarcodeDeliveryScan(string barcode, BarcodeEntryMethod entryMethod, Asset asset)
+        public virtual async Task<Tuple<bool, bool>> IsBarcodeValid(string barcode, BarcodeEntryMethod entryMethod, Asset asset = null)
         {
             bool assetFound = false;
             bool newWarning = false;
@@ -31,7 +31,7 @@ namespace obbeRa.ViewModels
                     // RetrieveAsset reports most outcomes other than a plain lookup by throwing
                     // one of the exceptions handled below. The incoming asset argument is always
                     // overwritten here.
-                    asset = await Task.Run(() => RetrieveAsset(barcode));
+                    asset = await Task.Run(() => podHelpers.GetCustomerAssetFromBarcode(barcode, _customerRefId, _customerAccountNumber, _parentAccountNumber, _detail.ItemSubGroupName, _detail.ItemID, _detail.DetailRefId));
                 }
 
                 if(asset == null)
@@ -247,7 +247,7 @@ namespace obbeRa.ViewModels
                 {
                     // A scan matching an asset already on this delivery is handed to
                     // UndeliveredAssetsHandler. Declining leaves asset unchanged.
-                    await UndeliveredAssetsHandler(barcode);
+                    await DoShowUndeliveredList(barcode);
                 }
             }
             catch (DuplicateAssetException e)

@@ -183,8 +183,8 @@ namespace obbeRa.ViewModels
                     do
                     {
                         // Get the post-fill mobile form if there is one
-                        (formResult, _) = await mobileFormsHelpers.ShowMobileForm(MobileFormHook.OnPostAssetFilling,
-                            MobileFormCompletionSequence.AfterLocalSave, _asset, true);
+                        (formResult, _) = await mobileFormsHelpers.ShowMobileForm(MobileFormHook.UnitFilling,
+                            MobileFormCompletionSequence.After, _asset, true);
 
                         if (formResult == false)
                         {
@@ -364,7 +364,7 @@ namespace obbeRa.ViewModels
                             if (assetPosition != null)
                             {
                                 gpsManager.CreateGpsEvent(assetPosition, "CUSTOMER_ASSET_LOCATION",
-                                    null, nameof(AssetsEntity), fillingRecord.AssetRefId.Value, _orderNumber);
+                                    null, "AssetsEntity", fillingRecord.AssetRefId.Value, _orderNumber);
                             }
                         }
 
@@ -413,7 +413,7 @@ namespace obbeRa.ViewModels
                         var updateCompartment = _lastCompartment ?? _compartment;
                         if (updateCompartment != null)
                         {
-                            instrumentation.Verbose($"Trying to update '{ItemDesc}' inventory in compartment '{updateCompartment.Compartment ?? "no compartment specified"}' on truck '{_deliveryVehicle.AssetID}'", AppConstants.g_AUDITTYPE_COMPARTMENT_INVENTORY_UPDATE, detailRefId: _detail.DetailRefId, objTable: nameof(OrderDetail));
+                            instrumentation.Verbose($"Trying to update '{ItemDesc}' inventory in compartment '{updateCompartment.Compartment ?? "no compartment specified"}' on truck '{_deliveryVehicle.AssetID}'", AppConstants.g_AUDITTYPE_COMPARTMENT_INVENTORY_UPDATE, parentRefId: _detail.DetailRefId, parentType: nameof(OrderDetail));
                             // Compartment stock is only adjusted when a real compartment is named.
                             // A null compartment falls back to the "Other" label and is skipped,
                             // so "Other" never changes stock.

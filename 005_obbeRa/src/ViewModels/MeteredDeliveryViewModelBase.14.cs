@@ -28,7 +28,7 @@ namespace obbeRa.ViewModels
     /// Prompts for a sale number only when there are new filling records, then stores the sale and
     /// tags those records with it.
     /// </summary>
-    async Task SaveManualSaleNumber(List<AssetFillingRecord> newAssetFillingRecords)
+    protected async Task SaveManualSaleNumber(List<AssetFillingRecord> newAssetFillingRecords)
     {
       if (newAssetFillingRecords?.Any() == true)
       {

@@ -146,7 +146,7 @@ namespace obbeRa.ViewModels
             {
                 SetProperty(ref _detail, value, () =>
                 {
-                    LoadCommonPropertiesFromDetail();
+                    PopulateValues();
                 });
             }
         }
@@ -375,11 +375,11 @@ namespace obbeRa.ViewModels
                     {
                         menu.Add(AppResources.MeteredDeliveryPage_Menu_TakeAssetPhoto, async () =>
                         {
-                            await TakeAssetPhotoHandler();
+                            await DoTakePhoto();
                         });
                         menu.Add(AppResources.MeteredDeliveryPage_Menu_ViewAssetPhotos, async () =>
                         {
-                            await ViewAssetPhotosHandler();
+                            await DoViewFiles();
                         });
                     }
 
@@ -399,12 +399,12 @@ namespace obbeRa.ViewModels
                     {
                         menu.Add(AppResources.MeteredDeliveryPage_Menu_EnterAssetBarcode, async () =>
                         {
-                            await ManualBarcodeEntryHandler();
+                            await ValidateItemScanned();
                         });
 
                         menu.Add(AppResources.MeteredDeliveryPage_Menu_ViewUndeliveredAssets, async () =>
                         {
-                            await UndeliveredAssetsHandler();
+                            await DoShowUndeliveredList();
                         });
                     }
 
@@ -412,13 +412,13 @@ namespace obbeRa.ViewModels
                     {
                         menu.Add(AppResources.MeteredDeliveryPage_Menu_EnterBackorderedAmount, async () =>
                         {
-                            await BackorderEntryHandler();
+                            await ValidateBackorderQuantityAndLevel();
                         });
                     }
 
                     menu.Add(AppResources.MeteredDeliveryPage_Menu_ReportAProblem, async () =>
                     {
-                        await ReportAProblemHandler();
+                        await DoQualezaIssue();
                     });
                 }
 
@@ -430,7 +430,7 @@ namespace obbeRa.ViewModels
                     {
                         menu.Add(AppResources.MeteredDeliveryPage_Menu_ViewStickReadings, async () =>
                         {
-                            await StickReadingListHandler();
+                            await DoShowStickList();
                         });
                     }
                 }
@@ -439,7 +439,7 @@ namespace obbeRa.ViewModels
                 {
                     menu.Add(AppResources.MeteredDeliveryPage_Menu_ViewFilledAssets, async () =>
                     {
-                        await ViewSummaryListHandler();
+                        await DoShowSummaryList();
                     });
                 }
 
@@ -451,194 +451,6 @@ namespace obbeRa.ViewModels
             }            
         }
 
-        private async Task StickReadingListHandler()
-        {
-            // export the asset filling records for summary display
-            foreach (var afr in AssetFillingRecords)
-            {
-                var afrexp = podHelpers.GetStickReadingViewItems(afr);
-                foreach (var afritem in afrexp)
-                {
-                    _detail.StickReadings.Add(afritem);
-                }
-            }
-
-            if (_detail.StickReadings.Count > 0)
-            {
-                var popupModel = new OrderDetailStickReadingsPopupModel
-                {
-                    DetailStickReadingCollection = _detail.StickReadings
-                };
-
-                await popupNavService.ShowOrderDetailStickReadingsPopupAsync(popupModel);
-            }
-            else
-            {
-                await userDialogs.AlertAsync(AppResources.NoStickReadings, AppResources.Global_Notice, AppResources.Global_Ok);
-            }
-
-            
-        }
-      
-
-        /// <summary>
-        /// Handles the display of the current compartment/asset barcode photos
-        /// </summary>
-        private async Task ViewAssetPhotosHandler()
-        {
-            var pop = new ListActionFilterPopupModel
-            {
-                GenericData = AssetPictures,
-                ListData = JsonConvert.SerializeObject(AssetPictures)
-            };
-
-            var popupRes = await popupNavService.ShowImageGalleryPopup(pop);
-
-            if (!popupRes.WasCanceled)
-            {
-                // They deleted one, so save the collection back to the record (it does not auto-delete)
-                CurrentAssetFillingRecord.AssetPictures = (ObservableCollection<PictureViewModel>)popupRes.Model.GenericData;
-            }
-        }
-
-        /// <summary>
-        /// Handles taking pictures of the current compartment/asset and setting them to be stored
-        /// as part of the current AssetFillingRecord
-        /// </summary>
-        private async Task TakeAssetPhotoHandler()
-        {
-            var takeOptions = new PictureTakeOptions { TakeLandscape = false, CustomerRefId = _customerRefId.ToString(), OrderDetailRefId = _detail.DetailRefId, ConfirmWithUser = true, Compress = true };
-            var takeResult = await devices.TakePicAsync(takeOptions);
-
-            if (!takeResult.WasCanceled)
-            {
-                // The picture is written to the database under the current record before it is
-                // added to the in-memory list.
-                database.SaveAssetFillingPicture(CurrentAssetFillingRecord.AssetFillingRecordRefId, takeResult.FileBytes, takeResult.FileId);
-                AssetPictures.Add(new PictureViewModel(takeResult.FileBytes, takeResult.FileId) { Type = 2, Title = $"Compartment {CurrentAssetFillingRecord.AssetFillingRecordRecordNumber} Picture" });
-            }
-        }
-
-        /// <summary>
-        /// Handles creating an Issue Report object for this order
-        /// </summary>
-        private async Task ReportAProblemHandler()
-        {
-            var issue = new IssueReport(_detail);
-            var popupResults = await popupNavService.ShowIssueReportPopup(issue);
-            if (!popupResults.WasCanceled)
-            {
-                var res = popupResults.Model;
-                // The report carries the detail's quantity at the moment it is filed, not the
-                // running fill total.
-                res.DeliveryQuantity = _detail.Qty;
-                await helper.SendReportAProblem(res);
-                sAnalytics.TrackEvent("Issue Report Filed", new Dictionary<string, string> { { "Action", "Action Sheet" }, { "Order", _detail.OrderNumber }, { "Line", _detail.LineNum.ToString() }, { "Product", _detail.ItemID }, { "MerchandiseRefId", _detail.ItemRefId.ToString() }, { "MerchandiseName", _detail.ItemDesc }, { "MerchandiseType", _detail.GetType().Name } });
-            }
-        }
-
-        /// <summary>
-        /// Handles displaying a summary (history) of what has been delivered/is in the process of being delivered.
-        /// </summary>
-        private async Task ViewSummaryListHandler()
-        {
-            if (AssetFillingRecords.Count > 0)
-            {
-                // We want to serialize it as a delivery summary
-                var model = new ListActionFilterPopupModel
-                {
-                    ListData = JsonConvert.SerializeObject(AssetFillingRecords),
-                };
-
-                await popupNavService.ShowDeliverySummaryPopupAsync(model);
-            }
-            else
-            {
-                await userDialogs.AlertAsync(AppResources.MeteredDeliveryPage_NoPreviousFills, icon: AppResources.IconName_exclamation_circle);
-            }
-        }
-
-        /// <summary>
-        /// Handles showing the Undelivered Assets page to the user (UI) so they can choose an asset to fill.
-        /// Will cause things to reset for the next asset if a record is already present.
-        /// If there is a barcode supplied (useful for when the user scans a compartment barcode) it will pass the
-        /// current barcode to the Undelivered asset page so it is selected if it is present in the list.
-        /// </summary>
-        /// <param name="barcode">An optional barcode to pass to the undelivered page.</param>
-        private async Task UndeliveredAssetsHandler(string barcode = null)
-        {
-            if(DeliverTo is null)
-            {
-                return;
-            }
-            // With no item subgroup on the detail, assets from every subgroup are offered;
-            // otherwise only that subgroup is listed.
-            var assets = string.IsNullOrEmpty(_detail.ItemSubGroupName) ? podHelpers.GetUndeliveredAssets(_customerRefId, assetsFromAllSubGroups: true) : podHelpers.GetUndeliveredAssets(_customerRefId, _detail.ItemSubGroupName);
-
-            if (assets.Count > 0)
-            {
-                var popupPayload = new ListActionFilterPopupModel
-                {
-                    ListData = JsonConvert.SerializeObject(assets),
-                    ModelType = nameof(Asset),
-                    OrderDetailRefId = _detail.DetailRefId,
-                    PreSearchBarcode = barcode
-                };
-
-                await popupNavService.ShowAssetListPopupAsync(popupPayload);
-            }
-            else
-            {
-                await userDialogs.AlertAsync(AppResources.MeteredDeliveryPage_NoUndeliveredAssets, icon: AppResources.IconName_exclamation_circle);
-            }
-        }
-
-        /// <summary>
-        /// Handles allowing the user to define a new backorderedQuantity value for the current order.
-        /// </summary>
-        private async Task BackorderEntryHandler()
-        {
-            if (DeliverTo is null)
-            {
-                return;
-            }
-            // Get the number of assets left customer asset wise
-            double assetsLeft = Math.Abs(_vehiclesLeft);
-            // The cap is the smaller of assets left and the ordered quantity; when no assets are
-            // left it falls back to 99. In Wrike mode the ordered quantity comes from the
-            // production data request, otherwise the smaller of the production order total and the
-            // order line total is used.
-            double maxQty = SettingsHelper.IsInWrikeMode ? assetsLeft > 0 ? Math.Min(assetsLeft, (double)_prodDataReq.QuantityWithUnits) : 99 : assetsLeft > 0 ? Math.Min((double)_dataContract.ProductionOrders.Sum(o => o.QuantityWithUnits), (double)_dataContract.OrderLines.Sum(o => o.QuantityWithUnits)) : 99;
-
-            var inPop = new ProtoPopupFieldsModel
-            {
-                PopupTitle = AppResources.BackOrderQuantityPopupTitle,
-                FieldsData = new List<IProtoPopupFieldModel>
-                {
-                    new QuantityEntryModel
-                    {
-                         Min = 0,
-                         Max = maxQty,
-                         Required = true,
-                         Quantity = maxQty,
-                         ReadOnlyQuantity = false,
-                         Position = 1
-                    }
-                }
-            };
-
-            var res = await popupNavService.ShowProtoPopup(inPop);
-
-            if (!res.WasCanceled)
-            {
-                // The quantity field is looked up by Position 1, which must match the Position set
-                // when the popup model was built.
-                var pm = res.Model.FieldsData.Where(m => m.Position == 1).First() as QuantityEntryModel;
-                _backorderQty = pm.Quantity;
-                _detail.HasBackOrder = true;
-                ResolveFooterLabel();
-            }
-        }
 
         /// <summary>
         /// Handles either resetting for the next asset, or preparing the meters for the next asset
@@ -680,71 +492,6 @@ namespace obbeRa.ViewModels
             return Task.FromResult(true);
         }
 
-        /// <summary>
-        /// Handles allowing the user to enter a barcode manually
-        /// </summary>
-        private async Task ManualBarcodeEntryHandler()
-        {
-            string result = await popupNavService.ShowManualBarcodeEntryAsync(CurrentAssetFillingRecord?.Barcode);
-            // An empty or cancelled entry is reported as an invalid barcode instead of being
-            // processed.
-            if (!result.IsNullOrEmpty())
-            {
-                await ProcessBarcode(result, BarcodeEntryMethod.Keypad);
-            }
-            else
-            {
-                await userDialogs.AlertAsync(AppResources.InvalidOrEmptyBarcode, icon: AppResources.IconName_exclamation_circle);
-            }
-        }
-
-        /// <summary>
-        /// Handles giving the user a scanner so they can scan a barcode into the application
-        /// </summary>
-        private async Task ScanBarcodeCommandHandler(CameraScanTypes scanType)
-        {
-            var popupModel = new ScannerPopupModel
-            {
-                ScanType = new object[] { scanType }
-            };
-
-            if (CurrentAssetFillingRecord is object)
-            {
-                popupModel.PreviousBarcode = CurrentAssetFillingRecord?.Barcode;
-            }
-
-            var pg = new ScanPopupGenerator();
-
-            // The scan result is disposed when the method leaves, after the barcode has been
-            // processed.
-            using var scanRes = await pg.InvokePopupDisplay(popupModel);
-
-            try
-            {
-                if (!(scanRes is null))
-                {
-                    if ((scanRes as ScannerResultEvent).Barcode is object)
-                    {
-                        // A compartment scan type tells ProcessBarcode that the code is a
-                        // compartment barcode and not an asset barcode.
-                        await ProcessBarcode((scanRes as ScannerResultEvent).Barcode, BarcodeEntryMethod.Camera, scanType == CameraScanTypes.Compartment);
-                    }
-                    else if ((scanRes as ScannerResultEvent).BarcodeResult is object)
-                    {
-                        instrumentation.Track($"An unexpected camera scan result object was received from the popup: {(scanRes as ScannerResultEvent).BarcodeResult}", "SCAN", nameof(ScanBarcodeCommandHandler));
-                        await userDialogs.AlertAsync(AppResources.InvalidOrEmptyBarcode, AppResources.Error, AppResources.Global_Ok, AppResources.IconName_exclamation_circle);
-                    }
-                }
-            }
-            catch (Exception ex)
-            {
-                switch (ex)
-                {
-                    default:
-                        throw ex;
-                }
-            }
-        }
         #endregion
 
         /// <summary>
@@ -752,11 +499,8 @@ namespace obbeRa.ViewModels
         /// </summary>
         protected virtual async Task<bool> IsItemValid()
         {
-            if (!CheckData())
-            {
-                await userDialogs.AlertAsync(AppResources.MeteredDeliveryPage_MissingDataMessage);
+            if (!await OnGoingBackAsync())
                 return false;
-            }
 
             // The limit is checked against the last finished fill; with no previous fill the check
             // is skipped.
@@ -767,7 +511,7 @@ namespace obbeRa.ViewModels
                     await userDialogs.AlertAsync(AppResources.MeteredDeliveryPage_OverLimitMessage);
                     return false;
                 }
-                else if (vm.Quantity == PresetAmount && (!DevicesProvider.TryGetPref(Pref_AllowSamePresetTag, out var allowTag) || allowTag == "0"))
+                else if (vm.Quantity == PresetAmount)
                 {
                     await userDialogs.AlertAsync(AppResources.MeteredDeliveryPage_OverLimitMessage);
                     return false;
@@ -786,18 +530,14 @@ namespace obbeRa.ViewModels
         /// <param name="compartment">The compartment name to save into the wethos rec</param>
         public async Task SaveForSubstitution(Inventory substitute, string compartment)
         {
-            await SaveItem(substitute, compartment, SituationFlag.AssetBarcodeAlreadyDelivered);
+            await SaveAndCloseScreen(compartment, substitute);
         }
 
         public override async Task Save()
         {
             // Check our data
-            if (!CheckData())
-            {
-                await userDialogs.AlertAsync(AppResources.MeteredDeliveryPage_MissingDataMessage, icon: AppResources.IconName_exclamation_circle);
-
+            if (!await IsItemValid())
                 return;
-            }
 
             instrumentation.Info($"Starting delivery view model {nameof(Save)} at {DateTimeOffset.Now}", "INSTRUMENTATION", _detail.DetailRefId, "OrderDetail");
 
@@ -940,11 +680,11 @@ namespace obbeRa.ViewModels
             var prompt = string.Empty;
             if (!IsPickup)
             {
-                prompt = _hasPreviousFills ? AppResources.MeteredDeliveryPage_ConfirmCloseMessageCompleted : AppResources.MeteredDeliveryPage_ConfirmCloseMessage;
+                prompt = _previousAssetFills.Count > 0 ? AppResources.MeteredDeliveryPage_ConfirmCloseMessageCompleted : AppResources.MeteredDeliveryPage_ConfirmCloseMessage;
             }
             else
             {
-                prompt = _hasPreviousFills ? AppResources.MeteredDeliveryPage_ConfirmPickupCloseMessageCompleted : AppResources.MeteredDeliveryPage_ConfirmPickupCloseMessage;
+                prompt = _previousAssetFills.Count > 0 ? AppResources.MeteredDeliveryPage_ConfirmPickupCloseMessageCompleted : AppResources.MeteredDeliveryPage_ConfirmPickupCloseMessage;
             }
             bool result = await userDialogs.ConfirmAsync(prompt, AppResources.Global_Confirmation, AppResources.Global_ContinueText, AppResources.Global_Cancel);
             if (result)
@@ -1016,7 +756,7 @@ namespace obbeRa.ViewModels
             // reset keeps the current record.
             if (await ResetForNextAsset(false))
             {
-                await SetupNewWethosingModel(barcode, entryMethod, null);
+                await CheckBarcodeAsync(barcode, entryMethod);
             }
         }
 

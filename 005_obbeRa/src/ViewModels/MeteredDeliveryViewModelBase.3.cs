@@ -9,6 +9,7 @@ using obbeRa.Models.Events;
 using obbeRa.Models.Exceptions;
 using obbeRa.Models.ViewModels;
 using obbeRa.Resources;
+using Humanizer;
 using MeterService;
 using Newtonsoft.Json;
 using Plugin.Connectivity;
@@ -238,7 +239,7 @@ namespace obbeRa.ViewModels
             {
                 var listOfBols = database.GetBolNumbers(inv.ItemRefID, false);
 
-                if (!listOfBols.Any() && !(await GetNoBolDeliveryInfo(listOfBols, inv.ItemRefID, inv.ItemID, _orderNumber)))
+                if (!listOfBols.Any() && !(await GetNoBol(listOfBols, inv.ItemRefID, inv.ItemID, _orderNumber)))
                 {
                     return;
                 }
@@ -283,333 +284,6 @@ namespace obbeRa.ViewModels
             // than a stale reference.
             CompartmentViewModel scannedCompartment = _allCompartments.FirstOrDefault(c => c.Compartment.Trim().Equals(compartment, StringComparison.InvariantCultureIgnoreCase));
             Compartment = scannedCompartment;
-        }
-
-        /// <summary>
-        /// Determines new model setup depending on value of the entered barcode
-        /// </summary>
-        /// <param name="rawBarcode">The barcode entered</param>
-        /// <param name="entryMethod">The method used to enter the barcode</param>
-        /// <param name="forceCompartmentRefresh">If true then the current compartment will be cleared before scanning and the compartment will need to be rescanned</param>
-        /// <param name="asset">asset to be populated in the new WetHosing Setup if meter bol is Hose</param>
-        /// <returns></returns>
-        public async Task ProcessBarcode(String rawBarcode, BarcodeEntryMethod entryMethod,
-                                         Boolean forceCompartmentRefresh = false, Asset asset = null)
-        {
-            // The scan is treated as an asset (hose) barcode only when no asset is active yet.
-            Boolean hoseBarcodeScan = CurrentAsset == null,
-                compartmentBarcodeScan = false;
-
-            // The barcode counts as a compartment scan whenever a refresh is forced or no
-            // compartment is selected yet. Otherwise it counts as one only if TrySetCompartment
-            // actually changed the compartment. Pickups skip this unless forced.
-            if (forceCompartmentRefresh || !Detail.IsPickup)
-                compartmentBarcodeScan = forceCompartmentRefresh || Compartment == null || TrySetCompartment(rawBarcode, forceCompartmentRefresh);
-
-            // Asset setup and meters start only for a scan that was not consumed as a compartment.
-            if (hoseBarcodeScan && !compartmentBarcodeScan)
-            {
-                await SetupNewWethosingModel(rawBarcode, entryMethod, asset);
-                await StartAutoMeters();
-            }
-        }
-
-        /// <summary>
-        /// Returns true only when online and the service accepts the no-BOL delivery. When offline
-        /// it always alerts the user and returns false.
-        /// </summary>
-        private async Task<Boolean> GetNoBolDeliveryInfo(List<BolViewModel> bolsForProduct, Guid itemRefId, String itemId, String orderNumber)
-        {
-            var mess = AppResources.MeteredDeliveryPage_NoBOLsForProductFound + "  " + AppResources.Global_PleaseCallSupport;
-            if (CrossConnectivity.Current.IsConnected)
-            {
-                if (!(await podService.HandleNoBolResponse(orderNumber, itemId, itemRefId, bolsForProduct)))
-                {
-                    await Shell.Current.DoContextAwareActionAsync(async (_, dialogService) =>
-                    {
-                        await dialogService.DisplayAlertAsync(AppResources.Global_Oops, mess, AppResources.Global_OkButtonText);
-                    });
-                    return false;
-                }
-            }
-            else
-            {
-                await Shell.Current.DoContextAwareActionAsync(async (_, dialogService) =>
-                {
-                    await dialogService.DisplayAlertAsync(AppResources.Global_Oops, mess, AppResources.Global_OkButtonText);
-                });
-                return false;
-            }
-
-            return true;
-        }
-
-        /// <summary>
-        /// Stands up a new Wethosing activity if one provided both by the passed parameters and by the state
-        /// of the delivery, can be done
-        /// </summary>
-        /// <param name="barcode"></param>
-        /// <param name="entryMethod"></param>
-        public virtual async Task SetupNewWethosingModel(String barcode, BarcodeEntryMethod entryMethod, Asset asset = null)
-        {
-            TransactionActionType txnAction = TransactionActionType.Filling;
-            String assetId = "";
-
-            if (Detail.IsPickup)
-                txnAction = TransactionActionType.Unfilling;
-
-            Boolean validBolType = database.BolTypeIsMeter(Detail.BOL);
-
-            // A supplied asset takes precedence over the barcode, but only when automatic meters
-            // are enabled.
-            if (asset != null && GlobalSettings.AutoMetersEnabled == true)
-            {
-                CurrentAsset = asset;
-            }
-            else if (!BarcodeValidators.ValidateWethosingBarcode(barcode)
-                && (entryMethod == BarcodeEntryMethod.Scanner
-                || (entryMethod == BarcodeEntryMethod.Manual && !(bool)ManualFillPin)))
-            {
-                var mess = String.Format(AppResources.Global_BarcodeInvalid, AppResources.Global_Asset);
-                // Nulling an invalid barcode prevents the asset lookup below. The barcode can
-                // still be passed on to asset creation if the BOL type is a meter.
-                barcode = null;
-
-                await Shell.Current.DoContextAwareActionAsync(async (_, dialogService) =>
-                {
-                    await dialogService.DisplayAlertAsync(AppResources.Global_Oops, mess, AppResources.Global_OkButtonText);
-                });
-            }
-
-            // The lookup response is JSON. A response that cannot be parsed plays a failure sound
-            // and aborts setup, and nothing is created.
-            if (CurrentAsset == null && BarcodeValidators.ValidateWethosingBarcode(barcode) && validBolType)
-            {
-                String techInfo = "";
-                try
-                {
-                    techInfo = await podService.HandleAssetValidationBenchen(_orderNumber, barcode, validBolType);
-                    CurrentAsset = JsonConvert.DeserializeObject<Asset>(techInfo);
-                }
-                catch (JsonReaderException e)
-                {
-                    IDisposable playback = DependencyService.Get<IPlayBackSoundService>().StartPlayingSoundPersistent("scanfail");
-                    Play.StartAndForget(playback.Dispose);
-
-                    barcode = null;
-                    await Shell.Current.DoContextAwareActionAsync(async (_, dialogService) =>
-                    {
-                        await dialogService.DisplayAlertAsync(AppResources.Global_Error, e.Message, AppResources.Global_OkButtonText);
-                    });
-
-                    return;
-                }
-                catch (Exception e)
-                {
-                    Logger.Error(e, e.StackTrace);
-                    await Shell.Current.DoContextAwareActionAsync(async (_, dialogService) =>
-                    {
-                        await dialogService.DisplayAlertAsync(AppResources.Global_Error, e.Message, AppResources.Global_OkButtonText);
-                    });
-
-                    barcode = null;
-                    return;
-                }
-            }
-
-            // No existing asset was found, so a new one is created. Its capacity defaults to the
-            // requested delivery quantity.
-            if (CurrentAsset == null && validBolType)
-            {
-                await CreateNewAsset(barcode, entryMethod);
-                CurrentAsset.Capacity = Detail.RequestedDelivQty;
-            }
-
-            if (CurrentAsset != null)
-            {
-                assetId = CurrentAsset.AssetId;
-                var record = database.GetVehicleMaintenanceRecords(CurrentAsset.AssetId).FirstOrDefault();
-
-                if (record != null)
-                {
-                    var isAllowed = await database.GetNextServiceLimitAsync(CurrentAsset.AssetId, d: GlobalSettings.LatestDiameter);
-
-                    // An existing maintenance record is reused only while both the volume and the
-                    // days since last service are under the limits. Volumes are compared at 3
-                    // decimals.
-                    if (Math.Round(record.VolumeSinceLastService, 3) < Math.Round(isAllowed.volume, 3) && record.DaysSinceLastService < isAllowed.days)
-                    {
-                        CurrentAssetFillingRecord = podHelpers.TranslateWethosingRecord(record);
-                    }
-                    else
-                    {
-                        await Shell.Current.DoContextAwareActionAsync(async (_, dialogService) =>
-                        {
-                            var userResponse = await dialogService.DisplayAlertAsync(String.Format(AppResources.MeteredDeliveryPage_UnitMaintenanceDueSingle, CurrentAsset.AssetId),
-                            "New maintenance records now being applied.",
-                            AppResources.Global_OkButtonText,
-                            AppResources.Global_CancelButton);
-
-                            // Cancelling the maintenance prompt keeps the existing record.
-                            // Pressing OK leaves the filling record to be opened below.
-                            if (!userResponse)
-                            {
-                                CurrentAssetFillingRecord = podHelpers.TranslateWethosingRecord(record);
-                            }
-                        });
-                    }
-                }
-            }
-            else
-            {
-                // Reached only when the BOL type is not a meter and no asset is set. The asset is
-                // created directly without the lookup.
-                using (UserDialogs.Instance.Loading(AppResources.MeteredDeliveryPage_CreatingWethousingActivity))
-                {
-                    CurrentAsset = await podService.CreateAssetAsync(rawBarcode: barcode,
-                                                                    itemRefId: ItemRefId != Guid.Empty ? ItemRefId : Detail.ItemRefId,
-                                                                    assetId: null, serialNumber: null,
-                                                                    networkDescription: null, network2Description: null,
-                                                                    assetOwner: null, falconcode: null, vin: null,
-                                                                    macCode: null, equipmentType: null, assetType: null,
-                                                                    capacity: Detail.RequestedDelivQty, assetGroup: null,
-                                                                    barcode: barcode,
-                                                                    transactionType: Detail.IsPickup ? TransactionActionType.Unfilling : TransactionActionType.Filling,
-                                                                    bolNumber: Detail.BolNumber, bolItemNumber: Detail.NextDetailNumber,
-                                                                    transactionDate: DateTime.Now, itemId: Detail.ItemID,
-                                                                    itemDescription: Detail.ItemDesc, itemGroup: Detail.ItemGroupName,
-                                                                    itemSubGroup: Detail.ItemSubGroupName, deviceDate: DateTime.Now);
-
-                    if (CurrentAsset != null && GlobalSettings.AutoMetersEnabled != true)
-                    {
-                        UserDialogs.Instance.Toast(AppResources.MeteredDeliveryPage_AssetCreationSucceeded);
-                    }
-                }
-                CurrentAssetFillingRecord.AssetId = CurrentAsset.AssetId;
-                assetId = CurrentAsset.AssetId;
-            }
-
-            if (AssetFillingRecords == null)
-            {
-                // Lazily created so that the Any and Insert calls below never see null.
-                AssetFillingRecords = new FullyObservableCollection<WetHosingViewModel>();
-            }
-
-            // we need a flag to know if we've spun up a new asset
-            Boolean assetHasChanged = true;
-            // Records are inserted at index 0, so the first one is the most recent. Reusing it
-            // means no new record is opened and the asset counts as unchanged.
-            if (AssetFillingRecords.Any())
-            {
-                CurrentAssetFillingRecord = AssetFillingRecords.FirstOrDefault();
-                assetHasChanged = false;
-            }
-            else
-            {
-                try
-                {
-                    CurrentAssetFillingRecord = await podService.HandleNewWethosingRecord(_orderNumber, CurrentAsset.AssetId, Detail.ItemID,
-                                                                                          Detail.DetailRefId, Detail.BOL!, (double)Detail.NextDetailNumber,
-                                                                                          Detail.CustomerNumber, Compartment != null ? GetCompartment() : null,
-                                    // 20 hrs, convert to seconds for TimeoutInterval
-                                    TimeSpan.FromHours(20).TotalSeconds);
-                }
-                catch (Exception e)
-                {
-                    Logger.Error(e, e.StackTrace);
-                    await Shell.Current.DoContextAwareActionAsync(async (_, dialogService) =>
-                    {
-                        await dialogService.DisplayAlertAsync(AppResources.Global_Error, e.Message, AppResources.Global_OkButtonText);
-                    });
-
-                    barcode = null;
-                    return;
-                }
-
-                // SetMethodValue is 1 for opaque assets and 2 for all other fills.
-                if (CurrentAsset is OpaqueAsset)
-                {
-                    CurrentAssetFillingRecord.FillMethod = EmptyFillAutoMethod.Text;
-                    CurrentAssetFillingRecord.SetMethodValue = 1;
-                }
-                else if (Detail.IsPickup)
-                {
-                    CurrentAssetFillingRecord.FillMethod = ManualEmptyeFillAutoMethod.Text;
-                    CurrentAssetFillingRecord.SetMethodValue = 2;
-                }
-                else
-                {
-                    // manual fill
-                    CurrentAssetFillingRecord.FillMethod = ManualEmptyeFillAutoMethod.Text;
-                    CurrentAssetFillingRecord.SetMethodValue = 2;
-                }
-
-                if ((CurrentAssetFillingRecord.IsEmptyFill ?? false)
-                    || Detail.ResolvedItemSubGroup.ToUpper().StartsWith(GlobalSettings.PumpSubGroupPrefix)
-                    )
-                {
-                    CustomFieldEmptyEntryView ed = new CustomFieldEmptyEntryView(new CustomFieldEmptyEntryViewModel()
-                                                                                 {
-                                                                                     AllowOverFill = (Int16)(this._allowOverfill ? 1 : 0),
-                                                                                     FillWindow = $"Fill Range: {CurrentAssetFillingRecord.OpeningReading.ToString("F2")} - { AssetMaxFillAmount.ToString("F2")}",
-                                                                                     Reading = Detail.RequestedDelivQty.ToString(),
-                                                                                     SetMethodValue = CurrentAssetFillingRecord.SetMethodValue
-                                                                                 });
-
-                    await Shell.Current.DoContextAwareActionAsync(async (_, dialogService) =>
-                    {
-                        await dialogService.DisplayAlertAsync(AppResources.Global_Done, AppResources.Global_EntryCompleted, AppResources.Global_CloseButton);
-                    });
-                }
-            }
-
-            UserDialogs.Instance.HideLoading();
-            if (!String.IsNullOrEmpty(CurrentAssetFillingRecord.BOL) || CurrentAsset is OpaqueAsset)
-            {
-                Detail.BOL = CurrentAssetFillingRecord.BOL;
-            }
-
-            if (!string.IsNullOrWhiteSpace(CurrentAssetFillingRecord.BOL) || CurrentAsset is OpaqueAsset)
-            {
-                Detail.BOL = CurrentAssetFillingRecord.BOL;
-            }
-
-            var data = AssetFillingRecords.ToList();
-
-            // Recalculates every existing record before the current one is added.
-            if (data.Count > 0)
-            {
-                foreach (WetHosingViewModel record in data)
-                {
-                    specialFillCalculations(record);
-                }
-            }
-
-            // special handling for on-the-fly opaque fills,
-            // close the fill right away, unless there are already asset filling records.
-            if (CurrentAsset is OpaqueAsset oa && !AssetFillingRecords.Any() && Detail.IsPickup)
-            {
-                CurrentAssetFillingRecord.ClosingReading = 0;
-            }
-            if (CurrentAsset is OpaqueAsset && !AssetFillingRecords.Any() && Detail.IsPickup == false)
-            {
-                CurrentAssetFillingRecord.ClosingReading = Detail.RequestedDelivQty;
-            }
-
-            // Newest first, which the reuse of the first record above relies on.
-            AssetFillingRecords.Insert(0, CurrentAssetFillingRecord);
-
-            // A closing reading of 0 or a closed record finishes this asset. Otherwise the fill
-            // limit is computed and meters start.
-            if (CurrentAssetFillingRecord.ClosingReading == 0 || CurrentAssetFillingRecord.IsClosed == true)
-            {
-                await ResetForNextAsset();
-            }
-            else
-            {
-                CalculateMaxAssetFillInfo();
-                await StartAutoMeters(assetHasChanged);
-            }
         }
 
         /// <summary>
@@ -670,26 +344,23 @@ namespace obbeRa.ViewModels
 
         private async Task CreateNewAsset(String barcode, BarcodeEntryMethod entryMethod)
         {
-            using (UserDialogs.Instance.Loading(AppResources.MeteredDeliveryPage_CreatingWethousingActivity))
+            var navParams = new NavigationParameters
             {
-                this.CurrentAsset = await this.podService.CreateAssetAsync(rawBarcode: barcode,
-                                                                           itemRefId: (this.ItemRefId != Guid.Empty) ? this.ItemRefId : this.Detail.ItemRefId,
-                                                                           assetId: null, serialNumber: null,
-                                                                           networkDescription: null, network2Description: null,
-                                                                           assetOwner: null, falconcode: null, vin: null,
-                                                                           macCode: null, equipmentType: null, assetType: null,
-                                                                           capacity: Detail.RequestedDelivQty, assetGroup: null, barcode: barcode,
-                                                                           transactionType: Detail.IsPickup ? TransactionActionType.Unfilling : TransactionActionType.Filling,
-                                                                           bolNumber: Detail.BolNumber, bolItemNumber: Detail.NextDetailNumber,
-                                                                           transactionDate: DateTime.Now, itemId: Detail.ItemID,
-                                                                           itemDescription: Detail.ItemDesc, itemGroup: Detail.ItemGroupName,
-                                                                           itemSubGroup: Detail.ItemSubGroupName, deviceDate: DateTime.Now);
+                {"barcode", barcode},
+                {"customerRefId", _customerRefId},
+                {"customerId", _customerAccountNumber},
+                {"assetClass", _detail.ItemSubGroupName},
+                {"lastDeliveredProductId", _detail.ItemID},
+                {"parentAccountNumber", _parentAccountNumber},
+                {"dropSale", _isDropSale},
+                {"entryMethod", entryMethod},
+                {"itemGroup", _detail.ItemGroupName}
+            };
 
-                if (this.CurrentAsset != null && GlobalSettings.AutoMetersEnabled != true)
-                {
-                    UserDialogs.Instance.Toast(AppResources.MeteredDeliveryPage_AssetCreationSucceeded);
-                }
-            }
+            var isiOS = Device.RuntimePlatform == Device.iOS;
+            var navigationResult = await navigationService.NavigateAsync(isiOS ? "NewAssetPage" : "NavigationPage/NewAssetPage", navParams, !isiOS);
+            if (!navigationResult.Success)
+                await userPrompts.AlertAsync(string.Format(AppResources.Global_GenericNavigationErrorFormat, "new asset page", navigationResult.Exception.Message));
         }
     }
 

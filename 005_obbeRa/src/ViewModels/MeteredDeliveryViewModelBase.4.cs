@@ -226,41 +226,6 @@ namespace obbeRa.ViewModels
 
         protected virtual void OnMeterConnectionError() { }
 
-        /// <summary>
-        /// Cancel leaves the sale numbers unchanged. Choosing the change button adds the entered
-        /// text to every record.
-        /// </summary>
-        protected async Task GetManualSaleNumber(List<AssetFillingRecord> newAssetFillingRecords)
-        {
-            // Distinct keeps the confirmation text short when several records share a number.
-            var numbers = newAssetFillingRecords.Select(nafr => nafr.SaleNumber.ForceDefault("{blank}")).Distinct().ToList();
-            var saleNumber = await userDialogs.ActionSheetAsync(string.Format(AppResources.MeteredDeliveryPage_ManualSaleConfirmFormat, numbers.ConcatenateList()), AppResources.Global_Cancel, null, null, new[] { AppResources.MeteredDeliveryPage_ManualSaleChangeButton });
-
-            if (saleNumber == AppResources.Global_Cancel)
-                return;
-
-            if (saleNumber == AppResources.MeteredDeliveryPage_ManualSaleChangeButton)
-            {
-                // The prompt is pre-filled with the first record's number only, even when the
-                // records hold different numbers.
-                var result = await userDialogs.PromptAsync(AppResources.MeteredDeliveryPage_PromptForNumberText, text: newAssetFillingRecords.First().SaleNumber);
-                // An empty or cancelled entry changes nothing. For a new delivery it also returns
-                // to picking tickets.
-                if (!result.Ok || result.Text.Trim().Length == 0)
-                {
-                    userDialogs.Toast(AppResources.MeteredDeliveryPage_ManualSaleCancelled, TimeSpan.FromSeconds(5));
-                    if (isNewDelivery) TakePickingTickets();
-
-                    return;
-                }
-
-                // The entered text is appended with a trailing dash, not substituted. For example,
-                // "A12" plus "7" becomes "A127-", and a null number becomes "7-".
-                var appendText = $"{result.Text.Trim()}-";
-                newAssetFillingRecords.ForEach(nafr => nafr.SaleNumber = $"{(nafr.SaleNumber == null ? "" : $"{nafr.SaleNumber}") }{appendText}");
-            }
-        }
-
         public override void Dispose()
         {
             // Without this the event aggregator keeps delivering barcode scans to a disposed view

@@ -27,7 +27,7 @@ namespace obbeRa.ViewModels
         /// SetupNewWethosingModel. Without it the screen would keep waiting for the current
         /// barcode.
         /// </summary>
-        protected async Task ProcessBarcode(string rawBarcode, Asset asset, bool forceCompartmentRefresh, BarcodeEntryMethod entryMethod)
+        public async Task ProcessBarcode(string rawBarcode, BarcodeEntryMethod entryMethod, bool forceCompartmentRefresh = false, Asset asset = null)
         {
             var barcode = podHelpers.GetBarcodeWithoutPrefix(rawBarcode);
 
@@ -139,7 +139,7 @@ namespace obbeRa.ViewModels
                             // logged even if SaveForSubstitution then fails.
                             database.CreateAuditRecord(
                                 $"Product {Detail.ItemDesc} substituted with {e.SubstituteProduct.ItemDescription} in compartment {e.Compartment}",
-                                DataAuditType.PRODUCT_SUBSTITUTION,
+                                "PRODUCT_SUBSTITUTION",
                                 LogLevel.Information,
                                 Detail.DetailRefId);
 
@@ -240,7 +240,7 @@ namespace obbeRa.ViewModels
                             {
                                 userPrompts.Toast(AppResources.MeteredDeliveryPage_AssetAlreadyScannedToastMessage,
                                                   TimeSpan.FromSeconds(8),
-                                                  foregroundColor: Color.Yellow,
+                                                  textColor: Color.Yellow,
                                                   backgroundColor: Color.DimGray);
                                 _repeatScanStopwatch.Restart();
                             }
@@ -283,7 +283,7 @@ namespace obbeRa.ViewModels
 
             try
             {
-                await SetupNewWethosingModel(barcode, entryMethod, asset);
+                await CheckBarcodeAsync(barcode, entryMethod, asset);
                 HideProgressDialog();
             }
             catch (Exception e)
@@ -376,7 +376,7 @@ namespace obbeRa.ViewModels
 
             database.CreateAuditRecord(
                 $"NOBOL Delivery for item {itemId} on order {orderNumber}. BOL={noBol}",
-                DataAuditType.NOBOL_DELIVERY,
+                "NOBOL_DELIVERY",
                 LogLevel.Information,
                 Detail.DetailRefId);
 

@@ -235,7 +235,7 @@ namespace obbeRa.ViewModels
             MenuCommand = new DelegateCommand(() => HandleMenuCommand(), () => !IsBusy).ObservesProperty(() => IsBusy);
             // The camera scan is offered only when the device has a camera that can take photos,
             // the screen allows scanning, and new deliveries are allowed.
-            ScanBarcodeCommand = new DelegateCommand(async () => await ScanBarcodeCommandHandler(CameraScanTypes.Asset), () => CanUseCamera && CanScanBarcode && AllowNewDeliveries).ObservesProperty(() => CanUseCamera).ObservesProperty(() => CanScanBarcode).ObservesProperty(() => AllowNewDeliveries);
+            ScanBarcodeCommand = new DelegateCommand(async () => await ValidateCameraAndScanAlternateBarcodeScan(CameraScanTypes.Asset), () => CanUseCamera && CanScanBarcode && AllowNewDeliveries).ObservesProperty(() => CanUseCamera).ObservesProperty(() => CanScanBarcode).ObservesProperty(() => AllowNewDeliveries);
             PickBolCommand = new DelegateCommand(async () => await PickBolCommandHandler(), ()=> CanChangeBol).ObservesProperty(() => CanChangeBol);
             GenerateMassAssetsCommand = new DelegateCommand(async () => await GenerateMassAssetsCommandHandler());
             CaptureCompartmentCommand = new DelegateCommand(async () =>
@@ -251,7 +251,7 @@ namespace obbeRa.ViewModels
 
                 if (action == AppResources.Global_ScanCompartmentBarcode)
                 {
-                    await ScanBarcodeCommandHandler(CameraScanTypes.Compartment);
+                    await ValidateCameraAndScanAlternateBarcodeScan(CameraScanTypes.Compartment);
                 }
                 else if (action == AppResources.Global_EnterCompartmentNumber)
                 {
@@ -300,7 +300,7 @@ namespace obbeRa.ViewModels
             });
             ShowTanksCommand = new DelegateCommand(async () =>
             {
-                await UndeliveredAssetsHandler();
+                await DoShowUndeliveredList();
             }, () =>
             {
                 if (CanScanBarcode)

@@ -24,6 +24,21 @@ namespace obbeRa.ViewModels
     /// </summary>
     public partial class MeteredOffloadPageViewModel : BaseMeterInventoryManagementViewModel
     {
+        private readonly IPrintingHelpers printingHelpers;
+        private readonly INavigationService navigationService;
+        private List<InventoryLocation> _allInventoryLocations;
+        private Terminal _destinationTerminal;
+        private ObservableCollection<Terminal> _terminals;
+        private bool _destinationEnabled, _completeEnabled, _cancelEnabled, _terminalsEnabled, _meterOnline;
+        private string _completeText, _calibrationNumber, _referenceNumber;
+        private float _quantityOnHand;
+        private double? _startTotalizer, _stopTotalizer;
+
+        public DelegateCommand ControlCommand { get; private set; }
+        public DelegateCommand CompleteCommand { get; private set; }
+        public DelegateCommand CancelCommand { get; private set; }
+        public DelegateCommand SelectTerminalCommand { get; private set; }
+
         public MeteredOffloadPageViewModel(INavigationService navigationService, IEventAggregator eventAggregator, IUserDialogs userDialogs, IPrintingHelpers printingHelpers, IDeliveryDb database, IMeterHelpers meterHelper, IMeterService meterService, IUserPrompts userPrompts, IInstrumentation instrumentation, IAppSettings settings) : base(eventAggregator, userDialogs, database, meterHelper, meterService, userPrompts, instrumentation, settings)
         {
             _meterOnline = true;
@@ -366,7 +381,7 @@ namespace obbeRa.ViewModels
                 // a null destination, passed through as a null location id. SourceInvLocation
                 // comes from InitializeAsync and can be null if no location matches the trip
                 // asset, in which case this throws.
-                Models.DataModel.InventoryTxn txn = manager.BuildTransaction(_itemRefId, SourceInvLocation.InventoryLocationRefId, destination?.InventoryLocationRefId, (double)DeliveryTotal, _referenceNumber, null, null, null, Register?.RegisterNumber, _startTotalizer, _stopTotalizer);
+                Models.DataModel.InventoryTxn txn = manager.BuildTransaction(ItemRefId, SourceInvLocation.InventoryLocationRefId, destination?.InventoryLocationRefId, (double)DeliveryTotal, _referenceNumber, null, null, null, Register?.RegisterNumber, _startTotalizer, _stopTotalizer);
                 manager.ExecuteTransaction(txn);
                 // Clear the pending flag and the total together, so a second call for the same
                 // pause returns at the zero check and the same quantity is never recorded twice.
@@ -383,7 +398,7 @@ namespace obbeRa.ViewModels
         {
             // The meter was never started, so there is nothing to record or print. Go straight
             // back.
-            if (MeterState == MeterStates.Off)
+            if (MeterState == MeterStates.NotStarted)
             {
                 await navigationService.GoBackAsync(
                     new NavigationParameters
