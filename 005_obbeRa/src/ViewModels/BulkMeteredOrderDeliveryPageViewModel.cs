@@ -76,7 +76,10 @@ namespace obbeRa.ViewModels
                 await TryPause();
             });
             presetToken = eventAggregator.GetEvent<PresetEvent>().Subscribe(async presetAmount => await TryPause());
+            ControlCommand = new Prism.Commands.DelegateCommand(async () => await ControlCommandHandler(), () => !IsBusy).ObservesProperty(() => IsBusy);
         }
+
+        public System.Windows.Input.ICommand ControlCommand { get; private set; }
 
         #region INavigationAware
 

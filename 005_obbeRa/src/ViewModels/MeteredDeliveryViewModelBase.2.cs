@@ -689,7 +689,7 @@ namespace obbeRa.ViewModels
             bool result = await userDialogs.ConfirmAsync(prompt, AppResources.Global_Confirmation, AppResources.Global_ContinueText, AppResources.Global_Cancel);
             if (result)
             {
-                await navigationService.GoBackAsync();
+                await CheckDelivery();
             }
         }
 

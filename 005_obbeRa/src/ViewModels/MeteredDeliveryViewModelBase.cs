@@ -238,6 +238,7 @@ namespace obbeRa.ViewModels
             ScanBarcodeCommand = new DelegateCommand(async () => await ValidateCameraAndScanAlternateBarcodeScan(CameraScanTypes.Asset), () => CanUseCamera && CanScanBarcode && AllowNewDeliveries).ObservesProperty(() => CanUseCamera).ObservesProperty(() => CanScanBarcode).ObservesProperty(() => AllowNewDeliveries);
             PickBolCommand = new DelegateCommand(async () => await PickBolCommandHandler(), ()=> CanChangeBol).ObservesProperty(() => CanChangeBol);
             GenerateMassAssetsCommand = new DelegateCommand(async () => await GenerateMassAssetsCommandHandler());
+            EnterAssetCommand = new DelegateCommand(async () => await ValidateItemScanned(), () => CanEdit && AllowNewDeliveries).ObservesProperty(() => CanEdit).ObservesProperty(() => AllowNewDeliveries);
             CaptureCompartmentCommand = new DelegateCommand(async () =>
             {
                 List<string> captureOptions = new List<string>{ AppResources.Global_EnterCompartmentNumber };
