@@ -76,53 +76,107 @@ namespace obbeRa.Tests
             }
         }
 
-        [Fact]
-        public void ManualMeteredDeliverySavesTheFilledAssetAndTheOrderDetail()
+        // A trip on metered truck TRUCK1 with the Diesel line of order SO-1 for a customer who owns the truck TRUCK-7.
+        OrderDetail SeedOrder(IDeliveryDb db)
         {
-            var db = App.IocContainer.Resolve<IDeliveryDb>();
             var trip = DeliveryDbTests.NewTrip("Lakeside Farm");
             var order = trip.Orders[0];
             order.CustomerRefId = Guid.NewGuid();
             var detail = order.OrderDetails.First(d => d.ItemDesc == "Diesel");
             detail.ItemID = "D2";
             detail.ItemSubGroupName = "DIESEL";
+            trip.VehicleRefId = Guid.NewGuid();
             db.SaveTripWithStops(trip);
-            var truck = new Asset { AssetRefId = Guid.NewGuid(), CustomerRefId = order.CustomerRefId, AssetBarcode = "TRUCK-7", AssetID = "7", AssetType = "vehicle", AssetClass = "DIESEL", LastDeliveredProductId = "D2", IsInService = true };
-            db.SaveAsset(truck);
-            App.IocContainer.RegisterType(typeof(object), typeof(BulkMeteredManualOrderDeliveryPage), nameof(BulkMeteredManualOrderDeliveryPage));
+            db.BulkInsert(new List<OrgAsset> { new OrgAsset { AssetRefId = trip.VehicleRefId, AssetID = "TRUCK1", IsMetered = true, RegisterCount = 1 } }, false);
+            db.SaveAsset(new Asset { AssetRefId = Guid.NewGuid(), CustomerRefId = order.CustomerRefId, AssetBarcode = "TRUCK-7", AssetID = "7", AssetType = "vehicle", AssetClass = "DIESEL", LastDeliveredProductId = "D2", IsInService = true });
+            return db.GetOrderDetail(detail.DetailRefId);
+        }
 
+        // Opens the page as OrderPage does, modally in a NavigationPage, and returns its view model.
+        T Open<T>(Type pageType, OrderDetail detail, NavigationParameters parameters)
+        {
+            App.IocContainer.RegisterType(typeof(object), pageType, pageType.Name);
+            parameters.Add("orderDetail", detail);
+            parameters.Add("customerRefId", App.IocContainer.Resolve<IDeliveryDb>().GetOrder(detail.OrderRefId, false).CustomerRefId);
+            parameters.Add("orderNumber", "SO-1");
+            parameters.Add("canEdit", true);
             var navigation = App.IocContainer.Resolve<INavigationService>();
-            var result = mainThread.Run(() => navigation.NavigateAsync("NavigationPage/BulkMeteredManualOrderDeliveryPage", new NavigationParameters
-            {
-                { "orderDetail", db.GetOrderDetail(detail.DetailRefId) },
-                { "customerRefId", order.CustomerRefId },
-                { "orderNumber", order.OrderNo },
-                { "canEdit", true }
-            }, useModalNavigation: true));
+            var result = mainThread.Run(() => navigation.NavigateAsync("NavigationPage/" + pageType.Name, parameters, useModalNavigation: true));
             Assert.True(result.Success, result.Exception?.ToString());
-            var page = (BulkMeteredManualOrderDeliveryPage)((NavigationPage)app.MainPage.Navigation.ModalStack.Last()).CurrentPage;
-            var viewModel = (BulkMeteredManualOrderDeliveryPageViewModel)page.BindingContext;
+            return (T)((NavigationPage)app.MainPage.Navigation.ModalStack.Last()).CurrentPage.BindingContext;
+        }
+
+        void Scan(string barcode) => App.IocContainer.Resolve<IEventAggregator>().GetEvent<BarcodeEvent>().Publish(new BarcodeEventArgs(barcode + "\r\n", "CODE128"));
+
+        void Menu(MeteredDeliveryViewModelBase viewModel, string choice)
+        {
+            sheetChoice = Text(choice);
+            mainThread.Run(() => { viewModel.MenuCommand.Execute(null); return Task.FromResult(0); });
+        }
+
+        string Dialogs()
+        {
+            lock (dialogs) return string.Join(" | ", dialogs);
+        }
+
+        [Fact]
+        public void ManualMeteredDeliverySavesTheFilledAssetAndTheOrderDetail()
+        {
+            var db = App.IocContainer.Resolve<IDeliveryDb>();
+            var detail = SeedOrder(db);
+            var viewModel = Open<BulkMeteredManualOrderDeliveryPageViewModel>(typeof(BulkMeteredManualOrderDeliveryPage), detail, new NavigationParameters());
 
             // The driver confirms the register was reset, so the delivery starts at zero.
-            WaitFor(() => dialogs.Any(d => d.Contains(Text("ManualMeteredDeliveryPage_MeterResetConfirmTitle"))), "the meter reset question: " + string.Join(" | ", dialogs));
+            WaitFor(() => Dialogs().Contains(Text("ManualMeteredDeliveryPage_MeterResetConfirmTitle")), "the meter reset question");
             Thread.Sleep(500);
-            App.IocContainer.Resolve<IEventAggregator>().GetEvent<BarcodeEvent>().Publish(new BarcodeEventArgs("TRUCK-7\r\n", "CODE128"));
-            WaitFor(() => viewModel.CurrentAssetFillingRecord != null, "the scanned asset's filling record: " + string.Join(" | ", dialogs));
+            Scan("TRUCK-7");
+            WaitFor(() => viewModel.CurrentAssetFillingRecord != null, "the scanned asset's filling record: " + Dialogs());
             Assert.Equal("7", viewModel.AssetId);
 
             // Next asset asks for the ending meter reading and stores the fill.
             promptAnswers.Enqueue("120");
-            sheetChoice = Text("MeteredDeliveryPage_Menu_NextAsset");
-            mainThread.Run(() => { viewModel.MenuCommand.Execute(null); return Task.FromResult(0); });
-            WaitFor(() => db.GetAssetFills(detail.DetailRefId).Any(), "the saved fill: " + string.Join(" | ", dialogs));
+            Menu(viewModel, "MeteredDeliveryPage_Menu_NextAsset");
+            WaitFor(() => db.GetAssetFills(detail.DetailRefId).Any(), "the saved fill: " + Dialogs());
 
-            sheetChoice = Text("MeteredDeliveryPage_Menu_SaveDelivery");
-            mainThread.Run(() => { viewModel.MenuCommand.Execute(null); return Task.FromResult(0); });
-            WaitFor(() => db.GetOrderDetail(detail.DetailRefId).IsDelivered, "the saved detail: " + string.Join(" | ", dialogs));
+            Menu(viewModel, "MeteredDeliveryPage_Menu_SaveDelivery");
+            WaitFor(() => db.GetOrderDetail(detail.DetailRefId).IsDelivered, "the saved detail: " + Dialogs());
 
-            var saved = db.GetOrderDetail(detail.DetailRefId);
-            Assert.Equal(120, saved.ResolvedDeliveredQuantity);
+            Assert.Equal(120, db.GetOrderDetail(detail.DetailRefId).ResolvedDeliveredQuantity);
             Assert.Equal(120, db.GetAssetFills(detail.DetailRefId).Single().Quantity);
+        }
+
+        [Fact]
+        public void AutomaticMeteredDeliveryOpensTheRegisterOnTheScanAndSavesTheMeteredQuantity()
+        {
+            var db = App.IocContainer.Resolve<IDeliveryDb>();
+            var detail = SeedOrder(db);
+            App.IocContainer.Resolve<IAppSettings>().MeterURL = "MOCK";
+            App.RebindMeter();
+            var meter = (solneRen.Mobile.LCMeterService.Mock.MeterService)App.IocContainer.Resolve<MeterService.IMeterService>();
+            // OrderPage connects to the truck computer before it opens the page.
+            var connection = mainThread.Run(() => App.IocContainer.Resolve<IMeterHelpers>().Connect());
+            Assert.True(meter.IsConnected, connection?.ToString());
+            var viewModel = Open<BulkMeteredOrderDeliveryPageViewModel>(typeof(BulkMeteredOrderDeliveryPage), detail, new NavigationParameters
+            {
+                { "registerToUse", new MeterService.Models.RegisterInfo { RegisterNumber = 1, Name = "test 1" } },
+                { "useAutoMeters", true }
+            });
+
+            WaitFor(() => viewModel.Detail != null, "the detail");
+            Thread.Sleep(1000);
+            Scan("TRUCK-7");
+            WaitFor(() => viewModel.MeterState == MeterService.Models.MeterStates.Flowing, "the open register: " + Dialogs());
+            meter.IsNozzleOpen = true;
+            Thread.Sleep(1500);
+
+            Menu(viewModel, "MeteredDeliveryPage_Menu_NextAsset");
+            WaitFor(() => db.GetAssetFills(detail.DetailRefId).Any(), "the saved fill: " + Dialogs());
+            Menu(viewModel, "MeteredDeliveryPage_Menu_SaveDelivery");
+            WaitFor(() => db.GetOrderDetail(detail.DetailRefId).IsDelivered, "the saved detail: " + Dialogs());
+
+            var fill = db.GetAssetFills(detail.DetailRefId).Single();
+            Assert.True(fill.Quantity > 0, Dialogs());
+            Assert.Equal(Math.Round(fill.Quantity, 2), db.GetOrderDetail(detail.DetailRefId).ResolvedDeliveredQuantity);
         }
     }
 }

@@ -375,6 +375,9 @@ namespace obbeRa.ViewModels
                 if (!(parameters.TryGetValue("allowNewDeliveries", out bool allowNewDeliveries)))
                     allowNewDeliveries = true;
 
+                if (parameters.TryGetValue("useAutoMeters", out bool useAutoMeters))
+                    UseAutoMeters = useAutoMeters;
+
                 _masterAssetReadings = podHelpers.GetMasterAssetReadingList();
                 _captureTankLevelWhenNotFull = database.GetPreferenceValue<bool>(g_CAPTURE_TANK_LEVEL_PREFERENCE_KEY, g_CAPTURE_TANK_LEVEL_DEFAULT_VALUE);
 
