@@ -106,6 +106,17 @@ namespace obbeRa.Tests
             return (T)((NavigationPage)app.MainPage.Navigation.ModalStack.Last()).CurrentPage.BindingContext;
         }
 
+        // The app's own mock meter, connected as OrderPage connects before it opens a metered page.
+        solneRen.Mobile.LCMeterService.Mock.MeterService ConnectMockMeter()
+        {
+            App.IocContainer.Resolve<IAppSettings>().MeterURL = "MOCK";
+            App.RebindMeter();
+            var meter = (solneRen.Mobile.LCMeterService.Mock.MeterService)App.IocContainer.Resolve<MeterService.IMeterService>();
+            mainThread.Run(() => App.IocContainer.Resolve<IMeterHelpers>().Connect());
+            Assert.True(meter.IsConnected);
+            return meter;
+        }
+
         void Scan(string barcode) => App.IocContainer.Resolve<IEventAggregator>().GetEvent<BarcodeEvent>().Publish(new BarcodeEventArgs(barcode + "\r\n", "CODE128"));
 
         void Menu(MeteredDeliveryViewModelBase viewModel, string choice)
@@ -146,16 +157,46 @@ namespace obbeRa.Tests
         }
 
         [Fact]
+        public void AnEndingReadingBelowTheStartingReadingIsRefusedAndAskedAgain()
+        {
+            var db = App.IocContainer.Resolve<IDeliveryDb>();
+            var detail = SeedOrder(db);
+            var viewModel = Open<BulkMeteredManualOrderDeliveryPageViewModel>(typeof(BulkMeteredManualOrderDeliveryPage), detail, new NavigationParameters());
+            WaitFor(() => Dialogs().Contains(Text("ManualMeteredDeliveryPage_MeterResetConfirmTitle")), "the meter reset question");
+            Thread.Sleep(500);
+            Scan("TRUCK-7");
+            WaitFor(() => viewModel.CurrentAssetFillingRecord != null, "the scanned asset's filling record: " + Dialogs());
+
+            promptAnswers.Enqueue("-5");
+            promptAnswers.Enqueue("30");
+            Menu(viewModel, "MeteredDeliveryPage_Menu_NextAsset");
+            WaitFor(() => db.GetAssetFills(detail.DetailRefId).Any(), "the saved fill: " + Dialogs());
+
+            Assert.Contains(Text("ManualMeteredDeliveryPage_EnterMeterValueLessThanPreviousAlertText"), Dialogs());
+            Assert.Equal(30, db.GetAssetFills(detail.DetailRefId).Single().Quantity);
+        }
+
+        [Fact]
+        public void ClosingWithNoFilledAssetLeavesWithoutSavingTheDetail()
+        {
+            var db = App.IocContainer.Resolve<IDeliveryDb>();
+            var detail = SeedOrder(db);
+            var viewModel = Open<BulkMeteredManualOrderDeliveryPageViewModel>(typeof(BulkMeteredManualOrderDeliveryPage), detail, new NavigationParameters());
+            WaitFor(() => Dialogs().Contains(Text("ManualMeteredDeliveryPage_MeterResetConfirmTitle")), "the meter reset question");
+
+            Menu(viewModel, "MeteredDeliveryPage_Menu_SaveDelivery");
+            WaitFor(() => app.MainPage.Navigation.ModalStack.Count == 0, "the page to close: " + Dialogs());
+
+            Assert.Contains(Text("MeteredDeliveryPage_CloseConfirmPromptTitle"), Dialogs());
+            Assert.False(db.GetOrderDetail(detail.DetailRefId).IsDelivered);
+        }
+
+        [Fact]
         public void AutomaticMeteredDeliveryOpensTheRegisterOnTheScanAndSavesTheMeteredQuantity()
         {
             var db = App.IocContainer.Resolve<IDeliveryDb>();
             var detail = SeedOrder(db);
-            App.IocContainer.Resolve<IAppSettings>().MeterURL = "MOCK";
-            App.RebindMeter();
-            var meter = (solneRen.Mobile.LCMeterService.Mock.MeterService)App.IocContainer.Resolve<MeterService.IMeterService>();
-            // OrderPage connects to the truck computer before it opens the page.
-            var connection = mainThread.Run(() => App.IocContainer.Resolve<IMeterHelpers>().Connect());
-            Assert.True(meter.IsConnected, connection?.ToString());
+            var meter = ConnectMockMeter();
             var viewModel = Open<BulkMeteredOrderDeliveryPageViewModel>(typeof(BulkMeteredOrderDeliveryPage), detail, new NavigationParameters
             {
                 { "registerToUse", new MeterService.Models.RegisterInfo { RegisterNumber = 1, Name = "test 1" } },
@@ -177,6 +218,47 @@ namespace obbeRa.Tests
             var fill = db.GetAssetFills(detail.DetailRefId).Single();
             Assert.True(fill.Quantity > 0, Dialogs());
             Assert.Equal(Math.Round(fill.Quantity, 2), db.GetOrderDetail(detail.DetailRefId).ResolvedDeliveredQuantity);
+        }
+    
+        [Fact]
+        public void MeteredPumpFromDrumRecordsTheMeteredQuantityIssuedFromTheTruck()
+        {
+            var db = App.IocContainer.Resolve<IDeliveryDb>();
+            var detail = SeedOrder(db);
+            var truckLocation = new InventoryLocation { InventoryLocationRefId = Guid.NewGuid(), Name = "TRUCK1", AssociatedObjectRefId = db.GetTrip().ActiveTripAssetRefId };
+            db.BulkInsert(new List<InventoryLocation> { truckLocation }, false);
+            var meter = ConnectMockMeter();
+            App.IocContainer.RegisterType(typeof(object), typeof(MeteredOffloadPage), nameof(MeteredOffloadPage));
+            var navigation = App.IocContainer.Resolve<INavigationService>();
+            var item = Guid.NewGuid();
+
+            // As OrderPage opens it for a metered pump from drum.
+            var result = mainThread.Run(() => navigation.NavigateAsync("NavigationPage/MeteredOffloadPage", new NavigationParameters
+            {
+                { "productCode", "D2" },
+                { "itemRefId", item },
+                { "itemDesc", "Diesel" },
+                { "inventoryWorkType", Inventory.INV_OP_PFD.OperationName },
+                { "referenceNumber", "SO-1" },
+                { "qtyOnHand", 0f },
+                { "registers", new List<MeterService.Models.RegisterInfo> { new MeterService.Models.RegisterInfo { RegisterNumber = 1, Name = "test 1" } } }
+            }, useModalNavigation: true));
+            Assert.True(result.Success, result.Exception?.ToString());
+            var viewModel = (MeteredOffloadPageViewModel)((NavigationPage)app.MainPage.Navigation.ModalStack.Last()).CurrentPage.BindingContext;
+            Assert.Equal("test 1", viewModel.Register.Name);
+
+            mainThread.Run(() => { viewModel.ControlCommand.Execute(); return Task.FromResult(0); });
+            WaitFor(() => viewModel.MeterState == MeterService.Models.MeterStates.Flowing, "the open register: " + Dialogs());
+            meter.IsNozzleOpen = true;
+            Thread.Sleep(1500);
+            mainThread.Run(() => { viewModel.CompleteCommand.Execute(); return Task.FromResult(0); });
+            WaitFor(() => db.GetTable<InventoryTxn>().Any(), "the recorded transaction: " + Dialogs());
+
+            var txn = db.GetTable<InventoryTxn>().Single();
+            Assert.Equal(InventoryTxn.TXN_TYPE_ISSUE, txn.TransType);
+            Assert.Equal(truckLocation.InventoryLocationRefId, txn.FromLocRefID);
+            Assert.Equal(item, txn.ItemRefID);
+            Assert.True(txn.Qty > 0);
         }
     }
 }
