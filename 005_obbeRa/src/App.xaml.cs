@@ -112,6 +112,8 @@ namespace obbeRa
             containerRegistry.RegisterForNavigation<Views.ActivityPage>();
             containerRegistry.RegisterForNavigation<Views.AdjustInventoryPage>();
             containerRegistry.RegisterForNavigation<Views.AppInitPage>();
+            containerRegistry.RegisterForNavigation<Views.BulkMeteredManualOrderDeliveryPage>();
+            containerRegistry.RegisterForNavigation<Views.BulkMeteredOrderDeliveryPage>();
             containerRegistry.RegisterForNavigation<Views.BulkNonMeteredOrderDeliveryPage>();
             containerRegistry.RegisterForNavigation<Views.CompleteOrderPage>();
             containerRegistry.RegisterForNavigation<Views.CustomerSearchPage>();
@@ -129,6 +131,7 @@ namespace obbeRa
             containerRegistry.RegisterForNavigation<Views.LoginPage>();
             containerRegistry.RegisterForNavigation<Views.MainPage>();
             containerRegistry.RegisterForNavigation<Views.ManualOffloadPage>();
+            containerRegistry.RegisterForNavigation<Views.MeteredOffloadPage>();
             containerRegistry.RegisterForNavigation<Views.NewAssetPage>();
             containerRegistry.RegisterForNavigation<Views.OrderSearchPage>();
             containerRegistry.RegisterForNavigation<Views.OrderSummaryPage>();

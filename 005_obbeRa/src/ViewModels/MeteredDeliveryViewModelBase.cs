@@ -235,9 +235,10 @@ namespace obbeRa.ViewModels
             MenuCommand = new DelegateCommand(() => HandleMenuCommand(), () => !IsBusy).ObservesProperty(() => IsBusy);
             // The camera scan is offered only when the device has a camera that can take photos,
             // the screen allows scanning, and new deliveries are allowed.
-            ScanBarcodeCommand = new DelegateCommand(async () => await ScanBarcodeCommandHandler(CameraScanTypes.Asset), () => CanUseCamera && CanScanBarcode && AllowNewDeliveries).ObservesProperty(() => CanUseCamera).ObservesProperty(() => CanScanBarcode).ObservesProperty(() => AllowNewDeliveries);
+            ScanBarcodeCommand = new DelegateCommand(async () => await ValidateCameraAndScanAlternateBarcodeScan(CameraScanTypes.Asset), () => CanUseCamera && CanScanBarcode && AllowNewDeliveries).ObservesProperty(() => CanUseCamera).ObservesProperty(() => CanScanBarcode).ObservesProperty(() => AllowNewDeliveries);
             PickBolCommand = new DelegateCommand(async () => await PickBolCommandHandler(), ()=> CanChangeBol).ObservesProperty(() => CanChangeBol);
             GenerateMassAssetsCommand = new DelegateCommand(async () => await GenerateMassAssetsCommandHandler());
+            EnterAssetCommand = new DelegateCommand(async () => await ValidateItemScanned(), () => CanEdit && AllowNewDeliveries).ObservesProperty(() => CanEdit).ObservesProperty(() => AllowNewDeliveries);
             CaptureCompartmentCommand = new DelegateCommand(async () =>
             {
                 List<string> captureOptions = new List<string>{ AppResources.Global_EnterCompartmentNumber };
@@ -251,7 +252,7 @@ namespace obbeRa.ViewModels
 
                 if (action == AppResources.Global_ScanCompartmentBarcode)
                 {
-                    await ScanBarcodeCommandHandler(CameraScanTypes.Compartment);
+                    await ValidateCameraAndScanAlternateBarcodeScan(CameraScanTypes.Compartment);
                 }
                 else if (action == AppResources.Global_EnterCompartmentNumber)
                 {
@@ -300,7 +301,7 @@ namespace obbeRa.ViewModels
             });
             ShowTanksCommand = new DelegateCommand(async () =>
             {
-                await UndeliveredAssetsHandler();
+                await DoShowUndeliveredList();
             }, () =>
             {
                 if (CanScanBarcode)
@@ -373,6 +374,9 @@ namespace obbeRa.ViewModels
 
                 if (!(parameters.TryGetValue("allowNewDeliveries", out bool allowNewDeliveries)))
                     allowNewDeliveries = true;
+
+                if (parameters.TryGetValue("useAutoMeters", out bool useAutoMeters))
+                    UseAutoMeters = useAutoMeters;
 
                 _masterAssetReadings = podHelpers.GetMasterAssetReadingList();
                 _captureTankLevelWhenNotFull = database.GetPreferenceValue<bool>(g_CAPTURE_TANK_LEVEL_PREFERENCE_KEY, g_CAPTURE_TANK_LEVEL_DEFAULT_VALUE);

@@ -1,0 +1,262 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using BarcodeScanning.Components;
+using obbeRa.Host;
+using obbeRa.Models.DataModel;
+using obbeRa.Services.Interfaces;
+using obbeRa.ViewModels;
+using obbeRa.Views;
+using Prism.Events;
+using Prism.Navigation;
+using Unity;
+using Xamarin.Forms;
+using Xamarin.Forms.Internals;
+using Xunit;
+
+namespace obbeRa.Tests
+{
+    /// <summary>
+    /// The metered delivery screens run in the started App: the page is opened as OrderPage opens
+    /// it, the scanner's barcode event and the driver's dialog answers drive it.
+    /// </summary>
+    [Collection(nameof(DeliveryDbTests))]
+    public class MeteredDeliveryTests : IDisposable
+    {
+        readonly string folder = Path.Combine(Path.GetTempPath(), "obbeRa-metered-" + Guid.NewGuid().ToString("N"));
+        readonly string previousFolder = Environment.GetEnvironmentVariable("OBBERA_DATA");
+        readonly List<string> dialogs = new List<string>();
+        readonly Queue<string> promptAnswers = new Queue<string>();
+        readonly MainThread mainThread;
+        string sheetChoice;
+        App app;
+
+        public MeteredDeliveryTests()
+        {
+            Environment.SetEnvironmentVariable("OBBERA_DATA", folder);
+            mainThread = MainThread.Start();
+            HostForms.Init(mainThread);
+            MessagingCenter.Subscribe<Page, AlertArguments>(this, Page.AlertSignalName, (page, alert) => { Log(alert.Title + ": " + alert.Message); alert.SetResult(true); });
+            MessagingCenter.Subscribe<Page, PromptArguments>(this, Page.PromptSignalName, (page, prompt) => { Log(prompt.Title + ": " + prompt.Message); prompt.SetResult(promptAnswers.Count > 0 ? promptAnswers.Dequeue() : null); });
+            MessagingCenter.Subscribe<Page, ActionSheetArguments>(this, Page.ActionSheetSignalName, (page, sheet) => { Log(sheet.Title); sheet.SetResult(sheetChoice ?? sheet.Cancel); sheetChoice = null; });
+            mainThread.Run(() =>
+            {
+                app = new App(new HostInitializer());
+                new PageWatcher().Watch(app);
+                app.SendStart();
+                return Task.FromResult(app);
+            });
+        }
+
+        public void Dispose()
+        {
+            MessagingCenter.Unsubscribe<Page, AlertArguments>(this, Page.AlertSignalName);
+            MessagingCenter.Unsubscribe<Page, PromptArguments>(this, Page.PromptSignalName);
+            MessagingCenter.Unsubscribe<Page, ActionSheetArguments>(this, Page.ActionSheetSignalName);
+            Environment.SetEnvironmentVariable("OBBERA_DATA", previousFolder);
+        }
+
+        void Log(string text)
+        {
+            lock (dialogs) dialogs.Add(text);
+        }
+
+        static string Text(string key) => new System.Resources.ResourceManager("obbeRa.Resources.AppResources", typeof(App).Assembly).GetString(key);
+
+        static void WaitFor(Func<bool> condition, string what)
+        {
+            var deadline = DateTime.UtcNow.AddSeconds(30);
+            while (!condition())
+            {
+                Assert.True(DateTime.UtcNow < deadline, "Timed out waiting for " + what);
+                Thread.Sleep(100);
+            }
+        }
+
+        // A trip on metered truck TRUCK1 with the Diesel line of order SO-1 for a customer who owns the truck TRUCK-7.
+        OrderDetail SeedOrder(IDeliveryDb db)
+        {
+            var trip = DeliveryDbTests.NewTrip("Lakeside Farm");
+            var order = trip.Orders[0];
+            order.CustomerRefId = Guid.NewGuid();
+            var detail = order.OrderDetails.First(d => d.ItemDesc == "Diesel");
+            detail.ItemID = "D2";
+            detail.ItemSubGroupName = "DIESEL";
+            trip.VehicleRefId = Guid.NewGuid();
+            db.SaveTripWithStops(trip);
+            db.BulkInsert(new List<OrgAsset> { new OrgAsset { AssetRefId = trip.VehicleRefId, AssetID = "TRUCK1", IsMetered = true, RegisterCount = 1 } }, false);
+            db.SaveAsset(new Asset { AssetRefId = Guid.NewGuid(), CustomerRefId = order.CustomerRefId, AssetBarcode = "TRUCK-7", AssetID = "7", AssetType = "vehicle", AssetClass = "DIESEL", LastDeliveredProductId = "D2", IsInService = true });
+            return db.GetOrderDetail(detail.DetailRefId);
+        }
+
+        // Opens the page as OrderPage does, modally in a NavigationPage, and returns its view model.
+        T Open<T>(Type pageType, OrderDetail detail, NavigationParameters parameters)
+        {
+            parameters.Add("orderDetail", detail);
+            parameters.Add("customerRefId", App.IocContainer.Resolve<IDeliveryDb>().GetOrder(detail.OrderRefId, false).CustomerRefId);
+            parameters.Add("orderNumber", "SO-1");
+            parameters.Add("canEdit", true);
+            var navigation = App.IocContainer.Resolve<INavigationService>();
+            var result = mainThread.Run(() => navigation.NavigateAsync("NavigationPage/" + pageType.Name, parameters, useModalNavigation: true));
+            Assert.True(result.Success, result.Exception?.ToString());
+            return (T)((NavigationPage)app.MainPage.Navigation.ModalStack.Last()).CurrentPage.BindingContext;
+        }
+
+        // The app's own mock meter, connected as OrderPage connects before it opens a metered page.
+        solneRen.Mobile.LCMeterService.Mock.MeterService ConnectMockMeter()
+        {
+            App.IocContainer.Resolve<IAppSettings>().MeterURL = "MOCK";
+            App.RebindMeter();
+            var meter = (solneRen.Mobile.LCMeterService.Mock.MeterService)App.IocContainer.Resolve<MeterService.IMeterService>();
+            mainThread.Run(() => App.IocContainer.Resolve<IMeterHelpers>().Connect());
+            Assert.True(meter.IsConnected);
+            return meter;
+        }
+
+        void Scan(string barcode) => App.IocContainer.Resolve<IEventAggregator>().GetEvent<BarcodeEvent>().Publish(new BarcodeEventArgs(barcode + "\r\n", "CODE128"));
+
+        void Menu(MeteredDeliveryViewModelBase viewModel, string choice)
+        {
+            sheetChoice = Text(choice);
+            mainThread.Run(() => { viewModel.MenuCommand.Execute(null); return Task.FromResult(0); });
+        }
+
+        string Dialogs()
+        {
+            lock (dialogs) return string.Join(" | ", dialogs);
+        }
+
+        [Fact]
+        public void ManualMeteredDeliverySavesTheFilledAssetAndTheOrderDetail()
+        {
+            var db = App.IocContainer.Resolve<IDeliveryDb>();
+            var detail = SeedOrder(db);
+            var viewModel = Open<BulkMeteredManualOrderDeliveryPageViewModel>(typeof(BulkMeteredManualOrderDeliveryPage), detail, new NavigationParameters());
+
+            // The driver confirms the register was reset, so the delivery starts at zero.
+            WaitFor(() => Dialogs().Contains(Text("ManualMeteredDeliveryPage_MeterResetConfirmTitle")), "the meter reset question");
+            Thread.Sleep(500);
+            Scan("TRUCK-7");
+            WaitFor(() => viewModel.CurrentAssetFillingRecord != null, "the scanned asset's filling record: " + Dialogs());
+            Assert.Equal("7", viewModel.AssetId);
+
+            // Next asset asks for the ending meter reading and stores the fill.
+            promptAnswers.Enqueue("120");
+            Menu(viewModel, "MeteredDeliveryPage_Menu_NextAsset");
+            WaitFor(() => db.GetAssetFills(detail.DetailRefId).Any(), "the saved fill: " + Dialogs());
+
+            Menu(viewModel, "MeteredDeliveryPage_Menu_SaveDelivery");
+            WaitFor(() => db.GetOrderDetail(detail.DetailRefId).IsDelivered, "the saved detail: " + Dialogs());
+
+            Assert.Equal(120, db.GetOrderDetail(detail.DetailRefId).ResolvedDeliveredQuantity);
+            Assert.Equal(120, db.GetAssetFills(detail.DetailRefId).Single().Quantity);
+        }
+
+        [Fact]
+        public void AnEndingReadingBelowTheStartingReadingIsRefusedAndAskedAgain()
+        {
+            var db = App.IocContainer.Resolve<IDeliveryDb>();
+            var detail = SeedOrder(db);
+            var viewModel = Open<BulkMeteredManualOrderDeliveryPageViewModel>(typeof(BulkMeteredManualOrderDeliveryPage), detail, new NavigationParameters());
+            WaitFor(() => Dialogs().Contains(Text("ManualMeteredDeliveryPage_MeterResetConfirmTitle")), "the meter reset question");
+            Thread.Sleep(500);
+            Scan("TRUCK-7");
+            WaitFor(() => viewModel.CurrentAssetFillingRecord != null, "the scanned asset's filling record: " + Dialogs());
+
+            promptAnswers.Enqueue("-5");
+            promptAnswers.Enqueue("30");
+            Menu(viewModel, "MeteredDeliveryPage_Menu_NextAsset");
+            WaitFor(() => db.GetAssetFills(detail.DetailRefId).Any(), "the saved fill: " + Dialogs());
+
+            Assert.Contains(Text("ManualMeteredDeliveryPage_EnterMeterValueLessThanPreviousAlertText"), Dialogs());
+            Assert.Equal(30, db.GetAssetFills(detail.DetailRefId).Single().Quantity);
+        }
+
+        [Fact]
+        public void ClosingWithNoFilledAssetLeavesWithoutSavingTheDetail()
+        {
+            var db = App.IocContainer.Resolve<IDeliveryDb>();
+            var detail = SeedOrder(db);
+            var viewModel = Open<BulkMeteredManualOrderDeliveryPageViewModel>(typeof(BulkMeteredManualOrderDeliveryPage), detail, new NavigationParameters());
+            WaitFor(() => Dialogs().Contains(Text("ManualMeteredDeliveryPage_MeterResetConfirmTitle")), "the meter reset question");
+
+            Menu(viewModel, "MeteredDeliveryPage_Menu_SaveDelivery");
+            WaitFor(() => app.MainPage.Navigation.ModalStack.Count == 0, "the page to close: " + Dialogs());
+
+            Assert.Contains(Text("MeteredDeliveryPage_CloseConfirmPromptTitle"), Dialogs());
+            Assert.False(db.GetOrderDetail(detail.DetailRefId).IsDelivered);
+        }
+
+        [Fact]
+        public void AutomaticMeteredDeliveryOpensTheRegisterOnTheScanAndSavesTheMeteredQuantity()
+        {
+            var db = App.IocContainer.Resolve<IDeliveryDb>();
+            var detail = SeedOrder(db);
+            var meter = ConnectMockMeter();
+            var viewModel = Open<BulkMeteredOrderDeliveryPageViewModel>(typeof(BulkMeteredOrderDeliveryPage), detail, new NavigationParameters
+            {
+                { "registerToUse", new MeterService.Models.RegisterInfo { RegisterNumber = 1, Name = "test 1" } },
+                { "useAutoMeters", true }
+            });
+
+            WaitFor(() => viewModel.Detail != null, "the detail");
+            Thread.Sleep(1000);
+            Scan("TRUCK-7");
+            WaitFor(() => viewModel.MeterState == MeterService.Models.MeterStates.Flowing, "the open register: " + Dialogs());
+            meter.IsNozzleOpen = true;
+            Thread.Sleep(1500);
+
+            Menu(viewModel, "MeteredDeliveryPage_Menu_NextAsset");
+            WaitFor(() => db.GetAssetFills(detail.DetailRefId).Any(), "the saved fill: " + Dialogs());
+            Menu(viewModel, "MeteredDeliveryPage_Menu_SaveDelivery");
+            WaitFor(() => db.GetOrderDetail(detail.DetailRefId).IsDelivered, "the saved detail: " + Dialogs());
+
+            var fill = db.GetAssetFills(detail.DetailRefId).Single();
+            Assert.True(fill.Quantity > 0, Dialogs());
+            Assert.Equal(Math.Round(fill.Quantity, 2), db.GetOrderDetail(detail.DetailRefId).ResolvedDeliveredQuantity);
+        }
+    
+        [Fact]
+        public void MeteredPumpFromDrumRecordsTheMeteredQuantityIssuedFromTheTruck()
+        {
+            var db = App.IocContainer.Resolve<IDeliveryDb>();
+            var detail = SeedOrder(db);
+            var truckLocation = new InventoryLocation { InventoryLocationRefId = Guid.NewGuid(), Name = "TRUCK1", AssociatedObjectRefId = db.GetTrip().ActiveTripAssetRefId };
+            db.BulkInsert(new List<InventoryLocation> { truckLocation }, false);
+            var meter = ConnectMockMeter();
+            var navigation = App.IocContainer.Resolve<INavigationService>();
+            var item = Guid.NewGuid();
+
+            // As OrderPage opens it for a metered pump from drum.
+            var result = mainThread.Run(() => navigation.NavigateAsync("NavigationPage/MeteredOffloadPage", new NavigationParameters
+            {
+                { "productCode", "D2" },
+                { "itemRefId", item },
+                { "itemDesc", "Diesel" },
+                { "inventoryWorkType", Inventory.INV_OP_PFD.OperationName },
+                { "referenceNumber", "SO-1" },
+                { "qtyOnHand", 0f },
+                { "registers", new List<MeterService.Models.RegisterInfo> { new MeterService.Models.RegisterInfo { RegisterNumber = 1, Name = "test 1" } } }
+            }, useModalNavigation: true));
+            Assert.True(result.Success, result.Exception?.ToString());
+            var viewModel = (MeteredOffloadPageViewModel)((NavigationPage)app.MainPage.Navigation.ModalStack.Last()).CurrentPage.BindingContext;
+            Assert.Equal("test 1", viewModel.Register.Name);
+
+            mainThread.Run(() => { viewModel.ControlCommand.Execute(); return Task.FromResult(0); });
+            WaitFor(() => viewModel.MeterState == MeterService.Models.MeterStates.Flowing, "the open register: " + Dialogs());
+            meter.IsNozzleOpen = true;
+            Thread.Sleep(1500);
+            mainThread.Run(() => { viewModel.CompleteCommand.Execute(); return Task.FromResult(0); });
+            WaitFor(() => db.GetTable<InventoryTxn>().Any(), "the recorded transaction: " + Dialogs());
+
+            var txn = db.GetTable<InventoryTxn>().Single();
+            Assert.Equal(InventoryTxn.TXN_TYPE_ISSUE, txn.TransType);
+            Assert.Equal(truckLocation.InventoryLocationRefId, txn.FromLocRefID);
+            Assert.Equal(item, txn.ItemRefID);
+            Assert.True(txn.Qty > 0);
+        }
+    }
+}
