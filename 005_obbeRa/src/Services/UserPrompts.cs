@@ -183,5 +183,20 @@ namespace obbeRa.Services
             };
             _userDialogs.Toast(config);
         }
+
+        /// <summary>
+        /// Reads a barcode: the caller sets up the scanner options, then the code is asked for
+        /// </summary>
+        /// <returns>The code read, or null when cancelled</returns>
+        public async Task<string> BarcodePrompt(string title, Func<ZXing.Mobile.MobileBarcodeScanningOptions, Task> configureOptions = null)
+        {
+            var options = BarcodeScanning.Components.BarcodeOptions.Create();
+            if (configureOptions != null)
+            {
+                await configureOptions(options);
+            }
+            var p = await _userDialogs.PromptAsync(title, title);
+            return p.Ok ? p.Text : null;
+        }
     }
 }

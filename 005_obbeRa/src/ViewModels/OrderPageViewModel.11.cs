@@ -149,7 +149,7 @@ namespace obbeRa.ViewModels
 
                 if (UseAutoMeters)
                 {
-                    var registers = await GetRegisters();
+                    var registers = await GetConnectedRegisters();
                     // An empty register list ends the transfer here, without navigating and
                     // without running the decline handler.
                     if (registers != null && !registers.Any())

@@ -179,7 +179,7 @@ namespace obbeRa.ViewModels
                 // logged and processed codes match.
                 var sanitizedBarcode = obj.Barcode.TrimEnd('\r', '\n');
                 instrumentation.Info($"Product barcode '{sanitizedBarcode}' scanned", category: AppConstants.g_AUDITTYPE_MOBILE, parentRefId: _order.OrderRefId, parentType: "Order");
-                await ProcessBarcode(sanitizedBarcode);
+                await BarcodeTappedCommandHandler(sanitizedBarcode);
             }
         }
     }

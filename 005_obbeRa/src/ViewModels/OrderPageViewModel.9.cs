@@ -310,7 +310,7 @@ namespace obbeRa.ViewModels
                                 // and checked.
                                 if (_selectedRegister == null)
                                 {
-                                    var registers = await GetRegisters();
+                                    var registers = await GetConnectedRegisters();
 
                                     if (registers != null && registers.Count > 0)
                                     {
@@ -368,7 +368,7 @@ namespace obbeRa.ViewModels
                                         {
                                             // If the status check fails, the tap ends here. Any
                                             // message is assumed to come from CheckRegisterStatus.
-                                            if (await CheckRegisterStatus(register, item, _isRecovery, presetAmount) == false)
+                                            if (await PrepareRegisterForLine(register, item, _isRecovery, presetAmount) == false)
                                             {
                                                 _canSelectItem = true;
                                                 return;

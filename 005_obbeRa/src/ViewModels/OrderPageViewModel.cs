@@ -427,7 +427,7 @@ namespace obbeRa.ViewModels
                     // removed before logging and lookup, so "ABC\r\n" is processed as "ABC".
                     var barcode = obj.Barcode.TrimEnd(new char[]{'\n', '\r'});
                     instrumentation.Info($"Product barcode '{barcode}' scanned", AppConstants.g_AUDITTYPE_MOBILE, _order.OrderRefId, "Order");
-                    await ProcessBarcode(barcode);
+                    await BarcodeTappedCommandHandler(barcode);
                 }
             });
 
@@ -598,6 +598,9 @@ namespace obbeRa.ViewModels
             // Returning to this page by back navigation marks the visit as a recovery rather than
             // a first arrival.
             _isRecovery = parameters.GetNavigationMode() == NavigationMode.Back;
+
+            // Each arrival loads what its navigation mode and parameters ask for.
+            Initialize(parameters);
 
             // This short delay keeps barcode events from being acted on while the page is still
             // appearing.

@@ -48,17 +48,13 @@ namespace obbeRa.Views
                 await Task.Delay(100);
             });
 
-            // A null result means no barcode came back, and the serial details are left unchanged.
+            // A null result means no barcode came back, and the serial number is left unchanged.
             if (result != null)
             {
                 var vm = (BindingContext as SerializedPackagedOrderDeliveryPageViewModel);
 
-                // A serial identifies one item, so quantity is 1; the trimmed, upper-cased scan
-                // fills the description, package id and serial number alike.
-                vm.SerialTrackingInput.SerialDetails.Quantity = 1;
-                vm.SerialTrackingInput.SerialDetails.Description = result.Trim().ToUpper();
-                vm.SerialTrackingInput.SerialDetails.PackageUniqueId = result.Trim().ToUpper();
-                vm.SerialTrackingInput.SerialDetails.SerialNumber = result.Trim().ToUpper();
+                // The trimmed, upper-cased scan fills the serial number entry.
+                vm.SerialNumber = result.Trim().ToUpper();
             }
         }
 

@@ -37,6 +37,10 @@ namespace obbeRa.Services.Interfaces
         /// The colors are optional.
         /// </summary>
         void Toast(string message, TimeSpan? timeout = null, System.Drawing.Color? backgroundColor = default, System.Drawing.Color? textColor = default);
+        /// <summary>
+        /// Reads a barcode with scanner options the caller sets up; null when cancelled.
+        /// </summary>
+        Task<string> BarcodePrompt(string title, Func<ZXing.Mobile.MobileBarcodeScanningOptions, Task> configureOptions = null);
     }
 
     /// <summary>
