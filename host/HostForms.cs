@@ -278,6 +278,11 @@ namespace obbeRa.Host
             {
                 ((IVisualElementController)visualElement).IsPlatformEnabled = true;
             }
+            // A tabbed page shows its tabs too, and dialogs open on the current tab.
+            foreach (var tab in (top as MultiPage<Page>)?.Children ?? Enumerable.Empty<Page>())
+            {
+                ((IVisualElementController)tab).IsPlatformEnabled = true;
+            }
             Shown?.Invoke(top);
             top.SendAppearing();
 

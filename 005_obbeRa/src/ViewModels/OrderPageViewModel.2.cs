@@ -290,16 +290,16 @@ namespace obbeRa.ViewModels
 
         /// <summary>
         /// A line with a null price counts as 0, e.g. lines of 10.5, null and 4 total 14.5. The
-        /// same rule applies to tax and total.
+        /// same rule applies to tax and total; with no order loaded yet each is 0.
         /// </summary>
         public double OrderTotalPrice =>
-            _order.OrderDetails.Sum(d => d.ItemTotalPrice ?? 0);
+            _order?.OrderDetails.Sum(d => d.ItemTotalPrice ?? 0) ?? 0;
 
         public double OrderTotalTax =>
-            _order.OrderDetails.Sum(d => d.ItemTotalTax ?? 0);
+            _order?.OrderDetails.Sum(d => d.ItemTotalTax ?? 0) ?? 0;
 
         public double OrderTotal =>
-            _order.OrderDetails.Sum(d => d.ItemTotal ?? 0);
+            _order?.OrderDetails.Sum(d => d.ItemTotal ?? 0) ?? 0;
 
         #endregion
 
