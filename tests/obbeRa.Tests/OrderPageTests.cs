@@ -9,6 +9,7 @@ using BarcodeScanning.Components;
 using obbeRa.Events;
 using obbeRa.Host;
 using obbeRa.Models.DataModel;
+using obbeRa.Models.Events;
 using obbeRa.Services.Interfaces;
 using obbeRa.ViewModels;
 using obbeRa.Views;
@@ -136,6 +137,23 @@ namespace obbeRa.Tests
             Assert.Equal("Lakeside Farm", vm.CustomerName);
             Assert.Equal(new[] { "DEF", "Diesel" }, vm.Details.Select(d => d.Detail.ItemDesc));
             Assert.True(vm.IsNotStarted);
+        }
+
+        [Fact]
+        public void TappingTheOrdersStopInTheStopListOpensTheOrder()
+        {
+            var result = mainThread.Run(() => App.IocContainer.Resolve<INavigationService>().NavigateAsync("/NavigationPage/StopListPage"));
+            Assert.True(result.Success, result.Exception?.ToString());
+            var stops = (StopListPageViewModel)watcher.Current.BindingContext;
+            OnMain(() => App.IocContainer.Resolve<IEventAggregator>().GetEvent<TripLifecycleEvent>().Publish(TripLifecycleStep.RefreshTrip));
+            Until(() => stops.StopList?.SelectMany(g => g).Any() == true);
+
+            OnMain(() => stops.StopItemSelectedCommand.Execute(stops.StopList.SelectMany(g => g).Single(s => s.Type == StopViewModel.StopType.Order)));
+
+            Until(() => watcher.Current is OrderPage);
+            var vm = (OrderPageViewModel)watcher.Current.BindingContext;
+            Until(() => vm.Details?.Count == 2);
+            Assert.Equal("SO-1", vm.Order.OrderNo);
         }
 
         [Fact]
