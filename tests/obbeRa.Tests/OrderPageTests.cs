@@ -18,6 +18,7 @@ using Prism.Navigation;
 using Unity;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
+using ZXing.Net.Mobile.Forms;
 using Xunit;
 
 namespace obbeRa.Tests
@@ -63,7 +64,9 @@ namespace obbeRa.Tests
                 app.SendStart();
                 return Task.FromResult(app);
             });
+            // Not yet among the pages App registers.
             App.IocContainer.RegisterType<object, OrderPage>(nameof(OrderPage));
+            App.IocContainer.RegisterType<object, SerializedPackagedOrderDeliveryPage>(nameof(SerializedPackagedOrderDeliveryPage));
             db = App.IocContainer.Resolve<IDeliveryDb>();
             var order = trip.Orders[0];
             order.Etd = order.Eta.Value.AddMinutes(30);
@@ -79,6 +82,7 @@ namespace obbeRa.Tests
             MessagingCenter.Unsubscribe<Page, AlertArguments>(this, Page.AlertSignalName);
             MessagingCenter.Unsubscribe<Page, ActionSheetArguments>(this, Page.ActionSheetSignalName);
             Environment.SetEnvironmentVariable("OBBERA_DATA", previousFolder);
+            Xamarin.Essentials.MediaPicker.PhotoPath = null;
         }
 
         void Record(string text)
@@ -181,6 +185,36 @@ namespace obbeRa.Tests
             Until(() => watcher.Current is PackagedOrderDeliveryPage);
             Assert.Equal("Diesel", ((PackagedOrderDeliveryPageViewModel)watcher.Current.BindingContext).Detail.ItemDesc);
             Assert.NotNull(SavedOrder().Rta);
+        }
+
+        [Fact]
+        public void ALineOfASerializedItemGroupOpensTheSerializedDeliveryPage()
+        {
+            var line = trip.Orders[0].OrderDetails[1];
+            line.ItemGroupName = "SERIALIZED";
+            db.SaveOrderDetail(line);
+            var vm = OpenOrder();
+
+            OnMain(() => vm.OrderDetailSelectedCommand.Execute(vm.Details.Single(d => d.Detail.ItemGroupName == "SERIALIZED")));
+
+            Until(() => watcher.Current is SerializedPackagedOrderDeliveryPage);
+            Assert.Equal("DEF", ((SerializedPackagedOrderDeliveryPageViewModel)watcher.Current.BindingContext).Detail.ItemDesc);
+        }
+
+        [Fact]
+        public void ACameraScanFromTheMenuOpensTheScannedLine()
+        {
+            Xamarin.Essentials.MediaPicker.PhotoPath = Path.Combine(folder, "camera.jpg");
+            var vm = OpenOrder();
+            choice = texts.GetString("OrderPage_Menu_ScanBarcode");
+
+            OnMain(() => vm.MenuCommand.Execute(null));
+            Until(() => watcher.Current is ZXingScannerPage);
+            var scanner = (ZXingScannerView)((Grid)((ZXingScannerPage)watcher.Current).Content).Children[0];
+            OnMain(() => scanner.RaiseScanResult(new ZXing.Result("0711\r\n", null, null, ZXing.BarcodeFormat.CODE_128)));
+
+            Until(() => watcher.Current is PackagedOrderDeliveryPage);
+            Assert.Equal("Diesel", ((PackagedOrderDeliveryPageViewModel)watcher.Current.BindingContext).Detail.ItemDesc);
         }
 
         [Fact]
