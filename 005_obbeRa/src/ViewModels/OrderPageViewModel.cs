@@ -599,14 +599,14 @@ namespace obbeRa.ViewModels
             // a first arrival.
             _isRecovery = parameters.GetNavigationMode() == NavigationMode.Back;
 
-            // Each arrival loads what its navigation mode and parameters ask for.
-            Initialize(parameters);
-
             // This short delay keeps barcode events from being acted on while the page is still
             // appearing.
             await Task.Delay(150);
 
             _safeToScan = true;
+
+            // Each arrival loads what its navigation mode and parameters ask for.
+            Initialize(parameters);
 
             base.OnNavigatedTo(parameters);
         }
