@@ -110,8 +110,6 @@ namespace obbeRa.Tests
             Assert.True(result.Success, result.Exception?.ToString());
             var vm = (OrderPageViewModel)watcher.Current.BindingContext;
             Until(() => vm.Details != null);
-            // Scans are taken once the page has finished appearing.
-            Thread.Sleep(300);
             return vm;
         }
 
