@@ -185,7 +185,7 @@ namespace obbeRa.Services
         }
 
         /// <summary>
-        /// Reads a barcode: the caller sets up the scanner options, then the code is asked for
+        /// Asks for a barcode once the caller has set up the scanner options
         /// </summary>
         /// <returns>The code read, or null when cancelled</returns>
         public async Task<string> BarcodePrompt(string title, Func<ZXing.Mobile.MobileBarcodeScanningOptions, Task> configureOptions = null)
