@@ -133,6 +133,7 @@ namespace obbeRa
             containerRegistry.RegisterForNavigation<Views.ManualOffloadPage>();
             containerRegistry.RegisterForNavigation<Views.MeteredOffloadPage>();
             containerRegistry.RegisterForNavigation<Views.NewAssetPage>();
+            containerRegistry.RegisterForNavigation<Views.OrderPage>();
             containerRegistry.RegisterForNavigation<Views.OrderSearchPage>();
             containerRegistry.RegisterForNavigation<Views.OrderSummaryPage>();
             containerRegistry.RegisterForNavigation<Views.PackagedOrderDeliveryPage>();
@@ -153,6 +154,7 @@ namespace obbeRa
             containerRegistry.RegisterForNavigation<Views.PretripTotalizersPage>();
             containerRegistry.RegisterForNavigation<Views.PriorCargoPage>();
             containerRegistry.RegisterForNavigation<Views.ProductSearchPage>();
+            containerRegistry.RegisterForNavigation<Views.SerializedPackagedOrderDeliveryPage>();
             containerRegistry.RegisterForNavigation<Views.SettingsPage>();
             containerRegistry.RegisterForNavigation<Views.SignatureCapture>();
             containerRegistry.RegisterForNavigation<Views.StickReadingListPage>();

@@ -183,5 +183,20 @@ namespace obbeRa.Services
             };
             _userDialogs.Toast(config);
         }
+
+        /// <summary>
+        /// Asks for a barcode once the caller has set up the scanner options
+        /// </summary>
+        /// <returns>The code read, or null when cancelled</returns>
+        public async Task<string> BarcodePrompt(string title, Func<ZXing.Mobile.MobileBarcodeScanningOptions, Task> configureOptions = null)
+        {
+            var options = BarcodeScanning.Components.BarcodeOptions.Create();
+            if (configureOptions != null)
+            {
+                await configureOptions(options);
+            }
+            var p = await _userDialogs.PromptAsync(title, title);
+            return p.Ok ? p.Text : null;
+        }
     }
 }

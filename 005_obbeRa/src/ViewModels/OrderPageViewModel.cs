@@ -427,7 +427,7 @@ namespace obbeRa.ViewModels
                     // removed before logging and lookup, so "ABC\r\n" is processed as "ABC".
                     var barcode = obj.Barcode.TrimEnd(new char[]{'\n', '\r'});
                     instrumentation.Info($"Product barcode '{barcode}' scanned", AppConstants.g_AUDITTYPE_MOBILE, _order.OrderRefId, "Order");
-                    await ProcessBarcode(barcode);
+                    await BarcodeTappedCommandHandler(barcode);
                 }
             });
 
@@ -604,6 +604,9 @@ namespace obbeRa.ViewModels
             await Task.Delay(150);
 
             _safeToScan = true;
+
+            // Each arrival loads what its navigation mode and parameters ask for.
+            Initialize(parameters);
 
             base.OnNavigatedTo(parameters);
         }
