@@ -382,6 +382,7 @@ namespace obbeRa
         /// Default string values for the BOL settings.
         /// </summary>
         public static readonly string g_RETAIN_BOL_DEFAULT_VALUE = "RETAIN";
+        public static readonly string g_SYNC_RESULT_KEY = "SyncResult";
         public static readonly string g_BOL_KEYBOARD_TYPE_DEFAULT_VALUE = "numeric";
         public static readonly bool g_GROUP_ASSETS_BY_UNIT_NUMBER_DEFAULT_VALUE = false;
         public static readonly bool g_ALLOW_EDIT_BACKORDER_QTY_DEFAULT_VALUE = true;

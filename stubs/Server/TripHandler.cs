@@ -37,6 +37,13 @@ namespace obbeRa.Server
                 return Call.Reply("isChanged", full || (int)trip["EtaVersion"] > (c.Number("etaVersion") ?? 0), "fullChange", full);
             };
             ops["UnstartTrip"] = UnstartTrip;
+            ops["AddEndplates"] = c =>
+            {
+                var trip = TripOf(c);
+                trip["Endplates"] = c.Text("endplates");
+                c.Stored();
+                return Call.Reply("tripRefId", trip["TripRefId"]);
+            };
             ops["EndTrip"] = EndTrip;
             ops["RegisterTripLastOrderComplete"] = c =>
             {

@@ -782,6 +782,18 @@ namespace obbeRa.Services
         #endregion
 
 
+        #region SystemIdentifier
+
+        private const string SystemIdentifierKey = "system_identifier";
+
+        public string SystemIdentifier
+        {
+            get => Preferences.Get(SystemIdentifierKey, string.Empty);
+            set => Preferences.Set(SystemIdentifierKey, value);
+        }
+
+        #endregion
+
         #region UserSignature
 
         private const string UserSignatureKey = "user_signature";

@@ -983,6 +983,16 @@ namespace obbeRa.Services {
 			database.CreateAuditRecord(auditRecord, AppConstants.g_AUDITTYPE_INVENTORY_OVERRIDE, LogLevel.ERROR, appSettings.TripRefId, "Trip");
 		}
 
+		// Records the device on this device's audit trail before the server registers it; returns the error, or empty.
+		public Task<string> RegisterDeviceToDatabase(string deviceName) {
+			try {
+				database.CreateAuditRecord($"Registering device '{deviceName}' ({appSettings.DeviceInfoId})", AppConstants.g_AUDITTYPE_MOBILE, LogLevel.Info, appSettings.DeviceAssetRefId, "Device");
+				return Task.FromResult(string.Empty);
+			} catch (Exception e) {
+				return Task.FromResult(e.Message);
+			}
+		}
+
 		public List<InventoryItem> GetInventoryItemsForVehicle(Guid vehicleRefId) {
 			var invItems				= new List<InventoryItem>();
 

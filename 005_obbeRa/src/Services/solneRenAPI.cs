@@ -379,6 +379,18 @@ namespace obbeRa.Services
             return new KeyValuePair<Guid?, string>(deviceAssetRefID, errorMsg);
         }
 
+        public async Task<Tuple<bool, string>> AddEndplateAsync(string companyCode, string tripCode, Guid deviceRefId, string endplates)
+        {
+            solneRenMsg solnerenMSG = solneRenMsg.CreatePODMessage(_settings, "AddEndplates");
+            solnerenMSG.messageData.Add("companyCode", companyCode);
+            solnerenMSG.messageData.Add("tripCode", tripCode);
+            solnerenMSG.messageData.Add("deviceRefId", deviceRefId);
+            solnerenMSG.messageData.Add("endplates", endplates);
+            var returnMsg = await PostRequest(solnerenMSG);
+            bool ok = returnMsg.d.status == "OK";
+            return new Tuple<bool, string>(ok, ok ? string.Empty : returnMsg.d.messageData["error"].ToString());
+        }
+
         public async Task<KeyValuePair<bool, string>> ValidateDeviceLicense(string deviceId, string application, string versionNumber)
         {
             solneRenMsg solneRenMSG = solneRenMsg.CreateMessage(_settings, "ValidateDeviceLicense");

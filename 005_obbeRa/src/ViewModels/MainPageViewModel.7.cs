@@ -301,5 +301,296 @@ namespace obbeRa.ViewModels
             // The chosen number is applied to every record in the list.
             meterHelper.UpdateSaleNumber(saleId.Value, newAssetFillingRecords);
         }
+
+        /// <summary>
+        /// Performs the recovery on ongoing delivery data, fill records and attempts to print the missed ticket
+        /// </summary>
+        /// <param name="lastReading">Final reading when the fill stopped</param>
+        /// <param name="autoRecovery">If an auto-meter filling records will potentially be recovered</param>
+        /// <returns></returns>
+        private async Task RecoverDeliveryData(double lastReading, bool autoRecovery)
+        {
+            // Without an order detail id there is nothing to attach the fill records to, so
+            // recovery is skipped. That also means the preserved data is not cleared here.
+            if (!dataPreserver.OrderItemRefID.HasValue)
+                return;
+
+            var orderRefId = database.GetOrderDetail(dataPreserver.OrderItemRefID.Value)?.OrderRefId;
+            string orderNo = "";
+            if (orderRefId.HasValue)
+            { 
+                orderNo = database.GetOrder(orderRefId.Value, false)?.OrderNo;
+            }
+
+            if (dataPreserver.WetHosingData != null && dataPreserver.WetHosingData.Count > 0)
+            {
+
+                // The fills are ordered by start time, so the last one is the fill that was still
+                // running when the app stopped. Only that fill receives the final meter reading.
+                IOrderedEnumerable<WetHosingDataPreserver> sorted = dataPreserver.WetHosingData.OrderBy(cx => cx.AssetFill.StartTime);
+                var lastFillRecord = sorted.Last();
+                lastFillRecord.EndAmount = lastReading;
+                // An auto recovery keeps the record as metered. A reading entered by hand marks it
+                // manual.
+                lastFillRecord.IsManual = !autoRecovery;
+
+                var lastAssetFillingRecord = lastFillRecord.GetFillingRecord();
+                // Only the interrupted fill is taken out of compartment inventory here, negated
+                // and rounded to two places. For example, 152.456 becomes -152.46. Earlier fills
+                // are not adjusted in this method.
+                if (!string.IsNullOrEmpty(lastAssetFillingRecord.Compartment))
+                {
+                    podHelper.UpdateCompartmentInventory(lastAssetFillingRecord.ItemRefId, lastAssetFillingRecord.Compartment,
+                        Math.Round(lastAssetFillingRecord.Quantity, 2) * (-1),
+                        associatedObject: lastAssetFillingRecord.OrderDetailRefId, objectType: "OrderDetail");
+                }
+                List<AssetFillingRecord> fillingRecords = new List<AssetFillingRecord>();
+                // Readings are saved under each record's own filling record id before that record
+                // is saved. The order number is stamped on each reading and is empty when the
+                // order could not be found.
+                foreach (var wetHost in sorted)
+                {
+                    var newAssetFillingRecord = wetHost.GetFillingRecord();
+                    foreach (var assetReadingRecord in wetHost.AssetReadings)
+                    {
+                        database.SaveAssetReading(newAssetFillingRecord.AssetFillingRecordRefId, assetReadingRecord.AssetRefId,
+                                                  assetReadingRecord.ReadingValue, assetReadingRecord.ReadingTime.DateTime,
+                                                  assetReadingRecord.ReadingType, orderNo);
+                    }
+                    fillingRecords.Add(newAssetFillingRecord);
+
+                    newAssetFillingRecord.OrderDetailRefId = dataPreserver.OrderItemRefID.Value;
+                    var orderDetail = database.GetOrderDetail(dataPreserver.OrderItemRefID.Value);
+                    // Pickup quantities are always stored as negative, whatever sign the preserved
+                    // record has. For example, 40 and -40 both become -40.
+                    if (orderDetail.IsPickup)
+                        newAssetFillingRecord.Quantity = Math.Abs(newAssetFillingRecord.Quantity) * -1;
+
+                    database.SaveAssetFillRecord(newAssetFillingRecord, orderDetail.IsPickup);
+                }
+
+                // The order detail quantity is recalculated only after every fill record is saved,
+                // so the total includes all of them.
+                database.UpdateOrderDetailQty(dataPreserver.OrderItemRefID.Value);
+                database.CreateAuditRecord($"the system recovered from a fatal error while fueling. The recovery meter value was {lastReading:F1}", AppConstants.g_AUDITTYPE_METER_ACTIONS, Models.DataModel.Audit.LogLevel.Info, settings.TripRefId, "Trip");
+
+                try
+                { 
+                    // Everything from here on adds meter sale and totalizer data. If the meter
+                    // fails or is missing, the fill records saved above remain, because exceptions
+                    // are only logged and Disconnect always runs.
+                    var connectionStatus = await meterHelper.Connect();
+
+                    if (connectionStatus.IsConnected)
+                    {
+                        var regs = meterHelper.GetRegisters();
+                        if (regs == null || regs.Count == 0)
+                            return;
+
+                        // The register is matched by its preserved number first and by its name
+                        // second. If neither matches, the method returns early.
+                        var register = regs.FirstOrDefault(rx => rx.RegisterNumber == dataPreserver.RegisterNumber);
+                        if (register == null)
+                        {
+                            register = regs.FirstOrDefault(rx => rx.Name == dataPreserver.RegisterName);
+                            if (register == null)
+                                return;
+                        }
+
+                        OrderDetail orderdetail = database.GetOrderDetail(dataPreserver.OrderItemRefID.Value);
+
+                        if (orderdetail == null)
+                            return;
+
+                        var order = database.GetOrder(orderdetail.OrderRefId);
+                        if (order == null)
+                            return;
+
+                        if (fillingRecords.Any())
+                        {
+                            // When sale info is returned, one row is saved for the whole sale with
+                            // the full ticket joined by newlines. Then one row is saved per fill
+                            // with the first ticket line. All of these rows share one sale number,
+                            // which is 0 if the meter's sale number does not parse.
+                            var lastSaleInfo = await meterHelper.GetLastMeterSaleInfo(register.RegisterNumber);
+                            if (lastSaleInfo != null)
+                            {
+                                int.TryParse(lastSaleInfo.SaleNumber, out int saleNumber);
+
+                                meterHelper.SaveMeterSaleInfo(new MeterSaleInfo
+                                {
+                                    SaleAmount = lastSaleInfo.SaleQuantity,
+                                    SaleNumber = saleNumber,
+                                    TicketString = string.Join(Environment.NewLine, lastSaleInfo.TicketString),
+                                    OrderDetailRefId = orderdetail.DetailRefId,
+                                    RegisterName = lastSaleInfo.Name,
+                                    MeterNumber = (int)lastSaleInfo.RegisterNumber
+                                });
+
+                                fillingRecords.ForEach(fr => meterHelper.SaveMeterSaleInfo(new MeterSaleInfo
+                                {
+                                    SaleAmount = (decimal)fr.Quantity,
+                                    SaleNumber = saleNumber,
+                                    TicketString = lastSaleInfo.TicketString?.FirstOrDefault(),
+                                    OrderDetailRefId = fr.OrderDetailRefId,
+                                    RegisterName = lastSaleInfo.Name,
+                                    MeterNumber = (int)lastSaleInfo.RegisterNumber
+                                }));
+                            }
+
+                            // The records are saved a second time after the sale info is written.
+                            // Note that the early returns above leave the preserved data
+                            // uncleared, so recovery is offered again.
+                            fillingRecords.ForEach(fr => database.SaveAssetFillRecord(fr, orderdetail.IsPickup));
+
+                            var meterShiftTotal = await meterHelper.MeterService.GetShiftTotal(register.RegisterNumber);
+                            // If the shift total result is null, this evaluates to false. The end
+                            // totalizer is only overwritten when Item2 is false.
+                            if (!meterShiftTotal?.Item2 ?? false)
+                            {
+                                fillingRecords.Last().EndTotalizer = Convert.ToDouble(meterShiftTotal?.Item1 ?? 0);
+                                //Reset the filling record amount to total value...
+                                database.SaveAssetFillRecord(fillingRecords.Last(), orderdetail.IsPickup);
+                            }
+
+                            // The totalizer reading is saved even when no shift total came back,
+                            // in which case it is recorded as 0.
+                            meterHelper.SaveTotalizerReading(new TotalizerReading
+                            {
+                                OrderDetailRefId = orderdetail.DetailRefId,
+                                TotalizerValue = Convert.ToDouble(meterShiftTotal?.Item1 ?? 0),
+                                RegisterName = register.Name,
+                                MeterNumber = (int)register.RegisterNumber
+                            }, StickReadingStates.Before); //Save any auto-postpopulated number prior to this one
+                        }
+                    }
+                    else if (!string.IsNullOrEmpty(settings.MeterURL) && fillingRecords.Any())
+                    {
+                        await GetManualSaleNumber(fillingRecords);
+                    }
+                }
+                catch (Exception ex)
+                {
+                    string error = $"Error attempting to print recovered asset filling records: {ex}";
+                    instruments.Error(error);
+                }
+                finally
+                {
+                    await meterHelper.Disconnect();
+                }
+            }
+            // Clearing runs only after all saving and meter work has finished or failed. If the
+            // app stops before this point, the same data is recovered again on the next run.
+            dataPreserver.Clear(); //Don't do this until everything has been done
+        }
+
+        private async Task GetManualSaleNumber(List<AssetFillingRecord> newAssetFillingRecords)
+        {
+            // The prompt accepts up to five digits. An empty answer cancels without saving
+            // anything.
+            var manualNumber = await DeviceInteractions.PromptText($"{AppResources.Iboxui_ManualSaleEntry} - {obbeRa.Resources.AppResources.MainPage_CPL_WillSubmitLeases}", maxLength: 5, keyboard: Keyboard.Numeric);
+
+            if (string.IsNullOrEmpty(manualNumber))
+                return;
+
+            var orderdetail = database.GetOrderDetail(dataPreserver.OrderItemRefID.Value);
+
+            if (orderdetail == null)
+                return;
+
+            // On-site delivery codes and pickups are standard BOL deliveries, so no sale is
+            // submitted for them.
+            if(AppConstants.g_VALID_ONSITE_DELIVERY_CODES.Contains(orderdetail.DCode) || orderdetail.IsPickup || orderdetail.IsWetHosePickup)
+            {
+                instruments.Warn($"Recover from error with sale info and leases. Would have submitted a hookup site sale here, but order is a standard BOL type delivery", memberName: "MobileError", callId: dataPreserver.OrderItemRefID);
+                return;
+            }
+
+            // A value that cannot be parsed is saved as sale number 0, while the text as typed is
+            // stored with the sale data.
+            int.TryParse(manualNumber, out int numeric);
+            foreach (var record in newAssetFillingRecords)
+            {
+                meterHelper.SaveMeterSaleInfo(new MeterSaleInfo
+                {
+                    SaleAmount = (decimal)record.Quantity,
+                    SaleNumber = numeric,
+                    TicketString = AppResources.MobileCalculated,
+                    OrderDetailRefId = record.OrderDetailRefId,
+                    RegisterName = record.RegisterName,
+                    MeterNumber = record.MeterSerialNumber
+                });
+
+                // Only records with no handling type block are posted to the remote site.
+                if (record.HandlingTypeBlock == HandlingTypeBlockNames.None)
+                {
+                    var assetItemQuantity = new CPLAssetItemQuantity();
+                    assetItemQuantity.JAsset = record.AssetRefId;
+                    assetItemQuantity.JAssetItem = record.ItemRefId;
+                    assetItemQuantity.Quantity = record.Quantity;
+
+                    var assetFilefPost = new AssetFilefPost();
+                    assetFilefPost.Fill(assetItemQuantity);
+                    assetFilefPost.Sale = CPLSale.Create(assetItemQuantity, record.MeterSerialNumber, numeric);
+                    assetFilefPost.HandlingTypeBlockInfo = null;
+                    var cx = new CPLWriteAssetFilef(l_cplManager.SiteAddress, l_cplManager.AuthToken);
+                    var assetfilef = await cx.Send(assetFilefPost, settings.CompanyCode);
+
+                    // When the post fails, the rest of this record's steps are skipped, including
+                    // the sale data update at the end of the loop.
+                    if(assetfilef.ErrorResult != Models.IO.Writers.ErrorResult.Success)
+                    {
+                        continue;
+                    }
+
+                    orderdetail.AssetFilef = assetfilef.AssetFilef;
+
+                    // A lease failure is shown and traced, but the record is still saved, just
+                    // without bar print data.
+                    if (l_cplManager.Settings.ForceLeaseRequest)
+                    { 
+                        var lease = await l_cplManager.GetPSOLease(orderdetail.AssetFilef.ROAsset, orderdetail.AssetFilef.ROMoveAssetItem, orderdetail.AssetFilef.QTYRemaining, 1);
+
+                        if (lease.ErrorResult != Models.IO.Readers.ErrorResult.Success)
+                        {
+                            await DeviceInteractions.AlertAsync(AppResources.ErrorTitle,
+                            $"{AppResources.CPLLeaseError_Alert_Message_1}" +
+                            $"{AppResources.CPLLeaseError_Alert_Message_2} {System.Environment.NewLine}" +
+                            $"{AppResources.CPLLeaseLocalErrorInteraction_DetailedError}" +
+                            lease.ErrorMessage
+                            , okText: AppResources.OkButton);
+
+                            instruments.Trace(memberName: "CPLSalesLeaseAndPickupTicket", context: $"Could not get a lease for Asset {orderdetail.AssetFilef.ROAsset}, ItemFile {orderdetail.AssetFilef.ROMoveAssetItem}, and quantity {orderdetail.AssetFilef.QTYRemaining.ToString()}. Exception: {lease.ErrorMessage}");
+                        }
+                        else
+                        {
+                            record.BarGeneratorPrintData = lease.Result.FuelLease;
+                        }
+                    }
+                    instruments.Info(memberName: "CPLManualSaleWithLease", context: $"Submitted Sale For asset {orderdetail.AssetFilef.ROAsset}, ItemFile {orderdetail.AssetFilef.ROMoveAssetItem}, sale # {numeric}, meter serial number: ...");
+
+
+                }
+                database.UpdateCPLIntegratedSaleData(record.AssetFillingRecordRefId, record.BarGeneratorPrintData, manualNumber, true);
+            }
+        }
+
+        /// <summary>
+        /// Notify Web Service of an inventory transaction.
+        /// </summary>
+        /// <param name="dtoList"></param>
+        /// <returns></returns>
+        private async Task NotifyOfInventoryTransfer(List<InvTxnDTO> dtoList)
+        {
+            // The transfer is only sent when online. Offline transfers are neither sent nor
+            // audited here.
+            OnlineStatus onlineStatus = await OnlineStatusManager.IsOnline();
+            if (onlineStatus == OnlineStatus.Online)
+            {
+                var result = await solneRenApi.TransferProductAsync(new InvTransferRequest(dtoList));
+
+                database.CreateAuditRecord($"Transfer to Backend Result:{result.Errors.ToJSONString()}", AppConstants.g_AUDITTYPE_INVENTORY_ADJUSTMENTS, Models.DataModel.Audit.LogLevel.Info, settings.TripRefId, AppConstants.g_TABLE_NAME_TRIP);
+            }
+        }
     }
 }

@@ -17,6 +17,13 @@ namespace obbeRa.Models.Exceptions
         public TokenProviderException(string message) : base(message) { }
     }
 
+    public class SyncException : Exception { }
+
+    public class WebServiceException : Exception
+    {
+        public WebServiceException(string message) : base(message) { }
+    }
+
     public class BluetoothConnectionException : Exception
     {
         public BluetoothConnectionException(string message) : base(message) { }

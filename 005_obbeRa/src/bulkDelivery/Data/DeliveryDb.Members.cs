@@ -12,6 +12,7 @@ namespace bulkDelivery.Data
     public partial class DeliveryDb
     {
         const string SyncPassedSettingKey = "sync_passed";
+        const string LastEndplateSequenceSettingKey = "last_endplate_sequence";
 
         #region Transactions
         /// <summary>
@@ -162,6 +163,14 @@ namespace bulkDelivery.Data
             SetSyncPassed(false);
             SaveLog("Sync marked as failed", Log.LogLevel.Warn);
             return Task.CompletedTask;
+        }
+
+        /// <summary>
+        /// The last endplate sequence kept on the device; null when there is none.
+        /// </summary>
+        public string GetLastEndplateSequence()
+        {
+            return GetSetting(LastEndplateSequenceSettingKey);
         }
         #endregion
 

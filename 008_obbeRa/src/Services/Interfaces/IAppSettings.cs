@@ -36,6 +36,7 @@ namespace obbeRa.Services.Interfaces
         string DeviceInfoId { get; set; }
         string DeviceLicense { get; set; }
         string AppId { get; set; }
+        string SystemIdentifier { get; set; }
         string SSID { get; set; }
         string CurrentSSID { get; set; }
         string WPAKey { get; set; }

@@ -251,6 +251,7 @@ namespace obbeRa.Services.Interfaces
         T GetPreferenceValue<T>(string preferenceKey);
         void SetSyncPassed(bool passed);
         Task MarkSyncFailureAsync();
+        string GetLastEndplateSequence();
         InventoryLocation GetInventoryLocation(Guid inventoryLocationRefId);
         bool TryGetInventoryLocation(Guid inventoryLocationRefId, Action<InventoryLocation> onFound);
         Task<string> GetItemName(Guid itemRefId);

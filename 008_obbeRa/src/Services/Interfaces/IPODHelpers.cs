@@ -552,6 +552,10 @@ namespace obbeRa.Services.Interfaces
         /// </summary>
         void CreateSaveDriverSignatureMessage(byte[] signatureData);
         /// <summary>
+        /// Registers the device locally; returns the error, or empty on success.
+        /// </summary>
+        Task<string> RegisterDeviceToDatabase(string deviceName);
+        /// <summary>
         /// Returns the barcode with its prefix removed.
         /// </summary>
         string GetBarcodeWithoutPrefix(string barcode);

@@ -233,6 +233,11 @@ namespace obbeRa.Services.Interfaces
         Task<bool> UnstartTrip(Guid tripRefId);
 
         /// <summary>
+        /// Sends the trip's endplates; returns (false, error) when the server refuses them.
+        /// </summary>
+        Task<Tuple<bool, string>> AddEndplateAsync(string companyCode, string tripCode, Guid deviceRefId, string endplates);
+
+        /// <summary>
         /// Post the given details to the MobileHub server, returning a trip
         /// that is loaded with the trip stops.
         /// </summary>
