@@ -103,6 +103,12 @@ namespace obbeRa
         public static readonly string g_BOL_KEYBOARD_TYPE_PREFERENCE_KEY = "BOL_KEYBOARD_TYPE";
         public static readonly string g_ITEM_GROUP_ASSETTYPE_MAP_PREFERENCE_KEY = "ITEM_GROUP_SUBTYPE_ASSET_MAP";
         public static readonly string g_ALLOW_CREATE_TRIP_PREFERENCE_KEY = "ALLOW_CREATE_TRIP_FROM_MOBILE";
+        public static readonly string g_POSTTRIP_REFID_PREFERENCE_KEY = "POSTTRIP_REFID";
+        public static readonly string g_ODOMETER_DATE_PRETRIP_PREFERENCE_KEY = "ODOMETER_DATE_PRETRIP";
+        public static readonly string g_ODOMETER_DATE_POSTTRIP_PREFERENCE_KEY = "ODOMETER_DATE_POSTTRIP";
+        public static readonly string g_ODOMETER_DATE_PREPOSTTRIP_PREFERENCE_KEY = "ODOMETER_DATE_PREPOSTTRIP";
+        public static readonly string g_PRETRIP_ODOMETER_PREFERENCE_KEY = "PRETRIP_ODOMETER";
+        public static readonly string g_POSTTRIP_ODOMETER_PREFERENCE_KEY = "POSTTRIP_ODOMETER";
         public static readonly string g_ALLOW_ASSET_OVERFILL_PREFERENCE_KEY = "ALLOW_ASSET_OVERFILL";
         public static readonly string g_REQUIRE_CAPACITY_FOR_NEW_ASSET = "REQUIRE_CAPACITY_FOR_NEW_ASSET";
         public static readonly string g_CAPTURE_TANK_LEVEL_PREFERENCE_KEY = "CAPTURE_TANK_LEVEL";
@@ -526,5 +532,11 @@ namespace obbeRa
         public static readonly string NavParamKey_totalizers = "totalizers";
         public static readonly string NavParamKey_hasDigitalMeters = "hasDigitalMeters";
         public static readonly string NavPageKey_PretripSummaryPage = "PretripSummaryPage";
+        public static readonly string g_PRETRIP_SUMMARY_VIEW_NAME = NavPageKey_PretripSummaryPage;
+        public static readonly string g_LOAD_BUILD_PAGE_NAME = "LoadPage";
+        public static readonly string g_SELECTED_TRIP_ORG_KEY = "orgRefId";
+        public static readonly string g_SELECTED_TRIP_VEHICLE_QUERY_KEY = NavParamKey_vehicle;
+        public static readonly string g_LOAD_TRIP_REFID_KEY = "tripRefId";
+        public static readonly string DEFAULT_ERROR_TYPE = g_AUDITTYPE_MOBILE;
     }
 }

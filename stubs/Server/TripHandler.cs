@@ -52,6 +52,23 @@ namespace obbeRa.Server
                 return Call.Reply("tripRefId", trip["TripRefId"]);
             };
             ops["ClaimOrderForTrip"] = ClaimOrder;
+            ops["UpdateTrip"] = c =>
+            {
+                var posted = c.Obj("trip");
+                var trip = c.Store.Trip(posted["tripRefId"]) ?? throw new ServerError($"Trip '{posted["tripCode"]}' not found");
+                trip["VehicleCode"] = posted["vehicleCode"];
+                trip["OriginalVehicleCode"] = posted["originalVehicleCode"];
+                trip["TrailerCode"] = posted["trailerId"];
+                c.Stored();
+                return Call.Reply("tripRefId", trip["TripRefId"]);
+            };
+            ops["PostOdometerReading"] = c =>
+            {
+                var vehicle = c.Text("vehicleCode") ?? throw new ServerError("'vehicleCode' is missing");
+                SetReadings(c.Store, vehicle, c.Number("odometer"), null);
+                c.Stored();
+                return Call.Reply("Last_Odometer_Reading", new JObject { ["DateTime"] = c.Data["readingTime"], ["Odometer"] = (double?)c.Store.Readings[vehicle]["odometer"] ?? 0 });
+            };
             ops["GetLastOdometerForVehicle"] = c => Call.Reply("odometer", ReadingsOf(c)["odometer"] ?? 0);
             ops["GetLastTotalizerForVehicle"] = c => Call.Reply("totalizers", ReadingsOf(c)["totalizers"] ?? new JArray());
             ops["PostLoad"] = c => Replace(c, "load", c.Obj("load"));

@@ -119,6 +119,12 @@ namespace obbeRa.Tests
             Assert.Contains("AboutPage", Seen());
         }
 
+        [Fact]
+        public void FindTripDetailsPageViewModelIsBuiltByTheContainer()
+        {
+            Assert.NotNull(mainThread.Run(() => Task.FromResult(App.IocContainer.Resolve<FindTripDetailsPageViewModel>())));
+        }
+
         /// <summary>
         /// Runs a command as a tap does and waits until its handler has ended.
         /// </summary>

@@ -302,6 +302,19 @@ namespace obbeRa.Services
             }
         }
 
+        public async Task ReloadDeliveryDBWithTripMetadata(Guid tripId, string driver, Guid? actualTrailerRefId, Guid? actualTruckRefId, double? mileageStart, DateTime startTime, string notes, bool startedOnline)
+        {
+            var trip = await _database.GetTripByRefIdAsync(tripId) ?? new Trip { TripRefId = tripId };
+            trip.VehicleRefId = actualTruckRefId ?? trip.VehicleRefId;
+            trip.TrailerRefId = actualTrailerRefId;
+            trip.PretripOdometer = mileageStart ?? trip.PretripOdometer;
+            trip.StartTime = startTime;
+            trip.PreTripNotes = notes;
+            trip.ChangeStamp = DateTime.UtcNow;
+            _database.SaveTrip(trip);
+            _instruments.Info($"Trip {trip.TripCode ?? tripId.ToString()} set up by {driver} ({(startedOnline ? "online" : "offline")})");
+        }
+
         public async Task RefreshReferenceData(bool forceReferenceDataSync)
         {
             var rds = _database.GetSetting("lastrefdatasync");

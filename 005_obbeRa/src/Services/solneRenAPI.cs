@@ -379,6 +379,31 @@ namespace obbeRa.Services
             return new KeyValuePair<Guid?, string>(deviceAssetRefID, errorMsg);
         }
 
+        public async Task<bool> UpdateTrip(TripDTO trip, bool throwOnError)
+        {
+            solneRenMsg solnerenMSG = solneRenMsg.CreatePODMessage(_settings, "UpdateTrip");
+            solnerenMSG.messageData.Add("trip", trip);
+            var returnMsg = await PostRequest(solnerenMSG);
+            if (returnMsg.d.status != "OK" && throwOnError)
+                throw new Exception(returnMsg.d.messageData["error"].ToString());
+            return returnMsg.d.status == "OK";
+        }
+
+        public async Task<OdometerCheckpointDTO> PostOdometerReading(double odometer, string vehicleCode, DateTime readingTimeUtc, string notes, int checkpointType, double latitude, double longitude, double altitude)
+        {
+            solneRenMsg solnerenMSG = solneRenMsg.CreatePODMessage(_settings, "PostOdometerReading");
+            solnerenMSG.messageData.Add("odometer", odometer);
+            solnerenMSG.messageData.Add("vehicleCode", vehicleCode);
+            solnerenMSG.messageData.Add("readingTime", readingTimeUtc);
+            solnerenMSG.messageData.Add("notes", notes);
+            solnerenMSG.messageData.Add("checkpointType", checkpointType);
+            solnerenMSG.messageData.Add("latitude", latitude);
+            solnerenMSG.messageData.Add("longitude", longitude);
+            solnerenMSG.messageData.Add("altitude", altitude);
+            var returnMsg = await PostRequest(solnerenMSG);
+            return returnMsg.d.status == "OK" ? JsonConvert.DeserializeObject<OdometerCheckpointDTO>(JsonConvert.SerializeObject(returnMsg.d.messageData)) : null;
+        }
+
         public async Task<Tuple<bool, string>> AddEndplateAsync(string companyCode, string tripCode, Guid deviceRefId, string endplates)
         {
             solneRenMsg solnerenMSG = solneRenMsg.CreatePODMessage(_settings, "AddEndplates");

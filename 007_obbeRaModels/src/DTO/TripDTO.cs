@@ -1,12 +1,14 @@
 using System;
 using System.Collections.Generic;
+using obbeRa.Models.DataModel;
+using obbeRa.Models.Interfaces;
 
 namespace obbeRa.Models.DTO
 {
     /// <summary>
     /// A trip as the server lists and creates it; JSON keys are the member names.
     /// </summary>
-    public class TripDTO
+    public class TripDTO : IFormsObjectContext
     {
         public Guid tripRefId { get; set; }
         public string tripCode { get; set; }
@@ -22,5 +24,10 @@ namespace obbeRa.Models.DTO
         public List<StopInstructionDTO> stopInstructions { get; set; } = new List<StopInstructionDTO>();
 
         public DateTime localScheduledStartDate => scheduledStartDate?.ToLocalTime() ?? DateTime.MinValue;
+
+        // Explicit, so that the JSON sent to the server keeps only the keys above.
+        Guid IFormsObjectContext.ObjectRefId => tripRefId;
+        string IFormsObjectContext.AssociatedObjectType => Trip.EntityType;
+        string IFormsObjectContext.ObjectId => tripCode;
     }
 }

@@ -367,6 +367,16 @@ namespace obbeRa.Services.Interfaces
         Task<Tuple<bool, string>> CreateTrip(TripDTO trip);
 
         /// <summary>
+        /// Sends the trip's vehicle and trailer; a refusal returns false, or throws when asked to.
+        /// </summary>
+        Task<bool> UpdateTrip(TripDTO trip, bool throwOnError);
+
+        /// <summary>
+        /// Posts a vehicle's odometer reading; null when the server refuses it.
+        /// </summary>
+        Task<OdometerCheckpointDTO> PostOdometerReading(double odometer, string vehicleCode, DateTime readingTimeUtc, string notes, int checkpointType, double latitude, double longitude, double altitude);
+
+        /// <summary>
         /// Null when the server has no earlier odometer reading for the vehicle.
         /// </summary>
         Task<double?> GetLastOdometerReading(Guid vehicleRefId);

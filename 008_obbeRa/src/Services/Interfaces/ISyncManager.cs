@@ -1,3 +1,4 @@
+using System;
 using obbeRa.Models;
 using System.Threading.Tasks;
 
@@ -34,5 +35,11 @@ namespace obbeRa.Services.Interfaces
         /// forceRefDataSync is passed through just as in StartManualSync.
         /// </summary>
         Task RefreshReferenceData(bool forceRefDataSync);
+
+        /// <summary>
+        /// Stores the chosen trip on the device with the truck, trailer, odometer, start time and
+        /// notes the driver confirmed for it.
+        /// </summary>
+        Task ReloadDeliveryDBWithTripMetadata(Guid tripId, string driver, Guid? actualTrailerRefId, Guid? actualTruckRefId, double? mileageStart, DateTime startTime, string notes, bool startedOnline);
     }
 }
