@@ -120,6 +120,15 @@ namespace obbeRa.Tests
         }
 
         [Fact]
+        public void TheChatButtonOpensTheDispatcherChat()
+        {
+            mainThread.Invoke(viewModel.ReadMessagesCommand.Execute);
+            WaitFor(() => seen.Contains("DispatcherChatPage"));
+
+            Assert.Contains("DispatcherChatPage", Seen());
+        }
+
+        [Fact]
         public void FindTripDetailsPageViewModelIsBuiltByTheContainer()
         {
             Assert.NotNull(mainThread.Run(() => Task.FromResult(App.IocContainer.Resolve<FindTripDetailsPageViewModel>())));
