@@ -63,7 +63,7 @@ namespace obbeRa.Tests
         }
 
         [Fact]
-        public void EveryRegisteredPageAndPopupBuilds()
+        public void EveryRegisteredPopupBuildsAndEveryPageWithItsViewModel()
         {
             var failed = new List<string>();
             var views = App.IocContainer.Registrations
@@ -75,7 +75,15 @@ namespace obbeRa.Tests
                 var name = view.Name;
                 try
                 {
-                    mainThread.Run(() => System.Threading.Tasks.Task.FromResult(App.IocContainer.Resolve(view.RegisteredType, name)));
+                    var built = mainThread.Run(() => System.Threading.Tasks.Task.FromResult(App.IocContainer.Resolve(view.RegisteredType, name)));
+                    if (view.RegisteredType == typeof(object) && built is Page page && !(page is NavigationPage))
+                    {
+                        mainThread.Run(() => { Prism.Mvvm.ViewModelLocator.SetAutowireViewModel(page, true); return System.Threading.Tasks.Task.FromResult(page); });
+                        if (page.BindingContext == null)
+                        {
+                            failed.Add($"{name}: no view model");
+                        }
+                    }
                 }
                 catch (Exception ex)
                 {

@@ -233,6 +233,11 @@ namespace obbeRa.Services.Interfaces
         Task<bool> UnstartTrip(Guid tripRefId);
 
         /// <summary>
+        /// Sends the trip's endplates; returns (false, error) when the server refuses them.
+        /// </summary>
+        Task<Tuple<bool, string>> AddEndplateAsync(string companyCode, string tripCode, Guid deviceRefId, string endplates);
+
+        /// <summary>
         /// Post the given details to the MobileHub server, returning a trip
         /// that is loaded with the trip stops.
         /// </summary>
@@ -360,6 +365,16 @@ namespace obbeRa.Services.Interfaces
         /// <param name="trip"></param>
         /// <returns></returns>
         Task<Tuple<bool, string>> CreateTrip(TripDTO trip);
+
+        /// <summary>
+        /// Sends the trip's vehicle and trailer; a refusal returns false, or throws when asked to.
+        /// </summary>
+        Task<bool> UpdateTrip(TripDTO trip, bool throwOnError);
+
+        /// <summary>
+        /// Posts a vehicle's odometer reading; null when the server refuses it.
+        /// </summary>
+        Task<OdometerCheckpointDTO> PostOdometerReading(double odometer, string vehicleCode, DateTime readingTimeUtc, string notes, int checkpointType, double latitude, double longitude, double altitude);
 
         /// <summary>
         /// Null when the server has no earlier odometer reading for the vehicle.
