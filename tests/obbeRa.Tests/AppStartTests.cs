@@ -1,9 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Threading;
-using obbeRa.Host;
 using obbeRa.Models.DataModel;
 using obbeRa.Services.Interfaces;
 using obbeRa.ViewModels;
@@ -18,45 +15,12 @@ namespace obbeRa.Tests
     /// and no server URL set.
     /// </summary>
     [Collection(nameof(DeliveryDbTests))]
-    public class AppStartTests : IDisposable
+    public class AppStartTests : AppTestBase
     {
-        readonly string folder = Path.Combine(Path.GetTempPath(), "obbeRa-app-" + Guid.NewGuid().ToString("N"));
-        readonly string previousFolder = Environment.GetEnvironmentVariable("OBBERA_DATA");
-        readonly List<string> shown = new List<string>();
-        readonly MainThread mainThread;
-        App app;
-
-        public AppStartTests()
-        {
-            Environment.SetEnvironmentVariable("OBBERA_DATA", folder);
-            mainThread = MainThread.Start();
-            HostForms.Init(mainThread);
-            MessagingCenter.Subscribe<Page, Xamarin.Forms.Internals.AlertArguments>(this, Page.AlertSignalName, (page, alert) => alert.SetResult(true));
-            var watcher = new PageWatcher();
-            watcher.Shown += page => { lock (shown) shown.Add(page.GetType().Name); };
-            mainThread.Run(() =>
-            {
-                app = new App(new HostInitializer());
-                watcher.Watch(app);
-                app.SendStart();
-                return System.Threading.Tasks.Task.FromResult(app);
-            });
-        }
-
-        public void Dispose()
-        {
-            MessagingCenter.Unsubscribe<Page, Xamarin.Forms.Internals.AlertArguments>(this, Page.AlertSignalName);
-            Environment.SetEnvironmentVariable("OBBERA_DATA", previousFolder);
-        }
-
         [Fact]
         public void WithNoServerUrlTheAppShowsAppInitThenSettings()
         {
-            var deadline = DateTime.UtcNow.AddSeconds(60);
-            while (DateTime.UtcNow < deadline && !Shown().Contains("SettingsPage"))
-            {
-                Thread.Sleep(100);
-            }
+            WaitFor(() => Shown().Contains("SettingsPage"));
 
             Assert.Equal("AppInitPage", Shown().First());
             Assert.Contains("SettingsPage", Shown());
@@ -97,7 +61,6 @@ namespace obbeRa.Tests
         public void ReportTemplatesRenderForAnOrderAndItsTrip()
         {
             var trip = DeliveryDbTests.NewTrip("Lakeside Farm");
-            var db = App.IocContainer.Resolve<IDeliveryDb>();
             db.BulkInsert(new List<Organization> { new Organization { Name = "Lakeside Fuels", Addr1 = "1 Harbour Road" } }, false);
             db.SaveTripWithStops(trip);
             var printing = App.IocContainer.Resolve<IPrintingHelpers>();
@@ -119,7 +82,6 @@ namespace obbeRa.Tests
             load.TerminalRefId = Guid.NewGuid();
             var diesel = load.LoadDetails[0].ItemRefId = Guid.NewGuid();
             load.LoadDetails.Add(new LoadDetail { DetailRefId = Guid.NewGuid(), LoadRefId = load.LoadRefId, ItemRefId = diesel, ItemDesc = "Diesel", QtyToLoad = 100 });
-            var db = App.IocContainer.Resolve<IDeliveryDb>();
             db.SaveTripWithStops(trip);
             var truckStock = new InventoryLocation { InventoryLocationRefId = Guid.NewGuid(), AssociatedObjectRefId = trip.VehicleRefId };
             db.BulkInsert(new List<InventoryLocation> { truckStock }, false);
@@ -138,22 +100,9 @@ namespace obbeRa.Tests
             Assert.True(vm.IsNotStarted);
 
             mainThread.Invoke(() => vm.StartLoadCommand.Execute(null));
-            var deadline = DateTime.UtcNow.AddSeconds(30);
-            while (DateTime.UtcNow < deadline && vm.IsNotStarted)
-            {
-                Thread.Sleep(100);
-            }
+            WaitFor(() => !vm.IsNotStarted);
 
-            Assert.False(vm.IsNotStarted);
             Assert.NotNull(db.GetLoad(load.LoadRefId).Rta);
-        }
-
-        List<string> Shown()
-        {
-            lock (shown)
-            {
-                return shown.ToList();
-            }
         }
     }
 }

@@ -1,17 +1,13 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Threading;
 using System.Threading.Tasks;
-using obbeRa.Host;
 using obbeRa.Models.DataModel;
-using obbeRa.Services.Interfaces;
 using obbeRa.ViewModels;
+using obbeRa.Views;
 using Prism.Navigation;
 using Unity;
 using Xamarin.Forms;
-using Xamarin.Forms.Internals;
 using Xunit;
 
 namespace obbeRa.Tests
@@ -21,52 +17,20 @@ namespace obbeRa.Tests
     /// (no server URL set); each shows the page or dialog its handler leads to.
     /// </summary>
     [Collection(nameof(DeliveryDbTests))]
-    public class MainPageTests : IDisposable
+    public class MainPageTests : AppTestBase
     {
-        readonly string folder = Path.Combine(Path.GetTempPath(), "obbeRa-main-" + Guid.NewGuid().ToString("N"));
-        readonly string previousFolder = Environment.GetEnvironmentVariable("OBBERA_DATA");
-        readonly List<string> seen = new List<string>();
-        readonly MainThread mainThread;
         readonly MainPageViewModel viewModel;
         string sheetChoice;
 
         public MainPageTests()
         {
-            Environment.SetEnvironmentVariable("OBBERA_DATA", folder);
-            mainThread = MainThread.Start();
-            HostForms.Init(mainThread);
-            MessagingCenter.Subscribe<Page, AlertArguments>(this, Page.AlertSignalName, (page, alert) =>
-            {
-                Add($"{alert.Title}: {alert.Message}");
-                alert.SetResult(true);
-            });
-            MessagingCenter.Subscribe<Page, ActionSheetArguments>(this, Page.ActionSheetSignalName, (page, sheet) =>
-            {
-                Add($"{sheet.Title}: {string.Join(", ", sheet.Buttons)}");
-                sheet.SetResult(sheetChoice ?? sheet.Cancel);
-            });
-            var watcher = new PageWatcher();
-            watcher.Shown += page => Add(page.GetType().Name);
-            mainThread.Run(() =>
-            {
-                var app = new App(new HostInitializer());
-                watcher.Watch(app);
-                app.SendStart();
-                return Task.FromResult(app);
-            });
-            WaitFor(() => seen.Contains("SettingsPage"));
+            answerSheet = sheet => sheetChoice ?? sheet.Cancel;
+            WaitFor(() => watcher.Current is SettingsPage);
             // MainPage, as the log-in leads to it; with no trip it starts the pre-trip checks itself.
             mainThread.Run(() => App.IocContainer.Resolve<INavigationService>().NavigateAsync("/NavigationPage/MainPage"));
             viewModel = mainThread.Run(() => Task.FromResult((MainPageViewModel)((NavigationPage)Application.Current.MainPage).CurrentPage.BindingContext));
-            WaitFor(() => seen.Any(s => s.StartsWith("Pre trip test failure:")) && !viewModel.IsBusy);
-            lock (seen) seen.Clear();
-        }
-
-        public void Dispose()
-        {
-            MessagingCenter.Unsubscribe<Page, AlertArguments>(this, Page.AlertSignalName);
-            MessagingCenter.Unsubscribe<Page, ActionSheetArguments>(this, Page.ActionSheetSignalName);
-            Environment.SetEnvironmentVariable("OBBERA_DATA", previousFolder);
+            WaitFor(() => Dialogs().Any(s => s.StartsWith("Pre trip test failure:")) && !viewModel.IsBusy);
+            ClearLogs();
         }
 
         [Fact]
@@ -74,14 +38,13 @@ namespace obbeRa.Tests
         {
             Execute(viewModel.StartTripCommand.Execute);
 
-            Assert.Contains(Seen(), s => s.StartsWith("Pre trip test failure:"));
+            Assert.Contains(Dialogs(), s => s.StartsWith("Pre trip test failure:"));
         }
 
-        static void StoreTrip()
+        void StoreTrip()
         {
             var trip = DeliveryDbTests.NewTrip("Lakeside Farm");
             trip.VehicleRefId = Guid.NewGuid();
-            var db = App.IocContainer.Resolve<IDeliveryDb>();
             db.BulkInsert(new List<OrgAsset> { new OrgAsset { AssetRefId = trip.VehicleRefId, AssetID = "TRUCK1" } }, false);
             db.SaveTripWithStops(trip);
         }
@@ -93,7 +56,7 @@ namespace obbeRa.Tests
 
             Execute(() => viewModel.ViewTripCommand.Execute(false));
 
-            Assert.Contains("StopListPage", Seen());
+            Assert.Contains("StopListPage", Shown());
         }
 
         [Fact]
@@ -103,7 +66,7 @@ namespace obbeRa.Tests
 
             Execute(viewModel.InventoryCommand.Execute);
 
-            Assert.Contains("InvMgmtMainMenuPage", Seen());
+            Assert.Contains("InvMgmtMainMenuPage", Shown());
         }
 
         [Fact]
@@ -111,7 +74,7 @@ namespace obbeRa.Tests
         {
             Execute(viewModel.EndTripCommand.Execute);
 
-            Assert.Contains("Not connected: No internet connection", Seen());
+            Assert.Contains("Not connected: No internet connection", Dialogs());
         }
 
         [Fact]
@@ -120,19 +83,19 @@ namespace obbeRa.Tests
             sheetChoice = "About";
 
             mainThread.Invoke(viewModel.ToolbarCommand.Execute);
-            WaitFor(() => seen.Contains("AboutPage"));
+            WaitFor(() => Shown().Contains("AboutPage"));
 
-            Assert.Contains("Menu: Settings, Sync now, Log out, About", Seen());
-            Assert.Contains("AboutPage", Seen());
+            Assert.Contains("Menu: Settings, Sync now, Log out, About", Dialogs());
+            Assert.Contains("AboutPage", Shown());
         }
 
         [Fact]
         public void TheChatButtonOpensTheDispatcherChat()
         {
             mainThread.Invoke(viewModel.ReadMessagesCommand.Execute);
-            WaitFor(() => seen.Contains("DispatcherChatPage"));
+            WaitFor(() => Shown().Contains("DispatcherChatPage"));
 
-            Assert.Contains("DispatcherChatPage", Seen());
+            Assert.Contains("DispatcherChatPage", Shown());
         }
 
         [Fact]
@@ -146,32 +109,9 @@ namespace obbeRa.Tests
         /// </summary>
         void Execute(Action execute)
         {
-            var before = Seen().Count;
+            var before = Dialogs().Count + Shown().Count;
             mainThread.Run(() => { execute(); return Task.FromResult(0); });
-            WaitFor(() => seen.Count > before && !viewModel.IsBusy);
-        }
-
-        void Add(string text)
-        {
-            lock (seen) seen.Add(text);
-        }
-
-        List<string> Seen()
-        {
-            lock (seen) return seen.ToList();
-        }
-
-        void WaitFor(Func<bool> condition)
-        {
-            var deadline = DateTime.UtcNow.AddSeconds(60);
-            while (DateTime.UtcNow < deadline)
-            {
-                lock (seen)
-                {
-                    if (condition()) return;
-                }
-                Thread.Sleep(100);
-            }
+            WaitFor(() => Dialogs().Count + Shown().Count > before && !viewModel.IsBusy);
         }
     }
 }

@@ -1,11 +1,9 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using BarcodeScanning.Components;
-using obbeRa.Host;
 using obbeRa.Models.DataModel;
 using obbeRa.Services.Interfaces;
 using obbeRa.ViewModels;
@@ -14,7 +12,6 @@ using Prism.Events;
 using Prism.Navigation;
 using Unity;
 using Xamarin.Forms;
-using Xamarin.Forms.Internals;
 using Xunit;
 
 namespace obbeRa.Tests
@@ -24,60 +21,26 @@ namespace obbeRa.Tests
     /// it, the scanner's barcode event and the driver's dialog answers drive it.
     /// </summary>
     [Collection(nameof(DeliveryDbTests))]
-    public class MeteredDeliveryTests : IDisposable
+    public class MeteredDeliveryTests : AppTestBase
     {
-        readonly string folder = Path.Combine(Path.GetTempPath(), "obbeRa-metered-" + Guid.NewGuid().ToString("N"));
-        readonly string previousFolder = Environment.GetEnvironmentVariable("OBBERA_DATA");
-        readonly List<string> dialogs = new List<string>();
         readonly Queue<string> promptAnswers = new Queue<string>();
-        readonly MainThread mainThread;
         string sheetChoice;
-        App app;
 
         public MeteredDeliveryTests()
         {
-            Environment.SetEnvironmentVariable("OBBERA_DATA", folder);
-            mainThread = MainThread.Start();
-            HostForms.Init(mainThread);
-            MessagingCenter.Subscribe<Page, AlertArguments>(this, Page.AlertSignalName, (page, alert) => { Log(alert.Title + ": " + alert.Message); alert.SetResult(true); });
-            MessagingCenter.Subscribe<Page, PromptArguments>(this, Page.PromptSignalName, (page, prompt) => { Log(prompt.Title + ": " + prompt.Message); prompt.SetResult(promptAnswers.Count > 0 ? promptAnswers.Dequeue() : null); });
-            MessagingCenter.Subscribe<Page, ActionSheetArguments>(this, Page.ActionSheetSignalName, (page, sheet) => { Log(sheet.Title); sheet.SetResult(sheetChoice ?? sheet.Cancel); sheetChoice = null; });
-            mainThread.Run(() =>
+            answerPrompt = prompt => promptAnswers.Count > 0 ? promptAnswers.Dequeue() : null;
+            answerSheet = sheet =>
             {
-                app = new App(new HostInitializer());
-                new PageWatcher().Watch(app);
-                app.SendStart();
-                return Task.FromResult(app);
-            });
-        }
-
-        public void Dispose()
-        {
-            MessagingCenter.Unsubscribe<Page, AlertArguments>(this, Page.AlertSignalName);
-            MessagingCenter.Unsubscribe<Page, PromptArguments>(this, Page.PromptSignalName);
-            MessagingCenter.Unsubscribe<Page, ActionSheetArguments>(this, Page.ActionSheetSignalName);
-            Environment.SetEnvironmentVariable("OBBERA_DATA", previousFolder);
-        }
-
-        void Log(string text)
-        {
-            lock (dialogs) dialogs.Add(text);
+                var choice = sheetChoice ?? sheet.Cancel;
+                sheetChoice = null;
+                return choice;
+            };
         }
 
         static string Text(string key) => new System.Resources.ResourceManager("obbeRa.Resources.AppResources", typeof(App).Assembly).GetString(key);
 
-        static void WaitFor(Func<bool> condition, string what)
-        {
-            var deadline = DateTime.UtcNow.AddSeconds(30);
-            while (!condition())
-            {
-                Assert.True(DateTime.UtcNow < deadline, "Timed out waiting for " + what);
-                Thread.Sleep(100);
-            }
-        }
-
         // A trip on metered truck TRUCK1 with the Diesel line of order SO-1 for a customer who owns the truck TRUCK-7.
-        OrderDetail SeedOrder(IDeliveryDb db)
+        OrderDetail SeedOrder()
         {
             var trip = DeliveryDbTests.NewTrip("Lakeside Farm");
             var order = trip.Orders[0];
@@ -96,7 +59,7 @@ namespace obbeRa.Tests
         T Open<T>(Type pageType, OrderDetail detail, NavigationParameters parameters)
         {
             parameters.Add("orderDetail", detail);
-            parameters.Add("customerRefId", App.IocContainer.Resolve<IDeliveryDb>().GetOrder(detail.OrderRefId, false).CustomerRefId);
+            parameters.Add("customerRefId", db.GetOrder(detail.OrderRefId, false).CustomerRefId);
             parameters.Add("orderNumber", "SO-1");
             parameters.Add("canEdit", true);
             var navigation = App.IocContainer.Resolve<INavigationService>();
@@ -124,32 +87,28 @@ namespace obbeRa.Tests
             mainThread.Run(() => { viewModel.MenuCommand.Execute(null); return Task.FromResult(0); });
         }
 
-        string Dialogs()
-        {
-            lock (dialogs) return string.Join(" | ", dialogs);
-        }
+        string DialogText() => string.Join(" | ", Dialogs());
 
         [Fact]
         public void ManualMeteredDeliverySavesTheFilledAssetAndTheOrderDetail()
         {
-            var db = App.IocContainer.Resolve<IDeliveryDb>();
-            var detail = SeedOrder(db);
+            var detail = SeedOrder();
             var viewModel = Open<BulkMeteredManualOrderDeliveryPageViewModel>(typeof(BulkMeteredManualOrderDeliveryPage), detail, new NavigationParameters());
 
             // The driver confirms the register was reset, so the delivery starts at zero.
-            WaitFor(() => Dialogs().Contains(Text("ManualMeteredDeliveryPage_MeterResetConfirmTitle")), "the meter reset question");
+            WaitFor(() => DialogText().Contains(Text("ManualMeteredDeliveryPage_MeterResetConfirmTitle")), "the meter reset question");
             Thread.Sleep(500);
             Scan("TRUCK-7");
-            WaitFor(() => viewModel.CurrentAssetFillingRecord != null, "the scanned asset's filling record: " + Dialogs());
+            WaitFor(() => viewModel.CurrentAssetFillingRecord != null, "the scanned asset's filling record: " + DialogText());
             Assert.Equal("7", viewModel.AssetId);
 
             // Next asset asks for the ending meter reading and stores the fill.
             promptAnswers.Enqueue("120");
             Menu(viewModel, "MeteredDeliveryPage_Menu_NextAsset");
-            WaitFor(() => db.GetAssetFills(detail.DetailRefId).Any(), "the saved fill: " + Dialogs());
+            WaitFor(() => db.GetAssetFills(detail.DetailRefId).Any(), "the saved fill: " + DialogText());
 
             Menu(viewModel, "MeteredDeliveryPage_Menu_SaveDelivery");
-            WaitFor(() => db.GetOrderDetail(detail.DetailRefId).IsDelivered, "the saved detail: " + Dialogs());
+            WaitFor(() => db.GetOrderDetail(detail.DetailRefId).IsDelivered, "the saved detail: " + DialogText());
 
             Assert.Equal(120, db.GetOrderDetail(detail.DetailRefId).ResolvedDeliveredQuantity);
             Assert.Equal(120, db.GetAssetFills(detail.DetailRefId).Single().Quantity);
@@ -158,43 +117,40 @@ namespace obbeRa.Tests
         [Fact]
         public void AnEndingReadingBelowTheStartingReadingIsRefusedAndAskedAgain()
         {
-            var db = App.IocContainer.Resolve<IDeliveryDb>();
-            var detail = SeedOrder(db);
+            var detail = SeedOrder();
             var viewModel = Open<BulkMeteredManualOrderDeliveryPageViewModel>(typeof(BulkMeteredManualOrderDeliveryPage), detail, new NavigationParameters());
-            WaitFor(() => Dialogs().Contains(Text("ManualMeteredDeliveryPage_MeterResetConfirmTitle")), "the meter reset question");
+            WaitFor(() => DialogText().Contains(Text("ManualMeteredDeliveryPage_MeterResetConfirmTitle")), "the meter reset question");
             Thread.Sleep(500);
             Scan("TRUCK-7");
-            WaitFor(() => viewModel.CurrentAssetFillingRecord != null, "the scanned asset's filling record: " + Dialogs());
+            WaitFor(() => viewModel.CurrentAssetFillingRecord != null, "the scanned asset's filling record: " + DialogText());
 
             promptAnswers.Enqueue("-5");
             promptAnswers.Enqueue("30");
             Menu(viewModel, "MeteredDeliveryPage_Menu_NextAsset");
-            WaitFor(() => db.GetAssetFills(detail.DetailRefId).Any(), "the saved fill: " + Dialogs());
+            WaitFor(() => db.GetAssetFills(detail.DetailRefId).Any(), "the saved fill: " + DialogText());
 
-            Assert.Contains(Text("ManualMeteredDeliveryPage_EnterMeterValueLessThanPreviousAlertText"), Dialogs());
+            Assert.Contains(Text("ManualMeteredDeliveryPage_EnterMeterValueLessThanPreviousAlertText"), DialogText());
             Assert.Equal(30, db.GetAssetFills(detail.DetailRefId).Single().Quantity);
         }
 
         [Fact]
         public void ClosingWithNoFilledAssetLeavesWithoutSavingTheDetail()
         {
-            var db = App.IocContainer.Resolve<IDeliveryDb>();
-            var detail = SeedOrder(db);
+            var detail = SeedOrder();
             var viewModel = Open<BulkMeteredManualOrderDeliveryPageViewModel>(typeof(BulkMeteredManualOrderDeliveryPage), detail, new NavigationParameters());
-            WaitFor(() => Dialogs().Contains(Text("ManualMeteredDeliveryPage_MeterResetConfirmTitle")), "the meter reset question");
+            WaitFor(() => DialogText().Contains(Text("ManualMeteredDeliveryPage_MeterResetConfirmTitle")), "the meter reset question");
 
             Menu(viewModel, "MeteredDeliveryPage_Menu_SaveDelivery");
-            WaitFor(() => app.MainPage.Navigation.ModalStack.Count == 0, "the page to close: " + Dialogs());
+            WaitFor(() => app.MainPage.Navigation.ModalStack.Count == 0, "the page to close: " + DialogText());
 
-            Assert.Contains(Text("MeteredDeliveryPage_CloseConfirmPromptTitle"), Dialogs());
+            Assert.Contains(Text("MeteredDeliveryPage_CloseConfirmPromptTitle"), DialogText());
             Assert.False(db.GetOrderDetail(detail.DetailRefId).IsDelivered);
         }
 
         [Fact]
         public void AutomaticMeteredDeliveryOpensTheRegisterOnTheScanAndSavesTheMeteredQuantity()
         {
-            var db = App.IocContainer.Resolve<IDeliveryDb>();
-            var detail = SeedOrder(db);
+            var detail = SeedOrder();
             var meter = ConnectMockMeter();
             var viewModel = Open<BulkMeteredOrderDeliveryPageViewModel>(typeof(BulkMeteredOrderDeliveryPage), detail, new NavigationParameters
             {
@@ -205,25 +161,24 @@ namespace obbeRa.Tests
             WaitFor(() => viewModel.Detail != null, "the detail");
             Thread.Sleep(1000);
             Scan("TRUCK-7");
-            WaitFor(() => viewModel.MeterState == MeterService.Models.MeterStates.Flowing, "the open register: " + Dialogs());
+            WaitFor(() => viewModel.MeterState == MeterService.Models.MeterStates.Flowing, "the open register: " + DialogText());
             meter.IsNozzleOpen = true;
             Thread.Sleep(1500);
 
             Menu(viewModel, "MeteredDeliveryPage_Menu_NextAsset");
-            WaitFor(() => db.GetAssetFills(detail.DetailRefId).Any(), "the saved fill: " + Dialogs());
+            WaitFor(() => db.GetAssetFills(detail.DetailRefId).Any(), "the saved fill: " + DialogText());
             Menu(viewModel, "MeteredDeliveryPage_Menu_SaveDelivery");
-            WaitFor(() => db.GetOrderDetail(detail.DetailRefId).IsDelivered, "the saved detail: " + Dialogs());
+            WaitFor(() => db.GetOrderDetail(detail.DetailRefId).IsDelivered, "the saved detail: " + DialogText());
 
             var fill = db.GetAssetFills(detail.DetailRefId).Single();
-            Assert.True(fill.Quantity > 0, Dialogs());
+            Assert.True(fill.Quantity > 0, DialogText());
             Assert.Equal(Math.Round(fill.Quantity, 2), db.GetOrderDetail(detail.DetailRefId).ResolvedDeliveredQuantity);
         }
     
         [Fact]
         public void MeteredPumpFromDrumRecordsTheMeteredQuantityIssuedFromTheTruck()
         {
-            var db = App.IocContainer.Resolve<IDeliveryDb>();
-            var detail = SeedOrder(db);
+            var detail = SeedOrder();
             var truckLocation = new InventoryLocation { InventoryLocationRefId = Guid.NewGuid(), Name = "TRUCK1", AssociatedObjectRefId = db.GetTrip().ActiveTripAssetRefId };
             db.BulkInsert(new List<InventoryLocation> { truckLocation }, false);
             var meter = ConnectMockMeter();
@@ -246,11 +201,11 @@ namespace obbeRa.Tests
             Assert.Equal("test 1", viewModel.Register.Name);
 
             mainThread.Run(() => { viewModel.ControlCommand.Execute(); return Task.FromResult(0); });
-            WaitFor(() => viewModel.MeterState == MeterService.Models.MeterStates.Flowing, "the open register: " + Dialogs());
+            WaitFor(() => viewModel.MeterState == MeterService.Models.MeterStates.Flowing, "the open register: " + DialogText());
             meter.IsNozzleOpen = true;
             Thread.Sleep(1500);
             mainThread.Run(() => { viewModel.CompleteCommand.Execute(); return Task.FromResult(0); });
-            WaitFor(() => db.GetTable<InventoryTxn>().Any(), "the recorded transaction: " + Dialogs());
+            WaitFor(() => db.GetTable<InventoryTxn>().Any(), "the recorded transaction: " + DialogText());
 
             var txn = db.GetTable<InventoryTxn>().Single();
             Assert.Equal(InventoryTxn.TXN_TYPE_ISSUE, txn.TransType);

@@ -3,11 +3,9 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Resources;
-using System.Threading;
 using System.Threading.Tasks;
 using BarcodeScanning.Components;
 using obbeRa.Events;
-using obbeRa.Host;
 using obbeRa.Models.DataModel;
 using obbeRa.Models.Events;
 using obbeRa.Services.Interfaces;
@@ -17,7 +15,6 @@ using Prism.Events;
 using Prism.Navigation;
 using Unity;
 using Xamarin.Forms;
-using Xamarin.Forms.Internals;
 using ZXing.Net.Mobile.Forms;
 using Xunit;
 
@@ -28,43 +25,17 @@ namespace obbeRa.Tests
     /// saved in its database; dialogs are answered as the driver would.
     /// </summary>
     [Collection(nameof(DeliveryDbTests))]
-    public class OrderPageTests : IDisposable
+    public class OrderPageTests : AppTestBase
     {
         static readonly ResourceManager texts = new ResourceManager("obbeRa.Resources.AppResources", typeof(App).Assembly);
-        readonly string folder = Path.Combine(Path.GetTempPath(), "obbeRa-order-" + Guid.NewGuid().ToString("N"));
-        readonly string previousFolder = Environment.GetEnvironmentVariable("OBBERA_DATA");
-        readonly List<string> dialogs = new List<string>();
-        readonly MainThread mainThread;
-        readonly PageWatcher watcher = new PageWatcher();
-        readonly IDeliveryDb db;
         readonly Trip trip = DeliveryDbTests.NewTrip("Lakeside Farm");
         Func<string, bool> confirm = message => true;
         string choice;
 
         public OrderPageTests()
         {
-            Environment.SetEnvironmentVariable("OBBERA_DATA", folder);
-            mainThread = MainThread.Start();
-            HostForms.Init(mainThread);
-            MessagingCenter.Subscribe<Page, AlertArguments>(this, Page.AlertSignalName, (page, alert) =>
-            {
-                Record(alert.Title);
-                Record(alert.Message);
-                alert.SetResult(confirm(alert.Message));
-            });
-            MessagingCenter.Subscribe<Page, ActionSheetArguments>(this, Page.ActionSheetSignalName, (page, sheet) =>
-            {
-                Record(sheet.Title);
-                sheet.SetResult(sheet.Buttons.Contains(choice) ? choice : sheet.Cancel);
-            });
-            mainThread.Run(() =>
-            {
-                var app = new App(new HostInitializer());
-                watcher.Watch(app);
-                app.SendStart();
-                return Task.FromResult(app);
-            });
-            db = App.IocContainer.Resolve<IDeliveryDb>();
+            answerAlert = alert => confirm(alert.Message);
+            answerSheet = sheet => sheet.Buttons.Contains(choice) ? choice : sheet.Cancel;
             var order = trip.Orders[0];
             order.Etd = order.Eta.Value.AddMinutes(30);
             order.OrderDetails.ForEach(d => { d.Uom = "EA"; d.ItemGroupName = "LUBES"; d.OrderPieces = d.OrderQty / 10; });
@@ -74,29 +45,13 @@ namespace obbeRa.Tests
             db.SaveTripWithStops(trip);
         }
 
-        public void Dispose()
+        public override void Dispose()
         {
-            MessagingCenter.Unsubscribe<Page, AlertArguments>(this, Page.AlertSignalName);
-            MessagingCenter.Unsubscribe<Page, ActionSheetArguments>(this, Page.ActionSheetSignalName);
-            Environment.SetEnvironmentVariable("OBBERA_DATA", previousFolder);
+            base.Dispose();
             Xamarin.Essentials.MediaPicker.PhotoPath = null;
         }
 
-        void Record(string text)
-        {
-            lock (dialogs)
-            {
-                dialogs.Add(text);
-            }
-        }
-
-        bool Asked(string key)
-        {
-            lock (dialogs)
-            {
-                return dialogs.Contains(texts.GetString(key));
-            }
-        }
+        bool Asked(string key) => Dialogs().Any(d => d.Contains(texts.GetString(key)));
 
         Order SavedOrder() => db.GetOrder(trip.Orders[0].OrderRefId);
 
@@ -106,7 +61,7 @@ namespace obbeRa.Tests
             var result = mainThread.Run(() => App.IocContainer.Resolve<INavigationService>().NavigateAsync("/NavigationPage/OrderPage", parameters));
             Assert.True(result.Success, result.Exception?.ToString());
             var vm = (OrderPageViewModel)watcher.Current.BindingContext;
-            Until(() => vm.Details != null);
+            WaitFor(() => vm.Details != null);
             return vm;
         }
 
@@ -117,16 +72,6 @@ namespace obbeRa.Tests
         });
 
         void Scan(string barcode) => OnMain(() => App.IocContainer.Resolve<IEventAggregator>().GetEvent<BarcodeEvent>().Publish(new BarcodeEventArgs(barcode, "CODE128")));
-
-        static void Until(Func<bool> condition)
-        {
-            var deadline = DateTime.UtcNow.AddSeconds(20);
-            while (!condition() && DateTime.UtcNow < deadline)
-            {
-                Thread.Sleep(50);
-            }
-            Assert.True(condition());
-        }
 
         [Fact]
         public void OpeningAnOrderListsItsLinesInLineOrder()
@@ -145,13 +90,13 @@ namespace obbeRa.Tests
             Assert.True(result.Success, result.Exception?.ToString());
             var stops = (StopListPageViewModel)watcher.Current.BindingContext;
             OnMain(() => App.IocContainer.Resolve<IEventAggregator>().GetEvent<TripLifecycleEvent>().Publish(TripLifecycleStep.RefreshTrip));
-            Until(() => stops.StopList?.SelectMany(g => g).Any() == true);
+            WaitFor(() => stops.StopList?.SelectMany(g => g).Any() == true);
 
             OnMain(() => stops.StopItemSelectedCommand.Execute(stops.StopList.SelectMany(g => g).Single(s => s.Type == StopViewModel.StopType.Order)));
 
-            Until(() => watcher.Current is OrderPage);
+            WaitFor(() => watcher.Current is OrderPage);
             var vm = (OrderPageViewModel)watcher.Current.BindingContext;
-            Until(() => vm.Details?.Count == 2);
+            WaitFor(() => vm.Details?.Count == 2);
             Assert.Equal("SO-1", vm.Order.OrderNo);
         }
 
@@ -164,7 +109,7 @@ namespace obbeRa.Tests
 
             OnMain(() => vm.MenuCommand.Execute(null));
 
-            Until(() => Asked("OrderPage_CompleteOrderConfirmText"));
+            WaitFor(() => Asked("OrderPage_CompleteOrderConfirmText"));
             var saved = SavedOrder();
             Assert.NotNull(saved.Rta);
             Assert.Equal(new double?[] { 2, 50 }, saved.OrderDetails.OrderBy(d => d.LineNum).Select(d => d.ResolvedDeliveredQuantity));
@@ -177,7 +122,7 @@ namespace obbeRa.Tests
 
             Scan("0711\r\n");
 
-            Until(() => watcher.Current is PackagedOrderDeliveryPage);
+            WaitFor(() => watcher.Current is PackagedOrderDeliveryPage);
             Assert.Equal("Diesel", ((PackagedOrderDeliveryPageViewModel)watcher.Current.BindingContext).Detail.ItemDesc);
             Assert.NotNull(SavedOrder().Rta);
         }
@@ -192,23 +137,23 @@ namespace obbeRa.Tests
 
             OnMain(() => vm.OrderDetailSelectedCommand.Execute(vm.Details.Single(d => d.Detail.ItemGroupName == "SERIALIZED")));
 
-            Until(() => watcher.Current is SerializedPackagedOrderDeliveryPage);
+            WaitFor(() => watcher.Current is SerializedPackagedOrderDeliveryPage);
             Assert.Equal("DEF", ((SerializedPackagedOrderDeliveryPageViewModel)watcher.Current.BindingContext).Detail.ItemDesc);
         }
 
         [Fact]
         public void ACameraScanFromTheMenuOpensTheScannedLine()
         {
-            Xamarin.Essentials.MediaPicker.PhotoPath = Path.Combine(folder, "camera.jpg");
+            Xamarin.Essentials.MediaPicker.PhotoPath = Path.Combine(Environment.GetEnvironmentVariable("OBBERA_DATA"), "camera.jpg");
             var vm = OpenOrder();
             choice = texts.GetString("OrderPage_Menu_ScanBarcode");
 
             OnMain(() => vm.MenuCommand.Execute(null));
-            Until(() => watcher.Current is ZXingScannerPage);
+            WaitFor(() => watcher.Current is ZXingScannerPage);
             var scanner = (ZXingScannerView)((Grid)((ZXingScannerPage)watcher.Current).Content).Children[0];
             OnMain(() => scanner.RaiseScanResult(new ZXing.Result("0711\r\n", null, null, ZXing.BarcodeFormat.CODE_128)));
 
-            Until(() => watcher.Current is PackagedOrderDeliveryPage);
+            WaitFor(() => watcher.Current is PackagedOrderDeliveryPage);
             Assert.Equal("Diesel", ((PackagedOrderDeliveryPageViewModel)watcher.Current.BindingContext).Detail.ItemDesc);
         }
 
@@ -219,7 +164,7 @@ namespace obbeRa.Tests
 
             Scan("9999");
 
-            Until(() => Asked("OrderPage_NoProductBarcodeAlertText"));
+            WaitFor(() => Asked("OrderPage_NoProductBarcodeAlertText"));
             Assert.IsType<OrderPage>(watcher.Current);
         }
 
@@ -230,14 +175,11 @@ namespace obbeRa.Tests
             confirm = message => message != texts.GetString("OrderPage_OrderNotStartedConfirmText");
 
             OnMain(() => vm.OrderDetailSelectedCommand.Execute(vm.Details[0]));
-            Until(() => Asked("OrderPage_OrderNotStartedConfirmText"));
-            lock (dialogs)
-            {
-                dialogs.Clear();
-            }
+            WaitFor(() => Asked("OrderPage_OrderNotStartedConfirmText"));
+            ClearLogs();
             OnMain(() => vm.OrderDetailSelectedCommand.Execute(vm.Details[0]));
 
-            Until(() => Asked("OrderPage_OrderNotStartedConfirmText"));
+            WaitFor(() => Asked("OrderPage_OrderNotStartedConfirmText"));
             Assert.Null(SavedOrder().Rta);
             Assert.IsType<OrderPage>(watcher.Current);
         }
@@ -250,7 +192,7 @@ namespace obbeRa.Tests
             OnMain(() => App.IocContainer.Resolve<IEventAggregator>().GetEvent<PumpFromDrumEvent>().Publish(vm.Details[1]));
             Scan("0711");
 
-            Until(() => vm.PfdAssetBarcode == "0711");
+            WaitFor(() => vm.PfdAssetBarcode == "0711");
             Assert.True(vm.ShowPfdAssetPicker);
             Assert.IsType<OrderPage>(watcher.Current);
         }

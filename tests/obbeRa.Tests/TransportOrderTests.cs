@@ -1,18 +1,13 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Threading;
 using System.Threading.Tasks;
-using obbeRa.Host;
 using obbeRa.Models.DataModel;
-using obbeRa.Services.Interfaces;
 using obbeRa.ViewModels;
 using obbeRa.Views;
 using Prism.Navigation;
 using Unity;
 using Xamarin.Forms;
-using Xamarin.Forms.Internals;
 using Xunit;
 
 namespace obbeRa.Tests
@@ -22,52 +17,13 @@ namespace obbeRa.Tests
     /// started as the host starts it; every dialog is answered as the driver would.
     /// </summary>
     [Collection(nameof(DeliveryDbTests))]
-    public class TransportOrderTests : IDisposable
+    public class TransportOrderTests : AppTestBase
     {
-        readonly string previousFolder = Environment.GetEnvironmentVariable("OBBERA_DATA");
-        readonly MainThread mainThread = MainThread.Start();
-        readonly PageWatcher watcher = new PageWatcher();
-        readonly List<string> alerts = new List<string>();
-        readonly IDeliveryDb db;
-
         public TransportOrderTests()
         {
-            Environment.SetEnvironmentVariable("OBBERA_DATA", Path.Combine(Path.GetTempPath(), "obbeRa-app-" + Guid.NewGuid().ToString("N")));
-            HostForms.Init(mainThread);
-            MessagingCenter.Subscribe<Page, AlertArguments>(this, Page.AlertSignalName, (page, alert) =>
-            {
-                lock (alerts) alerts.Add(alert.Title);
-                alert.SetResult(true);
-            });
-            MessagingCenter.Subscribe<Page, ActionSheetArguments>(this, Page.ActionSheetSignalName, (page, sheet) => sheet.SetResult(sheet.Buttons.Last()));
-            MessagingCenter.Subscribe<Page, PromptArguments>(this, Page.PromptSignalName, (page, prompt) => prompt.SetResult("30"));
-            mainThread.Run(() =>
-            {
-                var app = new App(new HostInitializer());
-                watcher.Watch(app);
-                app.SendStart();
-                return Task.FromResult(app);
-            });
+            answerSheet = sheet => sheet.Buttons.Last();
+            answerPrompt = prompt => "30";
             WaitFor(() => watcher.Current is SettingsPage);
-            db = App.IocContainer.Resolve<IDeliveryDb>();
-        }
-
-        public void Dispose()
-        {
-            MessagingCenter.Unsubscribe<Page, AlertArguments>(this, Page.AlertSignalName);
-            MessagingCenter.Unsubscribe<Page, ActionSheetArguments>(this, Page.ActionSheetSignalName);
-            MessagingCenter.Unsubscribe<Page, PromptArguments>(this, Page.PromptSignalName);
-            Environment.SetEnvironmentVariable("OBBERA_DATA", previousFolder);
-        }
-
-        static void WaitFor(Func<bool> condition)
-        {
-            var deadline = DateTime.UtcNow.AddSeconds(60);
-            while (!condition())
-            {
-                Assert.True(DateTime.UtcNow < deadline, "timed out");
-                Thread.Sleep(50);
-            }
         }
 
         void OnMain(Func<Task> action) => mainThread.Run(async () => { await action(); return true; });
@@ -135,12 +91,12 @@ namespace obbeRa.Tests
         {
             var vm = OpenTransportDelivery(out _);
             vm.BOL = null;
-            alerts.Clear();
+            ClearLogs();
 
             OnMain(() => vm.ProcessCameraScan("TANK1"));
 
             // One alert (BOL required) and no tank; with a BOL the tank is taken (test above).
-            Assert.Single(alerts);
+            Assert.Single(Dialogs());
             Assert.Null(vm.CurrentAsset);
         }
 

@@ -1,0 +1,103 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using obbeRa.Host;
+using obbeRa.Services.Interfaces;
+using Unity;
+using Xamarin.Forms;
+using Xamarin.Forms.Internals;
+using Xunit;
+
+namespace obbeRa.Tests
+{
+    /// <summary>
+    /// The App started as the host starts it, through HostInitializer, with its data in a temp folder.
+    /// Each dialog is logged ("title: message") and answered by the test class's handlers; each page
+    /// shown is logged by its type name.
+    /// </summary>
+    public abstract class AppTestBase : IDisposable
+    {
+        readonly string previousFolder = Environment.GetEnvironmentVariable("OBBERA_DATA");
+        readonly List<string> dialogs = new List<string>();
+        readonly List<string> shown = new List<string>();
+        protected readonly MainThread mainThread = MainThread.Start();
+        protected readonly PageWatcher watcher = new PageWatcher();
+        protected readonly App app;
+        protected readonly IDeliveryDb db;
+        protected Func<AlertArguments, bool> answerAlert = alert => true;
+        protected Func<ActionSheetArguments, string> answerSheet = sheet => sheet.Cancel;
+        protected Func<PromptArguments, string> answerPrompt = prompt => null;
+
+        protected AppTestBase()
+        {
+            Environment.SetEnvironmentVariable("OBBERA_DATA", Path.Combine(Path.GetTempPath(), "obbeRa-app-" + Guid.NewGuid().ToString("N")));
+            HostForms.Init(mainThread);
+            MessagingCenter.Subscribe<Page, AlertArguments>(this, Page.AlertSignalName, (page, alert) =>
+            {
+                Log(dialogs, $"{alert.Title}: {alert.Message}");
+                alert.SetResult(answerAlert(alert));
+            });
+            MessagingCenter.Subscribe<Page, ActionSheetArguments>(this, Page.ActionSheetSignalName, (page, sheet) =>
+            {
+                Log(dialogs, $"{sheet.Title}: {string.Join(", ", sheet.Buttons)}");
+                sheet.SetResult(answerSheet(sheet));
+            });
+            MessagingCenter.Subscribe<Page, PromptArguments>(this, Page.PromptSignalName, (page, prompt) =>
+            {
+                Log(dialogs, $"{prompt.Title}: {prompt.Message}");
+                prompt.SetResult(answerPrompt(prompt));
+            });
+            watcher.Shown += page => Log(shown, page.GetType().Name);
+            app = mainThread.Run(() =>
+            {
+                var started = new App(new HostInitializer());
+                watcher.Watch(started);
+                started.SendStart();
+                return Task.FromResult(started);
+            });
+            db = App.IocContainer.Resolve<IDeliveryDb>();
+        }
+
+        public virtual void Dispose()
+        {
+            MessagingCenter.Unsubscribe<Page, AlertArguments>(this, Page.AlertSignalName);
+            MessagingCenter.Unsubscribe<Page, ActionSheetArguments>(this, Page.ActionSheetSignalName);
+            MessagingCenter.Unsubscribe<Page, PromptArguments>(this, Page.PromptSignalName);
+            Environment.SetEnvironmentVariable("OBBERA_DATA", previousFolder);
+        }
+
+        static void Log(List<string> log, string text)
+        {
+            lock (log) log.Add(text);
+        }
+
+        protected List<string> Dialogs()
+        {
+            lock (dialogs) return dialogs.ToList();
+        }
+
+        protected List<string> Shown()
+        {
+            lock (shown) return shown.ToList();
+        }
+
+        protected void ClearLogs()
+        {
+            lock (dialogs) dialogs.Clear();
+            lock (shown) shown.Clear();
+        }
+
+        protected static void WaitFor(Func<bool> condition, string what = "the app")
+        {
+            var deadline = DateTime.UtcNow.AddSeconds(60);
+            while (!condition())
+            {
+                Assert.True(DateTime.UtcNow < deadline, "Timed out waiting for " + what);
+                Thread.Sleep(50);
+            }
+        }
+    }
+}
