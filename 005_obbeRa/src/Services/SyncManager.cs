@@ -304,7 +304,11 @@ namespace obbeRa.Services
 
         public async Task ReloadDeliveryDBWithTripMetadata(Guid tripId, string driver, Guid? actualTrailerRefId, Guid? actualTruckRefId, double? mileageStart, DateTime startTime, string notes, bool startedOnline)
         {
-            var trip = await _database.GetTripByRefIdAsync(tripId) ?? new Trip { TripRefId = tripId };
+            var trip = await _database.GetTripByRefIdAsync(tripId);
+            if (trip == null)
+            {
+                return;
+            }
             trip.VehicleRefId = actualTruckRefId ?? trip.VehicleRefId;
             trip.TrailerRefId = actualTrailerRefId;
             trip.PretripOdometer = mileageStart ?? trip.PretripOdometer;

@@ -658,10 +658,26 @@ namespace obbeRa.ViewModels
                     }
                     else
                     {
+                        var inventory = await GetShouldShowInventory();
+                        if (inventory.Item2 == null)
+                        {
+                            return;
+                        }
+
                         await navigationService.NavigateAsync(AppConstants.g_PRETRIP_SUMMARY_VIEW_NAME, new NavigationParameters()
                     {
                         { AppConstants.g_SELECTED_TRIP_ORG_KEY,  SelectedTrip.orgRefId},
-                        { AppConstants.g_SELECTED_TRIP_VEHICLE_QUERY_KEY, Odometer}
+                        { AppConstants.g_SELECTED_TRIP_VEHICLE_QUERY_KEY, ResolvedTruckNumber },
+                        { AppConstants.NavParamKey_tripCode, SelectedTrip.tripCode },
+                        { AppConstants.g_LOAD_TRIP_REFID_KEY, SelectedTrip.tripRefId },
+                        { "hasTrailer", IsTrailerAttached },
+                        { AppConstants.NavParamKey_trailer, TrailerNumber },
+                        { "odometer", Odometer },
+                        { "buildLoad", ShouldBuildLoad && CanBuildLoad },
+                        { "plannedVehicle", PlannedVehicle },
+                        { AppConstants.NavParamKey_primaryVehicle, PrimaryVehicleNumber },
+                        { "notes", Notes },
+                        { "inventory", inventory.Item2.Inventory }
                     }, true, true);
                     }
                 }
