@@ -67,14 +67,18 @@ namespace bulkDelivery.Data
         }
 
         /// <summary>
-        /// Stores the server trip locally: a stored trip with the same TripRefId takes its vehicle,
-        /// trailer and depot, otherwise a new trip row is inserted.
+        /// A stored trip with the same TripRefId takes the server trip's vehicle, trailer and depot.
+        /// No row is added before the start: a stored trip counts as started.
         /// </summary>
         public Task InsertTripAsync(TripDTO trip)
         {
             lock (locker)
             {
-                var dbTrip = db.Table<Trip>().FirstOrDefault(t => t.TripRefId == trip.tripRefId) ?? new Trip { TripRefId = trip.tripRefId };
+                var dbTrip = db.Table<Trip>().FirstOrDefault(t => t.TripRefId == trip.tripRefId);
+                if (dbTrip == null)
+                {
+                    return Task.CompletedTask;
+                }
                 dbTrip.TripCode = trip.tripCode;
                 dbTrip.VehicleCode = trip.vehicleCode;
                 dbTrip.TrailerCode = trip.trailerId;
@@ -82,14 +86,7 @@ namespace bulkDelivery.Data
                 dbTrip.DepotLatitude = trip.depotLatitude;
                 dbTrip.DepotLongitude = trip.depotLongitude;
                 dbTrip.ChangeStamp = DateTime.UtcNow;
-                if (dbTrip.ID != 0)
-                {
-                    db.Update(dbTrip);
-                }
-                else
-                {
-                    db.Insert(dbTrip);
-                }
+                db.Update(dbTrip);
                 return Task.CompletedTask;
             }
         }
