@@ -13,11 +13,11 @@ using Xunit;
 namespace obbeRa.Tests
 {
     /// <summary>
-    /// A trip found and started from FindTripDetailsPage through PretripSummaryPage, in the App started
-    /// through HostInitializer and logged in to the server stand-in; dialogs are answered yes.
+    /// The App started through HostInitializer and logged in to the server stand-in; dialogs are
+    /// answered yes.
     /// </summary>
     [Collection(nameof(DeliveryDbTests))]
-    public class StartTripTests : AppTestBase, IAsyncLifetime
+    public class LoggedInAppTests : AppTestBase, IAsyncLifetime
     {
         WebApplication server;
         ISolneRenAPI api;
@@ -36,6 +36,18 @@ namespace obbeRa.Tests
         }
 
         public async Task DisposeAsync() => await server.DisposeAsync();
+
+        [Fact]
+        public async Task AfterTheLogInMainPageRegistersTheUnknownDevice()
+        {
+            var settings = App.IocContainer.Resolve<IAppSettings>();
+            Assert.Null((await api.CheckIfDeviceExists(settings.DeviceInfoId)).Item1);
+
+            mainThread.Run(() => App.IocContainer.Resolve<INavigationService>().NavigateAsync("/NavigationPage/MainPage", new NavigationParameters { { "goodLogin", true } }));
+            WaitFor(() => settings.DeviceAssetRefId != Guid.Empty, "the device registration");
+
+            Assert.Equal(settings.DeviceAssetRefId, (await api.CheckIfDeviceExists(settings.DeviceInfoId)).Item1.AssetRefID);
+        }
 
         [Fact]
         public async Task TheSelectedTripIsStartedOnTheServerOnTheTruckTakenAndStoredWithItsOrders()
