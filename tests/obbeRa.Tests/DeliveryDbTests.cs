@@ -39,14 +39,15 @@ namespace obbeRa.Tests
         }
 
         readonly TempSQLite sqlite = new TempSQLite();
+        readonly string previousFolder = Environment.GetEnvironmentVariable("OBBERA_DATA");
         readonly AppSettings settings = new AppSettings(new EventAggregator());
-        readonly string[] savedLogin;
         readonly DeliveryDb db;
 
         public DeliveryDbTests()
         {
+            // The settings are kept beside the database, apart from any other run's.
+            Environment.SetEnvironmentVariable("OBBERA_DATA", sqlite.Folder);
             // Audits are queued only for a signed-in user.
-            savedLogin = new[] { settings.UserName, settings.Password, settings.CompanyCode, settings.LogLevel };
             settings.UserName = "driver";
             settings.Password = "secret";
             settings.CompanyCode = "ACME";
@@ -57,10 +58,7 @@ namespace obbeRa.Tests
 
         public void Dispose()
         {
-            settings.UserName = savedLogin[0];
-            settings.Password = savedLogin[1];
-            settings.CompanyCode = savedLogin[2];
-            settings.LogLevel = savedLogin[3];
+            Environment.SetEnvironmentVariable("OBBERA_DATA", previousFolder);
         }
 
         internal static Trip NewTrip(string customer)

@@ -65,6 +65,8 @@ namespace obbeRa.Tests
             StoreTrip();
 
             Execute(viewModel.InventoryCommand.Execute);
+            // The menu reads the truck's stock in the background when it opens.
+            WaitFor(() => (watcher.Current?.BindingContext as InvMgmtMainMenuPageViewModel)?.VehicleInventory != null, "the truck's stock");
 
             Assert.Contains("InvMgmtMainMenuPage", Shown());
         }
