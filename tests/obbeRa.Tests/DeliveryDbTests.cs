@@ -199,10 +199,13 @@ namespace obbeRa.Tests
             db.SaveLog(Log.LogLevel.Error, "meter {0} offline", 7);
             db.SaveLog("printer offline", Log.LogLevel.Info);
             var now = DateTimeOffset.UtcNow;
+            // The connection is the app's one static connection, so only this test's texts are counted.
+            var saved = new[] { "connected to meter", "Meter OFFLINE", "meter 7 offline", "printer offline" };
+            IEnumerable<string> Found(Log.LogLevel level, string filter = "") =>
+                db.GetLogs(now.AddMinutes(-1), now.AddMinutes(1), level, filter).Select(l => l.Msg).Where(saved.Contains).OrderBy(m => m, StringComparer.Ordinal);
 
-            Assert.Equal(3, db.GetLogs(now.AddMinutes(-1), now.AddMinutes(1), Log.LogLevel.All).Count());
-            var logs = db.GetLogs(now.AddMinutes(-1), now.AddMinutes(1), Log.LogLevel.Warn, "OffLine").ToList();
-            Assert.Equal(new[] { "Meter OFFLINE", "meter 7 offline" }, logs.Select(l => l.Msg).OrderBy(m => m, StringComparer.Ordinal));
+            Assert.Equal(new[] { "Meter OFFLINE", "meter 7 offline", "printer offline" }, Found(Log.LogLevel.All));
+            Assert.Equal(new[] { "Meter OFFLINE", "meter 7 offline" }, Found(Log.LogLevel.Warn, "OffLine"));
             Assert.Empty(db.GetLogs(now.AddMinutes(1), now.AddMinutes(2), Log.LogLevel.All));
         }
     }
