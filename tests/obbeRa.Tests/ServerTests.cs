@@ -14,38 +14,32 @@ using Xunit;
 namespace obbeRa.Tests
 {
     /// <summary>
-    /// The app's solneRenAPI and Authentication against the server stand-in on a free loopback port,
-    /// with the app's settings and database in a temp folder. Shares the DeliveryDb tests' collection,
-    /// as the database connection and the settings folder are process-wide.
+    /// The server stand-in on a free loopback port, and the app's settings, database and solneRenAPI
+    /// pointed at it, in a temp folder. Shares the DeliveryDb tests' collection, as the database
+    /// connection and the settings folder are process-wide.
     /// </summary>
-    [Collection(nameof(DeliveryDbTests))]
-    public class ServerTests : IAsyncLifetime
+    public abstract class ServerTestBase : IAsyncLifetime
     {
-        static readonly Guid TripRefId = new Guid("3a000000-0000-4000-8000-000000000001");
-        static readonly Guid TruckLocation = new Guid("1c000000-0000-4000-8000-000000000001");
-        static readonly Guid Diesel = new Guid("0d000000-0000-4000-8000-000000000001");
-
         readonly string folder = Path.Combine(Path.GetTempPath(), "obbeRa-server-" + Guid.NewGuid().ToString("N"));
         readonly string previousFolder = Environment.GetEnvironmentVariable("OBBERA_DATA");
         WebApplication server;
-        AppSettings settings;
-        DeliveryDb db;
-        solneRenAPI api;
-        Authentication authentication;
+        protected readonly EventAggregator events = new EventAggregator();
+        protected AppSettings settings;
+        protected DeliveryDb db;
+        protected HostInstrumentation instrumentation;
+        protected solneRenAPI api;
 
-        public async Task InitializeAsync()
+        public virtual async Task InitializeAsync()
         {
             Environment.SetEnvironmentVariable("OBBERA_DATA", folder);
             server = await obbeRa.Server.Program.StartAsync(Path.Combine(AppContext.BaseDirectory, "data"), "http://127.0.0.1:0");
-            var events = new EventAggregator();
             settings = new AppSettings(events);
             settings.ServerURL = server.Urls.First();
             settings.CompanyCode = "LAKESIDE";
             db = new DeliveryDb(new HostSQLite(), settings, events);
             db.InitTables();
-            var instrumentation = new HostInstrumentation(db, settings);
+            instrumentation = new HostInstrumentation(db, settings);
             api = new solneRenAPI(db, settings, instrumentation, events, new HostPlatformSpecific());
-            authentication = new Authentication(api, settings, db, instrumentation, new HostFileManager());
         }
 
         public async Task DisposeAsync()
@@ -54,6 +48,25 @@ namespace obbeRa.Tests
             await server.DisposeAsync();
             Environment.SetEnvironmentVariable("OBBERA_DATA", previousFolder);
             Directory.Delete(folder, true);
+        }
+    }
+
+    /// <summary>
+    /// The app's solneRenAPI and Authentication against the server stand-in.
+    /// </summary>
+    [Collection(nameof(DeliveryDbTests))]
+    public class ServerTests : ServerTestBase
+    {
+        static readonly Guid TripRefId = new Guid("3a000000-0000-4000-8000-000000000001");
+        static readonly Guid TruckLocation = new Guid("1c000000-0000-4000-8000-000000000001");
+        static readonly Guid Diesel = new Guid("0d000000-0000-4000-8000-000000000001");
+
+        Authentication authentication;
+
+        public override async Task InitializeAsync()
+        {
+            await base.InitializeAsync();
+            authentication = new Authentication(api, settings, db, instrumentation, new HostFileManager());
         }
 
         async Task LogIn()

@@ -127,40 +127,17 @@ namespace obbeRa.Tests
     /// settings and database in a temp folder.
     /// </summary>
     [Collection(nameof(DeliveryDbTests))]
-    public class SyncWorkerTests : IAsyncLifetime
+    public class SyncWorkerTests : ServerTestBase
     {
-        readonly string folder = Path.Combine(Path.GetTempPath(), "obbeRa-sync-" + Guid.NewGuid().ToString("N"));
-        readonly string previousFolder = Environment.GetEnvironmentVariable("OBBERA_DATA");
-        WebApplication server;
-        AppSettings settings;
-        DeliveryDb db;
-        solneRenAPI api;
         SyncWorker worker;
 
-        public async Task InitializeAsync()
+        public override async Task InitializeAsync()
         {
-            Environment.SetEnvironmentVariable("OBBERA_DATA", folder);
-            server = await obbeRa.Server.Program.StartAsync(Path.Combine(AppContext.BaseDirectory, "data"), "http://127.0.0.1:0");
-            var events = new EventAggregator();
-            settings = new AppSettings(events);
-            settings.ServerURL = server.Urls.First();
-            settings.CompanyCode = "LAKESIDE";
+            await base.InitializeAsync();
             settings.UserName = "dmiller";
             settings.Password = "Tanker#42";
             settings.LogLevel = "Info";
-            db = new DeliveryDb(new HostSQLite(), settings, events);
-            db.InitTables();
-            var instrumentation = new HostInstrumentation(db, settings);
-            api = new solneRenAPI(db, settings, instrumentation, events, new HostPlatformSpecific());
             worker = new SyncWorker(api, db, new HostFileManager(), events, settings, instrumentation, null);
-        }
-
-        public async Task DisposeAsync()
-        {
-            api.Dispose();
-            await server.DisposeAsync();
-            Environment.SetEnvironmentVariable("OBBERA_DATA", previousFolder);
-            Directory.Delete(folder, true);
         }
 
         [Fact]
