@@ -357,8 +357,7 @@ namespace obbeRa.ViewModels
                 {"itemGroup", _detail.ItemGroupName}
             };
 
-            var isiOS = Device.RuntimePlatform == Device.iOS;
-            var navigationResult = await navigationService.NavigateAsync(isiOS ? "NewAssetPage" : "NavigationPage/NewAssetPage", navParams, !isiOS);
+            var navigationResult = await navigationService.NavigateAsync("NavigationPage/NewAssetPage", navParams, true);
             if (!navigationResult.Success)
                 await userPrompts.AlertAsync(string.Format(AppResources.Global_GenericNavigationErrorFormat, "new asset page", navigationResult.Exception.Message));
         }
