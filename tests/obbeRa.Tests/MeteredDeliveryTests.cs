@@ -89,17 +89,23 @@ namespace obbeRa.Tests
 
         string DialogText() => string.Join(" | ", Dialogs());
 
-        [Fact]
-        public void ManualMeteredDeliverySavesTheFilledAssetAndTheOrderDetail()
+        // Opens the manual metered page; the driver confirms the register was reset, so the delivery
+        // starts at zero, and scans the customer's truck TRUCK-7.
+        BulkMeteredManualOrderDeliveryPageViewModel OpenManualAndScanTheTruck(OrderDetail detail)
         {
-            var detail = SeedOrder();
             var viewModel = Open<BulkMeteredManualOrderDeliveryPageViewModel>(typeof(BulkMeteredManualOrderDeliveryPage), detail, new NavigationParameters());
-
-            // The driver confirms the register was reset, so the delivery starts at zero.
             WaitFor(() => DialogText().Contains(Text("ManualMeteredDeliveryPage_MeterResetConfirmTitle")), "the meter reset question");
             Thread.Sleep(500);
             Scan("TRUCK-7");
             WaitFor(() => viewModel.CurrentAssetFillingRecord != null, "the scanned asset's filling record: " + DialogText());
+            return viewModel;
+        }
+
+        [Fact]
+        public void ManualMeteredDeliverySavesTheFilledAssetAndTheOrderDetail()
+        {
+            var detail = SeedOrder();
+            var viewModel = OpenManualAndScanTheTruck(detail);
             Assert.Equal("7", viewModel.AssetId);
 
             // Next asset asks for the ending meter reading and stores the fill.
@@ -118,11 +124,7 @@ namespace obbeRa.Tests
         public void AnEndingReadingBelowTheStartingReadingIsRefusedAndAskedAgain()
         {
             var detail = SeedOrder();
-            var viewModel = Open<BulkMeteredManualOrderDeliveryPageViewModel>(typeof(BulkMeteredManualOrderDeliveryPage), detail, new NavigationParameters());
-            WaitFor(() => DialogText().Contains(Text("ManualMeteredDeliveryPage_MeterResetConfirmTitle")), "the meter reset question");
-            Thread.Sleep(500);
-            Scan("TRUCK-7");
-            WaitFor(() => viewModel.CurrentAssetFillingRecord != null, "the scanned asset's filling record: " + DialogText());
+            var viewModel = OpenManualAndScanTheTruck(detail);
 
             promptAnswers.Enqueue("-5");
             promptAnswers.Enqueue("30");
