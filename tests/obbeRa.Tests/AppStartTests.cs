@@ -1,10 +1,13 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
+using System.Resources;
 using obbeRa.Models.DataModel;
 using obbeRa.Services.Interfaces;
 using obbeRa.ViewModels;
 using Unity;
+using Xamarin.CommunityToolkit.Helpers;
 using Xamarin.Forms;
 using Xunit;
 
@@ -24,6 +27,33 @@ namespace obbeRa.Tests
 
             Assert.Equal("AppInitPage", Shown().First());
             Assert.Contains("SettingsPage", Shown());
+        }
+
+        [Fact]
+        public void ChangeLanguageToFrenchGivesFrenchTextsFromEachTableAndEnglishAgain()
+        {
+            WaitFor(() => watcher.Current?.BindingContext is SettingsPageViewModel);
+            var settings = (SettingsPageViewModel)watcher.Current.BindingContext;
+            var texts = LocalizationResourceManager.Current;
+            void ChangeLanguage(string language)
+            {
+                answerSheet = sheet => sheet.Title == texts["Global_Menu"] ? texts["SettingsPage_Menu_ChangeLanguage"] : texts[language];
+                mainThread.Invoke(() => settings.ToolbarCommand.Execute(null));
+            }
+            string Text(string table, string key, string culture) => new ResourceManager(table, typeof(App).Assembly).GetString(key, CultureInfo.GetCultureInfo(culture));
+
+            ChangeLanguage("Global_French");
+            WaitFor(() => texts.CurrentCulture.Name == "fr", "French");
+
+            Assert.Equal("Annuler", texts["Global_Cancel"]);
+            Assert.Equal("fr", App.IocContainer.Resolve<IAppSettings>().AppCulture);
+            Assert.Equal("PRIORITÉ HAUTE de {0}", Text("obbeRa.Models.Resources.AppResources", "ChatMessage_HighPriority", "fr"));
+            Assert.Equal("En ligne", Text("MeterService.Models.Resources.AppResources", "MeterConnectionResults_Online", "fr"));
+            Assert.Equal("Connecté", Text("MeterService.Resources.AppResources", "Connected", "fr"));
+
+            ChangeLanguage("Global_English_US");
+            WaitFor(() => texts.CurrentCulture.Name == "en-US", "English");
+            Assert.Equal("Cancel", texts["Global_Cancel"]);
         }
 
         [Fact]

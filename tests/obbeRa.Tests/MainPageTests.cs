@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Resources;
 using System.Threading.Tasks;
 using obbeRa.Models.DataModel;
 using obbeRa.ViewModels;
@@ -19,6 +20,7 @@ namespace obbeRa.Tests
     [Collection(nameof(DeliveryDbTests))]
     public class MainPageTests : AppTestBase
     {
+        static readonly ResourceManager texts = new ResourceManager("obbeRa.Resources.AppResources", typeof(App).Assembly);
         readonly MainPageViewModel viewModel;
         string sheetChoice;
 
@@ -29,7 +31,7 @@ namespace obbeRa.Tests
             // MainPage, as the log-in leads to it; with no trip it starts the pre-trip checks itself.
             mainThread.Run(() => App.IocContainer.Resolve<INavigationService>().NavigateAsync("/NavigationPage/MainPage"));
             viewModel = mainThread.Run(() => Task.FromResult((MainPageViewModel)((NavigationPage)Application.Current.MainPage).CurrentPage.BindingContext));
-            WaitFor(() => Dialogs().Any(s => s.StartsWith("Pre trip test failure:")) && !viewModel.IsBusy);
+            WaitFor(() => Dialogs().Any(s => s.StartsWith(texts.GetString("MainPage_PreTripTest_FailureAlertTitle") + ":")) && !viewModel.IsBusy);
             ClearLogs();
         }
 
@@ -38,7 +40,7 @@ namespace obbeRa.Tests
         {
             Execute(viewModel.StartTripCommand.Execute);
 
-            Assert.Contains(Dialogs(), s => s.StartsWith("Pre trip test failure:"));
+            Assert.Contains(Dialogs(), s => s.StartsWith(texts.GetString("MainPage_PreTripTest_FailureAlertTitle") + ":"));
         }
 
         void StoreTrip()
@@ -76,18 +78,18 @@ namespace obbeRa.Tests
         {
             Execute(viewModel.EndTripCommand.Execute);
 
-            Assert.Contains("Not connected: No internet connection", Dialogs());
+            Assert.Contains($"{texts.GetString("Global_NotConnected")}: {texts.GetString("MainPage_EndTrip_NoInternetConnection")}", Dialogs());
         }
 
         [Fact]
         public void TheMenuOffersLogOutWithoutATripAndOpensAbout()
         {
-            sheetChoice = "About";
+            sheetChoice = texts.GetString("Global_About");
 
             mainThread.Invoke(viewModel.ToolbarCommand.Execute);
             WaitFor(() => Shown().Contains("AboutPage"));
 
-            Assert.Contains("Menu: Settings, Sync now, Log out, About", Dialogs());
+            Assert.Contains($"{texts.GetString("Global_Menu")}: {string.Join(", ", new[] { "Global_Settings", "Global_SyncNow", "Global_LogOut", "Global_About" }.Select(texts.GetString))}", Dialogs());
             Assert.Contains("AboutPage", Shown());
         }
 
