@@ -140,11 +140,12 @@ namespace obbeRa.ViewModels
 
 		public override void OnNavigatedTo(INavigationParameters parameters)
 		{
-			// On returning from another page the title and compartment list are rebuilt;
+			// The title is set on every arrival. The compartment list is built on the first one,
+			// unless the page built it already, and rebuilt on returning from another page;
 			// compartment data may have changed and the selection is reset.
-			if (parameters.GetNavigationMode() == NavigationMode.Back)
+			Title = $"{OrderNumber} - {_customerName}";
+			if (parameters.GetNavigationMode() == NavigationMode.Back || _allCompartments.Count == 0)
 			{
-				Title = $"{OrderNumber} - {_customerName}";
 				BuildCompartmentList();
 			}
 

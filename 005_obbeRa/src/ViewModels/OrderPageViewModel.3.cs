@@ -119,6 +119,8 @@ namespace obbeRa.ViewModels
 
 		async Task OnOrderDetailUpdated( OrderDetail orderDetail )
 		{
+			Order = database.GetOrder( orderDetail.OrderRefId );
+			await RefreshDetailInfo();
 		}
 
 		/// <summary>

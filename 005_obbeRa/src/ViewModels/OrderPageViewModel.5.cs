@@ -49,7 +49,7 @@ namespace obbeRa.ViewModels
 				var navigationMode = parameters.GetNavigationMode();
 				var checkComplete = false;
 				var recalcOrder = true;
-				if (navigationMode == NavigationMode.Back)
+				if (navigationMode == NavigationMode.New)
 				{
 					if (parameters.TryGetValue<Boolean>("showInstructions", out Boolean showInstructions))
 					{
@@ -68,7 +68,7 @@ namespace obbeRa.ViewModels
 						_canAddAssets = podHelpers.CanDriverAddAssets(_order.CustomerRefId);
 					}
 				}
-				else if (navigationMode == NavigationMode.New)
+				else if (navigationMode == NavigationMode.Back)
 				{
 					if (parameters.TryGetValue<ProductDTO>("newItem", out ProductDTO newItem))
 					{

@@ -451,9 +451,8 @@ namespace obbeRa.ViewModels
 
         /// <summary>
         /// Async void, so exceptions thrown after the first await are not returned to the caller.
-        /// The parameters decide the work. On a new navigation they carry an added customer, a
-        /// claimed order, or a return from an activity. On a back navigation they carry a
-        /// completion toast or trip instructions.
+        /// The parameters decide the work. A search page going back carries an added customer or a
+        /// claimed order. Any other arrival carries a completion toast or trip instructions.
         /// </summary>
         public override async void OnNavigatedTo(INavigationParameters parameters)
         {
@@ -463,7 +462,7 @@ namespace obbeRa.ViewModels
             isSafeToSelect = true;
 
             MessagesWaiting = this.settings.MessagesWaiting;
-            if (parameters.GetNavigationMode() == NavigationMode.New)
+            if (parameters.GetNavigationMode() == NavigationMode.Back)
             {
                 if (parameters.TryGetValue("customer", out CustomerSearchResultViewModel customerResult))
                 {
@@ -473,8 +472,8 @@ namespace obbeRa.ViewModels
                 {
                     using (userDialogs.Loading(string.Format(AppResources.StopListPage_AddOrderLoadingMessage, orderResult.OrderNumber), null, null, true))
                     {
-                        // The claimed order is pulled in only when the claim succeeds. The sync
-                        // then raises the update events that rebuild the list.
+                        // The claimed order is pulled in only when the claim succeeds; the list is
+                        // rebuilt below.
                         var apiSuccess = await solneRenAPI.ClaimOrderForTrip(_tripRefId, orderResult.OrderRefId);
                         if (apiSuccess)
                         {
@@ -482,26 +481,19 @@ namespace obbeRa.ViewModels
                         }
                     }
                 }
-                else if (parameters.ContainsKey("fromActivity"))
-                {
-                    UpdateStopList();
-                }
+                UpdateStopList();
             }
             else
             {
-                // Rebuilds the list first on every back navigation, before any toast or alert
-                // below. On the early return paths, the map-pin and server-update subscriptions at
-                // the end of this method are not re-created.
+                // Builds the list first on every arrival, before any toast or alert below.
                 UpdateStopList();
                 if (parameters.TryGetValue("load_complete", out DateTime loadDt))
                 {
                     userDialogs.Toast(string.Format(AppResources.StopListPage_LoadCompletedAtToastMessage, loadDt));
-                    return;
                 }
                 else if (parameters.TryGetValue("activity_complete", out DateTime actDt))
                 {
                     userDialogs.Toast(string.Format(AppResources.StopListPage_ActivityCompletedAtToastMessage, actDt));
-                    return;
                 }
                 else if (parameters.TryGetValue("order_complete", out DateTime ordDt))
                 {
@@ -566,7 +558,6 @@ namespace obbeRa.ViewModels
                             }
                         }
                     }
-                    return;
                 }
                 else if (parameters.TryGetValue("showInstructions", out bool showInstructions))
                 {
@@ -604,12 +595,11 @@ namespace obbeRa.ViewModels
 
             if (serverTripUpdateToken == null)
             {
-                // This duplicates the constructor's FromMobile handler, so a mobile update
-                // rebuilds the list twice while the page is shown. It does not handle any other
-                // update source.
+                // Trip changes the sync brings from the server rebuild the list while the page is
+                // shown; the constructor's handler takes those made on the device.
                 serverTripUpdateToken = eventAggregator.GetEvent<TripUpdatedEvent>().Subscribe(arg =>
                 {
-                    if (arg == TripUpdateSource.FromMobile)
+                    if (arg == TripUpdateSource.FromServer)
                     {
                         userDialogs.HideLoading();
                         UpdateStopList();
