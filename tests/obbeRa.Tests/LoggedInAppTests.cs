@@ -8,6 +8,7 @@ using obbeRa.ViewModels;
 using obbeRa.Views;
 using Prism.Navigation;
 using Unity;
+using Xamarin.Forms;
 using Xunit;
 
 namespace obbeRa.Tests
@@ -65,6 +66,9 @@ namespace obbeRa.Tests
             var summary = (PretripSummaryPageViewModel)watcher.Current.BindingContext;
             Assert.Equal(500, Assert.Single(summary.InventoryList).QtyOH);
             Execute(summary.StartTripCommand.Execute, "StopListPage");
+            // The stop list is built on arrival, with the trip's instructions over it.
+            var stops = StopList();
+            WaitFor(() => stops.StopList?.SelectMany(g => g).Count() == 4 && Shown().Contains("TripInstructionsPage"), "the trip's stops");
 
             Assert.Equal("TRIP-5001", db.GetTrip().TripCode);
             Assert.Equal(new[] { "SO-2001", "SO-2002" }, db.GetOrders().Select(o => o.OrderNo).OrderBy(n => n));
@@ -73,6 +77,26 @@ namespace obbeRa.Tests
             Assert.Equal("Tires checked", onServer.PreTripNotes);
             Assert.Equal("TRK-102", onServer.VehicleCode);
         }
+
+        [Fact]
+        public void ACustomerChosenInAddAStopGetsANewOrderOnTheStopList()
+        {
+            db.SaveTripWithStops(DeliveryDbTests.NewTrip("Lakeside Farm"));
+            Execute(() => App.IocContainer.Resolve<INavigationService>().NavigateAsync("/NavigationPage/StopListPage/CustomerSearchPage"), "CustomerSearchPage");
+            var search = (CustomerSearchPageViewModel)watcher.Current.BindingContext;
+            search.Filter = "Harbor";
+            mainThread.Invoke(search.SearchButtonPressedCommand.Execute);
+            WaitFor(() => search.Customers?.FirstOrDefault()?.Name == "Harbor Marina", "the customer");
+
+            // A new order, with no lines copied from the customer's last one.
+            answerAlert = alert => alert.Message != "Copy details?";
+            Execute(() => search.ListItemSelectedCommand.Execute(search.Customers[0]), "OrderPage");
+
+            var stops = StopList();
+            WaitFor(() => stops.StopList?.SelectMany(g => g).Any(s => s.Description == "Harbor Marina") == true, "the new stop");
+        }
+
+        StopListPageViewModel StopList() => (StopListPageViewModel)Application.Current.MainPage.Navigation.NavigationStack.OfType<StopListPage>().Single().BindingContext;
 
         void Execute(Action execute, string page)
         {

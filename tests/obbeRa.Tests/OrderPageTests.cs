@@ -128,6 +128,25 @@ namespace obbeRa.Tests
         }
 
         [Fact]
+        public void SavingTheLastLineOnItsDeliveryPageEnablesComplete()
+        {
+            var other = trip.Orders[0].OrderDetails[1];
+            other.IsDelivered = true;
+            other.ResolvedDeliveredQuantity = 20;
+            db.SaveOrderDetail(other);
+            var vm = OpenOrder();
+            confirm = message => message != texts.GetString("OrderPage_CompleteOrderConfirmText");
+            Scan("0711");
+            WaitFor(() => watcher.Current is PackagedOrderDeliveryPage);
+            var delivery = (PackagedOrderDeliveryPageViewModel)watcher.Current.BindingContext;
+            WaitFor(() => delivery.Compartments.Any(), "the compartment picker");
+
+            OnMain(() => { delivery.DeliverQty = 50; delivery.SaveCommand.Execute(null); });
+
+            WaitFor(() => vm.CanComplete && watcher.Current is OrderPage, "Complete");
+        }
+
+        [Fact]
         public void ALineOfASerializedItemGroupOpensTheSerializedDeliveryPage()
         {
             var line = trip.Orders[0].OrderDetails[1];
