@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Resources;
 using System.Threading;
 using System.Threading.Tasks;
 using obbeRa.Host;
@@ -20,6 +21,7 @@ namespace obbeRa.Tests
     /// </summary>
     public abstract class AppTestBase : IDisposable
     {
+        protected static readonly ResourceManager texts = new ResourceManager("obbeRa.Resources.AppResources", typeof(App).Assembly);
         readonly string previousFolder = Environment.GetEnvironmentVariable("OBBERA_DATA");
         readonly List<string> dialogs = new List<string>();
         readonly List<string> shown = new List<string>();

@@ -89,7 +89,7 @@ namespace obbeRa.Tests
             WaitFor(() => search.Customers?.FirstOrDefault()?.Name == "Harbor Marina", "the customer");
 
             // A new order, with no lines copied from the customer's last one.
-            answerAlert = alert => alert.Message != "Copy details?";
+            answerAlert = alert => alert.Message != texts.GetString("StopListPage_AddStop_CopyDetailsConfirmMessage");
             Execute(() => search.ListItemSelectedCommand.Execute(search.Customers[0]), "OrderPage");
 
             var stops = StopList();

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Resources;
 using System.Threading.Tasks;
 using obbeRa.Models.DataModel;
 using obbeRa.ViewModels;
@@ -20,7 +19,6 @@ namespace obbeRa.Tests
     [Collection(nameof(DeliveryDbTests))]
     public class MainPageTests : AppTestBase
     {
-        static readonly ResourceManager texts = new ResourceManager("obbeRa.Resources.AppResources", typeof(App).Assembly);
         readonly MainPageViewModel viewModel;
         string sheetChoice;
 

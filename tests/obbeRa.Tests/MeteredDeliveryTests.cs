@@ -114,7 +114,7 @@ namespace obbeRa.Tests
             WaitFor(() => db.GetAssetFills(detail.DetailRefId).Any(), "the saved fill: " + DialogText());
 
             Menu(viewModel, "MeteredDeliveryPage_Menu_SaveDelivery");
-            WaitFor(() => db.GetOrderDetail(detail.DetailRefId).IsDelivered, "the saved detail: " + DialogText());
+            WaitFor(() => db.GetOrderDetail(detail.DetailRefId).IsDelivered && app.MainPage.Navigation.ModalStack.Count == 0, "the saved detail: " + DialogText());
 
             Assert.Equal(120, db.GetOrderDetail(detail.DetailRefId).ResolvedDeliveredQuantity);
             Assert.Equal(120, db.GetAssetFills(detail.DetailRefId).Single().Quantity);
@@ -170,7 +170,7 @@ namespace obbeRa.Tests
             Menu(viewModel, "MeteredDeliveryPage_Menu_NextAsset");
             WaitFor(() => db.GetAssetFills(detail.DetailRefId).Any(), "the saved fill: " + DialogText());
             Menu(viewModel, "MeteredDeliveryPage_Menu_SaveDelivery");
-            WaitFor(() => db.GetOrderDetail(detail.DetailRefId).IsDelivered, "the saved detail: " + DialogText());
+            WaitFor(() => db.GetOrderDetail(detail.DetailRefId).IsDelivered && app.MainPage.Navigation.ModalStack.Count == 0, "the saved detail: " + DialogText());
 
             var fill = db.GetAssetFills(detail.DetailRefId).Single();
             Assert.True(fill.Quantity > 0, DialogText());

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Resources;
 using System.Threading.Tasks;
 using BarcodeScanning.Components;
 using obbeRa.Events;
@@ -27,7 +26,6 @@ namespace obbeRa.Tests
     [Collection(nameof(DeliveryDbTests))]
     public class OrderPageTests : AppTestBase
     {
-        static readonly ResourceManager texts = new ResourceManager("obbeRa.Resources.AppResources", typeof(App).Assembly);
         readonly Trip trip = DeliveryDbTests.NewTrip("Lakeside Farm");
         Func<string, bool> confirm = message => true;
         string choice;
