@@ -50,10 +50,6 @@ public partial class CompleteOrderPage : ContentPage
             }
         };
 
-        // Looked up once per template build, so the chip group must already exist after
-        // InitializeComponent.
-        var contactChipGroup = FindByName("contactChipGroup");
-
         var nameLabel = new Label
         {
             LineBreakMode = LineBreakMode.MiddleTruncation,
