@@ -26,11 +26,11 @@ namespace obbeRa.Services
     public class PrintingHelpers : IPrintingHelpers
     {
         /// <summary>
-        /// Sentinel compared with the stored printer address. A stored address equal to this
-        /// localized title means printing was deliberately turned off, so print calls report
-        /// success without sending anything.
+        /// Sentinel compared with the stored printer address. A stored address equal to the value
+        /// Settings stores for "no printer" means printing was deliberately turned off, so print
+        /// calls report success without sending anything.
         /// </summary>
-        static readonly string NO_PRINTER = AppResources.SettingsPage_NoPrinterTestPageTitle;
+        static readonly string NO_PRINTER = AppConstants.g_NO_PRINTER;
         IBluetoothPrinter _printer;
         string _printerAddress;
         string _neutralCultureName;
