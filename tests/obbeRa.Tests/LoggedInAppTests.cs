@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
@@ -72,6 +73,34 @@ namespace obbeRa.Tests
             Assert.NotNull(onServer.StartTime);
             Assert.Equal("Tires checked", onServer.PreTripNotes);
             Assert.Equal("TRK-102", onServer.VehicleCode);
+        }
+
+        [Fact]
+        public async Task CompleteOnTheCompletePageCompletesTheSignedOrderWhichASyncPosts()
+        {
+            var settings = App.IocContainer.Resolve<IAppSettings>();
+            var trip = await api.StartTrip(new Guid("3a000000-0000-4000-8000-000000000001"), "TRK-101", "TRL-201", 48250, "", settings.DeviceAssetRefId, "", "", new Dictionary<int, decimal>());
+            db.SaveTripWithStops(trip);
+            var parameters = new NavigationParameters { { "order", db.GetOrder(db.GetOrders().Single(o => o.OrderNo == "SO-2002").OrderRefId) }, { "useAutoMeters", false } };
+            mainThread.Run(() => App.IocContainer.Resolve<INavigationService>().NavigateAsync("/NavigationPage/OrderPage", parameters));
+            var order = (OrderPageViewModel)watcher.Current.BindingContext;
+            WaitFor(() => order.Details != null);
+            answerSheet = sheet => "Deliver as ordered";
+
+            Execute(() => order.MenuCommand.Execute(null), "OrderSummaryPage");
+            Execute(() => ((OrderSummaryPageViewModel)watcher.Current.BindingContext).OkCommand.Execute(null), "CompleteOrderPage");
+            var page = (CompleteOrderPageViewModel)watcher.Current.BindingContext;
+            Execute(() => page.SignatureCommand.Execute(null), "SignatureCapture");
+            var pad = (SignaturePad.Forms.SignaturePadView)watcher.Current.FindByName("signaturePad");
+            pad.Strokes = new[] { new[] { new Xamarin.Forms.Point(0, 0), new Xamarin.Forms.Point(40, 20) } };
+            mainThread.Invoke(() => ((SignatureCaptureViewModel)watcher.Current.BindingContext).CompleteCommand.Execute(pad));
+            WaitFor(() => page.SignatureBytes != null, "the signature");
+            page.SignedBy = "Pat Reyes";
+            Execute(() => page.CompleteCommand.Execute(null), "StopListPage");
+
+            Assert.True(db.GetOrders().Single(o => o.OrderNo == "SO-2002").IsComplete);
+            Assert.True(await App.IocContainer.Resolve<ISyncWorker>().PostOrders());
+            Assert.Equal("Pat Reyes", (await api.GetTripUpdates()).Orders.Single(o => o.OrderNo == "SO-2002").SignedBy);
         }
 
         void Execute(Action execute, string page)

@@ -671,9 +671,44 @@ namespace obbeRa.ViewModels
                 try
                 {
                     progressDialog = this.userDialogs.Loading($"{AppResources.CompleteOrderPage_CompletingOrdersLoadingMessage}...", null, null, true);
+
+                    // The other orders for the same ship-to that can be completed are completed
+                    // with this one when the driver chose all; those already complete are left.
+                    var orders = new List<Order> { Order };
+                    if (_completeForAll == true)
+                    {
+                        orders.AddRange(_otherOrders.Where(o => o.Item2).Select(o => database.GetOrder(o.Item1)).Where(o => !o.IsComplete));
+                    }
+
+                    foreach (var order in orders)
+                    {
+                        progressDialog.Title = string.Format(AppResources.CompleteOrderPage_CompletingOrderLoadingMessageFormat, order.OrderNo);
+                        order.SignedBy = SignedBy;
+                        order.b64Signature = SignatureBytes;
+                        order.OrderNotes = OrderNotes;
+                        order.AlternateOrderNo = CustomerReferenceNumber;
+                        order.SendEmailReceipts = ShouldSendEmailReceipts;
+                        // The POD e-mail contacts are the addresses the receipt is e-mailed to.
+                        order.CustomerEmail = string.Join(";", CustomerContacts.Where(c => c.EmailPOD && !string.IsNullOrWhiteSpace(c.Email)).Select(c => c.Email));
+
+                        var result = await orderManager.CompleteOrder(order);
+                        if (!result.Item1)
+                        {
+                            progressDialog.Hide();
+                            await this.userPrompts.AlertAsync(result.Item2, AppResources.CompleteOrderPage_CannotCompleteOrderAlertTitle);
+                            return;
+                        }
+                    }
                 }
                 finally
                 {
+                    progressDialog?.Dispose();
+                }
+
+                var navResult = await this.navigationService.NavigateAsync("/NavigationPage/MainPage/StopListPage", new NavigationParameters { { "order_complete", Order.Rtd.Value }, { "order_number", Order.OrderNo } });
+                if (!navResult.Success)
+                {
+                    await this.userPrompts.AlertAsync(string.Format(AppResources.Global_GenericNavigationErrorFormat, "stop list", navResult.Exception.Message), AppResources.CompleteOrderPage_CompleteOrderErrorAlertText);
                 }
             }
         }
