@@ -68,7 +68,7 @@ namespace obbeRa.Tests
             Execute(summary.StartTripCommand.Execute, "StopListPage");
 
             Assert.Equal("TRIP-5001", db.GetTrip().TripCode);
-            Assert.Equal(new[] { "SO-2001", "SO-2002" }, db.GetOrders().Select(o => o.OrderNo).OrderBy(n => n));
+            Assert.Equal(new[] { "SO-2001", "SO-2002", "SO-2004" }, db.GetOrders().Select(o => o.OrderNo).OrderBy(n => n));
             var onServer = await api.GetTripUpdates();
             Assert.NotNull(onServer.StartTime);
             Assert.Equal("Tires checked", onServer.PreTripNotes);
@@ -78,17 +78,9 @@ namespace obbeRa.Tests
         [Fact]
         public async Task CompleteOnTheCompletePageCompletesTheSignedOrderWhichASyncPosts()
         {
-            var settings = App.IocContainer.Resolve<IAppSettings>();
-            var trip = await api.StartTrip(new Guid("3a000000-0000-4000-8000-000000000001"), "TRK-101", "TRL-201", 48250, "", settings.DeviceAssetRefId, "", "", new Dictionary<int, decimal>());
-            db.SaveTripWithStops(trip);
-            var parameters = new NavigationParameters { { "order", db.GetOrder(db.GetOrders().Single(o => o.OrderNo == "SO-2002").OrderRefId) }, { "useAutoMeters", false } };
-            mainThread.Run(() => App.IocContainer.Resolve<INavigationService>().NavigateAsync("/NavigationPage/OrderPage", parameters));
-            var order = (OrderPageViewModel)watcher.Current.BindingContext;
-            WaitFor(() => order.Details != null);
-            answerSheet = sheet => "Deliver as ordered";
+            var summary = await DeliverAsOrderedOnTheStartedTrip("SO-2002");
 
-            Execute(() => order.MenuCommand.Execute(null), "OrderSummaryPage");
-            Execute(() => ((OrderSummaryPageViewModel)watcher.Current.BindingContext).OkCommand.Execute(null), "CompleteOrderPage");
+            Execute(() => summary.OkCommand.Execute(null), "CompleteOrderPage");
             var page = (CompleteOrderPageViewModel)watcher.Current.BindingContext;
             Execute(() => page.SignatureCommand.Execute(null), "SignatureCapture");
             var pad = (SignaturePad.Forms.SignaturePadView)watcher.Current.FindByName("signaturePad");
@@ -101,6 +93,37 @@ namespace obbeRa.Tests
             Assert.True(db.GetOrders().Single(o => o.OrderNo == "SO-2002").IsComplete);
             Assert.True(await App.IocContainer.Resolve<ISyncWorker>().PostOrders());
             Assert.Equal("Pat Reyes", (await api.GetTripUpdates()).Orders.Single(o => o.OrderNo == "SO-2002").SignedBy);
+        }
+
+        [Fact]
+        public async Task ACashOrderPricedOnTheDeviceShowsTheServersTaxAndFeeAndAsksForPayment()
+        {
+            var summary = await DeliverAsOrderedOnTheStartedTrip("SO-2004");
+
+            Assert.Contains("Delivery fee", summary.SummaryHtml);
+            Assert.Contains("7.62", summary.SummaryHtml);
+            Execute(() => summary.OkCommand.Execute(null), "PaymentPage");
+            var payment = (PaymentPageViewModel)watcher.Current.BindingContext;
+            payment.AmountPaid = 144.62m;
+            Execute(() => payment.SaveCommand.Execute(null), "CompleteOrderPage");
+
+            Assert.Equal(144.62m, db.GetOrder(summary.Order.OrderRefId).AmountPaid);
+        }
+
+        // The trip started on the server and stored, the order opened and delivered as ordered up to its summary.
+        async Task<OrderSummaryPageViewModel> DeliverAsOrderedOnTheStartedTrip(string orderNo)
+        {
+            var trip = await api.StartTrip(new Guid("3a000000-0000-4000-8000-000000000001"), "TRK-101", "TRL-201", 48250, "", Guid.Empty, "", "", new Dictionary<int, decimal>());
+            db.SaveTripWithStops(trip);
+            var parameters = new NavigationParameters { { "order", db.GetOrder(trip.Orders.Single(o => o.OrderNo == orderNo).OrderRefId) }, { "useAutoMeters", false } };
+            mainThread.Run(() => App.IocContainer.Resolve<INavigationService>().NavigateAsync("/NavigationPage/OrderPage", parameters));
+            var order = (OrderPageViewModel)watcher.Current.BindingContext;
+            WaitFor(() => order.Details != null);
+            answerSheet = sheet => "Deliver as ordered";
+            Execute(() => order.MenuCommand.Execute(null), "OrderSummaryPage");
+            var summary = (OrderSummaryPageViewModel)watcher.Current.BindingContext;
+            WaitFor(() => summary.SummaryHtml != null, "the summary");
+            return summary;
         }
 
         void Execute(Action execute, string page)
