@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
@@ -68,10 +69,10 @@ namespace obbeRa.Tests
             Execute(summary.StartTripCommand.Execute, "StopListPage");
             // The stop list is built on arrival, with the trip's instructions over it.
             var stops = StopList();
-            WaitFor(() => stops.StopList?.SelectMany(g => g).Count() == 4 && Shown().Contains("TripInstructionsPage"), "the trip's stops");
+            WaitFor(() => stops.StopList?.SelectMany(g => g).Count() == 5 && Shown().Contains("TripInstructionsPage"), "the trip's stops");
 
             Assert.Equal("TRIP-5001", db.GetTrip().TripCode);
-            Assert.Equal(new[] { "SO-2001", "SO-2002" }, db.GetOrders().Select(o => o.OrderNo).OrderBy(n => n));
+            Assert.Equal(new[] { "SO-2001", "SO-2002", "SO-2004" }, db.GetOrders().Select(o => o.OrderNo).OrderBy(n => n));
             var onServer = await api.GetTripUpdates();
             Assert.NotNull(onServer.StartTime);
             Assert.Equal("Tires checked", onServer.PreTripNotes);
@@ -97,6 +98,57 @@ namespace obbeRa.Tests
         }
 
         StopListPageViewModel StopList() => (StopListPageViewModel)Application.Current.MainPage.Navigation.NavigationStack.OfType<StopListPage>().Single().BindingContext;
+
+        [Fact]
+        public async Task CompleteOnTheCompletePageCompletesTheSignedOrderWhichASyncPosts()
+        {
+            var summary = await DeliverAsOrderedOnTheStartedTrip("SO-2002");
+
+            Execute(() => summary.OkCommand.Execute(null), "CompleteOrderPage");
+            var page = (CompleteOrderPageViewModel)watcher.Current.BindingContext;
+            Execute(() => page.SignatureCommand.Execute(null), "SignatureCapture");
+            var pad = (SignaturePad.Forms.SignaturePadView)watcher.Current.FindByName("signaturePad");
+            pad.Strokes = new[] { new[] { new Xamarin.Forms.Point(0, 0), new Xamarin.Forms.Point(40, 20) } };
+            mainThread.Invoke(() => ((SignatureCaptureViewModel)watcher.Current.BindingContext).CompleteCommand.Execute(pad));
+            WaitFor(() => page.SignatureBytes != null, "the signature");
+            page.SignedBy = "Pat Reyes";
+            Execute(() => page.CompleteCommand.Execute(null), "StopListPage");
+
+            Assert.True(db.GetOrders().Single(o => o.OrderNo == "SO-2002").IsComplete);
+            Assert.True(await App.IocContainer.Resolve<ISyncWorker>().PostOrders());
+            Assert.Equal("Pat Reyes", (await api.GetTripUpdates()).Orders.Single(o => o.OrderNo == "SO-2002").SignedBy);
+        }
+
+        [Fact]
+        public async Task ACashOrderPricedOnTheDeviceShowsTheServersTaxAndFeeAndAsksForPayment()
+        {
+            var summary = await DeliverAsOrderedOnTheStartedTrip("SO-2004");
+
+            Assert.Contains("Delivery fee", summary.SummaryHtml);
+            Assert.Contains("7.62", summary.SummaryHtml);
+            Execute(() => summary.OkCommand.Execute(null), "PaymentPage");
+            var payment = (PaymentPageViewModel)watcher.Current.BindingContext;
+            payment.AmountPaid = 144.62m;
+            Execute(() => payment.SaveCommand.Execute(null), "CompleteOrderPage");
+
+            Assert.Equal(144.62m, db.GetOrder(summary.Order.OrderRefId).AmountPaid);
+        }
+
+        // The trip started on the server and stored, the order opened and delivered as ordered up to its summary.
+        async Task<OrderSummaryPageViewModel> DeliverAsOrderedOnTheStartedTrip(string orderNo)
+        {
+            var trip = await api.StartTrip(new Guid("3a000000-0000-4000-8000-000000000001"), "TRK-101", "TRL-201", 48250, "", Guid.Empty, "", "", new Dictionary<int, decimal>());
+            db.SaveTripWithStops(trip);
+            var parameters = new NavigationParameters { { "order", db.GetOrder(trip.Orders.Single(o => o.OrderNo == orderNo).OrderRefId) }, { "useAutoMeters", false } };
+            mainThread.Run(() => App.IocContainer.Resolve<INavigationService>().NavigateAsync("/NavigationPage/OrderPage", parameters));
+            var order = (OrderPageViewModel)watcher.Current.BindingContext;
+            WaitFor(() => order.Details != null);
+            answerSheet = sheet => texts.GetString("OrderPage_Menu_DeliverAsOrdered");
+            Execute(() => order.MenuCommand.Execute(null), "OrderSummaryPage");
+            var summary = (OrderSummaryPageViewModel)watcher.Current.BindingContext;
+            WaitFor(() => summary.SummaryHtml != null, "the summary");
+            return summary;
+        }
 
         void Execute(Action execute, string page)
         {
