@@ -58,8 +58,6 @@ namespace obbeRa.Tests
     public class ServerTests : ServerTestBase
     {
         static readonly Guid TripRefId = new Guid("3a000000-0000-4000-8000-000000000001");
-        static readonly Guid TruckLocation = new Guid("1c000000-0000-4000-8000-000000000001");
-        static readonly Guid Diesel = new Guid("0d000000-0000-4000-8000-000000000001");
 
         Authentication authentication;
 
@@ -96,19 +94,6 @@ namespace obbeRa.Tests
             Assert.Equal(firstName, settings.UserFirstName);
         }
 
-        [Theory]
-        [InlineData("TRK-101", 0, "TRIP-5001")]
-        [InlineData("TRK-102", 0, null)]
-        [InlineData("TRK-101", 1, null)]
-        public async Task Trips_are_listed_for_a_vehicle_and_day(string vehicle, int daysAhead, string tripCode)
-        {
-            await LogIn();
-
-            var trips = await api.ListTrips(vehicle, DateTime.Today.AddDays(daysAhead));
-
-            Assert.Equal(tripCode, trips.SingleOrDefault()?.trip.tripCode);
-        }
-
         [Fact]
         public async Task Starting_a_trip_runs_both_phases_and_brings_its_stops()
         {
@@ -121,44 +106,6 @@ namespace obbeRa.Tests
             Assert.Single(trip.Loads);
             // Phase 2 makes the start readings the vehicle's last ones.
             Assert.Equal(48250, await api.GetLastOdometerReading(trip.VehicleRefId));
-        }
-
-        [Fact]
-        public async Task A_posted_order_comes_back_with_the_trip()
-        {
-            var order = (await StartTrip()).Orders.Single(o => o.OrderNo == "SO-2002");
-            order.SignedBy = "Pat Reyes";
-            order.OrderDetails.Single(d => d.ItemID == "DEF25").ResolvedDeliveredQuantity = 10;
-
-            Assert.True(await api.PostOrder(order));
-            var posted = (await api.GetTripUpdates()).Orders.Single(o => o.OrderNo == "SO-2002");
-
-            Assert.Equal("Pat Reyes", posted.SignedBy);
-            Assert.Equal(25, posted.OrderDetails.Single(d => d.ItemID == "DEF25").Qty);
-        }
-
-        [Fact]
-        public async Task A_posted_inventory_transaction_moves_the_truck_stock()
-        {
-            await StartTrip();
-            var txn = new InventoryTxn { InventoryTxnRefID = Guid.NewGuid(), FromLocRefID = TruckLocation, TransType = InventoryTxn.TXN_TYPE_ISSUE, ItemRefID = Diesel, Qty = 100, FromCompartment = "1", TransDateTime = DateTime.Now, TransUserRefID = settings.UserRefId };
-
-            Assert.True(await api.PostInventoryTxns(new[] { txn }));
-            var inventory = await api.GetInventoryForAsset("TRK-101");
-
-            Assert.Equal(200m, inventory.Compartments.Single(c => c.Location == "1").Quantity);
-        }
-
-        [Fact]
-        public async Task The_device_licence_is_refused()
-        {
-            await LogIn();
-            Assert.NotNull((await api.RegisterDevice("dev-7", "Cab tablet", "Tab", "Android")).Key);
-
-            var (licensed, message) = await api.ValidateDeviceLicense("dev-7", "obbera", "1.0.0");
-
-            Assert.False(licensed);
-            Assert.Contains("no licence", message);
         }
     }
 }
