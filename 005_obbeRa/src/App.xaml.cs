@@ -167,6 +167,7 @@ namespace obbeRa
             containerRegistry.RegisterForNavigation<Views.TripSummaryPage>();
             containerRegistry.RegisterForNavigation<Views.UndeliveredAssetsPage>();
             containerRegistry.RegisterForNavigation<Views.ViewLogsPage>();
+            containerRegistry.RegisterForNavigation<Views.WetHosingSummaryPage>();
             containerRegistry.RegisterForNavigation<Views.Misc.CompletedFormsPage>();
 
             containerRegistry.RegisterPopupService();

@@ -121,6 +121,16 @@ namespace obbeRa.Tests
         }
 
         [Fact]
+        public void ViewFilledAssetsFromTheMenuOpensTheFilledAssetsSummary()
+        {
+            var viewModel = OpenManualAndScanTheTruck(SeedOrder());
+
+            Menu(viewModel, "MeteredDeliveryPage_Menu_ViewFilledAssets");
+
+            WaitFor(() => watcher.Current is WetHosingSummaryPage, "the summary: " + DialogText());
+        }
+
+        [Fact]
         public void AnEndingReadingBelowTheStartingReadingIsRefusedAndAskedAgain()
         {
             var detail = SeedOrder();
