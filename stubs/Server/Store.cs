@@ -241,6 +241,11 @@ namespace obbeRa.Server
             o["SiteID"] = depot?["SiteID"];
             o["DepotLatitude"] = depot?["Latitude"];
             o["DepotLongitude"] = depot?["Longitude"];
+            // An activity's times go under the names the app's Activity reads, in UTC.
+            foreach (JObject activity in o["Activities"] as JArray ?? new JArray())
+                foreach (var key in new[] { "Eta", "Etd" })
+                    if (activity[key] != null)
+                        activity.Property(key).Replace(new JProperty(key + "UTC", ToDate(activity[key])?.ToUniversalTime().ToString("O")));
             var customers = trip["order"].Select(x => Customer(x["CustomerRefId"])).Where(c => c != null).Distinct().ToList();
             o["asset"] = new JArray(customers.SelectMany(c => c["Assets"] as JArray ?? new JArray()).Select(a => a.DeepClone()));
             o["Contacts"] = new JArray(customers.SelectMany(c => c["Contacts"] as JArray ?? new JArray()).Select(a => a.DeepClone()));

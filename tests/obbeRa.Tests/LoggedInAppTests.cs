@@ -1,11 +1,14 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Builder;
+using obbeRa.Models.Events;
 using obbeRa.Services.Interfaces;
 using obbeRa.ViewModels;
 using obbeRa.Views;
+using Prism.Events;
 using Prism.Navigation;
 using Unity;
 using Xunit;
@@ -72,6 +75,32 @@ namespace obbeRa.Tests
             Assert.NotNull(onServer.StartTime);
             Assert.Equal("Tires checked", onServer.PreTripNotes);
             Assert.Equal("TRK-102", onServer.VehicleCode);
+        }
+
+        // TRIP-5001 started on the server and stored as the pre-trip summary stores it, and the stop list opened on it.
+        async Task<StopListPageViewModel> OpenStartedTrip()
+        {
+            var settings = App.IocContainer.Resolve<IAppSettings>();
+            var planned = (await api.ListTrips("TRK-101", DateTime.Today)).Single().trip;
+            var trip = await api.StartTrip(planned.tripRefId, "TRK-101", "TRL-201", 48250, "", settings.DeviceAssetRefId, "", "", new Dictionary<int, decimal>());
+            db.SaveTripWithStops(trip);
+            settings.TripRefId = trip.TripRefId;
+            mainThread.Run(() => App.IocContainer.Resolve<INavigationService>().NavigateAsync("/NavigationPage/StopListPage"));
+            var stops = (StopListPageViewModel)watcher.Current.BindingContext;
+            mainThread.Invoke(() => App.IocContainer.Resolve<IEventAggregator>().GetEvent<TripLifecycleEvent>().Publish(TripLifecycleStep.RefreshTrip));
+            WaitFor(() => stops.StopList?.SelectMany(g => g).Any() == true, "the stops");
+            return stops;
+        }
+
+        void Tap(StopListPageViewModel stops, string id) => mainThread.Invoke(() => stops.StopItemSelectedCommand.Execute(stops.StopList.SelectMany(g => g).Single(s => s.ID == id)));
+
+        [Fact]
+        public async Task TappingTheTripsActivityOpensIt()
+        {
+            Tap(await OpenStartedTrip(), "ACT-1");
+
+            WaitFor(() => watcher.Current is ActivityPage, "the activity");
+            Assert.Equal("ACT-1", ((ActivityPageViewModel)watcher.Current.BindingContext).Description);
         }
 
         void Execute(Action execute, string page)
