@@ -4,10 +4,13 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Builder;
+using obbeRa.Models.DataModel;
 using obbeRa.Models.Events;
 using obbeRa.Services.Interfaces;
 using obbeRa.ViewModels;
+using obbeRa.ViewModels.Popups;
 using obbeRa.Views;
+using obbeRa.Views.Popups;
 using Prism.Events;
 using Prism.Navigation;
 using Unity;
@@ -75,6 +78,23 @@ namespace obbeRa.Tests
             Assert.NotNull(onServer.StartTime);
             Assert.Equal("Tires checked", onServer.PreTripNotes);
             Assert.Equal("TRK-102", onServer.VehicleCode);
+        }
+
+        [Fact]
+        public void TheInspectionFormRefusesToCompleteUntilItsRequiredChecksAreTicked()
+        {
+            var form = db.GetTable<MobileForm>().Single();
+            mainThread.Invoke(() => App.IocContainer.Resolve<IMobileFormsHelpers>().ShowMobileForm(form, new Trip(), MobileFormHook.Trip, false));
+            WaitFor(() => watcher.Current is MobileFormViewerPopup, "the form");
+            var viewer = (MobileFormViewerPageViewModel)watcher.Current.BindingContext;
+            ClearLogs();
+
+            mainThread.Invoke(() => viewer.CompleteCommand.Execute(null));
+            WaitFor(() => Dialogs().Any(), "the refusal");
+            viewer.Form.Pages[0].Questions.Take(2).ToList().ForEach(q => q.Answer = bool.TrueString);
+            mainThread.Invoke(() => viewer.CompleteCommand.Execute(null));
+
+            WaitFor(() => !(watcher.Current is MobileFormViewerPopup), "the completed form");
         }
 
         // TRIP-5001 started on the server and stored as the pre-trip summary stores it, and the stop list opened on it.
