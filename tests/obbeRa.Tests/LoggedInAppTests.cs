@@ -112,12 +112,26 @@ namespace obbeRa.Tests
             return stops;
         }
 
-        void Tap(StopListPageViewModel stops, string id) => mainThread.Invoke(() => stops.StopItemSelectedCommand.Execute(stops.StopList.SelectMany(g => g).Single(s => s.ID == id)));
+        void Tap(StopListPageViewModel stops, Func<StopViewModel, bool> stop) => mainThread.Invoke(() => stops.StopItemSelectedCommand.Execute(stops.StopList.SelectMany(g => g).Single(stop)));
+
+        [Fact]
+        public async Task ALoadLineAtTheTerminalIsLoadedIntoTheTerminalsInventoryLocation()
+        {
+            Tap(await OpenStartedTrip(), s => s.Type == StopViewModel.StopType.Load);
+            WaitFor(() => watcher.Current is LoadPage, "the load");
+            var load = (LoadPageViewModel)watcher.Current.BindingContext;
+            WaitFor(() => load.LoadDetails?.Any() == true, "the load's lines");
+
+            mainThread.Invoke(() => load.LoadDetailSelectedCommand.Execute(load.LoadDetails[0]));
+
+            WaitFor(() => watcher.Current is EditLoadDetailPage, "the load line: " + string.Join(" | ", Dialogs()));
+            Assert.Equal("Riverside Terminal", ((EditLoadDetailPageViewModel)watcher.Current.BindingContext).InventoryLocations.Single().Name);
+        }
 
         [Fact]
         public async Task TappingTheTripsActivityOpensIt()
         {
-            Tap(await OpenStartedTrip(), "ACT-1");
+            Tap(await OpenStartedTrip(), s => s.ID == "ACT-1");
 
             WaitFor(() => watcher.Current is ActivityPage, "the activity");
             Assert.Equal("ACT-1", ((ActivityPageViewModel)watcher.Current.BindingContext).Description);
