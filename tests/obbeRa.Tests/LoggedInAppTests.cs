@@ -129,6 +129,22 @@ namespace obbeRa.Tests
         }
 
         [Fact]
+        public async Task AnOrderIsRefusedOnlyWithTheRightPin()
+        {
+            var order = (await OpenStartedTrip()).StopList.SelectMany(g => g).Single(s => s.ID == "SO-2001");
+            var pins = new Queue<string>(new[] { "1111", "7391" });
+            answerPrompt = prompt => pins.Count > 0 ? pins.Dequeue() : null;
+            answerSheet = sheet => sheet.Buttons.First();
+
+            mainThread.Invoke(() => order.RejectCommand.Execute(order));
+            WaitFor(() => Dialogs().Contains("Invalid PIN: Invalid pin"), "the refused PIN");
+            Assert.False(db.GetOrder(order.RefId, false).IsRejected);
+            mainThread.Invoke(() => order.RejectCommand.Execute(order));
+
+            WaitFor(() => db.GetOrder(order.RefId, false).IsRejected, "the refused order");
+        }
+
+        [Fact]
         public async Task TappingTheTripsActivityOpensIt()
         {
             Tap(await OpenStartedTrip(), s => s.ID == "ACT-1");
