@@ -1,11 +1,14 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using obbeRa.Models.DataModel;
 using obbeRa.Services.Interfaces;
 using obbeRa.ViewModels;
+using obbeRa.Views;
 using Unity;
 using Xamarin.Forms;
+using ZXing.Net.Mobile.Forms;
 using Xunit;
 
 namespace obbeRa.Tests
@@ -24,6 +27,24 @@ namespace obbeRa.Tests
 
             Assert.Equal("AppInitPage", Shown().First());
             Assert.Contains("SettingsPage", Shown());
+        }
+
+        [Fact]
+        public void ScanConfigBarcodeFromTheSettingsMenuFillsTheSettingsFromTheScannedCode()
+        {
+            Xamarin.Essentials.MediaPicker.PhotoPath = Path.Combine(Environment.GetEnvironmentVariable("OBBERA_DATA"), "camera.jpg");
+            WaitFor(() => watcher.Current is SettingsPage);
+            var vm = (SettingsPageViewModel)watcher.Current.BindingContext;
+            answerSheet = sheet => "Scan config barcode";
+
+            mainThread.Invoke(() => vm.ToolbarCommand.Execute(null));
+            WaitFor(() => watcher.Current is ZXingScannerPage, "the scanner");
+            var scanner = (ZXingScannerView)((Grid)((ZXingScannerPage)watcher.Current).Content).Children[0];
+            mainThread.Invoke(() => scanner.RaiseScanResult(new ZXing.Result("http://127.0.0.1:5999|LAKESIDE|TRK-101\r\n", null, null, ZXing.BarcodeFormat.QR_CODE)));
+
+            WaitFor(() => vm.CompanyCode == "LAKESIDE", "the scanned settings");
+            Assert.Equal(("http://127.0.0.1:5999", "TRK-101"), (vm.ServerURL, vm.TruckName));
+            Xamarin.Essentials.MediaPicker.PhotoPath = null;
         }
 
         [Fact]

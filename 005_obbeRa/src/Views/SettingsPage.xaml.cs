@@ -121,8 +121,9 @@ namespace obbeRa.Views
             }
         }
 
-        async void _viewModel_CameraScanRequested(object sender, EventArgs e)
+        void _viewModel_CameraScanRequested(object sender, EventArgs e)
         {
+            ScanQrCode(sender, e);
         }
     }
 }
