@@ -73,7 +73,7 @@ namespace obbeRa.Tests
             Execute(summary.StartTripCommand.Execute, "StopListPage");
 
             Assert.Equal("TRIP-5001", db.GetTrip().TripCode);
-            Assert.Equal(new[] { "SO-2001", "SO-2002" }, db.GetOrders().Select(o => o.OrderNo).OrderBy(n => n));
+            Assert.Equal(new[] { "SO-2001", "SO-2002", "SO-2021", "SO-2022" }, db.GetOrders().Select(o => o.OrderNo).OrderBy(n => n));
             var onServer = await api.GetTripUpdates();
             Assert.NotNull(onServer.StartTime);
             Assert.Equal("Tires checked", onServer.PreTripNotes);
@@ -98,13 +98,18 @@ namespace obbeRa.Tests
         }
 
         // TRIP-5001 started on the server and stored as the pre-trip summary stores it, and the stop list opened on it.
-        async Task<StopListPageViewModel> OpenStartedTrip()
+        async Task<StopListPageViewModel> OpenStartedTrip(string vehicle = "TRK-101")
         {
             var settings = App.IocContainer.Resolve<IAppSettings>();
             var planned = (await api.ListTrips("TRK-101", DateTime.Today)).Single().trip;
-            var trip = await api.StartTrip(planned.tripRefId, "TRK-101", "TRL-201", 48250, "", settings.DeviceAssetRefId, "", "", new Dictionary<int, decimal>());
+            var trip = await api.StartTrip(planned.tripRefId, vehicle, "TRL-201", 90150, "", settings.DeviceAssetRefId, "", "", new Dictionary<int, decimal>());
             db.SaveTripWithStops(trip);
             settings.TripRefId = trip.TripRefId;
+            return OpenStopList();
+        }
+
+        StopListPageViewModel OpenStopList()
+        {
             mainThread.Run(() => App.IocContainer.Resolve<INavigationService>().NavigateAsync("/NavigationPage/StopListPage"));
             var stops = (StopListPageViewModel)watcher.Current.BindingContext;
             mainThread.Invoke(() => App.IocContainer.Resolve<IEventAggregator>().GetEvent<TripLifecycleEvent>().Publish(TripLifecycleStep.RefreshTrip));
@@ -142,6 +147,30 @@ namespace obbeRa.Tests
             mainThread.Invoke(() => order.RejectCommand.Execute(order));
 
             WaitFor(() => db.GetOrder(order.RefId, false).IsRejected, "the refused order");
+        }
+
+        // Taps the order's stop on the stop list, then its line; out-of-sequence starts take the company's PIN.
+        void OpenOrderLine(StopListPageViewModel stops, string orderNo)
+        {
+            answerPrompt = prompt => "7391";
+            Tap(stops, s => s.ID == orderNo);
+            WaitFor(() => watcher.Current is OrderPage, "the order");
+            var order = (OrderPageViewModel)watcher.Current.BindingContext;
+            WaitFor(() => order.Details?.Any() == true, "the order's lines");
+            mainThread.Invoke(() => order.OrderDetailSelectedCommand.Execute(order.Details[0]));
+        }
+
+        [Fact]
+        public async Task TheSerializedAndTheTransportOrdersOpenTheirDeliveryPages()
+        {
+            // The driver takes the unmetered truck, so the transport trailer's bulk order is a transport drop.
+            var stops = await OpenStartedTrip("TRK-102");
+            db.UpdateBolInventory(new BolInventory { ItemRefId = new Guid("0d000000-0000-4000-8000-000000000001"), BOLNumber = "BOL-1", Quantity = 1000, OpenDate = DateTimeOffset.Now });
+
+            OpenOrderLine(stops, "SO-2021");
+            WaitFor(() => watcher.Current is SerializedPackagedOrderDeliveryPage, "the serialized delivery: " + string.Join(" | ", Dialogs()));
+            OpenOrderLine(OpenStopList(), "SO-2022");
+            WaitFor(() => watcher.Current is TransportOrderDeliveryPage, "the transport delivery: " + string.Join(" | ", Dialogs()));
         }
 
         [Fact]

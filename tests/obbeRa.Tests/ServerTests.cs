@@ -102,7 +102,7 @@ namespace obbeRa.Tests
             Assert.Equal("TRIP-5001", trip.TripCode);
             Assert.NotNull(trip.StartTime);
             Assert.Equal(48250, trip.PretripOdometer);
-            Assert.Equal(2, trip.Orders.Count);
+            Assert.Equal(4, trip.Orders.Count);
             Assert.Single(trip.Loads);
             // Phase 2 makes the start readings the vehicle's last ones.
             Assert.Equal(48250, await api.GetLastOdometerReading(trip.VehicleRefId));
