@@ -174,6 +174,25 @@ namespace obbeRa.Tests
         }
 
         [Fact]
+        public async Task AnOrdersFilesListTheCustomersFilesAndOpenTheDocument()
+        {
+            Tap(await OpenStartedTrip(), s => s.ID == "SO-2001");
+            WaitFor(() => watcher.Current is OrderPage, "the order");
+            mainThread.Invoke(() => ((OrderPageViewModel)watcher.Current.BindingContext).LaunchFilesCommand.Execute(null));
+            WaitFor(() => (watcher.Current?.BindingContext as EntityFilesPageViewModel)?.FileList != null, "the files: " + string.Join(" | ", Dialogs()));
+            var files = (EntityFilesPageViewModel)watcher.Current.BindingContext;
+            Assert.Equal(new[] { "fuel-dock-tank", "dock-access" }, files.FileList.Select(f => f.FileName));
+            string opened = null;
+            Xamarin.Essentials.Launcher.Requested = target => opened = target;
+
+            mainThread.Invoke(() => files.ListItemSelectedCommand.Execute(files.FileList[1]));
+
+            WaitFor(() => opened != null, "the document");
+            Xamarin.Essentials.Launcher.Requested = null;
+            Assert.StartsWith("%PDF", File.ReadAllText(opened));
+        }
+
+        [Fact]
         public async Task TappingTheTripsActivityOpensIt()
         {
             Tap(await OpenStartedTrip(), s => s.ID == "ACT-1");
