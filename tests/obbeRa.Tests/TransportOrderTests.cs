@@ -6,6 +6,8 @@ using obbeRa.Models.DataModel;
 using obbeRa.ViewModels;
 using obbeRa.Views;
 using Prism.Navigation;
+using Syncfusion.XForms.PopupLayout;
+using Syncfusion.XForms.TextInputLayout;
 using Unity;
 using Xamarin.Forms;
 using Xunit;
@@ -113,6 +115,26 @@ namespace obbeRa.Tests
             WaitFor(() => vm.Logs.Count == 1);
 
             Assert.Equal("Meter OFFLINE", vm.Logs.Single().LogMsg);
+        }
+
+        [Fact]
+        public void TheLogFiltersLevelPickerShowsTheLevelChosenAndAbove()
+        {
+            db.SaveLog("printer ready", Models.DataModel.Log.LogLevel.Info);
+            db.SaveLog("Meter OFFLINE", Models.DataModel.Log.LogLevel.Error);
+            var vm = Open<ViewLogsPageViewModel>("ViewLogsPage", null);
+            WaitFor(() => vm.Logs.Count >= 2);
+            mainThread.Invoke(() => vm.SetFilterCommand.Execute(null));
+            WaitFor(() => vm.ShowFilterPopup);
+            var popup = ((SfPopupLayout)((ContentPage)watcher.Current).Content).PopupView;
+            var picker = (Picker)((SfTextInputLayout)((StackLayout)((StackLayout)popup.Content).Children[1]).Children[0]).InputView;
+
+            mainThread.Invoke(() => picker.SelectedIndex = picker.Items.IndexOf("Error"));
+            WaitFor(() => vm.LogLevel == Models.DataModel.Log.LogLevel.Error);
+            mainThread.Invoke(() => vm.ApplyFilterCommand.Execute(null));
+
+            WaitFor(() => vm.Logs.Any(l => l.LogMsg == "Meter OFFLINE"));
+            Assert.DoesNotContain(vm.Logs, l => l.LogMsg == "printer ready");
         }
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using System.Windows.Input;
@@ -49,8 +50,9 @@ namespace obbeRa.ViewModels
             IUserPrompts userPrompts, IDeviceService deviceService, IUserDialogs userDialogs,
             IFileHelpers fileHelpers, IAppSettings appSettings)
         {
-            // Level names feed the level picker, in the enum's declaration order.
-            AllLevels = Enum.GetNames(typeof(Log.LogLevel));
+            // Each level's first name feeds the level picker once, at its value, as the picker's
+            // index is the level's value.
+            AllLevels = typeof(Log.LogLevel).GetFields(BindingFlags.Public | BindingFlags.Static).GroupBy(f => f.GetRawConstantValue()).Select(g => g.First().Name).ToArray();
             MaxStartDate = DateTime.Now;
             this.userPrompts = userPrompts;
             this.deviceService = deviceService;

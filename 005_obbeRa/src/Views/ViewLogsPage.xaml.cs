@@ -141,6 +141,7 @@ namespace obbeRa.Views
                 ShowCloseButton = false,
                 HeightRequest = 275,
                 PopupStyle = popupStyle,
+                ContentTemplate = CreateFilterContentTemplate(),
                 FooterTemplate = CreateApplyFilterTemplate()
             };
 
