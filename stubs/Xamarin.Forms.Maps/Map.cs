@@ -80,6 +80,21 @@ namespace Xamarin.Forms.Maps
         public Position Position { get => (Position)GetValue(PositionProperty); set => SetValue(PositionProperty, value); }
         public string Address { get => (string)GetValue(AddressProperty); set => SetValue(AddressProperty, value); }
         public string Label { get => (string)GetValue(LabelProperty); set => SetValue(LabelProperty, value); }
+
+        public event EventHandler<PinClickedEventArgs> MarkerClicked;
+
+        // What a map renderer calls when the pin's marker is clicked; true asks it to keep the info window hidden.
+        public bool SendMarkerClick()
+        {
+            var args = new PinClickedEventArgs();
+            MarkerClicked?.Invoke(this, args);
+            return args.HideInfoWindow;
+        }
+    }
+
+    public class PinClickedEventArgs : EventArgs
+    {
+        public bool HideInfoWindow { get; set; }
     }
 
     public class Map : View

@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Builder;
+using obbeRa.Controls;
 using obbeRa.Models.DataModel;
 using obbeRa.Models.Events;
 using obbeRa.Services.Interfaces;
@@ -190,6 +191,25 @@ namespace obbeRa.Tests
             WaitFor(() => opened != null, "the document");
             Xamarin.Essentials.Launcher.Requested = null;
             Assert.StartsWith("%PDF", File.ReadAllText(opened));
+        }
+
+        [Fact]
+        public async Task AClickOnAFoundFuelStationsPinAddsItAsAStop()
+        {
+            await OpenStartedTrip();
+            Xamarin.Essentials.Geolocation.Current = new Xamarin.Essentials.Location(39.83, -89.64);
+            await App.IocContainer.Resolve<IGpsManager>().GetLocationAsync(3000);
+            Xamarin.Essentials.Geolocation.Current = null;
+            mainThread.Run(() => App.IocContainer.Resolve<INavigationService>().NavigateAsync("PointOfInterestSearchPage"));
+            var search = (PointOfInterestSearchPage)watcher.Current;
+            var map = (SolneRenMap)search.FindByName("stopListMap");
+
+            mainThread.Invoke(() => ((PointOfInterestSearchPageViewModel)search.BindingContext).SearchButtonPressedCommand.Execute(null));
+            WaitFor(() => map.Pins.Any(p => p.Label.StartsWith("Lakeside Cardlock North")), "the found stations");
+            mainThread.Invoke(() => map.Pins.Single(p => p.Label.StartsWith("Lakeside Cardlock North")).SendMarkerClick());
+
+            WaitFor(() => watcher.Current is ActivityPage, "the new stop");
+            Assert.Contains(db.GetTable<Activity>(), a => a.ActivityID.StartsWith("Lakeside Cardlock North"));
         }
 
         [Fact]

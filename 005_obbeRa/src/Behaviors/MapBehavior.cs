@@ -1,6 +1,7 @@
 using System.Collections;
 using System.Collections.Specialized;
 using System.Linq;
+using obbeRa.Controls;
 using obbeRa.Models.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Maps;
@@ -8,7 +9,8 @@ using Xamarin.Forms.Maps;
 namespace obbeRa.Behaviors
 {
     /// <summary>
-    /// Keeps a map's pins in step with a list of located items (ILocationViewModel).
+    /// Keeps a map's pins in step with a list of located items (ILocationViewModel); a pin's
+    /// marker click runs its item's command.
     /// </summary>
     public class MapBehavior : Behavior<Map>
     {
@@ -64,10 +66,15 @@ namespace obbeRa.Behaviors
             if (map == null)
                 return;
 
-            map.Pins.Clear();
+            // SolneRenMap keeps the pins its renderer draws in a list of its own on Android.
+            var pins = (map as SolneRenMap)?.Pins ?? map.Pins;
+            pins.Clear();
             foreach (var item in ItemsSource?.OfType<ILocationViewModel>() ?? Enumerable.Empty<ILocationViewModel>())
             {
-                map.Pins.Add(new Pin { Label = item.Title, Address = item.Description, Position = item.Location, Type = item.PinType });
+                var pin = new Pin { Label = item.Title, Address = item.Description, Position = item.Location, Type = item.PinType };
+                // A click on the pin's marker runs the item's command, as a tap on it in a list does.
+                pin.MarkerClicked += (sender, e) => item.Command?.Execute(item);
+                pins.Add(pin);
             }
         }
     }
