@@ -133,8 +133,10 @@ namespace obbeRa.Tests
             WaitFor(() => vm.LogLevel == Models.DataModel.Log.LogLevel.Error);
             mainThread.Invoke(() => vm.ApplyFilterCommand.Execute(null));
 
-            WaitFor(() => vm.Logs.Any(l => l.LogMsg == "Meter OFFLINE"));
-            Assert.DoesNotContain(vm.Logs, l => l.LogMsg == "printer ready");
+            // The list is read on the main thread, where the page loads it.
+            List<string> messages() => mainThread.Run(() => Task.FromResult(vm.Logs.Select(l => l.LogMsg).ToList()));
+            WaitFor(() => messages().Contains("Meter OFFLINE"));
+            Assert.DoesNotContain("printer ready", messages());
         }
     }
 }
