@@ -213,12 +213,21 @@ namespace obbeRa.Tests
         }
 
         [Fact]
-        public async Task TappingTheTripsActivityOpensIt()
+        public async Task TheTripsActivityOpensFromTheStopListStartsAndCompletes()
         {
             Tap(await OpenStartedTrip(), s => s.ID == "ACT-1");
-
             WaitFor(() => watcher.Current is ActivityPage, "the activity");
-            Assert.Equal("ACT-1", ((ActivityPageViewModel)watcher.Current.BindingContext).Description);
+            var activity = (ActivityPageViewModel)watcher.Current.BindingContext;
+            Assert.Equal("ACT-1", activity.Description);
+            // Started out of sequence, with the company's PIN.
+            answerPrompt = prompt => "7391";
+
+            mainThread.Invoke(() => activity.StartStopCommand.Execute());
+            WaitFor(() => activity.StartTime.HasValue, "the start: " + string.Join(" | ", Dialogs()));
+            mainThread.Invoke(() => activity.StartStopCommand.Execute());
+
+            WaitFor(() => watcher.Current is StopListPage, "the completion: " + string.Join(" | ", Dialogs()));
+            Assert.NotNull(db.GetTable<Activity>().Single(a => a.ActivityID == "ACT-1").RtdUTC);
         }
 
         void Execute(Action execute, string page)
