@@ -1,14 +1,17 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
 using System.Linq;
 using System.Resources;
 using obbeRa.Models.DataModel;
 using obbeRa.Services.Interfaces;
 using obbeRa.ViewModels;
+using obbeRa.Views;
 using Unity;
 using Xamarin.CommunityToolkit.Helpers;
 using Xamarin.Forms;
+using ZXing.Net.Mobile.Forms;
 using Xunit;
 
 namespace obbeRa.Tests
@@ -54,6 +57,24 @@ namespace obbeRa.Tests
             ChangeLanguage("Global_English_US");
             WaitFor(() => texts.CurrentCulture.Name == "en-US", "English");
             Assert.Equal("Cancel", texts["Global_Cancel"]);
+        }
+
+        [Fact]
+        public void ScanConfigBarcodeFromTheSettingsMenuFillsTheSettingsFromTheScannedCode()
+        {
+            Xamarin.Essentials.MediaPicker.PhotoPath = Path.Combine(Environment.GetEnvironmentVariable("OBBERA_DATA"), "camera.jpg");
+            WaitFor(() => watcher.Current is SettingsPage);
+            var vm = (SettingsPageViewModel)watcher.Current.BindingContext;
+            answerSheet = sheet => texts.GetString("SettingsPage_Menu_ScanConfigBarcode");
+
+            mainThread.Invoke(() => vm.ToolbarCommand.Execute(null));
+            WaitFor(() => watcher.Current is ZXingScannerPage, "the scanner");
+            var scanner = (ZXingScannerView)((Grid)((ZXingScannerPage)watcher.Current).Content).Children[0];
+            mainThread.Invoke(() => scanner.RaiseScanResult(new ZXing.Result("http://127.0.0.1:5999|LAKESIDE|TRK-101\r\n", null, null, ZXing.BarcodeFormat.QR_CODE)));
+
+            WaitFor(() => vm.CompanyCode == "LAKESIDE", "the scanned settings");
+            Assert.Equal(("http://127.0.0.1:5999", "TRK-101"), (vm.ServerURL, vm.TruckName));
+            Xamarin.Essentials.MediaPicker.PhotoPath = null;
         }
 
         [Fact]

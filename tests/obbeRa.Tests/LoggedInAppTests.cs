@@ -4,9 +4,15 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Builder;
+using obbeRa.Controls;
+using obbeRa.Models.DataModel;
+using obbeRa.Models.Events;
 using obbeRa.Services.Interfaces;
 using obbeRa.ViewModels;
+using obbeRa.ViewModels.Popups;
 using obbeRa.Views;
+using obbeRa.Views.Popups;
+using Prism.Events;
 using Prism.Navigation;
 using Unity;
 using Xamarin.Forms;
@@ -69,10 +75,10 @@ namespace obbeRa.Tests
             Execute(summary.StartTripCommand.Execute, "StopListPage");
             // The stop list is built on arrival, with the trip's instructions over it.
             var stops = StopList();
-            WaitFor(() => stops.StopList?.SelectMany(g => g).Count() == 5 && Shown().Contains("TripInstructionsPage"), "the trip's stops");
+            WaitFor(() => stops.StopList?.SelectMany(g => g).Count() == 7 && Shown().Contains("TripInstructionsPage"), "the trip's stops");
 
             Assert.Equal("TRIP-5001", db.GetTrip().TripCode);
-            Assert.Equal(new[] { "SO-2001", "SO-2002", "SO-2004" }, db.GetOrders().Select(o => o.OrderNo).OrderBy(n => n));
+            Assert.Equal(new[] { "SO-2001", "SO-2002", "SO-2004", "SO-2021", "SO-2022" }, db.GetOrders().Select(o => o.OrderNo).OrderBy(n => n));
             var onServer = await api.GetTripUpdates();
             Assert.NotNull(onServer.StartTime);
             Assert.Equal("Tires checked", onServer.PreTripNotes);
@@ -148,6 +154,155 @@ namespace obbeRa.Tests
             var summary = (OrderSummaryPageViewModel)watcher.Current.BindingContext;
             WaitFor(() => summary.SummaryHtml != null, "the summary");
             return summary;
+        }
+
+        [Fact]
+        public void TheInspectionFormRefusesToCompleteUntilItsRequiredChecksAreTicked()
+        {
+            var form = db.GetTable<MobileForm>().Single();
+            mainThread.Invoke(() => App.IocContainer.Resolve<IMobileFormsHelpers>().ShowMobileForm(form, new Trip(), MobileFormHook.Trip, false));
+            WaitFor(() => watcher.Current is MobileFormViewerPopup, "the form");
+            var viewer = (MobileFormViewerPageViewModel)watcher.Current.BindingContext;
+            ClearLogs();
+
+            mainThread.Invoke(() => viewer.CompleteCommand.Execute(null));
+            WaitFor(() => Dialogs().Any(), "the refusal");
+            viewer.Form.Pages[0].Questions.Take(2).ToList().ForEach(q => q.Answer = bool.TrueString);
+            mainThread.Invoke(() => viewer.CompleteCommand.Execute(null));
+
+            WaitFor(() => !(watcher.Current is MobileFormViewerPopup), "the completed form");
+        }
+
+        // TRIP-5001 started on the server and stored as the pre-trip summary stores it, and the stop list opened on it.
+        async Task<StopListPageViewModel> OpenStartedTrip(string vehicle = "TRK-101")
+        {
+            var settings = App.IocContainer.Resolve<IAppSettings>();
+            var planned = (await api.ListTrips("TRK-101", DateTime.Today)).Single().trip;
+            var trip = await api.StartTrip(planned.tripRefId, vehicle, "TRL-201", 90150, "", settings.DeviceAssetRefId, "", "", new Dictionary<int, decimal>());
+            db.SaveTripWithStops(trip);
+            settings.TripRefId = trip.TripRefId;
+            return OpenStopList();
+        }
+
+        StopListPageViewModel OpenStopList()
+        {
+            mainThread.Run(() => App.IocContainer.Resolve<INavigationService>().NavigateAsync("/NavigationPage/StopListPage"));
+            var stops = (StopListPageViewModel)watcher.Current.BindingContext;
+            mainThread.Invoke(() => App.IocContainer.Resolve<IEventAggregator>().GetEvent<TripLifecycleEvent>().Publish(TripLifecycleStep.RefreshTrip));
+            WaitFor(() => stops.StopList?.SelectMany(g => g).Any() == true, "the stops");
+            return stops;
+        }
+
+        void Tap(StopListPageViewModel stops, Func<StopViewModel, bool> stop) => mainThread.Invoke(() => stops.StopItemSelectedCommand.Execute(stops.StopList.SelectMany(g => g).Single(stop)));
+
+        [Fact]
+        public async Task ALoadLineAtTheTerminalIsLoadedIntoTheTerminalsInventoryLocation()
+        {
+            Tap(await OpenStartedTrip(), s => s.Type == StopViewModel.StopType.Load);
+            WaitFor(() => watcher.Current is LoadPage, "the load");
+            var load = (LoadPageViewModel)watcher.Current.BindingContext;
+            WaitFor(() => load.LoadDetails?.Any() == true, "the load's lines");
+
+            mainThread.Invoke(() => load.LoadDetailSelectedCommand.Execute(load.LoadDetails[0]));
+
+            WaitFor(() => watcher.Current is EditLoadDetailPage, "the load line: " + string.Join(" | ", Dialogs()));
+            Assert.Equal("Riverside Terminal", ((EditLoadDetailPageViewModel)watcher.Current.BindingContext).InventoryLocations.Single().Name);
+        }
+
+        [Fact]
+        public async Task AnOrderIsRefusedOnlyWithTheRightPin()
+        {
+            var order = (await OpenStartedTrip()).StopList.SelectMany(g => g).Single(s => s.ID == "SO-2001");
+            var pins = new Queue<string>(new[] { "1111", "7391" });
+            answerPrompt = prompt => pins.Count > 0 ? pins.Dequeue() : null;
+            answerSheet = sheet => sheet.Buttons.First();
+
+            mainThread.Invoke(() => order.RejectCommand.Execute(order));
+            WaitFor(() => Dialogs().Contains($"{texts.GetString("Global_InvalidPIN")}: {texts.GetString("Global_InvalidPinMessage")}"), "the refused PIN");
+            Assert.False(db.GetOrder(order.RefId, false).IsRejected);
+            mainThread.Invoke(() => order.RejectCommand.Execute(order));
+
+            WaitFor(() => db.GetOrder(order.RefId, false).IsRejected, "the refused order");
+        }
+
+        // Taps the order's stop on the stop list, then its line; out-of-sequence starts take the company's PIN.
+        void OpenOrderLine(StopListPageViewModel stops, string orderNo)
+        {
+            answerPrompt = prompt => "7391";
+            Tap(stops, s => s.ID == orderNo);
+            WaitFor(() => watcher.Current is OrderPage, "the order");
+            var order = (OrderPageViewModel)watcher.Current.BindingContext;
+            WaitFor(() => order.Details?.Any() == true, "the order's lines");
+            mainThread.Invoke(() => order.OrderDetailSelectedCommand.Execute(order.Details[0]));
+        }
+
+        [Fact]
+        public async Task TheSerializedAndTheTransportOrdersOpenTheirDeliveryPages()
+        {
+            // The driver takes the unmetered truck, so the transport trailer's bulk order is a transport drop.
+            var stops = await OpenStartedTrip("TRK-102");
+            db.UpdateBolInventory(new BolInventory { ItemRefId = new Guid("0d000000-0000-4000-8000-000000000001"), BOLNumber = "BOL-1", Quantity = 1000, OpenDate = DateTimeOffset.Now });
+
+            OpenOrderLine(stops, "SO-2021");
+            WaitFor(() => watcher.Current is SerializedPackagedOrderDeliveryPage, "the serialized delivery: " + string.Join(" | ", Dialogs()));
+            OpenOrderLine(OpenStopList(), "SO-2022");
+            WaitFor(() => watcher.Current is TransportOrderDeliveryPage, "the transport delivery: " + string.Join(" | ", Dialogs()));
+        }
+
+        [Fact]
+        public async Task AnOrdersFilesListTheCustomersFilesAndOpenTheDocument()
+        {
+            Tap(await OpenStartedTrip(), s => s.ID == "SO-2001");
+            WaitFor(() => watcher.Current is OrderPage, "the order");
+            mainThread.Invoke(() => ((OrderPageViewModel)watcher.Current.BindingContext).LaunchFilesCommand.Execute(null));
+            WaitFor(() => (watcher.Current?.BindingContext as EntityFilesPageViewModel)?.FileList != null, "the files: " + string.Join(" | ", Dialogs()));
+            var files = (EntityFilesPageViewModel)watcher.Current.BindingContext;
+            Assert.Equal(new[] { "fuel-dock-tank", "dock-access" }, files.FileList.Select(f => f.FileName));
+            string opened = null;
+            Xamarin.Essentials.Launcher.Requested = target => opened = target;
+
+            mainThread.Invoke(() => files.ListItemSelectedCommand.Execute(files.FileList[1]));
+
+            WaitFor(() => opened != null, "the document");
+            Xamarin.Essentials.Launcher.Requested = null;
+            Assert.StartsWith("%PDF", File.ReadAllText(opened));
+        }
+
+        [Fact]
+        public async Task AClickOnAFoundFuelStationsPinAddsItAsAStop()
+        {
+            await OpenStartedTrip();
+            Xamarin.Essentials.Geolocation.Current = new Xamarin.Essentials.Location(39.83, -89.64);
+            await App.IocContainer.Resolve<IGpsManager>().GetLocationAsync(3000);
+            Xamarin.Essentials.Geolocation.Current = null;
+            mainThread.Run(() => App.IocContainer.Resolve<INavigationService>().NavigateAsync("PointOfInterestSearchPage"));
+            var search = (PointOfInterestSearchPage)watcher.Current;
+            var map = (SolneRenMap)search.FindByName("stopListMap");
+
+            mainThread.Invoke(() => ((PointOfInterestSearchPageViewModel)search.BindingContext).SearchButtonPressedCommand.Execute(null));
+            WaitFor(() => map.Pins.Any(p => p.Label.StartsWith("Lakeside Cardlock North")), "the found stations");
+            mainThread.Invoke(() => map.Pins.Single(p => p.Label.StartsWith("Lakeside Cardlock North")).SendMarkerClick());
+
+            WaitFor(() => watcher.Current is ActivityPage, "the new stop");
+            Assert.Contains(db.GetTable<Activity>(), a => a.ActivityID.StartsWith("Lakeside Cardlock North"));
+        }
+
+        [Fact]
+        public async Task TheTripsActivityOpensFromTheStopListStartsAndCompletes()
+        {
+            Tap(await OpenStartedTrip(), s => s.ID == "ACT-1");
+            WaitFor(() => watcher.Current is ActivityPage, "the activity");
+            var activity = (ActivityPageViewModel)watcher.Current.BindingContext;
+            Assert.Equal("ACT-1", activity.Description);
+            // Started out of sequence, with the company's PIN.
+            answerPrompt = prompt => "7391";
+
+            mainThread.Invoke(() => activity.StartStopCommand.Execute());
+            WaitFor(() => activity.StartTime.HasValue, "the start: " + string.Join(" | ", Dialogs()));
+            mainThread.Invoke(() => activity.StartStopCommand.Execute());
+
+            WaitFor(() => watcher.Current is StopListPage, "the completion: " + string.Join(" | ", Dialogs()));
+            Assert.NotNull(db.GetTable<Activity>().Single(a => a.ActivityID == "ACT-1").RtdUTC);
         }
 
         void Execute(Action execute, string page)
