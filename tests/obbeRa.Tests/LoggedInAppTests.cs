@@ -4,9 +4,13 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Builder;
+using obbeRa.Events;
 using obbeRa.Services.Interfaces;
+using obbeRa.Services.Interfaces.Loads;
+using obbeRa.Services.Interfaces.Orders;
 using obbeRa.ViewModels;
 using obbeRa.Views;
+using Prism.Events;
 using Prism.Navigation;
 using Unity;
 using Xamarin.Forms;
@@ -105,14 +109,7 @@ namespace obbeRa.Tests
             var summary = await DeliverAsOrderedOnTheStartedTrip("SO-2002");
 
             Execute(() => summary.OkCommand.Execute(null), "CompleteOrderPage");
-            var page = (CompleteOrderPageViewModel)watcher.Current.BindingContext;
-            Execute(() => page.SignatureCommand.Execute(null), "SignatureCapture");
-            var pad = (SignaturePad.Forms.SignaturePadView)watcher.Current.FindByName("signaturePad");
-            pad.Strokes = new[] { new[] { new Xamarin.Forms.Point(0, 0), new Xamarin.Forms.Point(40, 20) } };
-            mainThread.Invoke(() => ((SignatureCaptureViewModel)watcher.Current.BindingContext).CompleteCommand.Execute(pad));
-            WaitFor(() => page.SignatureBytes != null, "the signature");
-            page.SignedBy = "Pat Reyes";
-            Execute(() => page.CompleteCommand.Execute(null), "StopListPage");
+            SignAndComplete();
 
             Assert.True(db.GetOrders().Single(o => o.OrderNo == "SO-2002").IsComplete);
             Assert.True(await App.IocContainer.Resolve<ISyncWorker>().PostOrders());
@@ -126,12 +123,76 @@ namespace obbeRa.Tests
 
             Assert.Contains("Delivery fee", summary.SummaryHtml);
             Assert.Contains("7.62", summary.SummaryHtml);
+            PayInCash(summary);
+
+            Assert.Equal(144.62m, db.GetOrder(summary.Order.OrderRefId).AmountPaid);
+        }
+
+        [Fact]
+        public async Task PrintTicketOnACompletedStopPrintsItsReceiptWithTheDeliveryTheFeeAndTheSigner()
+        {
+            App.IocContainer.Resolve<IAppSettings>().PrinterAddress = "MOCK";
+            var printed = new List<string>();
+            App.IocContainer.Resolve<IEventAggregator>().GetEvent<MockPrinterEvent>().Subscribe(text => { lock (printed) printed.Add(text); });
+            PayInCash(await DeliverAsOrderedOnTheStartedTrip("SO-2004"));
+            SignAndComplete();
+            var stops = StopList();
+            WaitFor(() => stops.StopList?.SelectMany(g => g).Any(s => s.ID == "SO-2004" && s.CanPrint) == true, "the completed stop");
+            var stop = stops.StopList.SelectMany(g => g).Single(s => s.ID == "SO-2004");
+
+            answerSheet = sheet => texts.GetString("StopViewModel_Menu_PrintTicket");
+            mainThread.Invoke(() => stop.ActionListMenuCommand.Execute(stop));
+            WaitFor(() => { lock (printed) return printed.Count > 0; }, "the receipt");
+
+            var receipt = printed[0].Split("\r\n");
+            Assert.Contains(receipt, line => line.EndsWith(" 2.0 cs"));
+            Assert.Contains(receipt, line => line.Contains("Delivery fee") && line.EndsWith("15.00"));
+            Assert.Contains(receipt, line => line.EndsWith("Pat Reyes"));
+        }
+
+        [Fact]
+        public async Task EndTripWithEveryOrderDoneRunsThePosttripPagesAndEndsTheTripOnTheServer()
+        {
+            var summary = await DeliverAsOrderedOnTheStartedTrip("SO-2002");
+            Execute(() => summary.OkCommand.Execute(null), "CompleteOrderPage");
+            SignAndComplete();
+            // The other orders and the load are refused; the sync runs, as the log-in starts it.
+            foreach (var order in db.GetOrders().Where(o => !o.IsComplete))
+                Assert.True(App.IocContainer.Resolve<IOrderManager>().RejectOrder(order, "Closed", null).Item1);
+            Assert.True(App.IocContainer.Resolve<ILoadManager>().RejectLoad(db.GetLoads().Single(), "Closed").Item1);
+            _ = App.IocContainer.Resolve<ISyncManager>().Start();
+            Execute(() => App.IocContainer.Resolve<INavigationService>().NavigateAsync("/NavigationPage/MainPage"), "MainPage");
+
+            answerPrompt = prompt => "48300";
+            Execute(((MainPageViewModel)watcher.Current.BindingContext).EndTripCommand.Execute, "PosttripSummaryPage");
+            Execute(() => ((PosttripSummaryPageViewModel)watcher.Current.BindingContext).EndTripCommand.Execute(null), "LoginPage");
+
+            var settings = App.IocContainer.Resolve<IAppSettings>();
+            settings.UserName = "dmiller";
+            settings.Password = "Tanker#42";
+            Assert.Empty(await api.ListTrips("TRK-101", DateTime.Today));
+        }
+
+        // Pays the cash order of the summary in full, up to the complete page.
+        void PayInCash(OrderSummaryPageViewModel summary)
+        {
             Execute(() => summary.OkCommand.Execute(null), "PaymentPage");
             var payment = (PaymentPageViewModel)watcher.Current.BindingContext;
             payment.AmountPaid = 144.62m;
             Execute(() => payment.SaveCommand.Execute(null), "CompleteOrderPage");
+        }
 
-            Assert.Equal(144.62m, db.GetOrder(summary.Order.OrderRefId).AmountPaid);
+        // Signs the order on the complete page as Pat Reyes and completes it, up to the stop list.
+        void SignAndComplete()
+        {
+            var page = (CompleteOrderPageViewModel)watcher.Current.BindingContext;
+            Execute(() => page.SignatureCommand.Execute(null), "SignatureCapture");
+            var pad = (SignaturePad.Forms.SignaturePadView)watcher.Current.FindByName("signaturePad");
+            pad.Strokes = new[] { new[] { new Xamarin.Forms.Point(0, 0), new Xamarin.Forms.Point(40, 20) } };
+            mainThread.Invoke(() => ((SignatureCaptureViewModel)watcher.Current.BindingContext).CompleteCommand.Execute(pad));
+            WaitFor(() => page.SignatureBytes != null, "the signature");
+            page.SignedBy = "Pat Reyes";
+            Execute(() => page.CompleteCommand.Execute(null), "StopListPage");
         }
 
         // The trip started on the server and stored, the order opened and delivered as ordered up to its summary.
