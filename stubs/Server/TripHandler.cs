@@ -129,7 +129,8 @@ namespace obbeRa.Server
                 ["tripRefId"] = t["TripRefId"], ["tripCode"] = t["TripCode"], ["vehicleCode"] = t["VehicleCode"], ["trailerId"] = t["TrailerCode"],
                 ["depotRefId"] = t["DepotRefId"], ["orgRefId"] = store.Company["Org"]?["OrgRefid"], ["scheduledStartDate"] = start.ToUniversalTime().ToString("O"),
                 ["localScheduledStartDate"] = Store.Local(start), ["stopInstructions"] = Call.Array(instructions), ["isPreloaded"] = t["IsPreloaded"] ?? false,
-                ["originalVehicleCode"] = t["OriginalVehicleCode"]
+                ["originalVehicleCode"] = t["OriginalVehicleCode"], ["truckTrailerDisplay"] = string.Join(" / ", new[] { (string)t["VehicleCode"], (string)t["TrailerCode"] }.Where(v => !string.IsNullOrEmpty(v))),
+                ["assignedTo"] = t["AssignedToUserName"], ["depotName"] = Store.Find(store.RefTable("Sites"), "SiteRefId", t["DepotRefId"])?["Name"], ["stopCount"] = stops.Count()
             };
         }
 

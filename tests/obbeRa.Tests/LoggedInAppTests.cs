@@ -61,9 +61,14 @@ namespace obbeRa.Tests
             details.Odometer = 90150;
             details.Notes = "Tires checked";
 
-            Execute(() => details.NextButtonCommand.Execute(null), "PretripSummaryPage");
+            Execute(() => details.NextButtonCommand.Execute(null), "PriorCargoPage");
+            var cargo = (PriorCargoPageViewModel)watcher.Current.BindingContext;
+            WaitFor(() => cargo.Compartments.Any(), "the truck's stock");
+            // The truck is not metered, so no totalizers are read.
+            Execute(() => cargo.NextButtonCommand.Execute(null), "PretripSummaryPage");
+            Assert.DoesNotContain("PretripTotalizersPage", Shown());
             var summary = (PretripSummaryPageViewModel)watcher.Current.BindingContext;
-            Assert.Equal(500, Assert.Single(summary.InventoryList).QtyOH);
+            Assert.Equal(36, Assert.Single(summary.InventoryList).QtyOH);
             Execute(summary.StartTripCommand.Execute, "StopListPage");
 
             Assert.Equal("TRIP-5001", db.GetTrip().TripCode);
@@ -72,6 +77,38 @@ namespace obbeRa.Tests
             Assert.NotNull(onServer.StartTime);
             Assert.Equal("Tires checked", onServer.PreTripNotes);
             Assert.Equal("TRK-102", onServer.VehicleCode);
+        }
+
+        [Fact]
+        public async Task OnTheMeteredTruckTheRegistersAreReadAndPostedAndItsBulkLineOpensTheMeteredPage()
+        {
+            App.IocContainer.Resolve<IAppSettings>().MeterURL = "MOCK";
+            App.RebindMeter();
+            var trip = (await api.ListTrips("TRK-101", DateTime.Today)).Single().trip;
+            mainThread.Run(() => App.IocContainer.Resolve<INavigationService>().NavigateAsync("/NavigationPage/FindTripDetailsPage", new NavigationParameters { { "selectedTrip", trip } }));
+            var details = (FindTripDetailsPageViewModel)watcher.Current.BindingContext;
+            details.Odometer = 48300;
+
+            Execute(() => details.NextButtonCommand.Execute(null), "PriorCargoPage");
+            var cargo = (PriorCargoPageViewModel)watcher.Current.BindingContext;
+            WaitFor(() => cargo.Compartments.Any(c => c.Products.Any()), "the truck's stock");
+            Assert.Equal(300, cargo.Compartments.Single(c => c.CompartmentName == "1").Products.Single().Quantity);
+            Execute(() => cargo.NextButtonCommand.Execute(null), "PretripSummaryPage");
+            Assert.Contains("PretripTotalizersPage", Shown());
+            var summary = (PretripSummaryPageViewModel)watcher.Current.BindingContext;
+            var totalizer = (double?)Assert.Single(summary.Totalizers).Totalizer;
+            Execute(summary.StartTripCommand.Execute, "StopListPage");
+
+            Assert.True(totalizer > 0);
+            Assert.Equal(totalizer, (await api.GetTripUpdates()).PreTripTotalizer1);
+            Assert.True(App.IocContainer.Resolve<IAppSettings>().IsVehicleMetered);
+            var snapshot = db.GetMessageQtoProcess().Select(m => m.MsgData).Single(d => d.Contains("\"operation\":\"PRETRIP\""));
+            Assert.Contains("\"itemId\":\"ULSD\",\"description\":null,\"compartment\":\"1\",\"quantity\":300.0", snapshot);
+            var order = db.GetOrder(db.GetOrders().Single(o => o.OrderNo == "SO-2001").OrderRefId);
+            mainThread.Run(() => App.IocContainer.Resolve<INavigationService>().NavigateAsync("/NavigationPage/OrderPage", new NavigationParameters { { "order", order }, { "useAutoMeters", true } }));
+            var orderPage = (OrderPageViewModel)watcher.Current.BindingContext;
+            WaitFor(() => orderPage.Details?.Count == 1);
+            Execute(() => orderPage.OrderDetailSelectedCommand.Execute(orderPage.Details[0]), "BulkMeteredOrderDeliveryPage");
         }
 
         void Execute(Action execute, string page)

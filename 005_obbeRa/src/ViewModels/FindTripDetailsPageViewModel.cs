@@ -646,7 +646,7 @@ namespace obbeRa.ViewModels
                     }
 
                     // The load-build page opens only when the driver asked for it and building is
-                    // allowed. Otherwise the pre-trip summary opens.
+                    // allowed. Otherwise the pre-trip inventory opens with the fetched inventory.
                     if (ShouldBuildLoad && CanBuildLoad)
                     {
                         await navigationService.NavigateAsync(AppConstants.g_LOAD_BUILD_PAGE_NAME, new NavigationParameters()
@@ -664,7 +664,7 @@ namespace obbeRa.ViewModels
                             return;
                         }
 
-                        await navigationService.NavigateAsync(AppConstants.g_PRETRIP_SUMMARY_VIEW_NAME, new NavigationParameters()
+                        await navigationService.NavigateAsync("PriorCargoPage", new NavigationParameters()
                     {
                         { AppConstants.g_SELECTED_TRIP_ORG_KEY,  SelectedTrip.orgRefId},
                         { AppConstants.g_SELECTED_TRIP_VEHICLE_QUERY_KEY, ResolvedTruckNumber },
@@ -677,7 +677,10 @@ namespace obbeRa.ViewModels
                         { "plannedVehicle", PlannedVehicle },
                         { AppConstants.NavParamKey_primaryVehicle, PrimaryVehicleNumber },
                         { "notes", Notes },
-                        { "inventory", inventory.Item2.Inventory }
+                        { "primaryVehicleRefId", database.GetOrgAssetByAssetId(PrimaryVehicleNumber)?.AssetRefId },
+                        { "isPreloaded", SelectedTrip.isPreloaded },
+                        { AppConstants.NavParamKey_isMetered, meterHelpers.CoalesceMeteredVehicleForTrip(ResolvedTruckNumber, TrailerNumber) != null },
+                        { "inventory", inventory.Item2 }
                     }, true, true);
                     }
                 }

@@ -246,7 +246,10 @@ namespace obbeRa.ViewModels
                                 depotRefId = depot?.SiteRefId,
                                 depotLatitude = depot?.Latitude ?? 0,
                                 depotLongitude = depot?.Longitude ?? 0,
-                                vehicleCode = vehicleID
+                                vehicleCode = vehicleID,
+                                truckTrailerDisplay = vehicleID,
+                                assignedTo = settings.UserName,
+                                depotName = depot?.Name
                             };
 
                             try

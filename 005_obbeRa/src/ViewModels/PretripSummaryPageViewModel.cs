@@ -501,9 +501,9 @@ namespace obbeRa.ViewModels
                 // Save the trip info
 
                 database.SaveTripWithStops(trip);
-                // This can only turn the metered flag off: it becomes false when no meters were
-                // captured and is never set to true here.
-                settings.IsVehicleMetered = settings.IsVehicleMetered && _totalizers.Any();
+                // The metered flag follows the pre-trip check: a metered vehicle with meters
+                // captured.
+                settings.IsVehicleMetered = _isMeteredVehicle && _totalizers.Any();
 
                 // Order matters here. The trip is saved before the location and audit records and
                 // the shift print that refer to it. The trip settings are written last, so they

@@ -22,6 +22,10 @@ namespace obbeRa.Models.DTO
         public DateTime? scheduledStartDate { get; set; }
         public bool isPreloaded { get; set; }
         public List<StopInstructionDTO> stopInstructions { get; set; } = new List<StopInstructionDTO>();
+        public string truckTrailerDisplay { get; set; }
+        public string assignedTo { get; set; }
+        public string depotName { get; set; }
+        public int stopCount { get; set; }
 
         public DateTime localScheduledStartDate => scheduledStartDate?.ToLocalTime() ?? DateTime.MinValue;
 
