@@ -144,16 +144,17 @@ namespace obbeRa.Tests
             var receive = new InventoryTxn { InventoryTxnRefID = Guid.NewGuid(), TransType = InventoryTxn.TXN_TYPE_RECEIVE, ToLocRefID = truck, ItemRefID = item, Qty = 30 };
             var issue = new InventoryTxn { InventoryTxnRefID = Guid.NewGuid(), TransType = InventoryTxn.TXN_TYPE_ISSUE, FromLocRefID = truck, ItemRefID = item, Qty = 50 };
 
+            // The connection is the app's one static connection, so only negative-inventory audits are counted.
+            IEnumerable<MessageQ> Audits() => db.GetMessageQtoProcess().Where(m => m.MsgData.Contains("NEGATIVE_INVENTORY"));
+
             db.ProcessInventoryTransactions(new List<InventoryTxn> { receive }, true);
             Assert.Equal(30, db.GetQuantityOnHandForProduct(item, truck));
-            Assert.Empty(db.GetMessageQtoProcess());
+            Assert.Empty(Audits());
 
             db.ProcessInventoryTransactions(new List<InventoryTxn> { issue, issue }, true);
 
             Assert.Equal(0, db.GetQuantityOnHandForProduct(item, truck));
-            var audit = Assert.Single(db.GetMessageQtoProcess());
-            Assert.Equal("PostAudit", audit.MsgType);
-            Assert.Contains("NEGATIVE_INVENTORY", audit.MsgData);
+            Assert.Equal("PostAudit", Assert.Single(Audits()).MsgType);
             Assert.Equal(2, db.GetTable<InventoryTxn>().Count());
         }
 
