@@ -65,6 +65,8 @@ namespace obbeRa.Tests
 
         public virtual void Dispose()
         {
+            // The database connection is static: this app's background sync stops before the next test's app opens its own.
+            App.IocContainer.Resolve<ISyncManager>().Stop();
             MessagingCenter.Unsubscribe<Page, AlertArguments>(this, Page.AlertSignalName);
             MessagingCenter.Unsubscribe<Page, ActionSheetArguments>(this, Page.ActionSheetSignalName);
             MessagingCenter.Unsubscribe<Page, PromptArguments>(this, Page.PromptSignalName);
