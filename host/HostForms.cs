@@ -238,6 +238,7 @@ namespace obbeRa.Host
     public class PageWatcher
     {
         private Page shown;
+        private EventHandler<NavigationEventArgs> onStackChanged;
 
         public event Action<Page> Shown;
 
@@ -245,6 +246,7 @@ namespace obbeRa.Host
 
         public void Watch(Application application)
         {
+            onStackChanged = (sender, e) => Update(application);
             application.PropertyChanged += (sender, e) =>
             {
                 if (e.PropertyName == nameof(Application.MainPage))
@@ -262,10 +264,10 @@ namespace obbeRa.Host
             var top = application.MainPage?.Navigation.ModalStack.LastOrDefault() ?? application.MainPage;
             if (top is NavigationPage navigationPage)
             {
-                navigationPage.Pushed -= OnStackChanged;
-                navigationPage.Popped -= OnStackChanged;
-                navigationPage.Pushed += OnStackChanged;
-                navigationPage.Popped += OnStackChanged;
+                navigationPage.Pushed -= onStackChanged;
+                navigationPage.Popped -= onStackChanged;
+                navigationPage.Pushed += onStackChanged;
+                navigationPage.Popped += onStackChanged;
                 top = navigationPage.CurrentPage;
             }
             if (top == null || top == shown)
@@ -285,8 +287,6 @@ namespace obbeRa.Host
             }
             Shown?.Invoke(top);
             top.SendAppearing();
-
-            void OnStackChanged(object sender, NavigationEventArgs e) => Update(application);
         }
     }
 

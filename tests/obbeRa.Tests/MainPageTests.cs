@@ -101,6 +101,21 @@ namespace obbeRa.Tests
         }
 
         [Fact]
+        public void DialogsAreStillAnsweredAfterFortyNavigationsAndACollection()
+        {
+            var navigation = App.IocContainer.Resolve<INavigationService>();
+            for (var i = 0; i < 20; i++)
+            {
+                mainThread.Run(() => navigation.NavigateAsync("AboutPage"));
+                mainThread.Run(() => navigation.GoBackAsync());
+            }
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+
+            EndTripNeedsTheServer();
+        }
+
+        [Fact]
         public void FindTripDetailsPageViewModelIsBuiltByTheContainer()
         {
             Assert.NotNull(mainThread.Run(() => Task.FromResult(App.IocContainer.Resolve<FindTripDetailsPageViewModel>())));
