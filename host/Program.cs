@@ -13,6 +13,9 @@ namespace obbeRa.Host
 {
     public static class Program
     {
+        // MessagingCenter holds its subscribers weakly: the dialogs' subscriber lives as long as the run.
+        private static readonly object subscriber = new object();
+
         public static int Main(string[] args)
         {
             var mainThread = new MainThread();
@@ -42,7 +45,6 @@ namespace obbeRa.Host
 
         private static void AnswerDialogsFromConsole()
         {
-            var subscriber = new object();
             MessagingCenter.Subscribe<Page, AlertArguments>(subscriber, Page.AlertSignalName, async (page, alert) =>
             {
                 Console.WriteLine($"alert: {alert.Title}: {alert.Message} [{string.Join("/", new[] { alert.Accept, alert.Cancel }.Where(b => !string.IsNullOrEmpty(b)))}]");
