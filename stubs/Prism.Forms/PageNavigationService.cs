@@ -13,6 +13,9 @@ namespace Prism.Navigation
     {
         private readonly IContainerProvider _container;
 
+        // How many navigations of the service are under way; a page a navigation page pops outside them is popped by the device's back button.
+        private static int _navigating;
+
         public PageNavigationService(IContainerProvider container)
         {
             _container = container;
@@ -24,6 +27,7 @@ namespace Prism.Navigation
 
         public async Task<INavigationResult> NavigateAsync(string name, INavigationParameters parameters, bool? useModalNavigation, bool animated)
         {
+            _navigating++;
             try
             {
                 var absolute = name.StartsWith("/");
@@ -94,10 +98,15 @@ namespace Prism.Navigation
             {
                 return new NavigationResult { Exception = e };
             }
+            finally
+            {
+                _navigating--;
+            }
         }
 
         public async Task<INavigationResult> GoBackAsync(INavigationParameters parameters, bool? useModalNavigation, bool animated)
         {
+            _navigating++;
             try
             {
                 var page = Page ?? TopPage();
@@ -138,10 +147,15 @@ namespace Prism.Navigation
             {
                 return new NavigationResult { Exception = e };
             }
+            finally
+            {
+                _navigating--;
+            }
         }
 
         internal async Task<INavigationResult> GoBackToRootAsync(INavigationParameters parameters)
         {
+            _navigating++;
             try
             {
                 var page = Page ?? TopPage();
@@ -162,6 +176,25 @@ namespace Prism.Navigation
             {
                 return new NavigationResult { Exception = e };
             }
+            finally
+            {
+                _navigating--;
+            }
+        }
+
+        /// <summary>
+        /// Does for a page the device's back button popped from a navigation page what GoBackAsync does for the page it pops.
+        /// </summary>
+        private static void OnPopped(Page page)
+        {
+            if (_navigating > 0)
+            {
+                return;
+            }
+            var parameters = CreateParameters(null, null, NavigationMode.Back);
+            Invoke<INavigatedAware>(page, a => a.OnNavigatedFrom(parameters));
+            Invoke<INavigatedAware>(TopPage(), a => a.OnNavigatedTo(parameters));
+            Destroy(page);
         }
 
         private static NavigationParameters CreateParameters(string query, INavigationParameters parameters, NavigationMode mode)
@@ -179,6 +212,10 @@ namespace Prism.Navigation
             if (!(_container.Resolve(typeof(object), name) is Page page))
             {
                 throw new InvalidOperationException($"No page is registered for navigation with the name '{name}'.");
+            }
+            if (page is NavigationPage navigationPage)
+            {
+                navigationPage.Popped += (sender, e) => OnPopped(e.Page);
             }
             if (ViewModelLocator.GetAutowireViewModel(page) == null)
             {

@@ -3,8 +3,10 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using obbeRa.Models.DataModel;
+using obbeRa.Models.Events;
 using obbeRa.ViewModels;
 using obbeRa.Views;
+using Prism.Events;
 using Prism.Navigation;
 using Unity;
 using Xamarin.Forms;
@@ -44,6 +46,7 @@ namespace obbeRa.Tests
         void StoreTrip()
         {
             var trip = DeliveryDbTests.NewTrip("Lakeside Farm");
+            trip.Orders[0].Etd = trip.Orders[0].Eta.Value.AddMinutes(30);
             trip.VehicleRefId = Guid.NewGuid();
             db.BulkInsert(new List<OrgAsset> { new OrgAsset { AssetRefId = trip.VehicleRefId, AssetID = "TRUCK1" } }, false);
             db.SaveTripWithStops(trip);
@@ -57,6 +60,24 @@ namespace obbeRa.Tests
             Execute(() => viewModel.ViewTripCommand.Execute(false));
 
             Assert.Contains("StopListPage", Shown());
+        }
+
+        [Fact]
+        public void AfterABackPressFromAnOrderTheStopListTakesATapOnAStop()
+        {
+            StoreTrip();
+            Execute(() => viewModel.ViewTripCommand.Execute(false));
+            var stopList = (StopListPageViewModel)watcher.Current.BindingContext;
+            // The list is built on a trip refresh; opening the page alone leaves it empty.
+            App.IocContainer.Resolve<IEventAggregator>().GetEvent<TripLifecycleEvent>().Publish(TripLifecycleStep.RefreshTrip);
+            WaitFor(() => stopList.StopList?.Count > 0, "the stops");
+            for (var opened = 1; opened <= 2; opened++)
+            {
+                mainThread.Invoke(() => stopList.StopItemSelectedCommand.Execute(stopList.StopList.SelectMany(g => g).First(s => s.Type == StopViewModel.StopType.Order)));
+                WaitFor(() => Shown().Count(p => p == "OrderPage") == opened, "the order");
+                mainThread.Invoke(() => Application.Current.MainPage.SendBackButtonPressed());
+                WaitFor(() => watcher.Current is StopListPage, "the stop list");
+            }
         }
 
         [Fact]
