@@ -2,6 +2,8 @@
 // work in order, the platform services Forms asks for, and the page shown on top, for a run with no screen.
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
@@ -233,7 +235,7 @@ namespace obbeRa.Host
 
     /// <summary>
     /// Follows the page on top (the main page, its navigation stack and the modal stack), enables it and
-    /// sends it Appearing as the phone's renderers do, and tells who listens which page is shown.
+    /// sends it Appearing as the phone's renderers do, loads its web views, and tells who listens which page is shown.
     /// </summary>
     public class PageWatcher
     {
@@ -287,6 +289,47 @@ namespace obbeRa.Host
             }
             Shown?.Invoke(top);
             top.SendAppearing();
+            foreach (var webView in WebViews(top))
+            {
+                webView.PropertyChanged -= OnWebViewPropertyChanged;
+                webView.PropertyChanged += OnWebViewPropertyChanged;
+                Load(webView);
+            }
+        }
+
+        private static IEnumerable<WebView> WebViews(Element element) =>
+            element.LogicalChildren.SelectMany(child => child is WebView webView ? new[] { webView } : WebViews(child));
+
+        private static void OnWebViewPropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            if (e.PropertyName == WebView.SourceProperty.PropertyName)
+            {
+                Load((WebView)sender);
+            }
+        }
+
+        /// <summary>
+        /// Does what the phone's web view renderer does: loads the view's URL and sends Navigated with the outcome.
+        /// </summary>
+        private static async void Load(WebView webView)
+        {
+            if (!(webView.Source is UrlWebViewSource source) || string.IsNullOrEmpty(source.Url))
+            {
+                return;
+            }
+            var result = WebNavigationResult.Failure;
+            try
+            {
+                using (var client = new HttpClient())
+                using (var response = await client.GetAsync(source.Url))
+                {
+                    result = response.IsSuccessStatusCode ? WebNavigationResult.Success : WebNavigationResult.Failure;
+                }
+            }
+            catch (Exception)
+            {
+            }
+            webView.SendNavigated(new WebNavigatedEventArgs(WebNavigationEvent.NewPage, source, source.Url, result));
         }
     }
 

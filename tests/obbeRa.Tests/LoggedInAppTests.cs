@@ -74,6 +74,16 @@ namespace obbeRa.Tests
             Assert.Equal("TRK-102", onServer.VehicleCode);
         }
 
+        [Fact]
+        public void TheTermsPageTakesOkOnceItsPageHasLoaded()
+        {
+            mainThread.Run(() => App.IocContainer.Resolve<INavigationService>().NavigateAsync("/NavigationPage/TermsOfServicePage"));
+            var terms = (TermsOfServicePageViewModel)watcher.Current.BindingContext;
+            terms.Accepted = true;
+
+            WaitFor(() => terms.OkCommand.CanExecute(null), "the terms page");
+        }
+
         void Execute(Action execute, string page)
         {
             mainThread.Run(() => { execute(); return Task.FromResult(0); });
