@@ -2,6 +2,7 @@
 using obbeRa.Services.Interfaces;
 using Prism;
 using Prism.Ioc;
+using Xamarin.Forms;
 
 namespace obbeRa.Host
 {
@@ -18,6 +19,8 @@ namespace obbeRa.Host
             containerRegistry.Register<IPlatformSpecific, HostPlatformSpecific>();
             containerRegistry.Register<IPrinterDiscovery, HostPrinterDiscovery>();
             containerRegistry.Register<IBluetoothPrinter, HostBluetoothPrinter>("HardwarePrinter");
+            // App.RebindPrinter finds the printer of a paired address through Forms' DependencyService.
+            DependencyService.Register<IBluetoothPrinter, HostBluetoothPrinter>();
             containerRegistry.Register<IAppLifecycle, HostAppLifecycle>();
             containerRegistry.RegisterSingleton<ITwilioChatHelper, HostChatHelper>();
             containerRegistry.Register<IAppTrackingTransparency, HostAppTrackingTransparency>();

@@ -1,9 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using obbeRa.Models.DataModel;
 using obbeRa.Services.Interfaces;
 using obbeRa.ViewModels;
+using obbeRa.Views;
 using Unity;
 using Xamarin.Forms;
 using Xunit;
@@ -24,6 +26,28 @@ namespace obbeRa.Tests
 
             Assert.Equal("AppInitPage", Shown().First());
             Assert.Contains("SettingsPage", Shown());
+        }
+
+        [Fact]
+        public void TheHostPrinterIsPickedInSettingsAndPrintsATestPage()
+        {
+            WaitFor(() => watcher.Current is SettingsPage);
+            var settings = (SettingsPageViewModel)watcher.Current.BindingContext;
+            answerSheet = sheet => sheet.Buttons.First();
+            var printed = new StringWriter();
+            var output = Console.Out;
+            Console.SetOut(TextWriter.Synchronized(printed));
+            try
+            {
+                mainThread.Invoke(() => settings.RefreshPrinterListCommand.Execute(null));
+                WaitFor(() => settings.PrinterName == "Standard output" && settings.TestPrinterCommand.CanExecute(null), "the printer");
+                mainThread.Invoke(() => settings.TestPrinterCommand.Execute(null));
+                WaitFor(() => printed.ToString().Contains("PRINTER TEST PAGE"), "the test page");
+            }
+            finally
+            {
+                Console.SetOut(output);
+            }
         }
 
         [Fact]
