@@ -86,6 +86,8 @@ namespace obbeRa.Tests
         {
             var trip = DeliveryDbTests.NewTrip("Lakeside Farm");
             db.BulkInsert(new List<Organization> { new Organization { Name = "Lakeside Fuels", Addr1 = "1 Harbour Road" } }, false);
+            trip.Orders[0].ShowPrice = true;
+            trip.Orders[0].OrderDetails.ForEach(d => d.ItemPrice = 3.5m);
             db.SaveTripWithStops(trip);
             var printing = App.IocContainer.Resolve<IPrintingHelpers>();
 
@@ -94,6 +96,7 @@ namespace obbeRa.Tests
 
             Assert.Contains("SO-1", orderSummary);
             Assert.Contains("Lakeside Farm", orderSummary);
+            Assert.Contains("$3.50", orderSummary);
             Assert.Contains("T-100", tripSummary);
         }
 
