@@ -51,6 +51,17 @@ namespace obbeRa.Tests
         }
 
         [Fact]
+        public void TheWiFiScanInSettingsEndsWithNoNetworks()
+        {
+            WaitFor(() => watcher.Current is SettingsPage);
+            var settings = (SettingsPageViewModel)watcher.Current.BindingContext;
+
+            mainThread.Invoke(() => settings.ShowWiFiNetworksComand.Execute(null));
+
+            WaitFor(() => Dialogs().Any(d => d.StartsWith(OrderPageTests.texts.GetString("SettingsPage_NoNetworksFoundTitle"))), "the scan");
+        }
+
+        [Fact]
         public void EveryRegisteredPopupBuildsAndEveryPageWithItsViewModel()
         {
             var failed = new List<string>();

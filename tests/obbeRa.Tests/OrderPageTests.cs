@@ -27,7 +27,7 @@ namespace obbeRa.Tests
     [Collection(nameof(DeliveryDbTests))]
     public class OrderPageTests : AppTestBase
     {
-        static readonly ResourceManager texts = new ResourceManager("obbeRa.Resources.AppResources", typeof(App).Assembly);
+        internal static readonly ResourceManager texts = new ResourceManager("obbeRa.Resources.AppResources", typeof(App).Assembly);
         readonly Trip trip = DeliveryDbTests.NewTrip("Lakeside Farm");
         Func<string, bool> confirm = message => true;
         string choice;
