@@ -349,6 +349,9 @@ namespace obbeRa.Host
             {
                 CultureInfo.DefaultThreadCurrentCulture = CultureInfo.DefaultThreadCurrentUICulture = CultureInfo.GetCultureInfo("en-US");
             }
+            // The device's GPS fix: "latitude,longitude" in OBBERA_POSITION, or else the default.
+            var position = (Environment.GetEnvironmentVariable("OBBERA_POSITION") ?? "44.9778,-93.2650").Split(',').Select(part => double.Parse(part, CultureInfo.InvariantCulture)).ToArray();
+            Xamarin.Essentials.Geolocation.Current = new Xamarin.Essentials.Location(position[0], position[1]);
             Device.PlatformServices = new HostPlatformServices(mainThread);
             Device.Info = new HostDeviceInfo();
             Device.SetIdiom(TargetIdiom.Phone);

@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Builder;
+using obbeRa.Models.DataModel;
 using obbeRa.Services.Interfaces;
 using obbeRa.ViewModels;
 using obbeRa.Views;
@@ -67,6 +68,7 @@ namespace obbeRa.Tests
             Execute(summary.StartTripCommand.Execute, "StopListPage");
 
             Assert.Equal("TRIP-5001", db.GetTrip().TripCode);
+            Assert.Single(db.GetTable<GpsEventLog>(g => g.EventCode == "TRIP-START"));
             Assert.Equal(new[] { "SO-2001", "SO-2002" }, db.GetOrders().Select(o => o.OrderNo).OrderBy(n => n));
             var onServer = await api.GetTripUpdates();
             Assert.NotNull(onServer.StartTime);
