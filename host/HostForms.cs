@@ -353,6 +353,7 @@ namespace obbeRa.Host
             var position = (Environment.GetEnvironmentVariable("OBBERA_POSITION") ?? "44.9778,-93.2650").Split(',').Select(part => double.Parse(part, CultureInfo.InvariantCulture)).ToArray();
             Xamarin.Essentials.Geolocation.Current = new Xamarin.Essentials.Location(position[0], position[1]);
             Device.PlatformServices = new HostPlatformServices(mainThread);
+            Xamarin.Essentials.DeviceInfo.Platform = Xamarin.Essentials.DevicePlatform.Android;
             Device.Info = new HostDeviceInfo();
             Device.SetIdiom(TargetIdiom.Phone);
             DependencyService.Register<ISystemResourcesProvider, HostSystemResources>();

@@ -31,7 +31,8 @@ namespace Xamarin.Essentials
     public static class DeviceInfo
     {
         public static DeviceType DeviceType => DeviceType.Physical;
-        public static DevicePlatform Platform => new DevicePlatform(Environment.OSVersion.Platform.ToString());
+        // The host sets the platform of the head it runs (Android).
+        public static DevicePlatform Platform { get; set; } = new DevicePlatform(Environment.OSVersion.Platform.ToString());
         public static DeviceIdiom Idiom => DeviceIdiom.Desktop;
         public static Version Version => Environment.OSVersion.Version;
     }

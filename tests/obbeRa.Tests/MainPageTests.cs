@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using obbeRa.Models.DataModel;
@@ -110,6 +111,17 @@ namespace obbeRa.Tests
 
             Assert.Contains("Menu: Settings, Sync now, Log out, About", Dialogs());
             Assert.Contains("AboutPage", Shown());
+        }
+
+        [Fact]
+        public void AboutOffersSendFeedbackWhichZipsTheDatabaseIntoTheCache()
+        {
+            TheMenuOffersLogOutWithoutATripAndOpensAbout();
+            sheetChoice = "Send feedback";
+
+            mainThread.Invoke(() => ((AboutPageViewModel)watcher.Current.BindingContext).ToolbarCommand.Execute(null));
+
+            WaitFor(() => Directory.Exists(Xamarin.Essentials.FileSystem.CacheDirectory) && Directory.GetFiles(Xamarin.Essentials.FileSystem.CacheDirectory, "solneRen_*.zip").Any(), "the feedback zip");
         }
 
         [Fact]
