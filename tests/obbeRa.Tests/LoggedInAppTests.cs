@@ -9,6 +9,7 @@ using obbeRa.ViewModels;
 using obbeRa.Views;
 using Prism.Navigation;
 using Unity;
+using Xamarin.Forms;
 using Xunit;
 
 namespace obbeRa.Tests
@@ -84,6 +85,35 @@ namespace obbeRa.Tests
             terms.Accepted = true;
 
             WaitFor(() => terms.OkCommand.CanExecute(null), "the terms page");
+        }
+
+        [Fact]
+        public void ChatWithDispatchIsOfferedAndTwoSentMessagesAreListedWhenTheChatIsOpenedAgain()
+        {
+            answerSheet = sheet => sheet.Buttons.Contains("Chat with dispatch") ? "Chat with dispatch" : sheet.Cancel;
+            mainThread.Run(() => App.IocContainer.Resolve<INavigationService>().NavigateAsync("/NavigationPage/MainPage"));
+            var main = (MainPageViewModel)watcher.Current.BindingContext;
+            WaitFor(() => App.IocContainer.Resolve<ITwilioChatHelper>().IsConnected, "the chat");
+            var chat = OpenChat();
+            foreach (var text in new[] { "Ten minutes out", "Arrived" })
+            {
+                mainThread.Invoke(() =>
+                {
+                    chat.OutgoingMessage = text;
+                    chat.SendCommand.Execute(null);
+                });
+            }
+            mainThread.Invoke(() => Application.Current.MainPage.SendBackButtonPressed());
+            WaitFor(() => watcher.Current is MainPage, "the main page");
+
+            Assert.Equal(new[] { "Ten minutes out", "Arrived" }, OpenChat().MessageList.Select(m => m.MessageBody));
+
+            DispatcherChatPageViewModel OpenChat()
+            {
+                mainThread.Invoke(main.ToolbarCommand.Execute);
+                WaitFor(() => watcher.Current is DispatcherChatPage, "the chat page");
+                return (DispatcherChatPageViewModel)watcher.Current.BindingContext;
+            }
         }
 
         void Execute(Action execute, string page)
