@@ -92,8 +92,9 @@ namespace obbeRa.Tests
         {
             answerSheet = sheet => sheet.Buttons.Contains("Chat with dispatch") ? "Chat with dispatch" : sheet.Cancel;
             mainThread.Run(() => App.IocContainer.Resolve<INavigationService>().NavigateAsync("/NavigationPage/MainPage"));
-            var main = (MainPageViewModel)watcher.Current.BindingContext;
-            WaitFor(() => App.IocContainer.Resolve<ITwilioChatHelper>().IsConnected, "the chat");
+            var main = (MainPageViewModel)((NavigationPage)Application.Current.MainPage).RootPage.BindingContext;
+            // With no trip, MainPage goes on to find one.
+            WaitFor(() => watcher.Current is FindTripPage && App.IocContainer.Resolve<ITwilioChatHelper>().IsConnected, "the chat");
             var chat = OpenChat();
             foreach (var text in new[] { "Ten minutes out", "Arrived" })
             {
@@ -104,7 +105,7 @@ namespace obbeRa.Tests
                 });
             }
             mainThread.Invoke(() => Application.Current.MainPage.SendBackButtonPressed());
-            WaitFor(() => watcher.Current is MainPage, "the main page");
+            WaitFor(() => watcher.Current is FindTripPage, "the page under the chat");
 
             Assert.Equal(new[] { "Ten minutes out", "Arrived" }, OpenChat().MessageList.Select(m => m.MessageBody));
 
