@@ -2,6 +2,9 @@
 // work in order, the platform services Forms asks for, and the page shown on top, for a run with no screen.
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
@@ -233,11 +236,12 @@ namespace obbeRa.Host
 
     /// <summary>
     /// Follows the page on top (the main page, its navigation stack and the modal stack), enables it and
-    /// sends it Appearing as the phone's renderers do, and tells who listens which page is shown.
+    /// sends it Appearing as the phone's renderers do, loads its web views, and tells who listens which page is shown.
     /// </summary>
     public class PageWatcher
     {
         private Page shown;
+        private EventHandler<NavigationEventArgs> onStackChanged;
 
         public event Action<Page> Shown;
 
@@ -245,6 +249,7 @@ namespace obbeRa.Host
 
         public void Watch(Application application)
         {
+            onStackChanged = (sender, e) => Update(application);
             application.PropertyChanged += (sender, e) =>
             {
                 if (e.PropertyName == nameof(Application.MainPage))
@@ -262,10 +267,10 @@ namespace obbeRa.Host
             var top = application.MainPage?.Navigation.ModalStack.LastOrDefault() ?? application.MainPage;
             if (top is NavigationPage navigationPage)
             {
-                navigationPage.Pushed -= OnStackChanged;
-                navigationPage.Popped -= OnStackChanged;
-                navigationPage.Pushed += OnStackChanged;
-                navigationPage.Popped += OnStackChanged;
+                navigationPage.Pushed -= onStackChanged;
+                navigationPage.Popped -= onStackChanged;
+                navigationPage.Pushed += onStackChanged;
+                navigationPage.Popped += onStackChanged;
                 top = navigationPage.CurrentPage;
             }
             if (top == null || top == shown)
@@ -285,8 +290,47 @@ namespace obbeRa.Host
             }
             Shown?.Invoke(top);
             top.SendAppearing();
+            foreach (var webView in WebViews(top))
+            {
+                webView.PropertyChanged -= OnWebViewPropertyChanged;
+                webView.PropertyChanged += OnWebViewPropertyChanged;
+                Load(webView);
+            }
+        }
 
-            void OnStackChanged(object sender, NavigationEventArgs e) => Update(application);
+        private static IEnumerable<WebView> WebViews(Element element) =>
+            element.LogicalChildren.SelectMany(child => child is WebView webView ? new[] { webView } : WebViews(child));
+
+        private static void OnWebViewPropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            if (e.PropertyName == WebView.SourceProperty.PropertyName)
+            {
+                Load((WebView)sender);
+            }
+        }
+
+        /// <summary>
+        /// Does what the phone's web view renderer does: loads the view's URL and sends Navigated with the outcome.
+        /// </summary>
+        private static async void Load(WebView webView)
+        {
+            if (!(webView.Source is UrlWebViewSource source) || string.IsNullOrEmpty(source.Url))
+            {
+                return;
+            }
+            var result = WebNavigationResult.Failure;
+            try
+            {
+                using (var client = new HttpClient())
+                using (var response = await client.GetAsync(source.Url))
+                {
+                    result = response.IsSuccessStatusCode ? WebNavigationResult.Success : WebNavigationResult.Failure;
+                }
+            }
+            catch (Exception)
+            {
+            }
+            webView.SendNavigated(new WebNavigatedEventArgs(WebNavigationEvent.NewPage, source, source.Url, result));
         }
     }
 
@@ -300,7 +344,16 @@ namespace obbeRa.Host
         public static void Init(MainThread mainThread)
         {
             MainThread = mainThread;
+            // The phone runs in its user's culture; where this machine's user has none, in en-US.
+            if (CultureInfo.CurrentCulture.Equals(CultureInfo.InvariantCulture))
+            {
+                CultureInfo.DefaultThreadCurrentCulture = CultureInfo.DefaultThreadCurrentUICulture = CultureInfo.GetCultureInfo("en-US");
+            }
+            // The device's GPS fix: "latitude,longitude" in OBBERA_POSITION, or else the default.
+            var position = (Environment.GetEnvironmentVariable("OBBERA_POSITION") ?? "44.9778,-93.2650").Split(',').Select(part => double.Parse(part, CultureInfo.InvariantCulture)).ToArray();
+            Xamarin.Essentials.Geolocation.Current = new Xamarin.Essentials.Location(position[0], position[1]);
             Device.PlatformServices = new HostPlatformServices(mainThread);
+            Xamarin.Essentials.DeviceInfo.Platform = Xamarin.Essentials.DevicePlatform.Android;
             Device.Info = new HostDeviceInfo();
             Device.SetIdiom(TargetIdiom.Phone);
             DependencyService.Register<ISystemResourcesProvider, HostSystemResources>();

@@ -78,6 +78,39 @@ namespace obbeRa.Tests
         }
 
         [Fact]
+        public void TheHostPrinterIsPickedInSettingsAndPrintsATestPage()
+        {
+            WaitFor(() => watcher.Current is SettingsPage);
+            var settings = (SettingsPageViewModel)watcher.Current.BindingContext;
+            answerSheet = sheet => sheet.Buttons.First();
+            var printed = new StringWriter();
+            var output = Console.Out;
+            Console.SetOut(TextWriter.Synchronized(printed));
+            try
+            {
+                mainThread.Invoke(() => settings.RefreshPrinterListCommand.Execute(null));
+                WaitFor(() => settings.PrinterName == "Standard output" && settings.TestPrinterCommand.CanExecute(null), "the printer");
+                mainThread.Invoke(() => settings.TestPrinterCommand.Execute(null));
+                WaitFor(() => printed.ToString().Contains("PRINTER TEST PAGE"), "the test page");
+            }
+            finally
+            {
+                Console.SetOut(output);
+            }
+        }
+
+        [Fact]
+        public void TheWiFiScanInSettingsEndsWithNoNetworks()
+        {
+            WaitFor(() => watcher.Current is SettingsPage);
+            var settings = (SettingsPageViewModel)watcher.Current.BindingContext;
+
+            mainThread.Invoke(() => settings.ShowWiFiNetworksComand.Execute(null));
+
+            WaitFor(() => Dialogs().Any(d => d.StartsWith(texts.GetString("SettingsPage_NoNetworksFoundTitle"))), "the scan");
+        }
+
+        [Fact]
         public void EveryRegisteredPopupBuildsAndEveryPageWithItsViewModel()
         {
             var failed = new List<string>();
@@ -113,6 +146,8 @@ namespace obbeRa.Tests
         {
             var trip = DeliveryDbTests.NewTrip("Lakeside Farm");
             db.BulkInsert(new List<Organization> { new Organization { Name = "Lakeside Fuels", Addr1 = "1 Harbour Road" } }, false);
+            trip.Orders[0].ShowPrice = true;
+            trip.Orders[0].OrderDetails.ForEach(d => d.ItemPrice = 3.5m);
             db.SaveTripWithStops(trip);
             var printing = App.IocContainer.Resolve<IPrintingHelpers>();
 
@@ -121,6 +156,7 @@ namespace obbeRa.Tests
 
             Assert.Contains("SO-1", orderSummary);
             Assert.Contains("Lakeside Farm", orderSummary);
+            Assert.Contains("$3.50", orderSummary);
             Assert.Contains("T-100", tripSummary);
         }
 

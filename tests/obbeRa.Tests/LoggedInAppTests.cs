@@ -86,6 +86,7 @@ namespace obbeRa.Tests
             WaitFor(() => stops.StopList?.SelectMany(g => g).Count() == 7 && Shown().Contains("TripInstructionsPage"), "the trip's stops");
 
             Assert.Equal("TRIP-5001", db.GetTrip().TripCode);
+            Assert.Single(db.GetTable<GpsEventLog>(g => g.EventCode == "TRIP-START"));
             Assert.Equal(new[] { "SO-2001", "SO-2002", "SO-2004", "SO-2021", "SO-2022" }, db.GetOrders().Select(o => o.OrderNo).OrderBy(n => n));
             var onServer = await api.GetTripUpdates();
             Assert.NotNull(onServer.StartTime);
@@ -400,6 +401,46 @@ namespace obbeRa.Tests
             var orderPage = (OrderPageViewModel)watcher.Current.BindingContext;
             WaitFor(() => orderPage.Details?.Count == 1);
             Execute(() => orderPage.OrderDetailSelectedCommand.Execute(orderPage.Details[0]), "BulkMeteredOrderDeliveryPage");
+        }
+
+        [Fact]
+        public void TheTermsPageTakesOkOnceItsPageHasLoaded()
+        {
+            mainThread.Run(() => App.IocContainer.Resolve<INavigationService>().NavigateAsync("/NavigationPage/TermsOfServicePage"));
+            var terms = (TermsOfServicePageViewModel)watcher.Current.BindingContext;
+            terms.Accepted = true;
+
+            WaitFor(() => terms.OkCommand.CanExecute(null), "the terms page");
+        }
+
+        [Fact]
+        public void ChatWithDispatchIsOfferedAndTwoSentMessagesAreListedWhenTheChatIsOpenedAgain()
+        {
+            answerSheet = sheet => sheet.Buttons.Contains(texts.GetString("Global_ChatWithDispatch")) ? texts.GetString("Global_ChatWithDispatch") : sheet.Cancel;
+            mainThread.Run(() => App.IocContainer.Resolve<INavigationService>().NavigateAsync("/NavigationPage/MainPage"));
+            var main = (MainPageViewModel)((NavigationPage)Application.Current.MainPage).RootPage.BindingContext;
+            // With no trip, MainPage goes on to find one.
+            WaitFor(() => watcher.Current is FindTripPage && App.IocContainer.Resolve<ITwilioChatHelper>().IsConnected, "the chat");
+            var chat = OpenChat();
+            foreach (var text in new[] { "Ten minutes out", "Arrived" })
+            {
+                mainThread.Invoke(() =>
+                {
+                    chat.OutgoingMessage = text;
+                    chat.SendCommand.Execute(null);
+                });
+            }
+            mainThread.Invoke(() => Application.Current.MainPage.SendBackButtonPressed());
+            WaitFor(() => watcher.Current is FindTripPage, "the page under the chat");
+
+            Assert.Equal(new[] { "Ten minutes out", "Arrived" }, OpenChat().MessageList.Select(m => m.MessageBody));
+
+            DispatcherChatPageViewModel OpenChat()
+            {
+                mainThread.Invoke(main.ToolbarCommand.Execute);
+                WaitFor(() => watcher.Current is DispatcherChatPage, "the chat page");
+                return (DispatcherChatPageViewModel)watcher.Current.BindingContext;
+            }
         }
 
         void Execute(Action execute, string page)

@@ -1,10 +1,13 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using obbeRa.Models.DataModel;
+using obbeRa.Models.Events;
 using obbeRa.ViewModels;
 using obbeRa.Views;
+using Prism.Events;
 using Prism.Navigation;
 using Unity;
 using Xamarin.Forms;
@@ -44,6 +47,7 @@ namespace obbeRa.Tests
         void StoreTrip()
         {
             var trip = DeliveryDbTests.NewTrip("Lakeside Farm");
+            trip.Orders[0].Etd = trip.Orders[0].Eta.Value.AddMinutes(30);
             trip.VehicleRefId = Guid.NewGuid();
             db.BulkInsert(new List<OrgAsset> { new OrgAsset { AssetRefId = trip.VehicleRefId, AssetID = "TRUCK1" } }, false);
             db.SaveTripWithStops(trip);
@@ -57,6 +61,24 @@ namespace obbeRa.Tests
             Execute(() => viewModel.ViewTripCommand.Execute(false));
 
             Assert.Contains("StopListPage", Shown());
+        }
+
+        [Fact]
+        public void AfterABackPressFromAnOrderTheStopListTakesATapOnAStop()
+        {
+            StoreTrip();
+            Execute(() => viewModel.ViewTripCommand.Execute(false));
+            var stopList = (StopListPageViewModel)watcher.Current.BindingContext;
+            // The list is built on a trip refresh; opening the page alone leaves it empty.
+            App.IocContainer.Resolve<IEventAggregator>().GetEvent<TripLifecycleEvent>().Publish(TripLifecycleStep.RefreshTrip);
+            WaitFor(() => stopList.StopList?.Count > 0, "the stops");
+            for (var opened = 1; opened <= 2; opened++)
+            {
+                mainThread.Invoke(() => stopList.StopItemSelectedCommand.Execute(stopList.StopList.SelectMany(g => g).First(s => s.Type == StopViewModel.StopType.Order)));
+                WaitFor(() => Shown().Count(p => p == "OrderPage") == opened, "the order");
+                mainThread.Invoke(() => Application.Current.MainPage.SendBackButtonPressed());
+                WaitFor(() => watcher.Current is StopListPage, "the stop list");
+            }
         }
 
         [Fact]
@@ -92,12 +114,38 @@ namespace obbeRa.Tests
         }
 
         [Fact]
+        public void AboutOffersSendFeedbackWhichZipsTheDatabaseIntoTheCache()
+        {
+            TheMenuOffersLogOutWithoutATripAndOpensAbout();
+            sheetChoice = texts.GetString("AboutPage_MoreMenu_SendFeedback");
+
+            mainThread.Invoke(() => ((AboutPageViewModel)watcher.Current.BindingContext).ToolbarCommand.Execute(null));
+
+            WaitFor(() => Directory.Exists(Xamarin.Essentials.FileSystem.CacheDirectory) && Directory.GetFiles(Xamarin.Essentials.FileSystem.CacheDirectory, "solneRen_*.zip").Any(), "the feedback zip");
+        }
+
+        [Fact]
         public void TheChatButtonOpensTheDispatcherChat()
         {
             mainThread.Invoke(viewModel.ReadMessagesCommand.Execute);
             WaitFor(() => Shown().Contains("DispatcherChatPage"));
 
             Assert.Contains("DispatcherChatPage", Shown());
+        }
+
+        [Fact]
+        public void DialogsAreStillAnsweredAfterFortyNavigationsAndACollection()
+        {
+            var navigation = App.IocContainer.Resolve<INavigationService>();
+            for (var i = 0; i < 20; i++)
+            {
+                mainThread.Run(() => navigation.NavigateAsync("AboutPage"));
+                mainThread.Run(() => navigation.GoBackAsync());
+            }
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+
+            EndTripNeedsTheServer();
         }
 
         [Fact]
