@@ -46,16 +46,16 @@ namespace obbeRa.Tests
             string Text(string table, string key, string culture) => new ResourceManager(table, typeof(App).Assembly).GetString(key, CultureInfo.GetCultureInfo(culture));
 
             ChangeLanguage("Global_French");
-            WaitFor(() => texts.CurrentCulture.Name == "fr", "French");
+            // The culture changes first, then the setting is stored.
+            WaitFor(() => App.IocContainer.Resolve<IAppSettings>().AppCulture == "fr", "French");
 
             Assert.Equal("Annuler", texts["Global_Cancel"]);
-            Assert.Equal("fr", App.IocContainer.Resolve<IAppSettings>().AppCulture);
             Assert.Equal("PRIORITÉ HAUTE de {0}", Text("obbeRa.Models.Resources.AppResources", "ChatMessage_HighPriority", "fr"));
             Assert.Equal("En ligne", Text("MeterService.Models.Resources.AppResources", "MeterConnectionResults_Online", "fr"));
             Assert.Equal("Connecté", Text("MeterService.Resources.AppResources", "Connected", "fr"));
 
             ChangeLanguage("Global_English_US");
-            WaitFor(() => texts.CurrentCulture.Name == "en-US", "English");
+            WaitFor(() => App.IocContainer.Resolve<IAppSettings>().AppCulture == "en-US", "English");
             Assert.Equal("Cancel", texts["Global_Cancel"]);
         }
 
