@@ -116,7 +116,7 @@ namespace obbeRa.Server
             {
                 var last = c.Store.Trips.SelectMany(t => t["order"]).Where(o => Store.Same(o["CustomerRefId"], customer["CustomerRefId"])).LastOrDefault();
                 foreach (var d in last?["OrderDetails"] ?? new JArray())
-                    ((JArray)order["OrderDetails"]).Add(new JObject { ["ItemID"] = d["ItemID"], ["OrderQty"] = d["OrderQty"], ["OrderPieces"] = d["OrderPieces"] });
+                    ((JArray)order["OrderDetails"]).Add(new JObject { ["ItemID"] = d["ItemID"], ["OrderQty"] = d["OrderQty"], ["OrderPieces"] = d["OrderPieces"] ?? 0 });
             }
             c.Store.PrepareOrder(order, null);
             order.Remove("TripRefId");

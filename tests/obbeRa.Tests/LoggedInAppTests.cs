@@ -104,12 +104,12 @@ namespace obbeRa.Tests
             mainThread.Invoke(search.SearchButtonPressedCommand.Execute);
             WaitFor(() => search.Customers?.FirstOrDefault()?.Name == "Harbor Marina", "the customer");
 
-            // A new order, with no lines copied from the customer's last one.
-            answerAlert = alert => alert.Message != texts.GetString("StopListPage_AddStop_CopyDetailsConfirmMessage");
+            // A new order, with the bulk line of the customer's last order copied.
             Execute(() => search.ListItemSelectedCommand.Execute(search.Customers[0]), "OrderPage");
 
             var stops = StopList();
             WaitFor(() => stops.StopList?.SelectMany(g => g).Any(s => s.Description == "Harbor Marina") == true, "the new stop");
+            Assert.Equal("ULSD", db.GetOrder(db.GetOrders().Single(o => o.CustomerRefId == search.Customers[0].CustomerRefId).OrderRefId).OrderDetails.Single().ItemID);
         }
 
         StopListPageViewModel StopList() => (StopListPageViewModel)Application.Current.MainPage.Navigation.NavigationStack.OfType<StopListPage>().Single().BindingContext;
