@@ -25,7 +25,7 @@ namespace obbeRa.Tests
         readonly string previousFolder = Environment.GetEnvironmentVariable("OBBERA_DATA");
         readonly List<string> dialogs = new List<string>();
         readonly List<string> shown = new List<string>();
-        protected readonly MainThread mainThread = MainThread.Start();
+        protected readonly MainThread mainThread = StartMainThread();
         protected readonly PageWatcher watcher = new PageWatcher();
         protected readonly App app;
         protected readonly IDeliveryDb db;
@@ -71,6 +71,28 @@ namespace obbeRa.Tests
             MessagingCenter.Unsubscribe<Page, ActionSheetArguments>(this, Page.ActionSheetSignalName);
             MessagingCenter.Unsubscribe<Page, PromptArguments>(this, Page.PromptSignalName);
             Environment.SetEnvironmentVariable("OBBERA_DATA", previousFolder);
+        }
+
+        // The host's main thread, kept running past an exception: work an earlier test's app left queued on its
+        // own main thread may still run, and throw, once this test's app has replaced it.
+        static MainThread StartMainThread()
+        {
+            var mainThread = new MainThread();
+            new Thread(() =>
+            {
+                while (true)
+                {
+                    try
+                    {
+                        mainThread.Run(CancellationToken.None);
+                    }
+                    catch (Exception ex)
+                    {
+                        Console.Error.WriteLine($"main thread: {ex.GetBaseException().Message}");
+                    }
+                }
+            }) { IsBackground = true, Name = "main" }.Start();
+            return mainThread;
         }
 
         static void Log(List<string> log, string text)
