@@ -174,7 +174,7 @@ namespace obbeRa.Server
                 lines.Add(new JObject
                 {
                     ["OrderRefId"] = request["order_ref_id"], ["DetailRefId"] = Store.IdFrom($"{request["order_ref_id"]}/{item["ItemId"]}"), ["ItemRefId"] = item["ItemRefId"],
-                    ["ItemID"] = item["ItemId"], ["ItemDesc"] = item["Description"], ["Uom"] = item["Uom"], ["OrderQty"] = 1, ["Qty"] = 1, ["ItemPrice"] = fee["Amount"],
+                    ["ItemID"] = item["ItemId"], ["ItemDesc"] = item["Description"], ["Uom"] = item["Uom"], ["OrderQty"] = 1, ["Qty"] = 1, ["PcsQty"] = 1, ["ItemPrice"] = fee["Amount"],
                     ["ItemGroupName"] = item["ItemGroupName"], ["TaxPct"] = 0
                 });
             }

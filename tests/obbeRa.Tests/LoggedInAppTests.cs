@@ -189,7 +189,7 @@ namespace obbeRa.Tests
         {
             Execute(() => summary.OkCommand.Execute(null), "PaymentPage");
             var payment = (PaymentPageViewModel)watcher.Current.BindingContext;
-            payment.AmountPaid = 144.62m;
+            payment.AmountPaid = payment.OrderTotal;
             Execute(() => payment.SaveCommand.Execute(null), "CompleteOrderPage");
         }
 
@@ -240,11 +240,11 @@ namespace obbeRa.Tests
         }
 
         // TRIP-5001 started on the server and stored as the pre-trip summary stores it, and the stop list opened on it.
-        async Task<StopListPageViewModel> OpenStartedTrip(string vehicle = "TRK-101")
+        async Task<StopListPageViewModel> OpenStartedTrip(string vehicle = "TRK-101", string trailer = "TRL-201")
         {
             var settings = App.IocContainer.Resolve<IAppSettings>();
             var planned = (await api.ListTrips("TRK-101", DateTime.Today)).Single().trip;
-            var trip = await api.StartTrip(planned.tripRefId, vehicle, "TRL-201", 90150, "", settings.DeviceAssetRefId, "", "", new Dictionary<int, decimal>());
+            var trip = await api.StartTrip(planned.tripRefId, vehicle, trailer, 90150, "", settings.DeviceAssetRefId, "", "", new Dictionary<int, decimal>());
             db.SaveTripWithStops(trip);
             settings.TripRefId = trip.TripRefId;
             return OpenStopList();
@@ -441,6 +441,50 @@ namespace obbeRa.Tests
                 WaitFor(() => watcher.Current is DispatcherChatPage, "the chat page");
                 return (DispatcherChatPageViewModel)watcher.Current.BindingContext;
             }
+        }
+
+        [Fact]
+        public async Task TheStopListsMapPinsTheLoadByItsTicketNumberAtItsTerminal()
+        {
+            var stops = await OpenStartedTrip();
+            answerSheet = sheet => texts.GetString("StopListPage_Menu_MapView");
+
+            Execute(() => stops.MenuCommand.Execute(null), "StopListMapPage");
+
+            var map = (SolneRenMap)watcher.Current.FindByName("stopListMap");
+            WaitFor(() => map.Pins.Any(p => p.Address == "Riverside Terminal"), "the terminal's pin");
+            var pin = map.Pins.Single(p => p.Address == "Riverside Terminal");
+            Assert.Equal(("LT-7001", 39.829, -89.64), (pin.Label, pin.Position.Latitude, pin.Position.Longitude));
+        }
+
+        [Fact]
+        public async Task TenJugsDeliveredCostTenJugPricesAndLeaveTheTruckTenFewer()
+        {
+            // The truck's stock as the prior cargo page stores it; the trip runs on the truck alone.
+            var stock = (await api.GetInventoryForAsset("TRK-101")).Inventory;
+            db.SaveInventoryFromDTOs(stock);
+            OpenOrderLine(await OpenStartedTrip(trailer: null), "SO-2002");
+            WaitFor(() => watcher.Current is PackagedOrderDeliveryPage, "the jugs' line");
+            var delivery = (PackagedOrderDeliveryPageViewModel)watcher.Current.BindingContext;
+            delivery.DeliverQty = 10;
+            mainThread.Invoke(() => delivery.SaveCommand.Execute(null));
+            WaitFor(() => watcher.Current is OrderPage, "the saved line");
+            var order = (OrderPageViewModel)watcher.Current.BindingContext;
+            WaitFor(() => order.OrderTotalPrice > 0, "the order's total");
+            Assert.Equal(10 * 13.75, order.OrderTotalPrice);
+
+            // The other line as ordered; the order is then completed with its Complete button.
+            answerSheet = sheet => texts.GetString("OrderPage_Menu_DeliverAsOrdered");
+            answerAlert = alert => alert.Message != texts.GetString("OrderPage_CompleteOrderConfirmText");
+            mainThread.Invoke(() => order.MenuCommand.Execute(null));
+            WaitFor(() => order.Order.OrderDetails.All(d => d.IsDelivered), "the other line");
+            Execute(() => order.CompleteOrderCommand.Execute(null), "OrderSummaryPage");
+            Execute(() => ((OrderSummaryPageViewModel)watcher.Current.BindingContext).OkCommand.Execute(null), "CompleteOrderPage");
+            SignAndComplete();
+
+            WaitFor(() => db.GetOrder(order.Order.OrderRefId).IsComplete, "the completed order");
+            var jugs = db.GetInventoryForVehicle(db.GetTrip().VehicleRefId).Single(i => i.ItemID == "DEF25");
+            Assert.Equal(stock.Single(i => i.itemId == "DEF25").qtyoh - 10, jugs.QtyOH);
         }
 
         void Execute(Action execute, string page)

@@ -1204,7 +1204,7 @@ namespace obbeRa.ViewModels
                             LoadStatuses.Loaded => StopViewModel.StopStatus.Delivered,
                             _ => StopViewModel.StopStatus.NotStarted
                         };
-                        stop.Location = new Xamarin.Forms.Maps.Position(load.TerminalLatitude ?? 0, load.TerminalLongitude ?? 0);
+                        stop.Location = new Xamarin.Forms.Maps.Position(load.TerminalLatitude ?? terminal?.Latitude ?? 0, load.TerminalLongitude ?? terminal?.Longitude ?? 0);
                         stops.Add(stop);
                     }
                 }
