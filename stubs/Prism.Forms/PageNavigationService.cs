@@ -54,7 +54,7 @@ namespace Prism.Navigation
                     var segmentParameters = CreateParameters(parts.Length > 1 ? parts[1] : null, parameters, NavigationMode.New);
                     if (first && !await CanNavigateAsync(from, segmentParameters))
                     {
-                        throw new InvalidOperationException("The navigation was cancelled by the current page.");
+                        throw new InvalidOperationException("IConfirmNavigation returned false");
                     }
                     var page = CreatePage(parts[0]);
                     await InitializeAsync(page, segmentParameters);
@@ -113,7 +113,7 @@ namespace Prism.Navigation
                 var segmentParameters = CreateParameters(null, parameters, NavigationMode.Back);
                 if (!await CanNavigateAsync(page, segmentParameters))
                 {
-                    throw new InvalidOperationException("The navigation was cancelled by the current page.");
+                    throw new InvalidOperationException("IConfirmNavigation returned false");
                 }
                 var navigationPage = page.Parent as NavigationPage;
                 Page removed;
@@ -163,7 +163,7 @@ namespace Prism.Navigation
                 var navigationPage = page.Parent as NavigationPage ?? throw new InvalidOperationException("The page is not in a NavigationPage.");
                 if (!await CanNavigateAsync(page, segmentParameters))
                 {
-                    throw new InvalidOperationException("The navigation was cancelled by the current page.");
+                    throw new InvalidOperationException("IConfirmNavigation returned false");
                 }
                 var removed = navigationPage.Navigation.NavigationStack.Skip(1).Reverse().ToList();
                 await navigationPage.PopToRootAsync(false);

@@ -65,9 +65,8 @@ namespace obbeRa.Server
             ops["PostOdometerReading"] = c =>
             {
                 var vehicle = c.Text("vehicleCode") ?? throw new ServerError("'vehicleCode' is missing");
-                SetReadings(c.Store, vehicle, c.Number("odometer"), null);
                 c.Stored();
-                return Call.Reply("Last_Odometer_Reading", new JObject { ["DateTime"] = c.Data["readingTime"], ["Odometer"] = (double?)c.Store.Readings[vehicle]["odometer"] ?? 0 });
+                return Call.Reply("Last_Odometer_Reading", new JObject { ["DateTime"] = c.Data["readingTime"], ["Odometer"] = (double?)c.Store.Readings[vehicle]?["odometer"] ?? 0 });
             };
             ops["GetLastOdometerForVehicle"] = c => Call.Reply("odometer", ReadingsOf(c)["odometer"] ?? 0);
             ops["GetLastTotalizerForVehicle"] = c => Call.Reply("totalizers", ReadingsOf(c)["totalizers"] ?? new JArray());
@@ -274,7 +273,8 @@ namespace obbeRa.Server
         private static JObject GetTripEtas(Call c)
         {
             var trip = TripOf(c);
-            JArray etas(string list, string key) => Call.Array(trip[list].Select(s => new JObject { ["refId"] = s[key], ["eta"] = s["Eta"], ["etd"] = s["Etd"] }));
+            JArray etas(string list, string key) => Call.Array(trip[list].Select(s => new JObject(new JProperty("refId", s[key]),
+                new[] { ("eta", s["Eta"]), ("etd", s["Etd"]) }.Where(t => t.Item2 != null && t.Item2.Type != JTokenType.Null).Select(t => new JProperty(t.Item1, t.Item2)))));
             return Call.Reply("trip", new JObject
             {
                 ["tripRefId"] = trip["TripRefId"], ["serverVersion"] = trip["ServerVersion"], ["etaVersion"] = trip["EtaVersion"],

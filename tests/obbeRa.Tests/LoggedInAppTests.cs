@@ -448,5 +448,61 @@ namespace obbeRa.Tests
             mainThread.Run(() => { execute(); return Task.FromResult(0); });
             WaitFor(() => Shown().Contains(page), page);
         }
+
+        async Task<FindTripDetailsPageViewModel> OpenTripOnTruck101(double odometer)
+        {
+            var trip = (await api.ListTrips("TRK-101", DateTime.Today)).Single().trip;
+            mainThread.Run(() => App.IocContainer.Resolve<INavigationService>().NavigateAsync("/NavigationPage/FindTripDetailsPage", new NavigationParameters { { "selectedTrip", trip } }));
+            var details = (FindTripDetailsPageViewModel)watcher.Current.BindingContext;
+            details.Odometer = odometer;
+            return details;
+        }
+
+        [Fact]
+        public async Task AnOdometerAnOrderOfMagnitudeBelowTheTrucksLastReadingIsQuestioned()
+        {
+            var details = await OpenTripOnTruck101(4821);
+
+            Execute(() => details.NextButtonCommand.Execute(null), "PriorCargoPage");
+
+            Assert.Contains(Dialogs(), d => d.StartsWith(texts.GetString("FindTripPage_ConfirmOdometerConfirmTitle") + ":"));
+        }
+
+        [Fact]
+        public async Task AfterTheDispatcherClaimsAnOrderOntoTheTripALaterEtaChangeReachesTheStopList()
+        {
+            var stops = await OpenStartedTrip();
+            var sync = App.IocContainer.Resolve<ISyncWorker>();
+            Assert.True(await api.ClaimOrderForTrip(db.GetTrip().TripRefId, new Guid("5a000000-0000-4000-8000-000000000003")));
+            await sync.GetTripUpdates();
+            App.IocContainer.Resolve<IPODHelpers>().CreateDriverOnTheWayMessage(db.GetOrders().Single(o => o.OrderNo == "SO-2002").OrderRefId, null, "45");
+            Assert.True(await sync.PostMessages());
+            var eta = (await api.GetTripUpdates()).Orders.Single(o => o.OrderNo == "SO-2002").Eta;
+
+            await sync.GetTripUpdates();
+
+            WaitFor(() => stops.StopList.SelectMany(g => g).Any(s => s.ID == "SO-2002" && s.SortDate == eta), "the new ETA");
+        }
+
+        [Fact]
+        public async Task TheTotalizersPageRefusesAZeroTotalizerWithItsWarningOnly()
+        {
+            var details = await OpenTripOnTruck101(48300);
+            Execute(() => details.NextButtonCommand.Execute(null), "PriorCargoPage");
+            var cargo = (PriorCargoPageViewModel)watcher.Current.BindingContext;
+            WaitFor(() => cargo.Compartments.Any(c => c.Products.Any()), "the truck's stock");
+            Execute(() => cargo.NextButtonCommand.Execute(null), "PretripTotalizersPage");
+            var totalizers = (PretripTotalizersPageViewModel)watcher.Current.BindingContext;
+            var warning = texts.GetString("PretripTotalizersPage_eMetersTotalizerWithZeroGallonsAlertText");
+
+            // With no meter connected the register reads 0; Next is refused twice, the second time after all the first refusal showed.
+            for (var i = 1; i <= 2; i++)
+            {
+                mainThread.Invoke(totalizers.NextButtonCommand.Execute);
+                WaitFor(() => Dialogs().Count(d => d.Contains(warning)) == i, "the warning");
+            }
+
+            Assert.DoesNotContain(Dialogs(), d => d.Contains(string.Format(texts.GetString("Global_GenericNavigationErrorFormat"), "pre-trip summary page", "")));
+        }
     }
 }
