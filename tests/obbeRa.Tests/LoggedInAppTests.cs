@@ -17,6 +17,8 @@ using obbeRa.Views;
 using obbeRa.Views.Popups;
 using Prism.Events;
 using Prism.Navigation;
+using Syncfusion.SfNumericTextBox.XForms;
+using Syncfusion.XForms.TextInputLayout;
 using Unity;
 using Xamarin.Forms;
 using Xunit;
@@ -240,11 +242,11 @@ namespace obbeRa.Tests
         }
 
         // TRIP-5001 started on the server and stored as the pre-trip summary stores it, and the stop list opened on it.
-        async Task<StopListPageViewModel> OpenStartedTrip(string vehicle = "TRK-101")
+        async Task<StopListPageViewModel> OpenStartedTrip(string vehicle = "TRK-101", string trailer = "TRL-201")
         {
             var settings = App.IocContainer.Resolve<IAppSettings>();
             var planned = (await api.ListTrips("TRK-101", DateTime.Today)).Single().trip;
-            var trip = await api.StartTrip(planned.tripRefId, vehicle, "TRL-201", 90150, "", settings.DeviceAssetRefId, "", "", new Dictionary<int, decimal>());
+            var trip = await api.StartTrip(planned.tripRefId, vehicle, trailer, 90150, "", settings.DeviceAssetRefId, "", "", new Dictionary<int, decimal>());
             db.SaveTripWithStops(trip);
             settings.TripRefId = trip.TripRefId;
             return OpenStopList();
@@ -441,6 +443,38 @@ namespace obbeRa.Tests
                 WaitFor(() => watcher.Current is DispatcherChatPage, "the chat page");
                 return (DispatcherChatPageViewModel)watcher.Current.BindingContext;
             }
+        }
+
+        [Fact]
+        public async Task UnloadOfFourDef25MovesFourAndTheServerReceivesTheTransaction()
+        {
+            await OpenStartedTrip("TRK-102", null);
+            // The truck's stock, as the prior cargo page stores it.
+            db.SaveInventoryFromDTOs((await api.GetInventoryForAsset("TRK-102")).Inventory);
+            Execute(() => App.IocContainer.Resolve<INavigationService>().NavigateAsync("InvMgmtMainMenuPage"), "InvMgmtMainMenuPage");
+            var menu = (InvMgmtMainMenuPageViewModel)watcher.Current.BindingContext;
+            WaitFor(() => menu.VehicleInventory != null, "the truck's stock");
+            menu.SelectedInventory = menu.VehicleInventory.Single(i => i.ItemID == "DEF25");
+            menu.SelectedOperation = menu.Operations.Single(o => o.OperationName == Inventory.INV_OP_UNLOAD.OperationName);
+            Execute(() => menu.StartCommand.Execute(null), "InvMgmtOperationsPage");
+            var page = (InvMgmtOperationsPage)watcher.Current;
+            var unload = (InvMgmtOperationsPageViewModel)page.BindingContext;
+            unload.SelectedDestinationParent = unload.DestinationParents.Single();
+            unload.DestinationInvLocation = unload.DestinationLocations.Single();
+            // The driver types 4 into the unloaded quantity box.
+            var unloadView = (ContentView)((ContentView)page.FindByName("quantityContentView")).Content;
+            var quantity = (SfNumericTextBox)((SfTextInputLayout)((Grid)unloadView.Content).Children[1]).InputView;
+            mainThread.Invoke(() =>
+            {
+                quantity.Text = "4";
+                quantity.SendCompleted();
+            });
+            mainThread.Invoke(() => unload.CompleteCommand.Execute(null));
+            WaitFor(() => watcher.Current is InvMgmtMainMenuPage, "the completed unload: " + string.Join(" | ", Dialogs()));
+
+            Assert.Equal(4, db.GetTable<InventoryTxn>().Single().Qty);
+            Assert.True(await App.IocContainer.Resolve<ISyncWorker>().PostInventoryTransactions());
+            Assert.Equal(32, (await api.GetInventoryForAsset("TRK-102")).Inventory.Single(i => i.itemId == "DEF25").qtyoh);
         }
 
         void Execute(Action execute, string page)

@@ -159,10 +159,9 @@ namespace obbeRa.Tests
             Assert.False(db.GetOrderDetail(detail.DetailRefId).IsDelivered);
         }
 
-        [Fact]
-        public void AutomaticMeteredDeliveryOpensTheRegisterOnTheScanAndSavesTheMeteredQuantity()
+        // Opens the automatic metered page on the mock meter; the scan of TRUCK-7 opens the register and product flows.
+        BulkMeteredOrderDeliveryPageViewModel OpenAutomaticAndFillTheTruck(OrderDetail detail)
         {
-            var detail = SeedOrder();
             var meter = ConnectMockMeter();
             var viewModel = Open<BulkMeteredOrderDeliveryPageViewModel>(typeof(BulkMeteredOrderDeliveryPage), detail, new NavigationParameters
             {
@@ -176,6 +175,14 @@ namespace obbeRa.Tests
             WaitFor(() => viewModel.MeterState == MeterService.Models.MeterStates.Flowing, "the open register: " + DialogText());
             meter.IsNozzleOpen = true;
             Thread.Sleep(1500);
+            return viewModel;
+        }
+
+        [Fact]
+        public void AutomaticMeteredDeliveryOpensTheRegisterOnTheScanAndSavesTheMeteredQuantity()
+        {
+            var detail = SeedOrder();
+            var viewModel = OpenAutomaticAndFillTheTruck(detail);
 
             Menu(viewModel, "MeteredDeliveryPage_Menu_NextAsset");
             WaitFor(() => db.GetAssetFills(detail.DetailRefId).Any(), "the saved fill: " + DialogText());
@@ -224,6 +231,23 @@ namespace obbeRa.Tests
             Assert.Equal(truckLocation.InventoryLocationRefId, txn.FromLocRefID);
             Assert.Equal(item, txn.ItemRefID);
             Assert.True(txn.Qty > 0);
+        }
+
+        [Fact]
+        public void SaveDeliveryWithTheAssetStillOpenStoresItsFillBeforeTheLine()
+        {
+            var detail = SeedOrder();
+            var viewModel = OpenAutomaticAndFillTheTruck(detail);
+
+            // Saved from the menu right after the meter is stopped, without Next asset.
+            mainThread.Invoke(() => viewModel.ControlCommand.Execute(null));
+            WaitFor(() => viewModel.MeterState != MeterService.Models.MeterStates.Flowing, "the stopped register: " + DialogText());
+            Menu(viewModel, "MeteredDeliveryPage_Menu_SaveDelivery");
+            WaitFor(() => db.GetOrderDetail(detail.DetailRefId).IsDelivered && app.MainPage.Navigation.ModalStack.Count == 0, "the saved detail: " + DialogText());
+
+            var fill = db.GetAssetFills(detail.DetailRefId).Single();
+            Assert.True(fill.Quantity > 0, DialogText());
+            Assert.Equal(Math.Round(fill.Quantity, 2), db.GetOrderDetail(detail.DetailRefId).ResolvedDeliveredQuantity);
         }
     }
 }

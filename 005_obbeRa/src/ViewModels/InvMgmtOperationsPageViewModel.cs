@@ -1618,6 +1618,7 @@ namespace obbeRa.ViewModels
             IsElectronicMetered = isElectronicMetered && Register != null;
             _trip = database.GetTrip();
             SetupForOperation();
+            CalculateMaxOperationQuantity();
 
             Title = $"{InvMgmtOperation} ({Inventory.ItemID})";
         }

@@ -161,7 +161,7 @@ namespace obbeRa.ViewModels
                 // without a prompt.
                 if (shouldSave)
                 {
-                    await this.Save();
+                    await SaveItem();
                 }
                 else
                 {
