@@ -105,7 +105,8 @@ namespace obbeRa.Server
                 if (Store.Find(c.Store.Posted(c.Opcode), "InventoryTxnRefID", txn["InventoryTxnRefID"]) != null)
                     continue;
                 var item = c.Store.Item(txn["itemrefid"]) ?? throw new ServerError($"Unknown item '{txn["itemrefid"]}' in transaction '{txn["InventoryTxnRefID"]}'");
-                var qty = (double)txn["qty"];
+                // A stock correction adds its signed quantity to its from-location, as the app applies it.
+                var qty = "STKCORRECT".Equals((string)txn["transtype"], StringComparison.OrdinalIgnoreCase) ? -(double)txn["qty"] : (double)txn["qty"];
                 Move(c.Store, txn["fromlocrefid"], item["ItemRefId"], txn["fromCompartment"], -qty, txn["transdatetime"]);
                 Move(c.Store, txn["tolocrefid"], item["ItemRefId"], txn["toCompartment"], qty, txn["transdatetime"]);
                 c.Store.Record(c.Opcode, txn, c.User);

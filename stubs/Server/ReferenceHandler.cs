@@ -26,6 +26,9 @@ namespace obbeRa.Server
             foreach (var name in Tables.Where(t => c.Store.Reference[t] != null))
                 reply[name] = c.Store.Reference[name].DeepClone();
             reply["Orgs"] = reply["Orgs"] ?? new JArray(c.Store.Company["Org"].DeepClone());
+            // A vehicle's compartments travel as the JSON text the app's OrgAsset reads them from.
+            foreach (JObject asset in reply["OrgAssets"] ?? new JArray())
+                asset["CompartmentsString"] = asset["Compartments"]?.ToString(Formatting.None);
             return reply;
         }
 

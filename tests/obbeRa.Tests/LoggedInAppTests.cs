@@ -448,5 +448,94 @@ namespace obbeRa.Tests
             mainThread.Run(() => { execute(); return Task.FromResult(0); });
             WaitFor(() => Shown().Contains(page), page);
         }
+
+        // The planned trip taken on the vehicle (TRK-101 with its mock meter), up to its prior cargo with the truck's stock shown.
+        async Task<PriorCargoPageViewModel> OpenPriorCargo(string vehicle)
+        {
+            App.IocContainer.Resolve<IAppSettings>().MeterURL = "MOCK";
+            App.RebindMeter();
+            var trip = (await api.ListTrips("TRK-101", DateTime.Today)).Single().trip;
+            mainThread.Run(() => App.IocContainer.Resolve<INavigationService>().NavigateAsync("/NavigationPage/FindTripDetailsPage", new NavigationParameters { { "selectedTrip", trip } }));
+            var details = (FindTripDetailsPageViewModel)watcher.Current.BindingContext;
+            details.IsActualVehicleDifferent = vehicle != "TRK-101";
+            details.ActualVehicle = vehicle;
+            details.Odometer = 90150;
+            Execute(() => details.NextButtonCommand.Execute(null), "PriorCargoPage");
+            var cargo = (PriorCargoPageViewModel)watcher.Current.BindingContext;
+            WaitFor(() => cargo.Compartments.Any(c => c.Products.Any()), "the truck's stock");
+            return cargo;
+        }
+
+        // Next and Start trip from prior cargo up to the built stop list, then the inventory's corrections posted; the vehicle's stock on the server.
+        async Task<List<Models.DTO.InventoryDTO>> StartTripAndPostCorrections(PriorCargoPageViewModel cargo, string vehicle)
+        {
+            Execute(() => cargo.NextButtonCommand.Execute(null), "PretripSummaryPage");
+            Execute(((PretripSummaryPageViewModel)watcher.Current.BindingContext).StartTripCommand.Execute, "StopListPage");
+            var stops = StopList();
+            WaitFor(() => stops.StopList?.SelectMany(g => g).Any() == true && Shown().Contains("TripInstructionsPage"), "the trip's stops");
+            Assert.True(await App.IocContainer.Resolve<ISyncWorker>().PostInventoryTransactions());
+            return (await api.GetInventoryForAsset(vehicle)).Inventory;
+        }
+
+        [Fact]
+        public async Task PriorCargoOfTheMeteredTruckHoldsInEachCompartmentAtMostItsCapacity()
+        {
+            var cargo = await OpenPriorCargo("TRK-101");
+            Assert.Equal(new[] { 2500.0, 1500.0 }, new[] { "1", "2" }.Select(n => cargo.Compartments.Single(c => c.CompartmentName == n).Capacity));
+            var diesel = cargo.Compartments.Single(c => c.CompartmentName == "1").Products.Single();
+
+            answerPrompt = prompt => "3000";
+            mainThread.Invoke(() => cargo.EditCompartmentItemCommand.Execute(diesel));
+            WaitFor(() => Dialogs().Any(d => d.StartsWith(texts.GetString("PretripInventoryPage_CompartmentOverloadAlertTitle"))), "the refusal");
+            answerPrompt = prompt => "350";
+            mainThread.Invoke(() => cargo.EditCompartmentItemCommand.Execute(diesel));
+
+            WaitFor(() => diesel.Quantity == 350, "the quantity taken");
+        }
+
+        [Fact]
+        public async Task ACompartmentCardAddsAProductToCompartmentTwoAndEmptiesCompartmentOneAndTheServerTakesBoth()
+        {
+            var cargo = await OpenPriorCargo("TRK-101");
+            var one = cargo.Compartments.Single(c => c.CompartmentName == "1");
+            var two = cargo.Compartments.Single(c => c.CompartmentName == "2");
+            TapOnCard(two, two.AddProductCommand);
+            WaitFor(() => watcher.Current is ProductSearchPage, "the product search");
+            var search = (ProductSearchPageViewModel)watcher.Current.BindingContext;
+            search.Filter = "GAS87";
+            mainThread.Invoke(search.SearchButtonPressedCommand.Execute);
+            WaitFor(() => search.Products?.Count == 1, "the product");
+            answerPrompt = prompt => "400";
+            mainThread.Invoke(() => search.ListItemSelectedCommand.Execute(search.Products[0]));
+            WaitFor(() => two.Products.Any(), "the product in compartment 2");
+            TapOnCard(one, one.EmptyCompartmentCommand);
+            WaitFor(() => !one.Products.Any(), "the emptied compartment");
+
+            // The new product is not on a retained BOL.
+            answerAlert = alert => alert.Title != texts.GetString("MeteredDeliveryPage_HaveBolPromptTitle");
+            var onServer = await StartTripAndPostCorrections(cargo, "TRK-101");
+            Assert.Equal(400, onServer.Single(i => i.itemId == "GAS87").qtyoh);
+            Assert.DoesNotContain(onServer, i => i.itemId == "ULSD");
+
+            // A tap on the card the page shows for the compartment.
+            void TapOnCard(object compartment, System.Windows.Input.ICommand command) => mainThread.Invoke(() =>
+            {
+                var card = (View)((CollectionView)watcher.Current.FindByName("inventoryListView")).ItemTemplate.CreateContent();
+                card.BindingContext = compartment;
+                card.Descendants().OfType<Button>().Single(b => b.Command == command).SendClicked();
+            });
+        }
+
+        [Fact]
+        public async Task APackagedProductEditedInPriorCargoKeepsItsQuantityWhichTheServerTakes()
+        {
+            var cargo = await OpenPriorCargo("TRK-102");
+            var jugs = cargo.Compartments.SelectMany(c => c.Products).Single(p => p.ItemId == "DEF25");
+            answerPrompt = prompt => "30";
+            mainThread.Invoke(() => cargo.EditCompartmentItemCommand.Execute(jugs));
+            WaitFor(() => jugs.Quantity == 30, "the quantity taken");
+
+            Assert.Equal(30, (await StartTripAndPostCorrections(cargo, "TRK-102")).Single(i => i.itemId == "DEF25").qtyoh);
+        }
     }
 }

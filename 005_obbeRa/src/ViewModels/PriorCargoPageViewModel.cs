@@ -572,6 +572,8 @@ namespace obbeRa.ViewModels
             });
 
             var viewModelsList = inventoryManagement.GetProductsByCompartment(inventory.Compartments,inventory.Inventory,_asset);
+            // A compartment holding products can be emptied wherever the inventory may be zeroed out.
+            viewModelsList.ForEach(c => c.CanEmptyCompartment = CanZeroOutInventory && c.Products.Any(p => p.Quantity > 0));
             this.Compartments = new ObservableRangeCollection<PriorCargoCompartmentViewModel>(viewModelsList.OrderBy(c => c.CompartmentName));
         }
 
@@ -579,8 +581,7 @@ namespace obbeRa.ViewModels
 
         async Task HandleEditCompartmentItemCommand(PriorCargoCompartmentItemViewModel arg)
         {
-            // Matching here is case-sensitive, unlike the other compartment lookups on this page.
-            var compartment = _compartments.FirstOrDefault(c => c.CompartmentName == arg.Compartment);
+            var compartment = _compartments.FirstOrDefault(c => c.CompartmentName.Equals(arg.Compartment, StringComparison.OrdinalIgnoreCase));
             if (compartment != null)
             {
                 var newQuantity = await GetNewCompartmentItemQuantity(compartment, arg.Uom, arg.Description);

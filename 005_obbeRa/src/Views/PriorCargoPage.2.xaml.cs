@@ -12,6 +12,7 @@ namespace obbeRa.Views
         public PriorCargoPage()
         {
             InitializeComponent();
+            inventoryListView.ItemTemplate = new DataTemplate(LoadCompartmentTemplate);
             // Only Android gets the empty caption, so other platforms keep their default
             // back-button text.
             if (CrossDeviceInfo.Current.Platform == Plugin.DeviceInfo.Abstractions.Platform.Android)
