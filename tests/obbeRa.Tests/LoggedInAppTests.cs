@@ -462,10 +462,10 @@ namespace obbeRa.Tests
         [Fact]
         public async Task TenJugsDeliveredCostTenJugPricesAndLeaveTheTruckTenFewer()
         {
-            // The truck's stock as the prior cargo page stores it; the trip runs on the truck alone.
-            var stock = (await api.GetInventoryForAsset("TRK-101")).Inventory;
+            // The truck's stock as the prior cargo page stores it; the trip runs on the truck with no compartments, alone.
+            var stock = (await api.GetInventoryForAsset("TRK-102")).Inventory;
             db.SaveInventoryFromDTOs(stock);
-            OpenOrderLine(await OpenStartedTrip(trailer: null), "SO-2002");
+            OpenOrderLine(await OpenStartedTrip("TRK-102", null), "SO-2002");
             WaitFor(() => watcher.Current is PackagedOrderDeliveryPage, "the jugs' line");
             var delivery = (PackagedOrderDeliveryPageViewModel)watcher.Current.BindingContext;
             delivery.DeliverQty = 10;
