@@ -8,6 +8,7 @@ using obbeRa.Models.DataModel;
 using obbeRa.Services.Interfaces;
 using obbeRa.ViewModels;
 using obbeRa.Views;
+using Prism.Navigation;
 using Unity;
 using Xamarin.CommunityToolkit.Helpers;
 using Xamarin.Forms;
@@ -74,6 +75,26 @@ namespace obbeRa.Tests
 
             WaitFor(() => vm.CompanyCode == "LAKESIDE", "the scanned settings");
             Assert.Equal(("http://127.0.0.1:5999", "TRK-101"), (vm.ServerURL, vm.TruckName));
+            Xamarin.Essentials.MediaPicker.PhotoPath = null;
+        }
+
+        [Fact]
+        public void TheLogInPagesCameraItemScansASetupBarcodeIntoTheSettings()
+        {
+            Xamarin.Essentials.MediaPicker.PhotoPath = Path.Combine(Environment.GetEnvironmentVariable("OBBERA_DATA"), "camera.jpg");
+            WaitFor(() => watcher.Current is SettingsPage);
+            mainThread.Run(() => App.IocContainer.Resolve<INavigationService>().NavigateAsync("/NavigationPage/LoginPage"));
+            var login = (LoginPage)watcher.Current;
+            var camera = login.ToolbarItems.Single(t => t.Command == ((LoginPageViewModel)login.BindingContext).ScanBarcode);
+
+            mainThread.Invoke(() => camera.Command.Execute(null));
+            WaitFor(() => watcher.Current is ZXingScannerPage, "the scanner");
+            var scanner = (ZXingScannerView)((Grid)((ZXingScannerPage)watcher.Current).Content).Children[0];
+            mainThread.Invoke(() => scanner.RaiseScanResult(new ZXing.Result("http://127.0.0.1:5999|LAKESIDE|TRK-101\r\n", null, null, ZXing.BarcodeFormat.QR_CODE)));
+
+            var settings = App.IocContainer.Resolve<IAppSettings>();
+            WaitFor(() => settings.CompanyCode == "LAKESIDE", "the scanned settings");
+            Assert.Equal(("http://127.0.0.1:5999", "TRK-101"), (settings.ServerURL, settings.TruckName));
             Xamarin.Essentials.MediaPicker.PhotoPath = null;
         }
 

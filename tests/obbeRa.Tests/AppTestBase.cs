@@ -116,6 +116,10 @@ namespace obbeRa.Tests
             lock (shown) shown.Clear();
         }
 
+        // The element and every element under it, as the page lays them out.
+        protected static IEnumerable<Element> Descendants(Element element) =>
+            new[] { element }.Concat(((IElementController)element).LogicalChildren.SelectMany(Descendants));
+
         protected static void WaitFor(Func<bool> condition, string what = "the app")
         {
             var deadline = DateTime.UtcNow.AddSeconds(60);

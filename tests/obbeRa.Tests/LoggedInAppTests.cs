@@ -320,7 +320,8 @@ namespace obbeRa.Tests
         {
             Tap(await OpenStartedTrip(), s => s.ID == "SO-2001");
             WaitFor(() => watcher.Current is OrderPage, "the order");
-            mainThread.Invoke(() => ((OrderPageViewModel)watcher.Current.BindingContext).LaunchFilesCommand.Execute(null));
+            var filesButton = Descendants(watcher.Current).OfType<ImageButton>().Single(b => b.Command == ((OrderPageViewModel)watcher.Current.BindingContext).LaunchFilesCommand);
+            mainThread.Invoke(() => filesButton.Command.Execute(null));
             WaitFor(() => (watcher.Current?.BindingContext as EntityFilesPageViewModel)?.FileList != null, "the files: " + string.Join(" | ", Dialogs()));
             var files = (EntityFilesPageViewModel)watcher.Current.BindingContext;
             Assert.Equal(new[] { "fuel-dock-tank", "dock-access" }, files.FileList.Select(f => f.FileName));
@@ -441,6 +442,24 @@ namespace obbeRa.Tests
                 WaitFor(() => watcher.Current is DispatcherChatPage, "the chat page");
                 return (DispatcherChatPageViewModel)watcher.Current.BindingContext;
             }
+        }
+
+        [Fact]
+        public async Task TheEventTypePickerListsTheTypesByDescriptionAndTheChosenOneIsLogged()
+        {
+            var stops = await OpenStartedTrip();
+            answerSheet = sheet => texts.GetString("StopListPage_Menu_LogEvent");
+            mainThread.Invoke(() => stops.MenuCommand.Execute(null));
+            WaitFor(() => watcher.Current is EventLogPage, "the event log page");
+            var page = watcher.Current;
+            var picker = Descendants(page).OfType<Picker>().Single();
+            Assert.Equal(new[] { "Break", "Traffic delay" }, picker.Items);
+
+            mainThread.Invoke(() => picker.SelectedIndex = 1);
+            mainThread.Invoke(() => page.ToolbarItems.Single().Command.Execute(null));
+
+            WaitFor(() => db.GetMessageQtoProcess().Any(m => m.MsgType == "PostEvent"), "the logged event");
+            Assert.Contains("\"eventCode\":\"DELAY\"", db.GetMessageQtoProcess().Single(m => m.MsgType == "PostEvent").MsgData);
         }
 
         void Execute(Action execute, string page)

@@ -17,5 +17,13 @@ namespace obbeRa.Models.DataModel
         public string Description { get; set; }
         public int DisplaySequence { get; set; }
         public bool Default { get; set; }
+
+        /// <summary>
+        /// Pickers show the description.
+        /// </summary>
+        public override string ToString()
+        {
+            return Description;
+        }
     }
 }
