@@ -125,8 +125,8 @@ namespace obbeRa.Tests
             var vm = Open<ViewLogsPageViewModel>("ViewLogsPage", null);
             WaitFor(() => vm.Logs.Count >= 2);
             mainThread.Invoke(() => vm.SetFilterCommand.Execute(null));
-            WaitFor(() => vm.ShowFilterPopup);
             var popup = ((SfPopupLayout)((ContentPage)watcher.Current).Content).PopupView;
+            WaitFor(() => popup.Content != null, "the filter popup");
             var picker = (Picker)((SfTextInputLayout)((StackLayout)((StackLayout)popup.Content).Children[1]).Children[0]).InputView;
 
             mainThread.Invoke(() => picker.SelectedIndex = picker.Items.IndexOf("Error"));
