@@ -469,23 +469,24 @@ namespace obbeRa.Tests
             OpenOrderLine(await OpenStartedTrip("TRK-102", null), "SO-2002");
             WaitFor(() => watcher.Current is PackagedOrderDeliveryPage, "the jugs' line");
             var delivery = (PackagedOrderDeliveryPageViewModel)watcher.Current.BindingContext;
+            var order = (OrderPageViewModel)((NavigationPage)app.MainPage).CurrentPage.BindingContext;
+            var reads = 0;
+            order.PropertyChanged += (sender, e) => reads += e.PropertyName == nameof(order.Order) ? 1 : 0;
             delivery.DeliverQty = 10;
             mainThread.Invoke(() => delivery.SaveCommand.Execute(null));
-            WaitFor(() => watcher.Current is OrderPage, "the saved line");
-            var order = (OrderPageViewModel)watcher.Current.BindingContext;
-            WaitFor(() => order.OrderTotalPrice > 0, "the order's total");
+            // The order page reads the order on the saved line's news, and again once it is back.
+            WaitFor(() => watcher.Current is OrderPage && reads == 2, "the saved line");
             Assert.Equal(10 * 13.75, order.OrderTotalPrice);
 
-            // The other line as ordered; the order is then completed with its Complete button.
+            // The other line as ordered; the order's completion is asked once, and taken.
             answerSheet = sheet => texts.GetString("OrderPage_Menu_DeliverAsOrdered");
-            answerAlert = alert => alert.Message != texts.GetString("OrderPage_CompleteOrderConfirmText");
-            mainThread.Invoke(() => order.MenuCommand.Execute(null));
-            WaitFor(() => order.Order.OrderDetails.All(d => d.IsDelivered), "the other line");
-            Execute(() => order.CompleteOrderCommand.Execute(null), "OrderSummaryPage");
+            ClearLogs();
+            Execute(() => order.MenuCommand.Execute(null), "OrderSummaryPage");
             Execute(() => ((OrderSummaryPageViewModel)watcher.Current.BindingContext).OkCommand.Execute(null), "CompleteOrderPage");
             SignAndComplete();
 
             WaitFor(() => db.GetOrder(order.Order.OrderRefId).IsComplete, "the completed order");
+            Assert.Single(Dialogs(), d => d.EndsWith(texts.GetString("OrderPage_CompleteOrderConfirmText")));
             var jugs = db.GetInventoryForVehicle(db.GetTrip().VehicleRefId).Single(i => i.ItemID == "DEF25");
             Assert.Equal(stock.Single(i => i.itemId == "DEF25").qtyoh - 10, jugs.QtyOH);
         }
