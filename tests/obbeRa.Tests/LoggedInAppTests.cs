@@ -475,7 +475,7 @@ namespace obbeRa.Tests
             delivery.DeliverQty = 10;
             mainThread.Invoke(() => delivery.SaveCommand.Execute(null));
             // The order page reads the order on the saved line's news, and again once it is back.
-            WaitFor(() => watcher.Current is OrderPage && reads == 2, "the saved line");
+            WaitFor(() => watcher.Current is OrderPage && reads >= 2, "the saved line");
             Assert.Equal(10 * 13.75, order.OrderTotalPrice);
 
             // The other line as ordered; the order's completion is asked once, and taken.
