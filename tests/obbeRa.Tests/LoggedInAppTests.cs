@@ -65,13 +65,10 @@ namespace obbeRa.Tests
         [Fact]
         public async Task TheSelectedTripIsStartedOnTheServerOnTheTruckTakenAndStoredWithItsOrders()
         {
-            var trip = (await api.ListTrips("TRK-101", DateTime.Today)).Single().trip;
-            mainThread.Run(() => App.IocContainer.Resolve<INavigationService>().NavigateAsync("/NavigationPage/FindTripDetailsPage", new NavigationParameters { { "selectedTrip", trip } }));
-            var details = (FindTripDetailsPageViewModel)watcher.Current.BindingContext;
+            var details = await OpenTripOnTruck101(90150);
             // The driver takes another truck than the planned one.
             details.IsActualVehicleDifferent = true;
             details.ActualVehicle = "TRK-102";
-            details.Odometer = 90150;
             details.Notes = "Tires checked";
 
             Execute(() => details.NextButtonCommand.Execute(null), "PriorCargoPage");
@@ -377,16 +374,7 @@ namespace obbeRa.Tests
         [Fact]
         public async Task OnTheMeteredTruckTheRegistersAreReadAndPostedAndItsBulkLineOpensTheMeteredPage()
         {
-            App.IocContainer.Resolve<IAppSettings>().MeterURL = "MOCK";
-            App.RebindMeter();
-            var trip = (await api.ListTrips("TRK-101", DateTime.Today)).Single().trip;
-            mainThread.Run(() => App.IocContainer.Resolve<INavigationService>().NavigateAsync("/NavigationPage/FindTripDetailsPage", new NavigationParameters { { "selectedTrip", trip } }));
-            var details = (FindTripDetailsPageViewModel)watcher.Current.BindingContext;
-            details.Odometer = 48300;
-
-            Execute(() => details.NextButtonCommand.Execute(null), "PriorCargoPage");
-            var cargo = (PriorCargoPageViewModel)watcher.Current.BindingContext;
-            WaitFor(() => cargo.Compartments.Any(c => c.Products.Any()), "the truck's stock");
+            var cargo = await OpenPriorCargo("TRK-101");
             Assert.Equal(300, cargo.Compartments.Single(c => c.CompartmentName == "1").Products.Single().Quantity);
             Execute(() => cargo.NextButtonCommand.Execute(null), "PretripSummaryPage");
             Assert.Contains("PretripTotalizersPage", Shown());
@@ -547,6 +535,7 @@ namespace obbeRa.Tests
             WaitFor(() => Shown().Contains(page), page);
         }
 
+        // The trip planned on TRK-101 opened on FindTripDetailsPage, with the odometer entered.
         async Task<FindTripDetailsPageViewModel> OpenTripOnTruck101(double odometer)
         {
             var trip = (await api.ListTrips("TRK-101", DateTime.Today)).Single().trip;
@@ -608,12 +597,9 @@ namespace obbeRa.Tests
         {
             App.IocContainer.Resolve<IAppSettings>().MeterURL = "MOCK";
             App.RebindMeter();
-            var trip = (await api.ListTrips("TRK-101", DateTime.Today)).Single().trip;
-            mainThread.Run(() => App.IocContainer.Resolve<INavigationService>().NavigateAsync("/NavigationPage/FindTripDetailsPage", new NavigationParameters { { "selectedTrip", trip } }));
-            var details = (FindTripDetailsPageViewModel)watcher.Current.BindingContext;
+            var details = await OpenTripOnTruck101(90150);
             details.IsActualVehicleDifferent = vehicle != "TRK-101";
             details.ActualVehicle = vehicle;
-            details.Odometer = 90150;
             Execute(() => details.NextButtonCommand.Execute(null), "PriorCargoPage");
             var cargo = (PriorCargoPageViewModel)watcher.Current.BindingContext;
             WaitFor(() => cargo.Compartments.Any(c => c.Products.Any()), "the truck's stock");
