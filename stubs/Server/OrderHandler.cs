@@ -161,7 +161,7 @@ namespace obbeRa.Server
         }
 
         /// <summary>
-        /// The customer's fees as order lines, each fee once per order with the same line id on every request.
+        /// The customer's fees as untaxed order lines with their totals, each fee once per order with the same line id on every request.
         /// </summary>
         private static JObject GetOrderCharges(Call c)
         {
@@ -171,11 +171,12 @@ namespace obbeRa.Server
             foreach (JObject fee in customer["Fees"] as JArray ?? new JArray())
             {
                 var item = c.Store.Item(fee["ItemId"]) ?? throw new ServerError($"Unknown fee item '{fee["ItemId"]}'");
+                double qty = 1, pct = 0, price = Math.Round((double)fee["Amount"] * qty, 2), tax = Math.Round(price * pct / 100, 2);
                 lines.Add(new JObject
                 {
                     ["OrderRefId"] = request["order_ref_id"], ["DetailRefId"] = Store.IdFrom($"{request["order_ref_id"]}/{item["ItemId"]}"), ["ItemRefId"] = item["ItemRefId"],
-                    ["ItemID"] = item["ItemId"], ["ItemDesc"] = item["Description"], ["Uom"] = item["Uom"], ["OrderQty"] = 1, ["Qty"] = 1, ["PcsQty"] = 1, ["ItemPrice"] = fee["Amount"],
-                    ["ItemGroupName"] = item["ItemGroupName"], ["TaxPct"] = 0
+                    ["ItemID"] = item["ItemId"], ["ItemDesc"] = item["Description"], ["Uom"] = item["Uom"], ["OrderQty"] = qty, ["Qty"] = qty, ["PcsQty"] = qty, ["ItemPrice"] = fee["Amount"],
+                    ["ItemGroupName"] = item["ItemGroupName"], ["TaxPct"] = pct, ["ItemTotalPrice"] = price, ["ItemTotalTax"] = tax, ["ItemTotal"] = price + tax
                 });
             }
             return Call.Reply("response", lines);

@@ -133,6 +133,7 @@ namespace obbeRa.Tests
 
             Assert.Contains("Delivery fee", summary.SummaryHtml);
             Assert.Contains("7.62", summary.SummaryHtml);
+            Assert.Equal(144.62, ((OrderPageViewModel)Application.Current.MainPage.Navigation.NavigationStack.OfType<OrderPage>().Single().BindingContext).OrderTotal, 2);
             PayInCash(summary);
 
             Assert.Equal(144.62m, db.GetOrder(summary.Order.OrderRefId).AmountPaid);
