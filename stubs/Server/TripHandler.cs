@@ -273,8 +273,15 @@ namespace obbeRa.Server
         private static JObject GetTripEtas(Call c)
         {
             var trip = TripOf(c);
-            JArray etas(string list, string key) => Call.Array(trip[list].Select(s => new JObject(new JProperty("refId", s[key]),
-                new[] { ("eta", s["Eta"]), ("etd", s["Etd"]) }.Where(t => t.Item2 != null && t.Item2.Type != JTokenType.Null).Select(t => new JProperty(t.Item1, t.Item2)))));
+            JArray etas(string list, string key) => Call.Array(trip[list].Select(s =>
+            {
+                var times = new JObject { ["refId"] = s[key], ["eta"] = s["Eta"], ["etd"] = s["Etd"] };
+                // A time the stop does not have is left out.
+                foreach (var name in new[] { "eta", "etd" })
+                    if (times[name]?.Type is null or JTokenType.Null)
+                        times.Remove(name);
+                return times;
+            }));
             return Call.Reply("trip", new JObject
             {
                 ["tripRefId"] = trip["TripRefId"], ["serverVersion"] = trip["ServerVersion"], ["etaVersion"] = trip["EtaVersion"],
