@@ -89,7 +89,7 @@ namespace obbeRa.Controls
 
         public string Glyph
         {
-            get => GetValue(GlyphProperty).ToString();
+            get => GetValue(GlyphProperty)?.ToString();
             set => SetValue(GlyphProperty, value);
         }
 
@@ -135,7 +135,7 @@ namespace obbeRa.Controls
 
         private static void GlyphFontFamilyPropertyChanged(BindableObject bindable, object oldValue, object newValue)
         {
-            (bindable as CircleFontImage).fontImageSource.FontFamily = newValue.ToString();
+            (bindable as CircleFontImage).fontImageSource.FontFamily = newValue?.ToString();
         }
 
         /// <summary>
