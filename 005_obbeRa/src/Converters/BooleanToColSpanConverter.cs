@@ -17,7 +17,7 @@ namespace obbeRa.Converters
 		{
 			try
 			{
-				return ((bool)value) ? 1 : 2;
+				return ((value as bool?) ?? true) ? 1 : 2;
 			}
 			catch (InvalidCastException)
 			{
