@@ -11,9 +11,9 @@ namespace obbeRa.Converters
     {
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            // decimal.Parse throws on null, empty or non-numeric input, because "" cannot be
-            // parsed.
-            return decimal.Parse((value ?? "").ToString()).ToString("C");
+            // decimal.TryParse fails on null, empty or non-numeric input, because "" cannot be
+            // parsed; such input is shown as zero.
+            return decimal.TryParse((value ?? "").ToString(), out var amount) ? amount.ToString("C") : decimal.Zero.ToString("C");
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
