@@ -62,7 +62,7 @@ namespace obbeRa.Helpers
             {
                 // Pounds are divided by 2.2 to give kilograms and inches are multiplied by 25.4 to
                 // give millimetres, so a 80000 lb truck sends wei about 36364.
-                var truckSettings = $"rou=tru&wei={truckProfile.Dimensions.TotalWeight / 2.2}&axl={truckProfile.Dimensions.MaxWeightPerAxleGroup / 2.2}&len={truckProfile.Dimensions.StraightLength * 25.4}&wid={truckProfile.Dimensions.MaxWidth * 25.4}&hei={truckProfile.Dimensions.MaxHeight * 25.4}";
+                var truckSettings = FormattableString.Invariant($"rou=tru&wei={truckProfile.Dimensions.TotalWeight / 2.2}&axl={truckProfile.Dimensions.MaxWeightPerAxleGroup / 2.2}&len={truckProfile.Dimensions.StraightLength * 25.4}&wid={truckProfile.Dimensions.MaxWidth * 25.4}&hei={truckProfile.Dimensions.MaxHeight * 25.4}");
                 truckSettings += "&hClass=0";
 
                 // Any hazmat setting other than None or WaterPolluting sends general=1.
@@ -89,7 +89,7 @@ namespace obbeRa.Helpers
             }
 
             //Longitude then Latitude
-            parts.Add($"coordinateaddr|{destination.Location.Longitude:N6}|{destination.Location.Latitude:N6}|{destination.FeatureName}|driveNow");
+            parts.Add(FormattableString.Invariant($"coordinateaddr|{destination.Location.Longitude:N6}|{destination.Location.Latitude:N6}|{destination.FeatureName}|driveNow"));
 
             var script = HttpUtility.UrlEncode(string.Join("&&&", parts));
 
