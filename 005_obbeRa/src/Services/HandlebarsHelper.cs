@@ -292,8 +292,9 @@ namespace obbeRa.Services
                     return;
                 }
 
-                // Strings and JValue tokens are compared as text. Here "<" and ">" compare lengths
-                // rather than sort order, so "10" > "9" is true, but "abc" > "xyz" is false. An
+                // Strings and JValue tokens are compared as text. Here "<" and ">" compare numeric
+                // values when both sides are numbers and lengths otherwise, rather than sort order,
+                // so "10" > "9" is true, but "abc" > "xyz" is false. An
                 // operator that is not listed renders neither block.
                 if (args[0].GetType().Name == "String" || args[0].GetType().Name == "JValue")
                 {
@@ -303,7 +304,7 @@ namespace obbeRa.Services
                     switch (opp)
                     {
                         case ">":
-                            if (arg1.Length > arg2.Length)
+                            if (CompareNumbersOrLengths(arg1, arg2) > 0)
                                 options.Template(writer, context);
                             else
                                 options.Inverse(writer, context);
@@ -325,7 +326,7 @@ namespace obbeRa.Services
                             break;
 
                         case "<":
-                            if (arg1.Length < arg2.Length)
+                            if (CompareNumbersOrLengths(arg1, arg2) < 0)
                                 options.Template(writer, context);
                             else
                                 options.Inverse(writer, context);
@@ -397,6 +398,13 @@ namespace obbeRa.Services
             });
 
             return compiler;
+        }
+
+        private static int CompareNumbersOrLengths(string left, string right)
+        {
+            if (double.TryParse(left, out var leftNumber) && double.TryParse(right, out var rightNumber))
+                return leftNumber.CompareTo(rightNumber);
+            return left.Length.CompareTo(right.Length);
         }
     }
 }
