@@ -226,12 +226,14 @@ namespace obbeRa.Services
 			catch (Exception x) {
 
 				// Any exception, including the one rethrown above, is caught here. The method then
-				// returns true with whatever completedForm held at that point.
+				// returns false with no completed form.
 				Xamarin.CommunityToolkit.Helpers.LocalizationResourceManager.Current.Init(AppResources.ResourceManager);
 
 				// This logs under "MOBILE", not "MOBILE_FORMS" as the other messages in this
 				// method do.
 				instrumentation.Error($"There was an error showing mobile form for for object {context.ObjectId}: {x.Message}", null, "MOBILE");
+
+				return new Tuple<bool, MobileForm>(false, null);
 			}
 
 			return new Tuple<bool, MobileForm>(true, completedForm);
