@@ -243,7 +243,7 @@ namespace obbeRa.Services.Orders
             }
             
             // JIRA PODNA4L-278 Scenario 2
-            if(taxes != null && taxes.Any() == false && !onlineSuccess)
+            if((taxes == null || taxes.Any() == false) && !onlineSuccess)
             {
                 order.PricingError = true;
                 database.SaveOrderHeader(order);
@@ -273,6 +273,9 @@ namespace obbeRa.Services.Orders
                             TaxAmount = part.tax_amt,
                             TaxType = part.description,
                             TaxRate = part.tax_pct,
+                            CalculationMethod = (LineItemTax.TaxCalculationMethods)part.calculation_method,
+                            Priority = part.tax_priority,
+                            IsTaxable = part.is_taxable,
                             DisplayOrder = part.display_order
                         };
 
