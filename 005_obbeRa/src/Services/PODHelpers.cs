@@ -59,14 +59,14 @@ namespace obbeRa.Services {
 			if (orders.Any()) {
 				// The load window runs from 60 minutes before to 30 minutes after the earliest
 				// order ETA. Orders at 08:00 and 10:00 give Eta 07:00 and Etd 08:30.
-				var nextOrderEtd	= orders.OrderBy(o => o.Eta).First().Eta;
+				var nextOrderEtd	= orders.Min(o => o.Eta);
 				l = new Load {
 					LoadRefId			= Guid.NewGuid(),
 					TicketId			= ticketId,
 					LoadDateTime		= DateTime.Now,
 					TripRefId			= trip.TripRefId,
-					Eta					= nextOrderEtd.Value.AddMinutes(-60),
-					Etd					= nextOrderEtd.Value.AddMinutes(30),
+					Eta					= (nextOrderEtd ?? DateTime.Now).AddMinutes(-60),
+					Etd					= (nextOrderEtd ?? DateTime.Now).AddMinutes(30),
 					CreatedOnDevice		= true
 				};
 
@@ -353,7 +353,7 @@ namespace obbeRa.Services {
 
 			// The asset's own IsTransport wins whenever it is set. The TRANSPORT tag is consulted
 			// only when it is null. A transport asset always requires a BOL.
-			var isTransport				= orgAsset.IsTransport ?? (transportCheck.Item1
+			var isTransport				= orgAsset?.IsTransport ?? (transportCheck.Item1
 											? transportCheck.Item2
 											: false);
 			boLRequired					= boLRequired || isTransport;
@@ -1045,7 +1045,7 @@ namespace obbeRa.Services {
 			return Math.Abs(variancePercent) <= threshold;
 		}
 		public bool DoesWeightQtyMatchInvQty(float totalProductDeliveredAccordingToWeight, float totalProductDeliveredAccordingToTxns) {
-			return Math.Abs(totalProductDeliveredAccordingToWeight - totalProductDeliveredAccordingToTxns) > AppConstants.g_INV_METER_VARIANCE_THRESH_IN_MIN;
+			return Math.Abs(totalProductDeliveredAccordingToWeight - totalProductDeliveredAccordingToTxns) <= AppConstants.g_INV_METER_VARIANCE_THRESH_IN_MIN;
 		}
 
 		public float CalcTotalProductDeliveredAccordingToTxns(Guid vehicleRefId, MeterTxnType type) {
@@ -1491,10 +1491,10 @@ namespace obbeRa.Services {
 				// Loads due before an order add to the stock available for it.
 				foreach(var det in itemFound.OrderBy(i => i.Eta)) {
 					sum						+= det.OrderQty;
-					onHand					+= loadItemFound?.Where(i => i.Eta < det.Eta).Sum(d => d.OrderQty) ?? 0;
+					var available			= onHand + (loadItemFound?.Where(i => i.Eta < det.Eta).Sum(d => d.OrderQty) ?? 0);
 					// An order is listed once, from the first line that takes the running total
 					// above the available stock.
-					if (sum > onHand && !result.Contains(det.OrderNumber)) {
+					if (sum > available && !result.Contains(det.OrderNumber)) {
 						result.Add(det.OrderNumber);
 					}
 				}
@@ -1782,7 +1782,7 @@ namespace obbeRa.Services {
 
 		public IEnumerable<Asset> GetCompatibleTransientAssets(Guid customerRefId, string itemSubGroup, string assetGroupingKey = null) {
 			var compatibilityMatrix		= GetReverseCompatibilityMatrix(itemSubGroup);
-			var assets					= database.GetCustomerAssets(customerRefId, assetGroupingKey).ToList().Where(a => a.AssetType.Equals("transient", StringComparison.OrdinalIgnoreCase) && IsProductCompatible(itemSubGroup, a.AssetClass, compatibilityMatrix));
+			var assets					= database.GetCustomerAssets(customerRefId, assetGroupingKey).ToList().Where(a => string.Equals(a.AssetType, "transient", StringComparison.OrdinalIgnoreCase) && IsProductCompatible(itemSubGroup, a.AssetClass, compatibilityMatrix));
 			return assets;
 		}
 
@@ -2094,7 +2094,7 @@ namespace obbeRa.Services {
 				});
 				var m						= new MessageQ {
 					MsgData						= msgData,
-					MsgType						= Msgs.PostEvent
+					MsgType						= Msgs.PostInventorySnapshot
 				};
 				database.SaveMessageQ(m);
 			}
