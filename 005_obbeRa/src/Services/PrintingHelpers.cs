@@ -115,7 +115,7 @@ namespace obbeRa.Services
 
                 //Because handlebars cannot have a parameter passed to switch/with/if-like expressions, we need to
                 //insert it this way.
-                transferTicketTemplate = transferTicketTemplate.Replace("{{#safe", "{{#safe");
+                transferTicketTemplate = transferTicketTemplate.Replace("{{#safe", "{{safe");
                 // The rendered template is CPL markup, and the translator turns it into printer
                 // output.
                 var template = compiler.Compile(transferTicketTemplate);
