@@ -92,7 +92,7 @@ public class ReceiptContextBuilder : IReceiptContextBuilder
         context.ArriveTime = context.StartTime = (order.Rta ?? order.Eta ?? DateTime.Now).ToLocalTime();
         // This reads the order that was passed in, not the reloaded one, so filling records here
         // are the caller's and are unaffected by the grouping above.
-        var fillingRecords = order.OrderDetails.SelectMany(d => d.AssetFillingRecords);
+        var fillingRecords = order.OrderDetails.SelectMany(d => d.AssetFillingRecords ?? Enumerable.Empty<AssetFillingRecord>());
 
         if (fillingRecords.Any())
         {
@@ -103,7 +103,7 @@ public class ReceiptContextBuilder : IReceiptContextBuilder
         context.TotalDeliveredQuantity = o.Products.Sum(d => d.ResolvedDeliveredQuantity ?? 0);
         // The lowest meter sale number becomes the ticket; records with a null number sort first,
         // and if the first record has none the order number is used instead.
-        context.TicketNumber = order.OrderDetails.SelectMany(d => d.AssetFillingRecords).OrderBy(r => r.MeterSaleNumber).FirstOrDefault()?.MeterSaleNumber?.ToString();
+        context.TicketNumber = order.OrderDetails.SelectMany(d => d.AssetFillingRecords ?? Enumerable.Empty<AssetFillingRecord>()).OrderBy(r => r.MeterSaleNumber).FirstOrDefault()?.MeterSaleNumber?.ToString();
         
         if (string.IsNullOrEmpty(context.TicketNumber))
         {
