@@ -70,9 +70,8 @@ namespace obbeRa
 
             Style switchLabel = new Style(typeof(Label));
             switchLabel.Setters.Add(new Setter() { Property = Label.FontFamilyProperty, Value = fontFamily });
-            // NamedSize.Small is an enum value. Whether it becomes a font size depends on how the
-            // framework converts the setter value; it is not a point size.
-            switchLabel.Setters.Add(new Setter() { Property = Label.FontSizeProperty, Value = NamedSize.Small });
+            // NamedSize.Small is resolved to a point size for a Label on the current platform.
+            switchLabel.Setters.Add(new Setter() { Property = Label.FontSizeProperty, Value = Device.GetNamedSize(NamedSize.Small, typeof(Label)) });
             switchLabel.Setters.Add(new Setter() { Property = Label.VerticalOptionsProperty, Value = LayoutOptions.Center });
 
             Style ListCardHeader = new Style(typeof(Label))
@@ -116,7 +115,7 @@ namespace obbeRa
                     new Setter() { Property = Frame.PaddingProperty, Value = 0 },
                     new Setter() { Property = Frame.MarginProperty, Value = thickness },
                     new Setter() { Property = Frame.CornerRadiusProperty, Value = 4 },
-                    new Setter() { Property = Frame.HorizontalOptionsProperty, Value = "FillAndExpand" }
+                    new Setter() { Property = Frame.HorizontalOptionsProperty, Value = LayoutOptions.FillAndExpand }
                 }
             };
 
