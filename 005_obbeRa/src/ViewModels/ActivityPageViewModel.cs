@@ -131,8 +131,8 @@ namespace obbeRa.ViewModels
                 // Attempt to finish activity
                 stopTimer = true;
                 // EndTime and RtdUTC are set before the notes prompt and before FinishActivity. If
-                // the finish call fails, they stay set, so CanStartStop turns false and the button
-                // cannot retry.
+                // the finish call fails, they are cleared again and the timer restarts, so the
+                // button can retry.
                 EndTime = DateTime.UtcNow;
 
                 _activity.RtdUTC = EndTime;
@@ -176,6 +176,10 @@ namespace obbeRa.ViewModels
                 else
                 {
                     await dialogs.AlertAsync(string.Format(AppResources.ActivityPage_ActivityFinishAlertText, finishResults.Item2).UnescapeFormattingCharacters());
+                    EndTime = null;
+                    _activity.RtdUTC = null;
+                    stopTimer = false;
+                    deviceService.StartTimer(TimeSpan.FromSeconds(1), OnTimerTick);
                 }
             }
 
