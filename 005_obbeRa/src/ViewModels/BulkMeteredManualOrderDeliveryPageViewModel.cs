@@ -227,6 +227,7 @@ namespace obbeRa.ViewModels
                                 database.CreateAuditRecord($"Driver answered '{(confirmNoGallons ? "Yes" : "No")}' when asked to confirm no product was dispensed into unit {_asset.AssetID}",
                                                                AppConstants.g_AUDITTYPE_DRIVER_RESPONSE, Audit.LogLevel.Info, _detail.DetailRefId);
 
+                                endValue = MeterStartValue ?? default;
                                 goodValue = confirmNoGallons;
                             }
                             else if (double.TryParse(result.Text, out endValue))
