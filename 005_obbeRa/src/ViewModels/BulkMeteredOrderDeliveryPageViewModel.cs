@@ -460,14 +460,15 @@ namespace obbeRa.ViewModels
                             MeterException mex = null;
                             try
                             {
-                                // This flag is read by HandleRegisterOpenChanged, which spins
-                                // until it is false. Nothing in this file sets it back to false,
-                                // so the meter service must clear it.
+                                // This flag is read by HandleRegisterOpenChanged, which waits
+                                // until it is false. A failed request clears it here, otherwise
+                                // the meter service must clear it.
                                 _waitingForDeliveryInfoUpdate = true;
                                 await meterService.GetCurrentDeliveryInfo(registerNumber, true).ConfigureAwait(false);
                             }
                             catch (AggregateException agExc)
                             {
+                                _waitingForDeliveryInfoUpdate = false;
                                 // Inner exceptions are turned into one MeterException, which is
                                 // thrown after the loop.
                                 agExc.Handle(exc =>
@@ -485,10 +486,12 @@ namespace obbeRa.ViewModels
                             }
                             catch (MeterException)
                             {
+                                _waitingForDeliveryInfoUpdate = false;
                                 throw;
                             }
                             catch (Exception exc)
                             {
+                                _waitingForDeliveryInfoUpdate = false;
                                 throw new MeterException(exc.Message, true);
                             }
 
@@ -1242,7 +1245,10 @@ namespace obbeRa.ViewModels
                     shouldWatchMeter = false;
                 }
                 // Wait until the delivery info update has been processed so we don't have a race condition behind our back.
-                while (_waitingForDeliveryInfoUpdate){ }
+                while (_waitingForDeliveryInfoUpdate)
+                {
+                    await Task.Delay(50).ConfigureAwait(false);
+                }
 
                 // Set the gross total and delivery total for display purposes
                 if (_newSession)
