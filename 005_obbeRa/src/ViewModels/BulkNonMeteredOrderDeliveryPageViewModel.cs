@@ -49,7 +49,7 @@ namespace obbeRa.ViewModels
                     options.Add(AppResources.Global_Save);
                     if (_stickReadingPreference != TriStateSettingsPreferences.Never)
                     {
-                        options.Add("Add a Stick Reading");
+                        options.Add(AppResources.DeliveryPage_Menu_AddStickReading);
                     }
                 }
                 if (_stickReadingPreference != TriStateSettingsPreferences.Never)
@@ -333,7 +333,7 @@ namespace obbeRa.ViewModels
                 }
 
                 // Stick readings are only enforced when the customer preference is Always.
-                if (_stickReadingPreference == TriStateSettingsPreferences.Always && !Detail.StickReadings.Any())
+                if (_stickReadingPreference == TriStateSettingsPreferences.Always && !(_stickReadings?.Any() ?? Detail.StickReadings.Any()))
                 {
                     await userPrompts.AlertAsync(AppResources.MeteredDeliveryPage_Validation_StickReadings, AppResources.Global_ValidationError);
                     return false;
@@ -364,7 +364,7 @@ namespace obbeRa.ViewModels
                     // bill, with 2% tolerance. Example: bill 1000, previously saved 0, entered
                     // 1030 passes (limit 1020 is exceeded, so it splits); entered 1015 does not
                     // split.
-                    if ((((DeliverQty.Value - (Detail.Qty ?? 0)) > bolQty * (1 + 0.02f))))
+                    if (((((DeliverQty ?? 0) - (Detail.Qty ?? 0)) > bolQty * (1 + 0.02f))))
                     {
                         // The part beyond the bill's full quantity is what moves to new lines.
                         // Example: entered 1030 on a 1000 bill gives a split of 30.
