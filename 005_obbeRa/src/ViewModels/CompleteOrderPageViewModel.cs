@@ -93,7 +93,7 @@ namespace obbeRa.ViewModels
             CompleteCommand = new DelegateCommand(async () => await CompleteCommandHandler(), () => CanCompleteOrder).ObservesProperty(() => SignedBy).ObservesProperty(() => SignatureImage).ObservesProperty(() => CustomerEmail).ObservesProperty(() => CanEditEmail).ObservesProperty(() => ShouldSendEmailReceipts).ObservesProperty(() => RequireSignature);
             SignatureCommand = new DelegateCommand(async () => await SignatureCommandHandler());
             CustomerNotAvailableCommand = new DelegateCommand(async () => await CustomerNotAvailableCommandHandler());
-            ToggleEmailEditModeCommand = new DelegateCommand(ToggleEmailEditModeCommandHandler, () => CanEditEmail).ObservesProperty(() => ShouldSendEmailReceipts);
+            ToggleEmailEditModeCommand = new DelegateCommand(ToggleEmailEditModeCommandHandler, () => CanEditEmail).ObservesProperty(() => ShouldSendEmailReceipts).ObservesProperty(() => CanEditEmail);
             ShowContactInfoCommand = new DelegateCommand<CustomerContact>(async (obj) =>
             {
                 // Only contacts saved on the server or created on this device open the editor.
@@ -254,7 +254,7 @@ namespace obbeRa.ViewModels
             // Only saved contacts with at least one POD channel are listed.
             var contacts = database.GetTable<CustomerContact>().Where(c => c.CustomerRefId == _order.CustomerRefId && (c.EmailPOD || c.TextPOD || c.WhatsAppPOD)).ToList();
 
-            foreach (var emailAddress in _order.CustomerEmail.Split(new[] { ',', ';' }, StringSplitOptions.RemoveEmptyEntries))
+            foreach (var emailAddress in (_order.CustomerEmail ?? string.Empty).Split(new[] { ',', ';' }, StringSplitOptions.RemoveEmptyEntries))
             {
                 contacts.Add(new CustomerContact()
                 {
