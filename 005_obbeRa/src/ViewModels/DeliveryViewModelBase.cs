@@ -131,9 +131,8 @@ namespace obbeRa.ViewModels
 			}
 
 			_trip = database.GetTrip();
-			// _trip is dereferenced here, so a null trip fails at this line even though the
-			// compartment check below allows for null.
-			_requireBol = podHelpers.IsBOLRequired(_trip.ActiveTripAssetRefId, detail.ItemGroupName);
+			// Like the compartment check below, a null trip is treated as having no active asset.
+			_requireBol = podHelpers.IsBOLRequired(_trip?.ActiveTripAssetRefId ?? Guid.Empty, detail.ItemGroupName);
 			BuildBolList(detail.ItemRefId, detail.IsPickup);
 			CompartmentRequired = podHelpers.ShouldValidateCompartment(_trip?.ActiveTripAssetRefId ?? Guid.Empty);
 		}
@@ -540,9 +539,8 @@ namespace obbeRa.ViewModels
 			{
 				// Backordered amount is the ordered quantity minus what was actually delivered,
 				// never below zero. Ordered 100 with 60 delivered gives 40; delivering 120 gives
-				// 0. For a pickup the ordered quantity is negative, so this stays 0 unless the
-				// delivered quantity is more negative still.
-				var backorderQty = _orderedQty - (ResolvedDeliveredQuantity ?? 0);
+				// 0. Both are taken as magnitudes, so a pickup of -100 with 60 picked up gives 40.
+				var backorderQty = Math.Abs(_orderedQty) - Math.Abs(ResolvedDeliveredQuantity ?? 0);
 				return backorderQty >= 0 ? backorderQty : 0;
 			}
 		}
