@@ -147,11 +147,11 @@ namespace obbeRa.ViewModels
                 if (trip != null)
                 {
                     // SingleOrDefault throws if two assets share the trip's AssetRefId. It returns
-                    // null if none matches, and the next line then dereferences that null.
+                    // null if none matches, and SSID then keeps its previous value.
                     var asset = database.GetTable<OrgAsset>().SingleOrDefault(a => a.AssetRefId == trip.ActiveTripAssetRefId);
                     // The expected SSID is only set for a metered asset that has an on-board
                     // computer; otherwise SSID keeps its previous value.
-                    if (asset.IsMetered.GetValueOrDefault())
+                    if (asset != null && asset.IsMetered.GetValueOrDefault())
                         if (asset.HasObc.GetValueOrDefault())
                             SSID = asset.ObcSsid;
                 }
