@@ -224,16 +224,6 @@ namespace obbeRa.ViewModels
             CompartmentRequired = podHelpers.ShouldValidateCompartment(database.GetTrip()?.ActiveTripAssetRefId ?? Guid.Empty);
             _changeCompartmentPreference = database.GetPreferenceValue<TriStateSettingsPreferences>(AppConstants.g_ALLOW_LOAD_COMPARTMENT_CHANGE_PREFERENCE_KEY, AppConstants.g_ALLOW_LOAD_COMPARTMENT_CHANGE_DEFAULT_VALUE);
 
-            // At this point _isBolRequired has not been computed yet (that happens further down),
-            // so these initial items are built with requireBol false. Only items added later
-            // through the popup get the real BOL requirement.
-            Details.AddRange(_loadDetails.ConvertAll(d => App.IocContainer.Resolve<LoadedItemViewModel>(
-                new ParameterOverride("loadDetail", d),
-                new ParameterOverride("requireBol", ShowBol && _isBolRequired),
-                new ParameterOverride("requireCompartment", _compartmentRequired),
-                new ParameterOverride("isTransport", IsTransport)
-            )));
-
             Title = $"Load {details.First().ItemDesc}";
             _loadRefId = details.First().LoadRefId;
             ProductCode = details.First().ItemId;
@@ -254,6 +244,15 @@ namespace obbeRa.ViewModels
             // is also measured in a bulk UOM.
             _isBolRequired &= database.IsBulkItem(item.Uom);
             _isFuelItem = podHelpers.IsFuelItem(item.ItemGroupName);
+
+            // _isBolRequired has been computed above, so these initial items get the real BOL
+            // requirement, as do items added later through the popup.
+            Details.AddRange(_loadDetails.ConvertAll(d => App.IocContainer.Resolve<LoadedItemViewModel>(
+                new ParameterOverride("loadDetail", d),
+                new ParameterOverride("requireBol", ShowBol && _isBolRequired),
+                new ParameterOverride("requireCompartment", _compartmentRequired),
+                new ParameterOverride("isTransport", IsTransport)
+            )));
 
             RaisePropertyChanged(nameof(TotalQuantityLoaded));
             RaisePropertyChanged(nameof(NeededQty));
@@ -842,7 +841,7 @@ namespace obbeRa.ViewModels
             }
 
             // The load limits compare against the quantity planned at initialization. The `loaded`
-            // value that includes on-board quantity is never used in the checks below.
+            // value that includes on-board quantity is used for the underload check below.
             var load = Math.Round(_quantityToLoad, 2);
             var loaded = Math.Round(TotalQuantityLoaded + (OnBoardQty ?? 0), 2);
             // The quantity checks run only when something has been loaded. An empty load always
@@ -877,7 +876,7 @@ namespace obbeRa.ViewModels
 
                     // The underload check comes first. Because min is never above max, only one of
                     // the two prompts can appear.
-                    if (TotalQuantityLoaded < min)
+                    if (loaded < min)
                     {
                         var result = await userPrompts.ConfirmAsync(AppResources.EditLoadPage_Validation_UnderloadConfirmText,
                             AppResources.EditLoadPage_Validation_UnderloadWarningAlertTitle,
