@@ -93,8 +93,8 @@ namespace obbeRa.ViewModels
                 {
 
                     // Reached only after SelectedTrip set _trip, so _trip is non-null here;
-                    // stopInstructions must be non-null or Any throws.
-                    if (!_trip.stopInstructions.Any())
+                    // null stopInstructions count as none.
+                    if (!(_trip.stopInstructions?.Any() ?? false))
                     {
                         InstructionsAcknowledged = true;
                         // With no instructions to review, the instructions page is skipped and the
