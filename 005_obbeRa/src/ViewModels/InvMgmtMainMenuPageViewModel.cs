@@ -555,23 +555,32 @@ namespace obbeRa.ViewModels
             {
                 List<RegisterInfo> registers = meterHelpers.GetRegisters();
 
-                foreach (RegisterInfo r in registers)
-                {
-                    // ConfigureAwait(false) lets later iterations and the disconnect run off the
-                    // UI thread; the list is returned and assigned to the bound Registers property
-                    // by the caller.
-                    r.CurrentProduct = await meterHelpers.GetLastProductThroughRegister(r.RegisterNumber).ConfigureAwait(false);
-                }
-
-                // A failed disconnect is reported but does not discard the registers already read.
                 try
                 {
-                    // Disconnect from the electronic pump
-                    await meterHelpers.Disconnect();
+                    foreach (RegisterInfo r in registers)
+                    {
+                        // ConfigureAwait(false) lets later iterations and the disconnect run off the
+                        // UI thread; the list is returned and assigned to the bound Registers property
+                        // by the caller.
+                        r.CurrentProduct = await meterHelpers.GetLastProductThroughRegister(r.RegisterNumber).ConfigureAwait(false);
+                    }
                 }
                 catch (MeterException ex)
                 {
-                    await userPrompts.AlertAsync(string.Format(AppResources.InventoryMgmtMainMenuPage_MeterDisconnectErrorAlertMessage, ex.Message));
+                    await userPrompts.AlertAsync(ex.Message);
+                }
+                finally
+                {
+                    // A failed disconnect is reported but does not discard the registers already read.
+                    try
+                    {
+                        // Disconnect from the electronic pump
+                        await meterHelpers.Disconnect();
+                    }
+                    catch (MeterException ex)
+                    {
+                        await userPrompts.AlertAsync(string.Format(AppResources.InventoryMgmtMainMenuPage_MeterDisconnectErrorAlertMessage, ex.Message));
+                    }
                 }
 
                 return registers;
