@@ -715,6 +715,7 @@ namespace obbeRa.ViewModels
             {
                 await userPrompts.AlertAsync(AppResources.InvMgmtOpsPage_ObcCantConnectAlertMessage, AppResources.Global_Error, AppResources.Global_Ok);
                 CompleteCommand.Execute(null);
+                return;
             }
 
             using (userDialogs.Loading($"{AppResources.Global_Working}..."))
