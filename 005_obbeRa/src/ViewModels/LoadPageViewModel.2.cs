@@ -451,11 +451,12 @@ namespace obbeRa.ViewModels
                     }
                     catch (Exception e)
                     {
-                        // An exception while starting is reported to the user but does not return,
-                        // so the code falls through to picking an inventory location. The page
+                        // An exception while starting is reported to the user and stops here,
+                        // so nothing is marked loaded. The page
                         // also does not refresh IsNotStarted here.
                         Console.WriteLine(e);
                         await this.userDialogs.AlertAsync(AppResources.LoadPage_StartLoadErrorAlertText, AppResources.Global_Error, AppResources.Global_Ok);
+                        return;
                     }
                     finally
                     {
