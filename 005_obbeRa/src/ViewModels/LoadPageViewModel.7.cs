@@ -117,6 +117,7 @@ namespace obbeRa.ViewModels
                                 var terminalSelected = await SelectLoadTerminal();
                                 if (!terminalSelected)
                                 {
+                                    _canSelectItem = true;
                                     return;
                                 }
                             }
@@ -134,6 +135,7 @@ namespace obbeRa.ViewModels
                         }
                         else
                         {
+                            _canSelectItem = true;
                             return;
                         }
                     }
