@@ -45,6 +45,7 @@ namespace obbeRa.ViewModels
         private string _currentSSID;
         private string _meterController;
         private bool _safeToScan = true;
+        private bool _loginCancelled;
 
         private readonly INavigationService navigationService;
         private readonly IUserDialogs userDialogs;
@@ -432,6 +433,7 @@ namespace obbeRa.ViewModels
                         // and shows a cancelled alert. Each failure branch calls Hide before its
                         // alert so the alert is not left behind the spinner; the using block still
                         // disposes the dialog on every path.
+                        _loginCancelled = false;
                         using (var loading = userDialogs.Loading($"{AppResources.LoginPage_CheckingLogin}...", CancelLogin, AppResources.Global_Cancel, true))
                         {
                             try
@@ -444,6 +446,7 @@ namespace obbeRa.ViewModels
                                 {
                                     //try to at least connect to the server on another thread
                                     var can = await Task.Run(() => CheckLogin());
+                                    if (_loginCancelled) return;
 
                                     if (can)
                                     {
@@ -575,6 +578,9 @@ namespace obbeRa.ViewModels
                 {
                     AppSetupInformation appSetup = new AppSetupInformation(barcode);
 
+                    //hang onto the current for later
+                    var oldSsid = appSettings.SSID;
+
                     //we take the scanned values if they have values, otherwise we keep what was in the box before
                     appSettings.SSID = string.IsNullOrEmpty(appSetup.SSID) ? appSettings.SSID : appSetup.SSID;
                     appSettings.ChatTokenURL = string.IsNullOrEmpty(appSetup.ChatUrl) ? appSettings.ChatTokenURL : appSetup.ChatUrl;
@@ -592,9 +598,6 @@ namespace obbeRa.ViewModels
                     }
 
                     appSettings.MeterURL = string.IsNullOrEmpty(appSetup.MeterControllerName) ? appSettings.MeterURL : appSetup.MeterControllerName;
-
-                    //hang onto the current for later
-                    var oldSsid = appSettings.SSID;
 
                     //now try to connect
                     if (!appSetup.SSID.Equals(_currentSSID ?? ""))
@@ -640,6 +643,7 @@ namespace obbeRa.ViewModels
         /// </summary>
         public void CancelLogin()
         {
+            _loginCancelled = true;
             Password = string.Empty;
             //tell them canceled
             userDialogs.Alert(AppResources.LoginPage_LoginCancelledAlertMessage, AppResources.Global_Alert);
