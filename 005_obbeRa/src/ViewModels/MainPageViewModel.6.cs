@@ -142,6 +142,8 @@ namespace obbeRa.ViewModels
                         instruments.ReportCriticalError(new CriticalErrorException("Error starting new trip.", ex), "MOBILE");
                     }
 
+                    dlg.Hide();
+
                     await userPrompts.AlertAsync(ex.Message, AppResources.MainPage_StartTrip_GetNextOrderError_AlertTitle);
 
                     return false;
