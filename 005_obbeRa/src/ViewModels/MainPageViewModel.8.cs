@@ -163,9 +163,9 @@ namespace obbeRa.ViewModels
                     {
                         // Loops until the whole transferred quantity is placed in compartments;
                         // each pass places at most qtyLeft, so the total never exceeds the
-                        // transfer. qtyLeft still holds the full quantity here, because the BOL
-                        // loop above only runs when a BOL is required and the user confirms having
-                        // one.
+                        // transfer. qtyLeft is reset to the full quantity here, because the BOL
+                        // loop above may already have counted it down to zero.
+                        qtyLeft = origQty;
                         while (qtyLeft > 0)
                         {
                             var compartment = dto.compartment ?? "";
@@ -209,6 +209,8 @@ namespace obbeRa.ViewModels
                                     compartment = await userDialogs.ActionSheetAsync(
                                         AppResources.MainPage_T2T_AssignCompartmentActionSheetText, AppResources.Global_Cancel, AppResources.Global_Other, null,
                                         productCompartments.Select(c => c.Compartment).ToArray());
+                                    if (compartment == AppResources.Global_Cancel)
+                                        compartment = "";
 
                                     // The action sheet labels blend compartments with a " (blend)"
                                     // suffix; it is stripped so the name matches the stored
@@ -289,7 +291,7 @@ namespace obbeRa.ViewModels
 
                                 var validAmt = qtyPromptResult.Ok &&
                                                (string.IsNullOrWhiteSpace(qtyPromptResult.Text) ||
-                                                double.TryParse(qtyPromptResult.Text.Trim(), out _));
+                                                double.TryParse(qtyPromptResult.Text.Trim(), out var enteredQty) && enteredQty >= 0);
                                 if (validAmt)
                                 {
                                     break;
@@ -297,7 +299,7 @@ namespace obbeRa.ViewModels
                             }
 
                             // Empty input allocates everything still unallocated. A negative entry
-                            // passes through Math.Min unchanged and raises qtyLeft.
+                            // is refused by the prompt above.
                             if (qtyPromptResult.Text.Trim() == "")
                                 qty = qtyLeft;
                             else
