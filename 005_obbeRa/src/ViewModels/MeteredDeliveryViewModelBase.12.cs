@@ -63,9 +63,9 @@ namespace obbeRa.ViewModels
 
         protected override async Task<bool> FinalizePodAsync(bool forceEndingValue = false)
         {
-            // Stops only when question validation fails and the asset filling also passes the
-            // required-count check; if either of those gives way, finalizing continues.
-            if (!await RemoveInvalidQuestionsAsync() && !AssetFillingLacksRequiredCount())
+            // Stops when question validation fails or the asset filling lacks the required
+            // count; only when both pass does finalizing continue.
+            if (!await RemoveInvalidQuestionsAsync() || AssetFillingLacksRequiredCount())
             {
                 return false;
             }
@@ -136,9 +136,9 @@ namespace obbeRa.ViewModels
                 //SignaturePad will not be drawn and we can skip this step.
                 string topazOutput = null;
 
-                // The null-coalescing makes topazOutput never null here, so the failure alert
-                // below is never reached and an unsigned capture goes ahead as an empty string.
-                topazOutput = (await _topazSignatureService.CaptureSignatureAsync(displayText?.Split('\n').ToList(), _settingsService.AutoReliableSignCaptureDelay)) ?? string.Empty;
+                // A failed capture returns null; it alerts the user unless ending is forced, in
+                // which case it goes ahead as an empty string.
+                topazOutput = await _topazSignatureService.CaptureSignatureAsync(displayText?.Split('\n').ToList(), _settingsService.AutoReliableSignCaptureDelay);
 
                 if (topazOutput == null)
                 {
@@ -147,6 +147,7 @@ namespace obbeRa.ViewModels
                         await userPrompts.AlertAsync(AppResources.Topaz_SignatureCaptureFailed, AppResources.Global_Failed);
                         return false;
                     }
+                    topazOutput = string.Empty;
                 }
                 // Closing must run before the file is generated because it creates the ticket
                 // number that the PDF file name uses.
