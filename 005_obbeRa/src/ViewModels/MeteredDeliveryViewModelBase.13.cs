@@ -395,7 +395,7 @@ namespace obbeRa.ViewModels
                         // requirement. This check runs before the sign clamp below.
                         if (_requirePhotoForZeroFill && Math.Abs(fillingRecord.Quantity) < 0.2)
                         {
-                            await GetZeroFillAssetPhoto(fillingRecord).ConfigureAwait(false);
+                            await GetZeroFillAssetPhoto(fillingRecord);
                         }
 
                         // Save fill record
