@@ -37,8 +37,9 @@ namespace obbeRa.ViewModels
         #region Asset Filling
         /// <summary>
         /// Loops until a no-fill photo is captured and saved, so the driver cannot leave this step
-        /// without a photo. Only the camera cancel and the reason dialogs return to the camera.
-        /// Capture errors show an alert and then retry the camera.
+        /// without a photo unless the device cannot take pictures. Only the camera cancel and the
+        /// reason dialogs return to the camera. Capture errors show an alert and then retry the
+        /// camera, except an unsupported camera, which ends the step.
         /// </summary>
         private async Task GetZeroFillAssetPhoto(AssetFillingRecord fillingRecord)
         {
@@ -76,6 +77,7 @@ namespace obbeRa.ViewModels
                         AppResources.Global_Ok);
 
                     instrumentation.Error($"Capture asset images: 'take picture' is not supported on this device (asset={CurrentAssetFillingRecord.AssetId}): {fnsEx.Message}");
+                    return;
                 }
                 catch (PermissionException pEx)
                 {
@@ -118,16 +120,15 @@ namespace obbeRa.ViewModels
                             // from being added again on a retry or on a later asset.
                             if (!_noFillReasonCodes.Contains(AppResources.Global_Other)) _noFillReasonCodes.Add(AppResources.Global_Other);
 
-                            // After ConfigureAwait(false) the rest of this block may run off the
-                            // main thread.
-                            await Task.Delay(250).ConfigureAwait(false);
+                            // The rest of this block stays on the main thread.
+                            await Task.Delay(250);
 
                             noFillReasonCode = await userDialogs.ActionSheetAsync(
                                 "Why did you not fill this unit?",
                                 AppResources.Global_Cancel,
                                 null,
                                 null,
-                                _noFillReasonCodes.ToArray()).ConfigureAwait(false);
+                                _noFillReasonCodes.ToArray());
 
                             // Cancelling the reason sends the driver back to retake the photo. The
                             // photo just taken is discarded.
