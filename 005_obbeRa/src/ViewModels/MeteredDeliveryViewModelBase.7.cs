@@ -39,7 +39,7 @@ namespace obbeRa.ViewModels
         {
             // The backorder can only cover what is still unfilled, never below zero. For example,
             // 100 ordered with 70 filled allows up to 30; with 120 filled it allows 0.
-            var maxAllowableBackorder = Math.Max(0, _orderedQty - AssetFillingTotal);
+            var maxAllowableBackorder = Math.Max(0, Math.Abs(_orderedQty) - Math.Abs(AssetFillingTotal));
             IPromptResult result = await userPrompts.PromptAsync(
                 AppResources.DeliveryPage_BackorderQuantityPromptText,
                 AppResources.Global_Backorder,
@@ -125,7 +125,7 @@ namespace obbeRa.ViewModels
 
             //  Items from here on are validation against quantities.
             //  Validate backorder quantity
-            double totalFilled = Math.Max(0, _orderedQty - this.AssetFillingRecords.Sum(r => r.Quantity));
+            double totalFilled = Math.Max(0, orderedQtyAbs - Math.Abs(this.AssetFillingRecords.Sum(r => r.Quantity)));
             // This repeats the limit from ValidateBackorderQuantityAndLevel against the current
             // filling records, since records may have changed after the backorder was entered.
             if (_backorderQty > totalFilled)
