@@ -44,12 +44,16 @@ namespace obbeRa.ViewModels
             {
                 if (CompartmentRequired)
                 {
+                    var compartmentHandled = true;
+
                     try
                     {
                         // A barcode that selects a compartment is consumed here and never treated
                         // as an asset.
                         if (TrySetCompartment(barcode.Trim(), forceCompartmentRefresh))
                             return;
+
+                        compartmentHandled = false;
                     }
                     catch (NoCompatibleInventoryException e)
                     {
@@ -150,10 +154,12 @@ namespace obbeRa.ViewModels
                     }
                     finally
                     {
-                        // Runs after every path through the compartment handling, including the
-                        // early return on a successful compartment set and each handled exception.
+                        // Signals completion after every path through the compartment handling,
+                        // including the early return on a successful compartment set and each
+                        // handled exception, but not when the barcode falls through to asset setup.
                         // Exceptions of other types still propagate after this runs.
-                        OnBarcodeProcessed();
+                        if (compartmentHandled)
+                            OnBarcodeProcessed();
                     }
                 }
 
@@ -209,6 +215,12 @@ namespace obbeRa.ViewModels
 
                 if (UseAutoMeters)
                     result = await PrepareMetersForNewBarcode();
+
+                if (!result)
+                {
+                    OnBarcodeProcessed();
+                    return;
+                }
 
                 // The comparison ignores case under the current culture, so barcodes differing
                 // only in letter case count as the same asset.
