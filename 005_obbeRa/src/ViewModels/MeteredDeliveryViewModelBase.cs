@@ -276,9 +276,9 @@ namespace obbeRa.ViewModels
                 IsBusy = true;
                 // An unchanged entry is ignored, so leaving the field without editing it does not
                 // handle the same compartment again. _lastCompartmentString is set by
-                // CompartmentFocusedCommand, and this call throws if the field was never focused
+                // CompartmentFocusedCommand, and is null if the field was never focused
                 // first.
-                if (_lastCompartmentString.Equals(compartment))
+                if (string.Equals(_lastCompartmentString, compartment))
                 {
                     IsBusy = false;
                     return;
@@ -287,8 +287,9 @@ namespace obbeRa.ViewModels
                 if (string.IsNullOrWhiteSpace(compartment))
                 {
                     // Blank input is not handled. Raising the change makes the field show the
-                    // bound compartment again. IsBusy stays set on this path.
+                    // bound compartment again. IsBusy is cleared on this path.
                     RaisePropertyChanged(nameof(CompartmentString));
+                    IsBusy = false;
                 }
                 else
                 {
@@ -436,7 +437,7 @@ namespace obbeRa.ViewModels
         /// </summary>
         private async Task<bool> CanPickAsset(Asset asset)
         {
-            if (!asset.AssetType.Equals("transient", StringComparison.OrdinalIgnoreCase))
+            if (!string.Equals(asset.AssetType, "transient", StringComparison.OrdinalIgnoreCase))
             {
                 //We need to know how many have been picked already for this order
                 if (_maxPickLimit > 0)
