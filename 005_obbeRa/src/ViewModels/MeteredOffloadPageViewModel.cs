@@ -374,13 +374,18 @@ namespace obbeRa.ViewModels
                     destination = DestinationInvLocation;
             }
 
+            // Without a source location there is nothing to book against, so the total stays
+            // pending.
+            if (SourceInvLocation == null)
+                return;
+
             using (userDialogs.Loading($"{AppResources.Global_Working}..."))
             {
                 IInventoryManager manager = App.IocContainer.Resolve<IInventoryManager>(InventoryWorkType);
                 // Only the offload work type needs a destination; other work types reach here with
                 // a null destination, passed through as a null location id. SourceInvLocation
-                // comes from InitializeAsync and can be null if no location matches the trip
-                // asset, in which case this throws.
+                // comes from InitializeAsync and is checked above, since it can be null if no
+                // location matches the trip asset.
                 Models.DataModel.InventoryTxn txn = manager.BuildTransaction(ItemRefId, SourceInvLocation.InventoryLocationRefId, destination?.InventoryLocationRefId, (double)DeliveryTotal, _referenceNumber, null, null, null, Register?.RegisterNumber, _startTotalizer, _stopTotalizer);
                 manager.ExecuteTransaction(txn);
                 // Clear the pending flag and the total together, so a second call for the same
