@@ -325,6 +325,7 @@ namespace obbeRa.ViewModels
                     if (assetTypeList.Count == 1)
                     {
                         AssetType = assetTypeList.First();
+                        userDialogs.HideLoading();
                         IsBusy = false;
                         return;
                     }
