@@ -105,7 +105,9 @@ namespace obbeRa.ViewModels
 				.ObservesProperty(() => CanSplitDelivery)
 				.ObservesProperty(() => CanDeliverDropSale)
 				.ObservesProperty(() => CanSubstituteDelivery)
-				.ObservesProperty(() => CanFillOutForms);
+				.ObservesProperty(() => CanFillOutForms)
+				.ObservesProperty(() => CanEdit)
+				.ObservesProperty(() => IsBulk);
 
 			// Runs MarkNotDelivered on the bound item passed as the command parameter, not on this
 			// instance. The parameter must therefore be an OrderDetailViewModel.
