@@ -150,9 +150,9 @@ namespace obbeRa.ViewModels
                 if (UseAutoMeters)
                 {
                     var registers = await GetConnectedRegisters();
-                    // An empty register list ends the transfer here, without navigating and
+                    // A missing or empty register list ends the transfer here, without navigating and
                     // without running the decline handler.
-                    if (registers != null && !registers.Any())
+                    if (registers == null || !registers.Any())
                     {
                         return;
                     }
