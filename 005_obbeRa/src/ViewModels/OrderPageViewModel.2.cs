@@ -507,10 +507,10 @@ namespace obbeRa.ViewModels
             substitute.OriginalItemDesc = string.IsNullOrEmpty(substitute.OriginalItemDesc) ? substitute.ItemDesc : substitute.OriginalItemDesc;
             substitute.OriginalItemGroupName = string.IsNullOrEmpty(substitute.OriginalItemGroupName) ? substitute.ItemGroupName : substitute.OriginalItemGroupName;
             substitute.OriginalItemSubGroupName = string.IsNullOrEmpty(substitute.OriginalItemSubGroupName) ? substitute.ItemSubGroupName : substitute.OriginalItemSubGroupName;
-            // When CustomerItemDescription is already set it is replaced with the current
-            // ItemDesc, and when it is empty it stays empty; this runs before ItemDesc is
+            // An empty CustomerItemDescription takes the current ItemDesc, and a non-empty one
+            // is kept; this runs before ItemDesc is
             // overwritten below, so any value written here is the pre-substitution description.
-            substitute.CustomerItemDescription = string.IsNullOrEmpty(substitute.CustomerItemDescription) ? substitute.CustomerItemDescription : substitute.ItemDesc;
+            substitute.CustomerItemDescription = string.IsNullOrEmpty(substitute.CustomerItemDescription) ? substitute.ItemDesc : substitute.CustomerItemDescription;
             // An empty CustomerItemNo takes the pre-substitution ItemID; a non-empty one is
             // replaced by ResolvedItemId, read before ItemID changes below.
             substitute.CustomerItemNo = string.IsNullOrEmpty(substitute.CustomerItemNo) ? substitute.ItemID : substitute.ResolvedItemId;
