@@ -20,8 +20,8 @@ namespace obbeRa.ViewModels
 		/// <summary>
 		/// Completion flow: capture short-delivery reasons, validate the stop, enforce photos, take
 		/// an optional status code, record unfilled customer tanks, price the order, then open the
-		/// summary. Any cancel or failed prompt returns early with nothing completed; some of those
-		/// early returns leave IsBusy and _isCompleting as they were.
+		/// summary. Any cancel or failed prompt returns early with nothing completed; those early
+		/// returns clear IsBusy but leave _isCompleting as it was.
 		/// </summary>
 		private async Task CompleteOrder()
 		{
@@ -90,6 +90,7 @@ namespace obbeRa.ViewModels
 								{
 									if (underDeliverReason.Equals(AppResources.Global_Other, StringComparison.OrdinalIgnoreCase))
 									{
+										this.IsBusy = false;
 										return;
 									}
 								}
@@ -275,6 +276,7 @@ namespace obbeRa.ViewModels
 							{
 								if (noFillReason.Equals(AppResources.Global_Other, StringComparison.OrdinalIgnoreCase))
 								{
+									this.IsBusy = false;
 									return;
 								}
 							}
