@@ -159,9 +159,7 @@ namespace obbeRa.ViewModels
 
         public void FilterResults()
         {
-            // With no results, Orders is left as it was, so it may still be null before the first
-            // search.
-            if (_all != null && _all.Count > 0)
+            if (_all != null)
             {
                 if (String.IsNullOrWhiteSpace(_filter))
                 {
@@ -205,9 +203,11 @@ namespace obbeRa.ViewModels
                     var location = new Position() { Latitude = 0, Longitude = 0 };
                     if (SearchNearby)
                         location = await gpsManager.GetLocationAsync(10000);
-                    // Results are appended to _all and never cleared here, so repeated searches
-                    // add to the earlier results.
-                    foreach (var order in await solneRenAPI.SearchForOrders(location))
+                    // Earlier results are replaced once the new search returns, so repeated
+                    // searches do not add to them.
+                    var results = await solneRenAPI.SearchForOrders(location);
+                    _all.Clear();
+                    foreach (var order in results)
                         _all.Add(App.IocContainer.Resolve<OrderSearchResultViewModel>(new ParameterOverride("order", order)));
                 }
                 catch (Exception ex)
