@@ -738,7 +738,7 @@ namespace obbeRa.ViewModels.Popups
                         {
                             // availableQuantity is the total already recorded in this compartment
                             // across all products with quantity above zero.
-                            var availableQuantity = _compartmentsInUse?.Where((CompartmentViewModel c) => c.Compartment == compId && c.Quantity > 0)
+                            var availableQuantity = _compartmentsInUse?.Where((CompartmentViewModel c) => string.Equals((c.Compartment ?? "").Trim(), compId, StringComparison.OrdinalIgnoreCase) && c.Quantity > 0)
                                                                       .Sum((CompartmentViewModel c) => c.Quantity) ?? 0;
 
                             // This item's previous gross quantity is subtracted so an edit is not
