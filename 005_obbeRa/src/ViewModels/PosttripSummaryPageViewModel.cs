@@ -672,8 +672,8 @@ namespace obbeRa.ViewModels
                         // The inventory snapshot is queued and the trip end is sent off the UI
                         // thread. The returned bool becomes this method's result, so when the
                         // server call returns false, EndTripCommandHandler neither clears the
-                        // session nor navigates to login, even though the trip was already saved
-                        // locally and later steps here still run.
+                        // session nor navigates to login, and the later steps here are skipped,
+                        // although the trip was already saved locally.
                         bool endTripResult = await Task.Run(() =>
                         {
                             pODHelpers.EnqueueInventorySnapshot("POSTTRIP", _trip.TripRefId);
@@ -683,6 +683,12 @@ namespace obbeRa.ViewModels
 
                         odometerIsValid = endTripResult;
 
+                    }
+
+                    if (!odometerIsValid)
+                    {
+                        await userPrompts.AlertAsync(AppResources.PosttripSummaryPage_EndTripErrorAlertText);
+                        return false;
                     }
 
                     // The shift print runs only after the upload sync succeeded and the trip end
