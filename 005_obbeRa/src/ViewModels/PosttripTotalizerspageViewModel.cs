@@ -211,9 +211,9 @@ namespace obbeRa.ViewModels
 
             if (parameters.TryGetValue("totalizers", out List<TotalizerViewModel> totalizers))
             {
-                // The copy is built from the current, still-empty Totalizers collection, not from
-                // the passed "totalizers" list, so MeterCount here takes the count of that copy.
-                Totalizers = new ObservableCollection<TotalizerViewModel>(Totalizers);
+                // The copy is built from the passed "totalizers" list, so MeterCount here takes
+                // the count of that copy.
+                Totalizers = new ObservableCollection<TotalizerViewModel>(totalizers);
                 MeterCount = Totalizers.Count;
             }
             else
@@ -769,7 +769,7 @@ namespace obbeRa.ViewModels
                         // A Wi-Fi mismatch sends the driver back to the previous page with the
                         // original parameters.
                         await navigationService.GoBackAsync(originalParams); //move back if metered vehicle
-                        return false;
+                        return true;
                     }
                     catch (Exception e)
                     {
