@@ -200,13 +200,21 @@ namespace obbeRa.ViewModels
                 // Inventory loading runs off the UI thread behind a loading dialog. InventoryList
                 // is replaced only at the end of InitializeInventory, so until then it is the
                 // empty collection set in InitializeAsync.
-                Task.Run(() =>
+                try
                 {
-                    using (userDialogs.Loading(AppResources.Global_Loading + "..."))
+                    await Task.Run(() =>
                     {
-                        InitializeInventory((PretripInventoryDTO)parameters["inventory"]);
-                    }
-                });
+                        using (userDialogs.Loading(AppResources.Global_Loading + "..."))
+                        {
+                            InitializeInventory((PretripInventoryDTO)parameters["inventory"]);
+                        }
+                    });
+                }
+                catch (Exception ex)
+                {
+                    this.instrumentation.Verbose($"Could not load pre-trip inventory: {ex}", "MOBILE");
+                    await userPrompts.AlertAsync(ex.Message, AppResources.Global_Error);
+                }
             }
         }
 
@@ -324,12 +332,14 @@ namespace obbeRa.ViewModels
             _originalInventory = new List<InventoryViewModel>();
 
             Dictionary<string, bool> bulkCache = new Dictionary<string, bool>();
+            bool anyBolRequired = false;
             foreach (var item in inventory.Inventory)
             {
-                // Reassigned on every item, so after the loop _requireBol holds the answer for the
-                // last item's group only. The checks below read it as it stands for the current
+                // Reassigned on every item; after the loop _requireBol is true when any item's
+                // group requires a BOL. The checks below read it as it stands for the current
                 // item.
                 _requireBol = podHelpers.IsBOLRequired(_vehicleRefId ?? Guid.Empty, item.itemGroup);
+                anyBolRequired |= _requireBol;
                 _originalInventory.Add(new InventoryViewModel(item));
                 database.SaveItem(new ProductDTO
                 {
@@ -398,10 +408,8 @@ namespace obbeRa.ViewModels
                             bolQtyMatch &= _asset.Compartments.Select(c => c.CompartmentId.ToLowerInvariant()).Union(itemCompartments.Select(c => c.Location.ToLowerInvariant())).Count() == _asset.Compartments.Count;
                             foreach (var cQty in itemCompartments.GroupBy(c => c.Location.ToLowerInvariant()))
                             {
-                                // The group key is lowercased but compared case-sensitively here,
-                                // so a vehicle compartment ID with capitals never matches and
-                                // marks the item as mismatched.
-                                var compartment = _asset.Compartments.FirstOrDefault(c => c.CompartmentId.Equals(cQty.Key));
+                                // The group key is lowercased, so it is compared ignoring case.
+                                var compartment = _asset.Compartments.FirstOrDefault(c => c.CompartmentId.Equals(cQty.Key, StringComparison.OrdinalIgnoreCase));
                                 if (compartment == null)
                                 {
                                     bolQtyMatch = false;
@@ -456,6 +464,7 @@ namespace obbeRa.ViewModels
                     inv.Add(i);
                 }
             }
+            _requireBol = anyBolRequired;
             RaisePropertyChanged("CanProceed");
             // A truck that arrives preloaded but fails validation must still be editable, or Next
             // could never turn on.
@@ -703,18 +712,19 @@ namespace obbeRa.ViewModels
                                 }
                             }
 
-                            // This recomputes the screen-wide flag from this item's group and the
-                            // driver's answer, so it affects checks for all items afterwards.
-                            _requireBol =
+                            // This item's BOL tracking comes from its group and the driver's
+                            // answer; the screen-wide flag is only ever turned on by it.
+                            var requireItemBol =
                                 podHelpers.IsBOLRequired(_vehicleRefId ?? Guid.Empty, item.ItemGroupName);
-                            if (!_requireBol)
+                            if (!requireItemBol)
                             {
-                                _requireBol = await userDialogs.ConfirmAsync(AppResources.PretripInventoryAdjustmentPage_TrackBOLPromptText,
+                                requireItemBol = await userDialogs.ConfirmAsync(AppResources.PretripInventoryAdjustmentPage_TrackBOLPromptText,
                                                       AppResources.PretripInventoryAdjustmentPage_TrackBOLPromptTitle,
                                                       AppResources.Global_Yes, AppResources.Global_No);
                             }
 
-                            if (_requireBol)
+                            _requireBol |= requireItemBol;
+                            if (requireItemBol)
                             {
                                 database.ClearBols(obj.ItemRefID);
                                 obj.BolInventory.Clear();
@@ -851,6 +861,12 @@ namespace obbeRa.ViewModels
                 // A product that was already on the truck at load time reuses its original view
                 // model. A new one needs the vehicle's inventory location, and without it nothing
                 // is added.
+                var listed = InventoryList.FirstOrDefault(i => i.Data.ItemRefID == dto.ItemRefId);
+                if (listed != null)
+                {
+                    await HandleAdjustInventoryCommand(listed.Data);
+                    return;
+                }
                 var newInv = _originalInventory.FirstOrDefault(i => i.ItemRefID == dto.ItemRefId);
                 if (newInv == null)
                 {
