@@ -457,8 +457,8 @@ namespace obbeRa.ViewModels
                             }
                             var blendedAmountResult = await userDialogs.PromptAsync(string.Format(AppResources.PretripSummaryPage_BuildLoads_BlendPromptTextFormat, tripItem.qty, tripItem.uom, tripItem.name, blend.FromItem.Description), AppResources.StopListPage_AddLoad_EnterAmountPromptTitle, AppResources.Global_Ok, AppResources.Global_Cancel, inputType: InputType.DecimalNumber);
                             double blendedAmount = 0;
-                            // stockAmount is still 0 here, so the base-product line below always
-                            // gets pcs 0; it is set only after that line is added.
+                            // stockAmount is still 0 here; it is set only after the base-product
+                            // line is added.
                             double stockAmount = 0;
                             // Cancel or text that isn't a number falls back to the unblended item,
                             // so one bad entry never drops a product from the load.
@@ -467,7 +467,7 @@ namespace obbeRa.ViewModels
                                 resolvedProductsOnTrip.Add(tripItem);
                                 continue;
                             }
-                            resolvedProductsOnTrip.Add(new TripItem { refId = blend.FromItem.ItemRefId, productCode = blend.FromItem.ItemId, uom = blend.FromItem.Uom, name = blend.FromItem.Description, mult = 1.0, itemGroup = blend.FromItem.ItemGroupName, qty = blendedAmount, pcs = stockAmount });
+                            resolvedProductsOnTrip.Add(new TripItem { refId = blend.FromItem.ItemRefId, productCode = blend.FromItem.ItemId, uom = blend.FromItem.Uom, name = blend.FromItem.Description, mult = 1.0, itemGroup = blend.FromItem.ItemGroupName, qty = blendedAmount, pcs = blendedAmount });
 
                             // The added product makes up the rest of the ordered quantity.
                             // Example: 1000 ordered with 800 of the base product entered gives 200
