@@ -418,10 +418,10 @@ namespace obbeRa.ViewModels
                     continue;
                 }
 
-                var result = await userDialogs.ConfirmAsync(string.Format(AppResources.PretripTotalizersPage_TotalizerMismatchConfirmTextFormat.UnescapeFormattingCharacters(), tot.MeterId, tot.Totalizer.Value, prevTot.totalizer),
+                var result = await userDialogs.ConfirmAsync(string.Format(AppResources.PretripTotalizersPage_TotalizerMismatchConfirmTextFormat.UnescapeFormattingCharacters(), tot.MeterId, tot.Totalizer.GetValueOrDefault(), prevTot.totalizer),
                     AppResources.PretripTotalizersPage_TotalizerMismatchConfirmTitle, AppResources.Global_Yes, AppResources.Global_No);
 
-                database.CreateAuditRecord($"Driver responded '{(result ? "Yes" : "No")}' when asked if mismatched totalizer value for register {prevTot.registerNumber} on truck {_vehicle.AssetID} for trip {originalParams[AppConstants.NavParamKey_tripCode]} is correct: current={tot.Totalizer.Value:F1}; previous={prevTot.totalizer:F1}",
+                database.CreateAuditRecord($"Driver responded '{(result ? "Yes" : "No")}' when asked if mismatched totalizer value for register {prevTot.registerNumber} on truck {_vehicle.AssetID} for trip {originalParams[AppConstants.NavParamKey_tripCode]} is correct: current={tot.Totalizer.GetValueOrDefault():F1}; previous={prevTot.totalizer:F1}",
                         AppConstants.g_AUDITTYPE_DRIVER_RESPONSE, LogLevel.Info, (Guid) originalParams["tripRefId"], "Trip");
 
                 // Every mismatched manual entry is asked about, even after a No, so each answer is
@@ -431,7 +431,7 @@ namespace obbeRa.ViewModels
                 if (result)
                 {
                     database.CreateAuditRecord($"The Totalizer entered for meter {tot.MeterId} on truck {originalParams[AppConstants.NavParamKey_primaryVehicle]} for trip {originalParams[AppConstants.NavParamKey_tripCode]}" +
-                                               $" is different from the previous totalizer for meter {tot.MeterId} on this truck: current={tot.Totalizer.Value:F1}; previous={prevTot.totalizer:F1}",
+                                               $" is different from the previous totalizer for meter {tot.MeterId} on this truck: current={tot.Totalizer.GetValueOrDefault():F1}; previous={prevTot.totalizer:F1}",
                             "TOTALIZER_VALIDATION", LogLevel.Warning, new Guid(originalParams["tripRefId"].ToString()), "Trip");
                 }
             }
@@ -790,7 +790,7 @@ namespace obbeRa.ViewModels
                     // On a WiFi mismatch the driver is sent back to the previous page instead of
                     // being shown this page.
                     await navigationService.GoBackAsync(originalParams);
-                    return false;
+                    return true;
                 }
                 catch (Exception ex)
                 {
