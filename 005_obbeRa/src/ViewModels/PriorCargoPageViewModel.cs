@@ -114,7 +114,7 @@ namespace obbeRa.ViewModels
                     await userPrompts.AlertAsync(AppResources.PriorCargoPage_CannotAddCompartmentsAlertText, AppResources.Global_Warning, AppResources.Global_Ok);
                     return;
                 }
-                var popupResult = await popupService.ShowPopupAsync("PriorCargoAddCompartmentPopup", new PopupParameters()).ConfigureAwait(false);
+                var popupResult = await popupService.ShowPopupAsync("PriorCargoAddCompartmentPopup", new PopupParameters());
                 // cancelled
                 if (!popupResult.Parameters.TryGetValue<NewCompartment>("compartment", out var arg))
                     return;
@@ -486,7 +486,7 @@ namespace obbeRa.ViewModels
             foreach (var item in Compartments.SelectMany(c => c.Products).ToArray())
             {
                 // Products in the default compartment are not saved as compartment inventory.
-                if (item.Compartment.Equals(AppResources.Global_Default))
+                if (item.Compartment.Equals(AppResources.Global_Default, StringComparison.OrdinalIgnoreCase))
                     continue;
                 
                 var ci = new Models.DataModel.CompartmentInventory()
@@ -910,7 +910,7 @@ namespace obbeRa.ViewModels
             this.RaisePropertyChanged("CanAddCompartment");
         }
 
-        public override void OnNavigatedTo(INavigationParameters parameters)
+        public override async void OnNavigatedTo(INavigationParameters parameters)
         {
             base.OnNavigatedTo(parameters);
             // coming back from the product search with a new item
@@ -943,16 +943,24 @@ namespace obbeRa.ViewModels
             this.CanZeroOutInventory = this.CanZeroOutInventory && this.CanAdjustInventory;
                 
             // Loading runs on a background thread behind a loading indicator.
-            Task.Run(() => {
-                using (this.userDialogs.Loading($"{AppResources.Global_Loading}..."))
-                {
-                    if (parameters.TryGetValue("inventory", out _pretripInventory))
+            try
+            {
+                await Task.Run(() => {
+                    using (this.userDialogs.Loading($"{AppResources.Global_Loading}..."))
                     {
-                        InitializeInventory(_pretripInventory);
+                        if (parameters.TryGetValue("inventory", out _pretripInventory))
+                        {
+                            InitializeInventory(_pretripInventory);
+                        }
                     }
-                }
-                
-            });
+                    
+                });
+            }
+            catch (Exception ex)
+            {
+                this.instrumentation.Verbose($"Could not load pre-trip inventory: {ex}");
+                await userPrompts.AlertAsync(ex.Message, AppResources.Global_Error);
+            }
         }
         
         private bool CanAddItemToCompartment(PriorCargoCompartmentViewModel compartment)
@@ -962,7 +970,7 @@ namespace obbeRa.ViewModels
                 return false;
             }
             // The default compartment always accepts items and skips the bulk checks below.
-            if (compartment.CompartmentName == AppResources.Global_Default)
+            if (string.Equals(compartment.CompartmentName, AppResources.Global_Default, StringComparison.OrdinalIgnoreCase))
             {
                 return true;
             }
