@@ -190,7 +190,7 @@ namespace obbeRa.ViewModels
 
         public void FilterResults()
         {
-            if (_all != null && _all.Count > 0)
+            if (_all != null)
             {
                 if (string.IsNullOrWhiteSpace(_filter))
                 {
