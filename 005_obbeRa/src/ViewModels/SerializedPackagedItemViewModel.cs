@@ -127,10 +127,10 @@ namespace obbeRa.ViewModels
             });
             if (promptResult.Ok)
             {
-                // Any text that parses as an int is accepted, including 0 and negative numbers.
-                // The alert shows only for empty, non-numeric or out-of-range text, and then the
-                // old quantity stays.
-                if (Int32.TryParse(promptResult.Text, out int newLotQuantity))
+                // Only text that parses as an int greater than 0 is accepted.
+                // The alert shows for empty, non-numeric, out-of-range, zero or negative text,
+                // and then the old quantity stays.
+                if (Int32.TryParse(promptResult.Text, out int newLotQuantity) && newLotQuantity > 0)
                     LotQuantity = newLotQuantity;
                 else
                     await this.userPrompts.AlertAsync(AppResources.SerializedPackagedDeliveryPage_ZeroQuantityAlertText, AppResources.SerializedPackagedDeliveryPage_EmptyBatchValueAlertTitle);
