@@ -459,7 +459,11 @@ namespace obbeRa.ViewModels
         {
             if (String.IsNullOrEmpty(meterUrl)) meterUrl = "None";
             SelectedObcOption = ObcOptions.FirstOrDefault(o => o.IpAdress == meterUrl);
-            if (SelectedObcOption == null) SelectedObcOption = ObcOptions.FirstOrDefault(o => o.Description.StartsWith(AppResources.Global_Other));
+            if (SelectedObcOption == null)
+            {
+                SelectedObcOption = ObcOptions.FirstOrDefault(o => o.Description.StartsWith(AppResources.Global_Other));
+                MeterAddress = meterUrl;
+            }
         }
 
         public override void OnNavigatedFrom(INavigationParameters parameters)
@@ -1051,11 +1055,11 @@ namespace obbeRa.ViewModels
             if (proceed)
             {
                 var oldSSID = appSettings.SSID;
-                appSettings.SSID = _ssid.Trim();
-                appSettings.TruckName = _truckName.Trim();
+                appSettings.SSID = (_ssid ?? "").Trim();
+                appSettings.TruckName = (_truckName ?? "").Trim();
                 appSettings.WPAKey = (_wpaKey ?? "").Trim();
                 appSettings.ServerURL = _syncUrl.Trim();
-                appSettings.ChatTokenURL = _chatUrl.Trim();
+                appSettings.ChatTokenURL = (_chatUrl ?? "").Trim();
                 appSettings.UseDefaultURL = _useDefaultUrls;
                 appSettings.MeterURL = _meterUrl.Trim();
                 // Convert.ToInt32 rounds halves to even, so 2.5 gives 2 and 3.5 gives 4. Null is
