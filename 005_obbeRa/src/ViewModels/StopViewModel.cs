@@ -138,6 +138,8 @@ namespace obbeRa.ViewModels
             if (IsBusy) return;
 
             this.IsBusy = true;
+            try
+            {
 
             List<string> buttons = new List<string>();
             if (CanGoManual) buttons.Add(AppResources.StopViewModel_Menu_DeliverManually);
@@ -224,9 +226,12 @@ namespace obbeRa.ViewModels
 
             // Wait half a second before releasing the IsBusy flag. This keeps the command from firing repeatedly.
             await Task.Delay(500);
-            // Reached only if no handler above throws; an exception would leave IsBusy true and
-            // keep both commands disabled.
-            this.IsBusy = false;
+            }
+            finally
+            {
+                // Reached even if a handler above throws, so both commands are enabled again.
+                this.IsBusy = false;
+            }
         }
 
         /// <summary>
@@ -237,9 +242,10 @@ namespace obbeRa.ViewModels
         {
             Order order = database.GetOrder(RefId, false);
             Order newOrder = null;
+            bool cancelled = false;
 
             using (var ld = userDialogs.Loading(AppResources.StopViewModel_AppendingOrderLoadingText + "...",
-                () => { newOrder = null; }, AppResources.Global_Cancel, true))
+                () => { cancelled = true; newOrder = null; }, AppResources.Global_Cancel, true))
             {
                 try
                 {
@@ -251,6 +257,8 @@ namespace obbeRa.ViewModels
                     });
 
                     newOrder = await t;
+                    if (cancelled)
+                        newOrder = null;
                 }
                 catch
                 {
