@@ -254,9 +254,9 @@ namespace obbeRa.ViewModels {
         protected void RefreshVehicleFillingCounts() {
             var customerAssetRefIdList = database.GetCustomerAssets(_customerRefId).Select(a => a.AssetRefId).ToList();
             var filledAssetCount = AssetFillingRecords.Select(w => w.AssetRefId).Distinct().Count();
-            // This counts filling records, not distinct assets, for customer-owned tanks.
+            // This counts distinct filled assets that are customer-owned tanks.
             // Transient tanks are the filled assets not owned by this customer.
-            var transientAssetCount = AssetFillingRecords.Count(f => customerAssetRefIdList.Contains(f.AssetRefId));
+            var transientAssetCount = AssetFillingRecords.Select(w => w.AssetRefId).Distinct().Count(id => customerAssetRefIdList.Contains(id));
             // Remaining customer tanks exclude every asset already filled on this delivery.
             var availableAssetCount = podHelpers.GetUndeliveredAssets(_customerRefId, _detail.ItemSubGroupName, AssetFillingRecords.Select(w => w.AssetRefId).Distinct()).Count();
 
@@ -292,7 +292,7 @@ namespace obbeRa.ViewModels {
 
         /// <summary>
         /// True only when a tank is selected and both the before and after readings evaluate to
-        /// zero. A reading that cannot be parsed also counts as empty.
+        /// zero. A reading that cannot be parsed counts as not empty, so it is still validated.
         /// </summary>
         public bool IsEmpty {
             get {
@@ -300,7 +300,7 @@ namespace obbeRa.ViewModels {
                     return !(CurrentAsset is null) && GetReadingValueFromString(BuildReadingString(BeforeReadingString, BeforeFraction)).Equals(0) &&
                            GetReadingValueFromString(BuildReadingString(AfterReadingString, AfterFraction)).Equals(0);
                 } catch (FormatException) {
-                    return true;
+                    return false;
                 }
             }
         }
@@ -389,8 +389,8 @@ namespace obbeRa.ViewModels {
         }
 
         /// <summary>
-        /// Any parse failure yields 0, so a bad reading is indistinguishable from a zero reading to
-        /// callers.
+        /// Any parse failure throws a FormatException, so callers can tell a bad reading from a
+        /// zero reading.
         /// </summary>
         private double GetReadingValueFromString(string readingString) {
             try {
@@ -398,8 +398,8 @@ namespace obbeRa.ViewModels {
                     !readingString.Contains(CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator) ?
                         readingString.ParseDoubleFromString() :
                         double.Parse(readingString.Trim());
-            } catch {
-                return 0;
+            } catch (Exception ex) {
+                throw new FormatException(ex.Message, ex);
             }
         }
 

@@ -25,7 +25,8 @@ namespace obbeRa.ViewModels
         /// Closes out the current asset and clears the entry fields so the next scan starts fresh.
         /// When forceEndingValue is set and the current asset has a new fill record, it first
         /// records a stick reading. Returns false only when that step throws a
-        /// NullReferenceException, and in that case the fields are left as they were.
+        /// NullReferenceException or finds a before reading that is not a number, and in that
+        /// case the fields are left as they were.
         /// </summary>
         private async Task<bool> ResetForNextAsset(bool forceEndingValue = false)
         {
@@ -37,6 +38,9 @@ namespace obbeRa.ViewModels
                     // check to see if we want to prompt user to provide ending reading
                     double? afterReadingValue = null;
                     var afterReadingValid = false;
+                    // A before reading that is not a number throws here, before the ending
+                    // reading is asked for.
+                    BeforeReading = GetReadingValueFromString(BuildReadingString(BeforeReadingString, BeforeFraction));
 
                     // The ending reading is requested only when the last fill moved fuel. With a
                     // zero quantity, the after reading is set equal to the before reading further
@@ -160,6 +164,11 @@ namespace obbeRa.ViewModels
                         context,
                         _detail.DetailRefId,
                         "OrderDetail");
+                    return false;
+                }
+                catch (FormatException)
+                {
+                    await userPrompts.AlertAsync(AppResources.StickReadingPage_Validation_BeforeNotNumber, AppResources.Global_Invalid);
                     return false;
                 }
             }

@@ -422,9 +422,22 @@ namespace obbeRa.ViewModels
         public bool CanEditBeforeReading => CanShowBeforeReading && _dropsForTank == 0;
         /// <summary>
         /// Delivery fields appear only once the before reading, combined with its fraction, parses
-        /// to a non-zero value. A reading of 0 keeps them hidden.
+        /// to a non-zero value. A reading of 0, or one that does not parse, keeps them hidden.
         /// </summary>
-        public bool CanShowDeliveryInfo => CanShowBeforeReading && GetReadingValueFromString(BuildReadingString(BeforeReadingString, BeforeFraction)) != 0;
+        public bool CanShowDeliveryInfo
+        {
+            get
+            {
+                try
+                {
+                    return CanShowBeforeReading && GetReadingValueFromString(BuildReadingString(BeforeReadingString, BeforeFraction)) != 0;
+                }
+                catch (FormatException)
+                {
+                    return false;
+                }
+            }
+        }
         /// <summary>
         /// Dropping requires delivery info to be showing, a quantity to be entered, a compartment
         /// to be chosen and new deliveries to be allowed. The DropCommand observers below re-check
