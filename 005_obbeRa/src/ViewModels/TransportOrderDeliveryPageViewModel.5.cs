@@ -233,7 +233,7 @@ namespace obbeRa.ViewModels
                             //reply with change reason only valid if "OK"
 
                             //update the asset to equal the result and update the barcode on it to the correct barcode
-                            asset = ex.DuplicateAssets.Single(a => a.AssetBarcode == assetToUse);
+                            asset = ex.DuplicateAssets.First(a => a.AssetBarcode == assetToUse);
 
                             // Logs the event before the barcode is overwritten, so the old barcode
                             // is still available to include in the message.
