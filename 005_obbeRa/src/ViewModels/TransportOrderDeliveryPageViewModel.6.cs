@@ -141,6 +141,10 @@ namespace obbeRa.ViewModels
 								OnBarcodeProcessed();
 							}
 						}
+						else
+						{
+							OnBarcodeProcessed();
+						}
 					}
 					// There is a selected asset, but no selected compartment, so either they scanned another asset
 					// or a compartment
