@@ -74,7 +74,7 @@ namespace obbeRa.ViewModels
                                 if (meterReading > 1000000d)
                                 {
                                     Success = false;
-                                    ForceRetry = true;
+                                    ForceRetry = false;
 
                                     // The raw meter reading is capped at 1000000 before the drop
                                     // quantity is even worked out.
@@ -91,12 +91,12 @@ namespace obbeRa.ViewModels
                                     // which passes every upper-bound check.
                                     var meterQty = Convert.ToDecimal(meterReading - (double)this.MeterStartValue.GetValueOrDefault());
 
-                                    // A single drop above 80000 is rejected and the user is asked
-                                    // again, with the same alert as for an oversized reading.
+                                    // A single drop above 80000 is rejected, with the same alert
+                                    // as for an oversized reading.
                                     if (meterQty > 80000.0m)
                                     {
                                         Success = false;
-                                        ForceRetry = true;
+                                        ForceRetry = false;
 
                                         await userPrompts.AlertAsync(AppResources
                                             .ManualMeteredDeliveryPage_EnterMeterValueTooLargeAlertText,
@@ -116,7 +116,7 @@ namespace obbeRa.ViewModels
                                             if (_maxFillType == "tank")
                                             {
                                                 Success = false;
-                                                ForceRetry = true;
+                                                ForceRetry = false;
 
                                                 if (await userPrompts.ConfirmAsync(string.Format(AppResources.
                                                         MeteredDeliveryPage_AssetOverfillAlertTextFormat,
@@ -324,7 +324,7 @@ namespace obbeRa.ViewModels
                                 // counts are zero, so the delivery counts as complete.
                                 var tanks = this.database.GetCustomerAssets(this._customerRefId)
                                         .Where(a =>
-                                            a.AssetType.Equals("tank", StringComparison.OrdinalIgnoreCase) &&
+                                            string.Equals(a.AssetType, "tank", StringComparison.OrdinalIgnoreCase) &&
                                             a.AssetClass == this._detail.ItemSubGroupName &&
                                             a.LastDeliveredProductId == this._detail.ItemID)
                                         .Select(a => a.AssetRefId)
