@@ -83,6 +83,7 @@ namespace obbeRa.ViewModels
             // The printer setting may have changed since the last visit, so the print button state
             // is re-read here.
             this.RaisePropertyChanged(nameof(CanPrintSummary));
+            (this.PrintSummaryCommand as DelegateCommand)?.RaiseCanExecuteChanged();
         }
 
         /// <summary>
