@@ -93,7 +93,7 @@ namespace obbeRa.ViewModels
 					{ "parentAccountNumber", this._assetGroupingKey },
 					{ "assetClass", this._assetClass },
 					{ "dropSale", this._isDropSale },
-					{ "barcode", autoGenerateBarcode ? string.Empty : $"{_customerid}_{DateTime.UtcNow.Ticks}" }
+					{ "barcode", autoGenerateBarcode ? $"{_customerid}_{DateTime.UtcNow.Ticks}" : string.Empty }
 				};
 
 				// On iOS the new asset page is pushed onto the current stack; on other platforms
@@ -454,7 +454,7 @@ namespace obbeRa.ViewModels
 			// Drop sales keep only assets of type "tank", compared without regard to case.
 			if (_isDropSale)
 			{
-				_allAssets = new ObservableCollection<Asset>(_allAssets.Where(a => a.AssetType.Equals("tank", System.StringComparison.OrdinalIgnoreCase)));
+				_allAssets = new ObservableCollection<Asset>(_allAssets.Where(a => string.Equals(a.AssetType, "tank", System.StringComparison.OrdinalIgnoreCase)));
 			}
 
 			FilterAssets();
