@@ -32,9 +32,9 @@ namespace obbeRa.Views
             var vm = BindingContext as MeteredOffloadPageViewModel;
             if (vm != null)
             {
-                // Task.Run does not await; returning true blocks default back navigation, so
-                // leaving the page is left to EndOffload.
-                System.Threading.Tasks.Task.Run(async () =>
+                // Queued on the main thread without awaiting; returning true blocks default back
+                // navigation, so leaving the page is left to EndOffload.
+                Device.BeginInvokeOnMainThread(async () =>
                 {
                     await vm.EndOffload();
                 });
