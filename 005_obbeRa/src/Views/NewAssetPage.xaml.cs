@@ -45,8 +45,8 @@ namespace obbeRa.Views
         {
             View FocusView = this.FindByName<View>(fieldName);
             // The 250 ms delay lets the page finish layout before focusing; the null-conditional
-            // skips names that match no control. The continuation runs off the UI thread.
-            System.Threading.Tasks.Task.Delay(250).ContinueWith(t => FocusView?.Focus());
+            // skips names that match no control. The focus call is marshalled to the UI thread.
+            System.Threading.Tasks.Task.Delay(250).ContinueWith(t => Device.BeginInvokeOnMainThread(() => FocusView?.Focus()));
         }
 
         public void Destroy()
