@@ -235,10 +235,9 @@ namespace bulkDelivery.Data
                     break;
                 case MeterTxnType.Flush:
                     sbTripInventory.AppendLine("SELECT IT.*, IL.Name AS FromLocation ");
-                    sbTripInventory.AppendLine("FROM InventoryTxn IT JOIN InventoryLocation IL ON IT.FromLocRefId = IL.InventoryLocationRefId ");
-                    // With an inner join, a null FromLocRefId matches no location row, so the IS
-                    // NULL branch can only match through the join result. Only flushes from this
-                    // vehicle are returned.
+                    sbTripInventory.AppendLine("FROM InventoryTxn IT LEFT OUTER JOIN InventoryLocation IL ON IT.FromLocRefId = IL.InventoryLocationRefId ");
+                    // The LEFT join keeps flushes whose source location is missing, so the IS
+                    // NULL test below can admit them alongside flushes from this vehicle.
                     sbTripInventory.AppendFormat("WHERE ((IT.FromLocRefId IS NULL) OR (IL.AssociatedObjectRefId = ?)) AND Comment = '{0}' ", InventoryTxn.TXN_SUB_TYPE_FLUSHED).AppendLine();
                     sbTripInventory.AppendLine("AND TransDateTime >= ? ");
                     sbTripInventory.Append("ORDER BY TransDateTime");
