@@ -75,13 +75,13 @@ namespace bulkDelivery.Data
                            Compartment = a.a.a.ld.Compartment,
                            QuantityOnHand = a.a.a.ld.Quantity,
                            OriginalQtyOnHand = a.a.a.ld.Quantity,
-                           Product = a.subitem ?? new Item()
+                           Product = a.subitem ?? (invitem == null ? new Item() { ItemRefId = a.a.a.ld.ItemRefId } : new Item()
                            {
                              ItemRefId = invitem.ItemRefID,
                              ItemId = invitem.ItemID,
                              Description = invitem.ItemDescription,
                              Uom = invitem.Uom
-                           }
+                           })
                          })
                  .Distinct(new InventoryAdjustmentViewModelEqualityComparer())
                  .OrderBy(c => c.Compartment).ToList();
@@ -343,7 +343,7 @@ namespace bulkDelivery.Data
       lock (locker)
       {
         // A load counts as started once its Rta is later than minDate.
-        return db.Table<Load>().Where(l => l.Rta > minDate);
+        return db.Table<Load>().Where(l => l.Rta > minDate).ToList();
       }
     }
   }
