@@ -420,7 +420,7 @@ namespace bulkDelivery.Data
             {
                 var trip = GetTripCore();
                 // A mismatched trip is logged and nothing is changed.
-                if (trip.TripRefId != t.tripRefId)
+                if (trip == null || trip.TripRefId != t.tripRefId)
                 {
                     SaveLogCore("The trip in the local database does not match the trip updates from the MobileHub", obbeRa.Models.DataModel.Log.LogLevel.Error);
                     return false;
