@@ -83,7 +83,7 @@ namespace bulkDelivery.Data
 						// Orders already started (Rta at or after minDate) keep their local line
 						// items and taxes, so server lines are applied only to new, unstarted or
 						// rejected orders.
-						if (existing != null && existing.Rta != null && existing.Rta >= minDate) continue;
+						if (existing != null && !existing.IsRejected && existing.Rta != null && existing.Rta >= minDate) continue;
 
 						foreach (var line in order.OrderDetails)
 						{
@@ -303,9 +303,9 @@ namespace bulkDelivery.Data
 
 			lock (locker)
 			{
-				// Eta.Value throws if an order with instructions has no Eta.
+				// An order with instructions but no Eta uses the default date.
 				var oi = db.Table<Order>().Where(o => o.Instructions != null && o.Instructions != "")
-					.Select(o => new stopInstructions { StopNumber = o.OrderNumberDisplay, Description = o.CustName, Eta = o.Eta.Value, Instructions = o.Instructions })
+					.Select(o => new stopInstructions { StopNumber = o.OrderNumberDisplay, Description = o.CustName, Eta = o.Eta.GetValueOrDefault(), Instructions = o.Instructions })
 					.ToList();
 
 				// Left join to Terminal, so loads with no matching terminal are still listed as
@@ -317,7 +317,7 @@ namespace bulkDelivery.Data
 					{
 						StopNumber = at.l.TicketId ?? "Load",
 						Description = at.t?.Name ?? "No Terminal",
-						Eta = (DateTime)at.l.Eta,
+						Eta = at.l.Eta.GetValueOrDefault(),
 						Instructions = at.l.Instructions ?? at.l.Comments
 					})
 					.ToList();
