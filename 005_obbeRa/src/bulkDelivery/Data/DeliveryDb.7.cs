@@ -163,9 +163,8 @@ namespace bulkDelivery.Data
                 // Get all of the orders that aren't rejected.  If there is a date for RTA then the order was started..
                 // or if the order is rejected we also include it because those won't be started and it could be the mechanism
                 // we use to do history for orders.
-                var orders = db.Table<Order>().Where(o => (!o.IsRejected && o.Rta > minDate) || o.IsRejected);
-                // The query is deferred and runs when it is enumerated, which happens after the
-                // lock has been released.
+                var orders = db.Table<Order>().Where(o => (!o.IsRejected && o.Rta > minDate) || o.IsRejected).ToList();
+                // The query is run into a list while the lock is still held.
                 return orders;
             }
         }
