@@ -140,10 +140,9 @@ namespace ChatDemo.Droid
             }
 
             // If user channel not found, create new
-            if (subscribed.Count() == 0)
+            if (!subscribed.Any(c => c.UniqueName.Equals($"{settings.UserName.ToLowerInvariant()}@{settings.CompanyCode.ToLowerInvariant()}", StringComparison.OrdinalIgnoreCase)))
             {
-                // Creation depends only on there being no versioned conversation at all. A
-                // versioned list with no name match creates nothing.
+                // Creation depends on no versioned conversation matching the user's unique name.
                 string name = $"{settings.UserName.ToLowerInvariant()}@{settings.CompanyCode.ToLowerInvariant()}";
                 //Create channel if not existing and join
                 JSONObject channelAttributes = new JSONObject();
