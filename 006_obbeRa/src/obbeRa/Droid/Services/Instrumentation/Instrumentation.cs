@@ -164,7 +164,7 @@ namespace obbeRa.Droid.Services.Instrumentation
                     {
                         var entry = new ZipEntry(System.IO.Path.GetFileName(backupPath));
                         await zos.PutNextEntryAsync(entry);
-                        byte[] bytes = File.ReadAllBytes(path);
+                        byte[] bytes = File.ReadAllBytes(backupPath);
                         await zos.WriteAsync(bytes);
                         zos.CloseEntry();
                         zos.Close();
