@@ -25,6 +25,7 @@ namespace obbeRa.Droid.Services.WiFi
         private readonly IEventAggregator eventAggregator;
         private readonly IInstrumentation instrumentation;
         private readonly IAppSettings appSettings;
+        private SolneRenSSIDCallback ssidCallback;
 
         public WiFiManager(IEventAggregator eventAggregator, IInstrumentation instrumentation, IAppSettings appSettings)
         {
@@ -52,7 +53,18 @@ namespace obbeRa.Droid.Services.WiFi
                 if ((int)Build.VERSION.SdkInt >= 31) //android 12
                 {
                     instrumentation.Verbose("Getting SSID for API 31 and above", "NETWORKING");
+                    if (ssidCallback != null)
+                    {
+                        try
+                        {
+                            cm.UnregisterNetworkCallback(ssidCallback);
+                        }
+                        catch (Java.Lang.IllegalArgumentException)
+                        {
+                        }
+                    }
                     var callback = new SolneRenSSIDCallback(cm, eventAggregator);
+                    ssidCallback = callback;
                     callback.GetSSID();
                     return;
                 }
@@ -150,6 +162,7 @@ namespace obbeRa.Droid.Services.WiFi
                     var currentssid = wifi.ConnectionInfo.SSID;
                     var cssp = new WifiNetworkSuggestion.Builder()
                                .SetSsid(currentssid.Replace("\"", ""))
+                               .SetWpa2Passphrase(wpaKey)
                                .Build();
                     var l = new System.Collections.Generic.List<WifiNetworkSuggestion>();
                     l.Add(cssp);
@@ -158,6 +171,7 @@ namespace obbeRa.Droid.Services.WiFi
                     {
                         var oldssp=new WifiNetworkSuggestion.Builder()
                                .SetSsid(oldssid)
+                               .SetWpa2Passphrase(wpaKey)
                                .Build();
                         l.Add(oldssp);
                         
