@@ -44,7 +44,7 @@ namespace obbeRa.Models.DataModel
             // 0001-01-02; any time at or before it counts as not set.
             DateTime unconfirmedDate = DateTime.MinValue.AddDays(1);
             var dateFormat = AppResources.ArriveDepartBase_DateFormat;
-            if (Eta != null && Eta.GetValueOrDefault() > unconfirmedDate)
+            if (Eta != null && Etd != null && Eta.GetValueOrDefault() > unconfirmedDate)
             {
                 // need to show in local time
                 TimeSpan eta = Etd.Value - Eta.Value;
@@ -57,7 +57,7 @@ namespace obbeRa.Models.DataModel
                 // need to show in local time
                 timeInfo = string.Format(AppResources.ArriveDepartBase_StartTimeInfo_StartedFormat, Rta.Value.ToLocalTime().ToString(dateFormat));
             };
-            if (Rtd != null && Rtd.GetValueOrDefault() > unconfirmedDate)
+            if (Rtd != null && Rta != null && Rtd.GetValueOrDefault() > unconfirmedDate)
             {
                 // need to show in local time
                 TimeSpan visitTime = Rtd.Value.Subtract(Rta.Value);
@@ -141,7 +141,7 @@ namespace obbeRa.Models.DataModel
 
             var dateFormat = AppResources.ArriveDepartBase_DateFormat;
 
-            if (EtaUTC != null && EtaUTC.GetValueOrDefault() > unconfirmedDate)
+            if (EtaUTC != null && EtdUTC != null && EtaUTC.GetValueOrDefault() > unconfirmedDate)
             {
                 // need to show in local time
                 TimeSpan eta = EtdUTC.Value - EtaUTC.Value;
@@ -154,7 +154,7 @@ namespace obbeRa.Models.DataModel
             };
             // Visit length is actual departure minus actual arrival, e.g. 14:10 minus 13:25 is 45
             // minutes.
-            if (RtdUTC != null && RtdUTC.GetValueOrDefault() > unconfirmedDate)
+            if (RtdUTC != null && RtaUTC != null && RtdUTC.GetValueOrDefault() > unconfirmedDate)
             {
                 // need to show in local time
                 TimeSpan visitTime = RtdUTC.Value.Subtract(RtaUTC.Value);
