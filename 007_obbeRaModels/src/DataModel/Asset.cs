@@ -85,7 +85,7 @@ namespace obbeRa.Models.DataModel
         /// </summary>
         [JsonIgnore]
         [Ignore]
-        public int TypeSort => AssetType.Equals("transient", StringComparison.OrdinalIgnoreCase) ? 1 : 2;
+        public int TypeSort => string.Equals(AssetType, "transient", StringComparison.OrdinalIgnoreCase) ? 1 : 2;
 
         /// <summary>
         /// Neither stored nor serialized; lives only on the in-memory object.
