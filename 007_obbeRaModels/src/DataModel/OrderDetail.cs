@@ -344,12 +344,12 @@ namespace obbeRa.Models.DataModel
 
 
         /// <summary>
-        /// A stored ItemTotal wins; otherwise the total is computed from Qty, with a null Qty
-        /// counted as 0.
+        /// A stored ItemTotal wins; otherwise the total is computed from ResolvedDeliveredQuantity,
+        /// with a null quantity counted as 0.
         /// </summary>
         [Ignore]
         [JsonIgnore]
-        public double ResolvedItemTotal => ItemTotal ?? CalculateItemTotal(Qty ?? 0);
+        public double ResolvedItemTotal => ItemTotal ?? CalculateItemTotal(ResolvedDeliveredQuantity ?? 0);
 
         /// <summary>
         /// Note the price basis: this multiplies by ExtendedItemPrice, i.e. price × multiplier, not
