@@ -59,7 +59,11 @@ namespace obbeRa.Models.ViewModels
 
         public override int GetHashCode()
         {
-            return $"{GroupName}|{GroupDate}".GetHashCode();
+            unchecked
+            {
+                return ((GroupName == null ? 0 : StringComparer.OrdinalIgnoreCase.GetHashCode(GroupName)) * 397) ^
+                       GroupDate.GetHashCode();
+            }
         }
     }
 }
