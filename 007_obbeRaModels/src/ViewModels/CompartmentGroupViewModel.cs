@@ -61,7 +61,7 @@ namespace obbeRa.Models.ViewModels
 
         public override int GetHashCode()
         {
-            return $"{GroupName}|{GroupDate}".GetHashCode();
+            return unchecked(((GroupName == null ? 0 : StringComparer.OrdinalIgnoreCase.GetHashCode(GroupName)) * 397) ^ GroupDate.GetHashCode());
         }
     }
 
@@ -87,7 +87,7 @@ namespace obbeRa.Models.ViewModels
 
         public int GetHashCode(CompartmentGroupViewModel obj)
         {
-            return $"{obj.GroupName}|{obj.GroupDate}".GetHashCode();
+            return unchecked(((obj.GroupName == null ? 0 : StringComparer.OrdinalIgnoreCase.GetHashCode(obj.GroupName)) * 397) ^ obj.GroupDate.GetHashCode());
         }
     } 
 }
