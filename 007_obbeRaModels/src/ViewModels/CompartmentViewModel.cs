@@ -74,7 +74,7 @@ namespace obbeRa.Models.ViewModels
 
         public override int GetHashCode()
         {
-            return $"{ItemRefId}|{Compartment}".GetHashCode();
+            return (ItemRefId.GetHashCode() * 397) ^ (Compartment == null ? 0 : StringComparer.InvariantCultureIgnoreCase.GetHashCode(Compartment));
         }
 
         public override string ToString()
