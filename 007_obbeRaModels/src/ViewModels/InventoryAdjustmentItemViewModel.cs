@@ -82,7 +82,7 @@ namespace obbeRa.Models.ViewModels
             {
                 // The difference is measured relative to x. For x=200, y=199 it is 0.005, which
                 // fails the < 0.005 test. For y=199.5 it is 0.0025, which passes.
-                diffPercentage = (x.QuantityOnHand - y.QuantityOnHand) / x.QuantityOnHand;
+                diffPercentage = Math.Abs(x.QuantityOnHand - y.QuantityOnHand) / x.QuantityOnHand;
             }
             catch
             {
@@ -97,7 +97,7 @@ namespace obbeRa.Models.ViewModels
 
             }
             return x.Compartment.Equals(y.Compartment)
-                && x.Product.ItemRefId.Equals(y.Product.ItemRefId)
+                && object.Equals(x.Product?.ItemRefId, y.Product?.ItemRefId)
                 && diffPercentage < 0.005;
         }
 
@@ -108,11 +108,10 @@ namespace obbeRa.Models.ViewModels
                 return 0;
             }
 
-            var hashProductCode = obj.Product.ItemRefId.GetHashCode();
+            var hashProductCode = obj.Product == null ? 0 : obj.Product.ItemRefId.GetHashCode();
             var hashCompartment = obj.Compartment == null ? 0 : obj.Compartment.ToLowerInvariant().GetHashCode();
-            var hashQuantity = obj.QuantityOnHand.GetHashCode();
 
-            return (((hashProductCode * 397) ^ hashCompartment) * 397) ^ hashQuantity;
+            return (hashProductCode * 397) ^ hashCompartment;
         }
     }
 }
