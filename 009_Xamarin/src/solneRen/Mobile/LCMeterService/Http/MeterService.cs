@@ -719,9 +719,8 @@ namespace solneRen.Mobile.LCMeterService.Http
                 await Task.Delay(300);
                 latestStatus = await GetRegisterStatusCore(registerNumber);
                 // Item2 is always 0 from GetRegisterStatusCore, but that method returns null on
-                // any failure. A failed status read inside this loop therefore throws
-                // NullReferenceException, and the counted-attempts branch is not reached.
-                if (latestStatus.Item2 == 0 && latestStatus.Item1.MachineState == (byte)MachineState.DeliveryStopped)
+                // any failure. A failed status read inside this loop counts as a failed attempt.
+                if (latestStatus != null && latestStatus.Item2 == 0 && latestStatus.Item1.MachineState == (byte)MachineState.DeliveryStopped)
                 {
                     eventAggregator.GetEvent<MeterWaitEvent>().Publish(string.Format(AppResources.WaitForNoFlowFormat, registerNumber));
 
@@ -740,7 +739,7 @@ namespace solneRen.Mobile.LCMeterService.Http
                     // occurs, but we're mitigating that by testing machine state first.
                     await Task.Delay(3000);
                 }
-                else if (latestStatus.Item2 == (byte)CommReturnCodes.nceerr_NOERR)
+                else if (latestStatus != null && latestStatus.Item2 == (byte)CommReturnCodes.nceerr_NOERR)
                 {
                     break;
                 }
@@ -753,6 +752,9 @@ namespace solneRen.Mobile.LCMeterService.Http
                     }
                 }
             } while (true);
+
+            if (latestStatus == null)
+                return false;
 
             if (latestStatus.Item2 != (byte)CommReturnCodes.nceerr_NOERR)
             {
@@ -1391,7 +1393,7 @@ namespace solneRen.Mobile.LCMeterService.Http
             {
                 await Task.Delay(300);
                 latestStatus = await GetRegisterStatusCore(registerNumber);
-                if (latestStatus.Item2 == (byte)CommReturnCodes.nceerr_NOERR)
+                if (latestStatus != null && latestStatus.Item2 == (byte)CommReturnCodes.nceerr_NOERR)
                 {
                     break;
                 }
@@ -1404,6 +1406,9 @@ namespace solneRen.Mobile.LCMeterService.Http
                     }
                 }
             } while (true);
+
+            if (latestStatus == null)
+                return false;
 
             // STC_ER_CAN_NOT_DO_IT leaves LastError unchanged, so the caller sees whatever message
             // was set before. Other codes overwrite it with the code number.
@@ -1531,7 +1536,7 @@ namespace solneRen.Mobile.LCMeterService.Http
             {
                 await Task.Delay(300);
                 latestStatus = await GetRegisterStatusCore(registerNumber);
-                if (latestStatus.Item2 == (byte)CommReturnCodes.nceerr_NOERR
+                if (latestStatus != null && latestStatus.Item2 == (byte)CommReturnCodes.nceerr_NOERR
                     && latestStatus.Item1.MachineState == (byte)MachineState.DeliveryStopped)
                 {
                     eventAggregator.GetEvent<MeterWaitEvent>().Publish(string.Format(AppResources.WaitForNoFlowFormat, registerNumber));
@@ -1548,7 +1553,7 @@ namespace solneRen.Mobile.LCMeterService.Http
                     // occurs, but we're mitigating that by testing machine state first.
                     await Task.Delay(3000);
                 }
-                else if (latestStatus.Item2 == (byte)CommReturnCodes.nceerr_NOERR)
+                else if (latestStatus != null && latestStatus.Item2 == (byte)CommReturnCodes.nceerr_NOERR)
                 {
                     break;
                 }
@@ -1562,6 +1567,8 @@ namespace solneRen.Mobile.LCMeterService.Http
                 }
             } while (true);
 
+            if (latestStatus == null)
+                return false;
 
             if (latestStatus.Item2 != (byte)CommReturnCodes.nceerr_NOERR)
             {
