@@ -37,7 +37,7 @@ namespace MeterService.Models
                 case RegisterInfo registerInfo:
                     return registerInfo.RegisterNumber == RegisterNumber && registerInfo.Name.Equals(Name);
                 default:
-                    throw new ArgumentException();
+                    return false;
             }
         }
 
