@@ -165,9 +165,9 @@ namespace solneRen.Mobile.LCMeterService.Mock
         public async Task<Dictionary<string, List<DeviceSaleInfoAudit>>> StartTrip(string tripCode, Guid tripRefId, string truckNumber, int? meterCount, bool? useNet, bool? useAllCalibrations)
         {
             await Task.Delay(50);
-            // The register count is written to the "MeterController" share, but LoadRegisters
-            // reads it from "MockMeterController", so these are different preference stores.
-            Preferences.Set(Settings.MockMeterCountKey, meterCount ?? Settings.MockMeterCountDefault, "MeterController");
+            // The register count is written to the "MockMeterController" share, which
+            // LoadRegisters reads it from.
+            Preferences.Set(Settings.MockMeterCountKey, meterCount ?? Settings.MockMeterCountDefault, "MockMeterController");
             return new Dictionary<string, List<DeviceSaleInfoAudit>>();
         }
 
