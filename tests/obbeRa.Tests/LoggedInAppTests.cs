@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Builder;
 using obbeRa.Controls;
@@ -333,6 +335,29 @@ namespace obbeRa.Tests
             WaitFor(() => opened != null, "the document");
             Xamarin.Essentials.Launcher.Requested = null;
             Assert.StartsWith("%PDF", File.ReadAllText(opened));
+        }
+
+        [Fact]
+        public async Task TruckNavigationToAnOrderOnAFrenchDeviceGetsTheCustomersCoordinates()
+        {
+            App.IocContainer.Resolve<IAppSettings>().UseTruckRouting = true;
+            Tap(await OpenStartedTrip(), s => s.ID == "SO-2001");
+            WaitFor(() => watcher.Current is OrderPage, "the order");
+            var order = (OrderPageViewModel)watcher.Current.BindingContext;
+            string opened = null;
+            Xamarin.Essentials.Launcher.Requested = target => opened = target;
+
+            mainThread.Invoke(() =>
+            {
+                var culture = CultureInfo.CurrentCulture;
+                CultureInfo.CurrentCulture = new CultureInfo("fr-FR");
+                order.LaunchMapCommand.Execute(null);
+                CultureInfo.CurrentCulture = culture;
+            });
+
+            WaitFor(() => opened != null, "the navigation link");
+            Xamarin.Essentials.Launcher.Requested = null;
+            Assert.Contains("coordinateaddr|-89.580000|39.742000|", WebUtility.UrlDecode(opened));
         }
 
         [Fact]
