@@ -64,14 +64,13 @@ namespace bulkDelivery.Data
         }
 
         /// <summary>
-        /// The query is returned without being materialised, so it runs when enumerated, outside
-        /// the lock.
+        /// The query is run into a list while the lock is still held.
         /// </summary>
         public IEnumerable<Activity> GetStartedActivities()
         {
             lock (locker)
             {
-                return db.Table<Activity>().Where(l => l.RtaUTC > minDate);
+                return db.Table<Activity>().Where(l => l.RtaUTC > minDate).ToList();
             }
         }
 
