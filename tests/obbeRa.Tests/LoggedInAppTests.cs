@@ -186,6 +186,31 @@ namespace obbeRa.Tests
             Assert.Empty(await api.ListTrips("TRK-101", DateTime.Today));
         }
 
+        [Fact]
+        public async Task OnATripLoadedByWeightWithNothingDeliveredTheScaleAgreesAndNoReasonIsAsked()
+        {
+            var trip = await api.StartTrip(new Guid("3a000000-0000-4000-8000-000000000001"), "TRK-101", "TRL-201", 48250, "", Guid.Empty, "", "", new Dictionary<int, decimal>());
+            db.SaveTripWithStops(trip);
+            db.SetPreferenceValue(AppConstants.g_LOAD_BY_WEIGHT_PREFERENCE_KEY, true);
+            // The truck weighed in at the start of the trip.
+            Assert.True((await api.GetPretripInventoryForAssetByWeight("TRK-101", "TRL-201", trip.TripRefId, 60000)).Item1);
+            foreach (var order in db.GetOrders())
+                Assert.True(App.IocContainer.Resolve<IOrderManager>().RejectOrder(order, "Closed", null).Item1);
+            Assert.True(App.IocContainer.Resolve<ILoadManager>().RejectLoad(db.GetLoads().Single(), "Closed").Item1);
+            Execute(() => App.IocContainer.Resolve<INavigationService>().NavigateAsync("/NavigationPage/MainPage"), "MainPage");
+
+            // The odometer, then the scale's weight at the end of the trip; a further prompt is cancelled.
+            var answers = new Queue<string>(new[] { "48300", "48300" });
+            answerPrompt = prompt => answers.Count > 0 ? answers.Dequeue() : null;
+            Execute(((MainPageViewModel)watcher.Current.BindingContext).EndTripCommand.Execute, "PosttripWeightReconciliationPage");
+            var reconciliation = (PosttripWeightReconciliationPageViewModel)watcher.Current.BindingContext;
+
+            Assert.Equal(60000, reconciliation.HeavyWeight);
+            Assert.Equal(0, reconciliation.TxnStatsTotal);
+            Assert.False(reconciliation.ShouldShowInvalidReconciliationReason);
+            Assert.True(reconciliation.NextCommand.CanExecute(null));
+        }
+
         // Pays the cash order of the summary in full, up to the complete page.
         void PayInCash(OrderSummaryPageViewModel summary)
         {
