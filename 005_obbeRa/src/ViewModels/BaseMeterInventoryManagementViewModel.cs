@@ -913,11 +913,10 @@ namespace obbeRa.ViewModels
                     shouldWatchMeter = false;
 
                 // Totals are read only after _waitingForDeliveryInfoUpdate turns false. This loop
-                // does not yield, so the flag has to be cleared by other code while this method
-                // waits.
+                // yields while it waits, so other code can clear the flag.
                 while (_waitingForDeliveryInfoUpdate)
                 {
-
+                    await Task.Delay(50).ConfigureAwait(false);
                 }
 
                 DeviceDeliveryInfo deliveryInfo;
