@@ -76,12 +76,13 @@ namespace MeterService.Models
                             try
                             {
                                 // Set before the request. HandleMeterReadingChanged clears it when
-                                // the reading event arrives.
+                                // the reading event arrives; a failed request clears it here.
                                 _waitingForDeliveryInfoUpdate = true;
                                 await MeterService.GetCurrentDeliveryInfo(registerNumber, true).ConfigureAwait(continueOnCapturedContext: false);
                             }
                             catch (AggregateException ae)
                             {
+                                _waitingForDeliveryInfoUpdate = false;
                                 // Every inner exception is marked handled. Only the last one is
                                 // kept and rethrown as a MeterException.
                                 ae.Handle(exc =>
@@ -96,10 +97,12 @@ namespace MeterService.Models
                             }
                             catch (MeterException)
                             {
+                                _waitingForDeliveryInfoUpdate = false;
                                 throw;
                             }
                             catch (Exception ex)
                             {
+                                _waitingForDeliveryInfoUpdate = false;
                                 throw new MeterException(ex.Message);
                             }
 
