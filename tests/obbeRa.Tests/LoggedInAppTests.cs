@@ -129,6 +129,18 @@ namespace obbeRa.Tests
         }
 
         [Fact]
+        public async Task AnOrderOfACustomerWithNoEmailAddressIsCompletedToo()
+        {
+            var summary = await DeliverAsOrderedOnTheStartedTrip("SO-2002");
+            summary.Order.CustomerEmail = null;
+
+            Execute(() => summary.OkCommand.Execute(null), "CompleteOrderPage");
+            SignAndComplete();
+
+            Assert.True(db.GetOrders().Single(o => o.OrderNo == "SO-2002").IsComplete);
+        }
+
+        [Fact]
         public async Task ACashOrderPricedOnTheDeviceShowsTheServersTaxAndFeeAndAsksForPayment()
         {
             var summary = await DeliverAsOrderedOnTheStartedTrip("SO-2004");
