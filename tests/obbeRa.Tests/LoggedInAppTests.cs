@@ -113,6 +113,20 @@ namespace obbeRa.Tests
             Assert.Equal("ULSD", db.GetOrder(db.GetOrders().Single(o => o.CustomerRefId == search.Customers[0].CustomerRefId).OrderRefId).OrderDetails.Single().ItemID);
         }
 
+        [Fact]
+        public void SearchingTheOpenOrdersAgainListsEachOrderOnce()
+        {
+            db.SaveTripWithStops(DeliveryDbTests.NewTrip("Lakeside Farm"));
+            Execute(() => App.IocContainer.Resolve<INavigationService>().NavigateAsync("/NavigationPage/StopListPage/OrderSearchPage"), "OrderSearchPage");
+            var search = (OrderSearchPageViewModel)watcher.Current.BindingContext;
+            WaitFor(() => search.Orders?.Count > 0, "the open orders");
+
+            // The driver searches again.
+            mainThread.Run(async () => { await search.PerformSearch(); return 0; });
+
+            Assert.Equal(new[] { "SO-2003" }, search.Orders.Select(o => o.OrderNumber));
+        }
+
         StopListPageViewModel StopList() => (StopListPageViewModel)Application.Current.MainPage.Navigation.NavigationStack.OfType<StopListPage>().Single().BindingContext;
 
         [Fact]
