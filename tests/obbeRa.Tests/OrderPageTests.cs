@@ -145,6 +145,26 @@ namespace obbeRa.Tests
         }
 
         [Fact]
+        public void APickupLineTakesABackorderOfWhatWasNotPickedUp()
+        {
+            var line = trip.Orders[0].OrderDetails[0];
+            line.OrderQty = -500;
+            line.OrderPieces = -50;
+            db.SaveOrderDetail(line);
+            OpenOrder();
+            Scan("0711");
+            WaitFor(() => watcher.Current is PackagedOrderDeliveryPage);
+            var pickup = (PackagedOrderDeliveryPageViewModel)watcher.Current.BindingContext;
+            WaitFor(() => pickup.Compartments.Any(), "the compartment picker");
+
+            OnMain(() => { pickup.DeliverQty = 30; pickup.BackorderedQuantity = 20; pickup.SaveCommand.Execute(null); });
+
+            WaitFor(() => watcher.Current is OrderPage || Asked("Global_Invalid"), "the saved line");
+            Assert.False(Asked("Global_Invalid"), string.Join(" | ", Dialogs()));
+            Assert.Equal(20, db.GetOrderDetail(line.DetailRefId).BackorderQuantity);
+        }
+
+        [Fact]
         public void ALineOfASerializedItemGroupOpensTheSerializedDeliveryPage()
         {
             var line = trip.Orders[0].OrderDetails[1];
