@@ -273,10 +273,9 @@ namespace obbeRa.ViewModels
 
                         if (barcodeChangeReason.Ok)
                         {
-                            // Single requires exactly one duplicate with the picked barcode. Two
-                            // duplicates sharing that barcode, or none, would throw out of this
-                            // handler.
-                            asset = e.DuplicateAssets.Single(a => a.AssetBarcode == assetToUse);
+                            // Several duplicates can share the picked barcode; the first of them
+                            // is taken.
+                            asset = e.DuplicateAssets.First(a => a.AssetBarcode == assetToUse);
 
                             // update barcode
                             podHelpers.CreateEventMessage("UPDATE_BARCODE", $"{barcodeChangeReason.Text}: Customer={_order.CustName};Old Barcode={asset.AssetBarcode};New Barcode={barcode}",
