@@ -639,9 +639,9 @@ namespace obbeRa.ViewModels
 
                 if (qtyResponse.Ok)
                 {
-                    // Only whole numbers parse. Input such as "1.5" or an empty text shows the
-                    // invalid alert and adds nothing.
-                    if (int.TryParse(qtyResponse.Text.Trim(), out var qty))
+                    // Only whole numbers above zero are taken. Input such as "1.5", "0" or an
+                    // empty text shows the invalid alert and adds nothing.
+                    if (int.TryParse(qtyResponse.Text.Trim(), out var qty) && qty > 0)
                     {
                         // The barcode is used both as asset barcode and customer asset id. Start
                         // and end time are the same moment because nothing is filled over time.
