@@ -89,6 +89,28 @@ namespace obbeRa.Tests
         }
 
         [Fact]
+        public void AnOverfillTheDriverDeclinesIsAskedOnceAndNotDropped()
+        {
+            var vm = OpenTransportDelivery(out _);
+            var overfill = texts.GetString("MeteredDeliveryPage_AssetOverfilledAlertTitle");
+            answerAlert = alert => alert.Title != overfill;
+            OnMain(() => vm.ProcessCameraScan("TANK1"));
+            vm.BeforeReadingString = "20";
+            mainThread.Invoke(() => vm.PickCompartmentCommand.Execute(null));
+            WaitFor(() => vm.CurrentAssetFillingRecord != null);
+            ClearLogs();
+
+            // The tank holds 500; the driver declines the overfill of 600.
+            vm.DropQuantity = 600;
+            mainThread.Invoke(() => vm.DropCommand.Execute(null));
+            WaitFor(() => Dialogs().Any(d => d.StartsWith(overfill + ":")), "the overfill question");
+            OnMain(() => Task.CompletedTask);
+
+            Assert.Single(Dialogs(), d => d.StartsWith(overfill + ":"));
+            Assert.Equal(1000, vm.BOL.Quantity);
+        }
+
+        [Fact]
         public void ATankIsNotTakenUntilABolIsChosen()
         {
             var vm = OpenTransportDelivery(out _);
