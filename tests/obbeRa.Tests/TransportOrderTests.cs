@@ -111,6 +111,30 @@ namespace obbeRa.Tests
         }
 
         [Fact]
+        public void ABeforeReadingThatIsNotANumberIsNotSavedAsZero()
+        {
+            var vm = OpenTransportDelivery(out _);
+            OnMain(() => vm.ProcessCameraScan("TANK1"));
+            mainThread.Invoke(() => vm.PickCompartmentCommand.Execute(null));
+            WaitFor(() => vm.CurrentAssetFillingRecord != null);
+            answerSheet = sheet => texts.GetString("MeteredDeliveryPage_Menu_SaveDelivery");
+
+            // A quantity is entered, then the reading mistyped; the delivery is saved.
+            vm.BeforeReadingString = "20";
+            vm.DropQuantity = 120;
+            vm.BeforeReadingString = "20..5";
+            mainThread.Invoke(() => vm.MenuCommand.Execute(null));
+            WaitFor(() => Dialogs().Any(d => d.EndsWith(texts.GetString("StickReadingPage_Validation_BeforeNotNumber"))), "the reading's alert");
+            Assert.Empty(db.GetTable<StickReading>());
+
+            // Corrected, the reading is saved with the delivery.
+            vm.BeforeReadingString = "20";
+            mainThread.Invoke(() => vm.MenuCommand.Execute(null));
+            WaitFor(() => watcher.Current is SettingsPage);
+            Assert.Equal(20d, db.GetTable<StickReading>().Single().BeforeReading);
+        }
+
+        [Fact]
         public void ATankIsNotTakenUntilABolIsChosen()
         {
             var vm = OpenTransportDelivery(out _);
