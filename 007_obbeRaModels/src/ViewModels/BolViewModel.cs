@@ -95,7 +95,7 @@ namespace obbeRa.Models.ViewModels
 
         public override int GetHashCode()
         {
-            return $"{ItemRefId}|{BOLNumber}".GetHashCode();
+            return (ItemRefId.GetHashCode() * 397) ^ (BOLNumber == null ? 0 : StringComparer.InvariantCultureIgnoreCase.GetHashCode(BOLNumber));
         }
 
         public override string ToString()
