@@ -81,7 +81,7 @@ namespace obbeRa.ViewModels
                 var assetId = _asset.AssetID;
                 var unitNumber = _asset.TagID;
                 var description = _asset.Description;
-                var isOnlyAssetID = _asset.AssetType.Equals("transient", StringComparison.OrdinalIgnoreCase);
+                var isOnlyAssetID = string.Equals(_asset.AssetType, "transient", StringComparison.OrdinalIgnoreCase);
 
                 // A transient asset has no stable tag. The driver types a unit ID, and that ID is
                 // used as the asset ID, unit number and description.
