@@ -52,7 +52,7 @@ namespace obbeRa.ViewModels
                             AppResources.MeteredDeliveryPage_AssetBarcodeNotFoundAlertTitle);
                     }
                 }
-                else if(_isDropSale && asset.AssetType.Equals("tank", StringComparison.OrdinalIgnoreCase) == false)
+                else if(_isDropSale && string.Equals(asset.AssetType, "tank", StringComparison.OrdinalIgnoreCase) == false)
                 {
                     // This is caught by the InvalidOperationException handler below, which shows
                     // the message to the driver and clears the asset.
