@@ -146,6 +146,22 @@ namespace obbeRa.Tests
         }
 
         [Fact]
+        public void ViewUndeliveredAssetsListsTheCustomersAssetsAlsoOneWithoutAType()
+        {
+            var detail = SeedOrder();
+            var customerRefId = db.GetOrder(detail.OrderRefId, false).CustomerRefId;
+            db.SaveAsset(new Asset { AssetRefId = Guid.NewGuid(), CustomerRefId = customerRefId, AssetBarcode = "TANK-9", AssetID = "9", AssetClass = "DIESEL", IsInService = true });
+            var viewModel = Open<BulkMeteredManualOrderDeliveryPageViewModel>(typeof(BulkMeteredManualOrderDeliveryPage), detail, new NavigationParameters());
+            WaitFor(() => DialogText().Contains(Text("ManualMeteredDeliveryPage_MeterResetConfirmTitle")), "the meter reset question");
+
+            Menu(viewModel, "MeteredDeliveryPage_Menu_ViewUndeliveredAssets");
+            WaitFor(() => (watcher.Current?.BindingContext as UndeliveredAssetsPageViewModel)?.UndeliveredAssets?.Count > 0, "the undelivered assets: " + DialogText());
+
+            var assets = ((UndeliveredAssetsPageViewModel)watcher.Current.BindingContext).UndeliveredAssets;
+            Assert.Equal(new[] { "TANK-9", "TRUCK-7" }, assets.Select(a => a.AssetBarcode).OrderBy(b => b));
+        }
+
+        [Fact]
         public void ClosingWithNoFilledAssetLeavesWithoutSavingTheDetail()
         {
             var detail = SeedOrder();
