@@ -44,10 +44,11 @@ namespace obbeRa.Tests
             Assert.Contains(Dialogs(), s => s.StartsWith(texts.GetString("MainPage_PreTripTest_FailureAlertTitle") + ":"));
         }
 
-        void StoreTrip()
+        void StoreTrip(bool plannedDeparture = true)
         {
             var trip = DeliveryDbTests.NewTrip("Lakeside Farm");
-            trip.Orders[0].Etd = trip.Orders[0].Eta.Value.AddMinutes(30);
+            if (plannedDeparture)
+                trip.Orders[0].Etd = trip.Orders[0].Eta.Value.AddMinutes(30);
             trip.VehicleRefId = Guid.NewGuid();
             db.BulkInsert(new List<OrgAsset> { new OrgAsset { AssetRefId = trip.VehicleRefId, AssetID = "TRUCK1" } }, false);
             db.SaveTripWithStops(trip);
@@ -79,6 +80,18 @@ namespace obbeRa.Tests
                 mainThread.Invoke(() => Application.Current.MainPage.SendBackButtonPressed());
                 WaitFor(() => watcher.Current is StopListPage, "the stop list");
             }
+        }
+
+        [Fact]
+        public void TheStopListListsAnOrderWithAPlannedArrivalButNoPlannedDeparture()
+        {
+            StoreTrip(plannedDeparture: false);
+            Execute(() => viewModel.ViewTripCommand.Execute(false));
+            var stopList = (StopListPageViewModel)watcher.Current.BindingContext;
+
+            App.IocContainer.Resolve<IEventAggregator>().GetEvent<TripLifecycleEvent>().Publish(TripLifecycleStep.RefreshTrip);
+
+            WaitFor(() => stopList.StopList?.SelectMany(g => g).Any(s => s.ID == "SO-1") == true, "the order's stop");
         }
 
         [Fact]
