@@ -29,15 +29,15 @@ namespace obbeRa.Converters
             var stringValue = (value ?? "").ToString().ToUpperInvariant();
             // The preference is read on every conversion so that edits are noticed without
             // restarting.
-            var watever = Preferences.Get("item_subgroup_color_map", "");
+            var colorMapPreference = Preferences.Get("item_subgroup_color_map", "");
 
-            if (!colorMapString.Equals(watever))
+            if (!colorMapString.Equals(colorMapPreference))
             {
                 colorMap.Clear();
-                colorMapString = watever;
+                colorMapString = colorMapPreference;
                 if (!string.IsNullOrEmpty(colorMapString))
                 {
-                    List<string> list = new List<string>(watever.Split('|'));
+                    List<string> list = new List<string>(colorMapPreference.Split('|'));
                     list.ForEach(x => { 
                         string[] temp = x.Split(':');
                         // Entries without exactly one ':' are skipped.

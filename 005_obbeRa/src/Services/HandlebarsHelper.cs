@@ -356,14 +356,14 @@ namespace obbeRa.Services
                 }
 
                 // Else, fall back to numeric comparrisons
-                float a1 = float.Parse(args[0].ToString());
-                float a2 = float.Parse(args[2].ToString());
+                float leftNumber = float.Parse(args[0].ToString());
+                float rightNumber = float.Parse(args[2].ToString());
                 string oper = args[1].ToString();
 
                 switch (oper)
                 {
                     case ">":
-                        if (a1 > a2)
+                        if (leftNumber > rightNumber)
                             options.Template(writer, context);
                         else
                             options.Inverse(writer, context);
@@ -371,14 +371,14 @@ namespace obbeRa.Services
 
                     case "=":
                     case "==":
-                        if (a1 == a2)
+                        if (leftNumber == rightNumber)
                             options.Template(writer, context);
                         else
                             options.Inverse(writer, context);
                         break;
 
                     case "<":
-                        if (a1 < a2)
+                        if (leftNumber < rightNumber)
                             options.Template(writer, context);
                         else
                             options.Inverse(writer, context);
@@ -386,7 +386,7 @@ namespace obbeRa.Services
 
                     case "!=":
                     case "<>":
-                        if (a1 != a2)
+                        if (leftNumber != rightNumber)
                             options.Template(writer, context);
                         else
                             options.Inverse(writer, context);

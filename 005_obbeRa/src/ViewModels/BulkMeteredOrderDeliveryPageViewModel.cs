@@ -845,25 +845,25 @@ namespace obbeRa.ViewModels
         public async Task<bool> StartStopCore(Func<Task> callback = null, byte? product = null, bool setNoFlowOnStop = false)
         {
             bool isOpen = false;
-            bool mexc = false;
+            bool meterConnectionFailed = false;
             //Check if the meter is open and prompt
             try
             {
                 // A NullReferenceException here counts as a meter connection failure, for example
                 // when there is no register or meter service.
                 isOpen = meterService.IsMeterOpen(Register.RegisterNumber);
-                mexc = false;
+                meterConnectionFailed = false;
             }
             catch (MeterException)
             {
-                mexc = true;
+                meterConnectionFailed = true;
             }
             catch (NullReferenceException)
             {
-                mexc = true;
+                meterConnectionFailed = true;
             }
 
-            if (mexc)
+            if (meterConnectionFailed)
             {
                 instrumentation.Error($"Meter connection error in StartStopCore().IsMeterOpen()",
                         null,

@@ -232,10 +232,10 @@ namespace obbeRa.ViewModels
 
                             else
                             {
-                                var nr2 = await navigationService.NavigateAsync("PosttripWeightReconciliationPage", navParams, useModalNavigation: false);
-                                if (!nr2.Success)
+                                var nr = await navigationService.NavigateAsync("PosttripWeightReconciliationPage", navParams, useModalNavigation: false);
+                                if (!nr.Success)
                                 {
-                                    throw nr2.Exception;
+                                    throw nr.Exception;
                                 }
                             }
                         }

@@ -596,12 +596,12 @@ namespace obbeRa.ViewModels
             }
 
             // This is an extra query but helps us avoid issue up the road if the frontend doesn't always reflect all details in the collection before saving has occurred.
-            var nulltempCopy = database.GetAssetFills(Detail.DetailRefId);
+            var savedAssetFills = database.GetAssetFills(Detail.DetailRefId);
 
-            Detail.AssetFillingRecords.AddRange(nulltempCopy);
+            Detail.AssetFillingRecords.AddRange(savedAssetFills);
 
             // Set net qty
-            Detail.ResolvedDeliveredQuantity = IsPickup ? Math.Abs(Math.Round(nulltempCopy.Sum(r => r.Quantity), 2)) * -1 : Math.Round(nulltempCopy.Sum(r => r.Quantity), 2);
+            Detail.ResolvedDeliveredQuantity = IsPickup ? Math.Abs(Math.Round(savedAssetFills.Sum(r => r.Quantity), 2)) * -1 : Math.Round(savedAssetFills.Sum(r => r.Quantity), 2);
             Detail.NetQty = Detail.Qty;
 
             Detail.ItemTotalPrice = ItemTotalPrice;

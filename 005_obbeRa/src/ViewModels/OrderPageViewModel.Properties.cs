@@ -545,15 +545,15 @@ namespace obbeRa.ViewModels
             //User wants to pump from drum
             _scanMode = true;
 
-            OrderDetail deet = obj.Detail;
+            OrderDetail detail = obj.Detail;
 
-            _itemSubgroupName = deet.ResolvedItemSubGroup;
-            _itemGroupName = deet.ItemGroupName;
-            _itemId = deet.ResolvedItemId;
+            _itemSubgroupName = detail.ResolvedItemSubGroup;
+            _itemGroupName = detail.ItemGroupName;
+            _itemId = detail.ResolvedItemId;
             _itemDesc = obj.ItemDesc;
 
-            _calibrationNumber = deet.CalibrationNumber;
-            _detailRefId = deet.DetailRefId;
+            _calibrationNumber = detail.CalibrationNumber;
+            _detailRefId = detail.DetailRefId;
 
             ShowPfdAssetPicker = true;
         }
