@@ -8,7 +8,7 @@ namespace obbeRa.Views
 
     public partial class PaymentPage : ContentPage
     {
-        private sealed partial class ho
+        private sealed partial class PaymentDetailTemplate
         {
             /// <summary>
             /// Builds one order-line card per item; every binding path resolves against the cell's

@@ -97,7 +97,7 @@ namespace obbeRa.Views
             itemsListView.ItemSelected += OrderItem_Selected;
             itemsListView.SetBinding(ListView.ItemsSourceProperty, new Binding("PaymentDetails"));
             var itemTemplate = new DataTemplate();
-            var itemTemplateLoader = new ho();
+            var itemTemplateLoader = new PaymentDetailTemplate();
             ((IDataTemplate)itemTemplate).LoadTemplate = itemTemplateLoader.LoadDataTemplate;
             itemsListView.ItemTemplate = itemTemplate;
             mainLayout.Children.Add(itemsListView);

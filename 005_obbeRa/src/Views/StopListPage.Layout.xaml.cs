@@ -125,7 +125,7 @@ namespace obbeRa.Views
 					HeightRequest = 400,
 					HeaderHeight = 75,
 					HeaderTemplate = new DataTemplate(CreateLoadPopupHeaderTemplate),
-					FooterTemplate = new DataTemplate(new ka().LoadDataTemplate)
+					FooterTemplate = new DataTemplate(new LoadPopupFooterTemplate().LoadDataTemplate)
 				}
 			};
 			orderListPopup.SetBinding(SfPopupLayout.IsOpenProperty, "ShowOrderListPopup");

@@ -7,7 +7,7 @@ namespace obbeRa.Views
 {
   public partial class StopListPage : ContentPage, IDestructible
   {
-      private sealed partial class ka
+      private sealed partial class LoadPopupFooterTemplate
       {
           /// <summary>
           /// Builds a new footer view each time it is called, so every popup instance gets its own
