@@ -19,81 +19,81 @@ namespace obbeRa.Views
                 /// </summary>
                 internal object LoadDataTemplate()
                 {
-                    var sl1 = new StackLayout();
-                    sl1.Orientation = StackOrientation.Vertical;
+                    var row = new StackLayout();
+                    row.Orientation = StackOrientation.Vertical;
 
-                    var lbli2 = new Label();
+                    var noProductsLabel = new Label();
                     // The inverted converter makes this label the complement of the card's
                     // visibility below; if the resource is missing, FindResource returns null and
                     // the binding applies no conversion, so both would show together.
-                    lbli2.SetBinding(VisualElement.IsVisibleProperty, "ShowItem", converter: (IValueConverter)FindResource("InvertedBoolConverter"));
+                    noProductsLabel.SetBinding(VisualElement.IsVisibleProperty, "ShowItem", converter: (IValueConverter)FindResource("InvertedBoolConverter"));
                     // The text comes from a translation binding rather than a fixed string, so it
                     // follows the current language.
-                    lbli2.SetBinding(Label.TextProperty, Translate("PriorCargoPage_NoProductsInCompartmentLabelText"));
-                    lbli2.Padding = new Thickness(8.0);
-                    sl1.Children.Add(lbli2);
+                    noProductsLabel.SetBinding(Label.TextProperty, Translate("PriorCargoPage_NoProductsInCompartmentLabelText"));
+                    noProductsLabel.Padding = new Thickness(8.0);
+                    row.Children.Add(noProductsLabel);
 
-                    var fr1 = new Frame();
-                    fr1.Style = (Style)FindResource("FrameCardStyle");
-                    fr1.BackgroundColor = Color.FromHex("#D5F4F5");
-                    fr1.SetDynamicResource(Frame.BorderColorProperty, "TransparentColor");
-                    fr1.SetBinding(VisualElement.IsVisibleProperty, "ShowItem");
+                    var card = new Frame();
+                    card.Style = (Style)FindResource("FrameCardStyle");
+                    card.BackgroundColor = Color.FromHex("#D5F4F5");
+                    card.SetDynamicResource(Frame.BorderColorProperty, "TransparentColor");
+                    card.SetBinding(VisualElement.IsVisibleProperty, "ShowItem");
 
-                    var grd1 = new Grid();
-                    grd1.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
-                    grd1.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
+                    var cardGrid = new Grid();
+                    cardGrid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+                    cardGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
 
-                    var grd2 = new Grid();
-                    Grid.SetRow(grd2, 0);
-                    Grid.SetColumn(grd2, 0);
-                    grd2.Margin = new Thickness(4.0, 8.0, 0.0, 8.0);
-                    grd2.VerticalOptions = LayoutOptions.FillAndExpand;
-                    grd2.HorizontalOptions = LayoutOptions.FillAndExpand;
-                    grd2.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
-                    grd2.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+                    var detailsGrid = new Grid();
+                    Grid.SetRow(detailsGrid, 0);
+                    Grid.SetColumn(detailsGrid, 0);
+                    detailsGrid.Margin = new Thickness(4.0, 8.0, 0.0, 8.0);
+                    detailsGrid.VerticalOptions = LayoutOptions.FillAndExpand;
+                    detailsGrid.HorizontalOptions = LayoutOptions.FillAndExpand;
+                    detailsGrid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+                    detailsGrid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
 
-                    var lbli3 = new Label();
-                    Grid.SetRow(lbli3, 0);
-                    lbli3.LineBreakMode = LineBreakMode.TailTruncation;
-                    var fsi1 = new FormattedString();
-                    var si1 = new Span();
-                    si1.SetBinding(Span.TextProperty, "Description");
-                    fsi1.Spans.Add(si1);
-                    fsi1.Spans.Add(new Span { Text = " (" });
-                    var si3 = new Span();
-                    si3.SetBinding(Span.TextProperty, "ItemId");
-                    fsi1.Spans.Add(si3);
-                    fsi1.Spans.Add(new Span { Text = ")" });
-                    lbli3.FormattedText = fsi1;
-                    grd2.Children.Add(lbli3);
+                    var productLabel = new Label();
+                    Grid.SetRow(productLabel, 0);
+                    productLabel.LineBreakMode = LineBreakMode.TailTruncation;
+                    var productText = new FormattedString();
+                    var descriptionSpan = new Span();
+                    descriptionSpan.SetBinding(Span.TextProperty, "Description");
+                    productText.Spans.Add(descriptionSpan);
+                    productText.Spans.Add(new Span { Text = " (" });
+                    var itemIdSpan = new Span();
+                    itemIdSpan.SetBinding(Span.TextProperty, "ItemId");
+                    productText.Spans.Add(itemIdSpan);
+                    productText.Spans.Add(new Span { Text = ")" });
+                    productLabel.FormattedText = productText;
+                    detailsGrid.Children.Add(productLabel);
 
-                    var lbli4 = new Label();
-                    Grid.SetRow(lbli4, 1);
-                    var fsi2 = new FormattedString();
-                    var si6 = new Span();
-                    si6.SetBinding(Span.TextProperty, Translate("Global_OnBoard"));
-                    fsi2.Spans.Add(si6);
-                    fsi2.Spans.Add(new Span { Text = ": " });
-                    var si8 = new Span();
+                    var onBoardLabel = new Label();
+                    Grid.SetRow(onBoardLabel, 1);
+                    var onBoardText = new FormattedString();
+                    var onBoardCaptionSpan = new Span();
+                    onBoardCaptionSpan.SetBinding(Span.TextProperty, Translate("Global_OnBoard"));
+                    onBoardText.Spans.Add(onBoardCaptionSpan);
+                    onBoardText.Spans.Add(new Span { Text = ": " });
+                    var quantitySpan = new Span();
                     // F0 drops the fractional part for display, e.g. 12.6 becomes "13" and 12.0
                     // becomes "12"; the bound value itself is unchanged.
-                    si8.SetBinding(Span.TextProperty, "Quantity", stringFormat: "{0:F0}");
-                    si8.FontFamily = "Roboto-Bold";
-                    si8.FontAttributes = FontAttributes.Bold;
-                    fsi2.Spans.Add(si8);
-                    fsi2.Spans.Add(new Span { Text = " " });
-                    var si10 = new Span();
-                    si10.SetBinding(Span.TextProperty, "Uom");
-                    si10.FontFamily = "Roboto-Bold";
-                    si10.FontAttributes = FontAttributes.Bold;
-                    fsi2.Spans.Add(si10);
-                    lbli4.FormattedText = fsi2;
-                    grd2.Children.Add(lbli4);
+                    quantitySpan.SetBinding(Span.TextProperty, "Quantity", stringFormat: "{0:F0}");
+                    quantitySpan.FontFamily = "Roboto-Bold";
+                    quantitySpan.FontAttributes = FontAttributes.Bold;
+                    onBoardText.Spans.Add(quantitySpan);
+                    onBoardText.Spans.Add(new Span { Text = " " });
+                    var uomSpan = new Span();
+                    uomSpan.SetBinding(Span.TextProperty, "Uom");
+                    uomSpan.FontFamily = "Roboto-Bold";
+                    uomSpan.FontAttributes = FontAttributes.Bold;
+                    onBoardText.Spans.Add(uomSpan);
+                    onBoardLabel.FormattedText = onBoardText;
+                    detailsGrid.Children.Add(onBoardLabel);
 
-                    grd1.Children.Add(grd2);
-                    fr1.Content = grd1;
-                    sl1.Children.Add(fr1);
-                    return sl1;
+                    cardGrid.Children.Add(detailsGrid);
+                    card.Content = cardGrid;
+                    row.Children.Add(card);
+                    return row;
                 }
 
                 /// <summary>
