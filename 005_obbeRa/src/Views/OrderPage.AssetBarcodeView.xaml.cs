@@ -17,24 +17,24 @@ namespace obbeRa.Views
         /// </summary>
         private static View CreateAssetBarcodeView()
         {
-            var __ContentView1 = new ContentView();
-            __ContentView1.Padding = new Thickness(8);
+            var container = new ContentView();
+            container.Padding = new Thickness(8);
 
-            var __root__ = new SfTextInputLayout();
-            __root__.ContainerType = ContainerType.Outlined;
+            var inputLayout = new SfTextInputLayout();
+            inputLayout.ContainerType = ContainerType.Outlined;
 
             // The hint and helper text are bound rather than assigned, so they follow the
             // localization source; ProvideValue gets no service provider here.
-            var __TranslateExtension1 = new TranslateExtension();
-            __TranslateExtension1.Text = "MeteredDeliveryPage_AssetBarcodeHintText";
-            __root__.SetBinding(SfTextInputLayout.HintProperty, __TranslateExtension1.ProvideValue(null));
+            var hintText = new TranslateExtension();
+            hintText.Text = "MeteredDeliveryPage_AssetBarcodeHintText";
+            inputLayout.SetBinding(SfTextInputLayout.HintProperty, hintText.ProvideValue(null));
 
-            var __TranslateExtension2 = new TranslateExtension();
-            __TranslateExtension2.Text = "MeteredDeliveryPage_AssetBarcodeHelperText";
-            __root__.SetBinding(SfTextInputLayout.HelperTextProperty, __TranslateExtension2.ProvideValue(null));
+            var helperText = new TranslateExtension();
+            helperText.Text = "MeteredDeliveryPage_AssetBarcodeHelperText";
+            inputLayout.SetBinding(SfTextInputLayout.HelperTextProperty, helperText.ProvideValue(null));
 
             // Inside places the scan button within the outlined border, next to the typed text.
-            __root__.TrailingViewPosition = ViewPosition.Inside;
+            inputLayout.TrailingViewPosition = ViewPosition.Inside;
 
             var assetBarcode = new ImageButton();
             assetBarcode.StyleId = "assetBarcode";
@@ -47,17 +47,17 @@ namespace obbeRa.Views
             // A scan and typing both go through PfdAssetBarcode, so the view model should put the
             // scanned value there for the entry to show it.
             assetBarcode.SetBinding(ImageButton.CommandProperty, new Binding { Path = "ScanBarcodeCommand" });
-            __root__.TrailingView = assetBarcode;
+            inputLayout.TrailingView = assetBarcode;
 
             var entry = new Entry();
             entry.SetBinding(Entry.TextProperty, new Binding { Path = "PfdAssetBarcode" });
             // A text keyboard is used because barcodes may hold letters as well as digits.
             entry.Keyboard = (Keyboard)new KeyboardTypeConverter().ConvertFromInvariantString("Text");
             entry.IsVisible = true;
-            __root__.InputView = entry;
+            inputLayout.InputView = entry;
 
-            __ContentView1.Content = __root__;
-            return __ContentView1;
+            container.Content = inputLayout;
+            return container;
         }
     }
 }
