@@ -373,7 +373,7 @@ namespace obbeRa.ViewModels
                 // Scanning from the menu clears pump-from-drum mode, which HandlePumpFromDrumEvent
                 // sets.
                 _scanMode = false;
-                await MODE_ScanRoute(false);
+                await RequestCameraScan(false);
             }
             else if (selection == AppResources.OrderPage_Menu_NavigateToCustomer)
             {

@@ -75,7 +75,7 @@ namespace obbeRa.ViewModels
             }
         }
 
-        async Task MODE_ScanRoute(bool mode)
+        async Task RequestCameraScan(bool mode)
         {
             // Recorded before the camera check, so the mode is set even when no camera is
             // available.

@@ -451,7 +451,7 @@ namespace obbeRa.ViewModels
             MenuCommand = new DelegateCommand(async () => await MenuCommandHandler(),
                 () => !(Order?.IsComplete ?? true)).ObservesProperty(() => Order);
 
-            ScanBarcodeCommand = new DelegateCommand(async () => await MODE_ScanRoute(true),
+            ScanBarcodeCommand = new DelegateCommand(async () => await RequestCameraScan(true),
                 () => CanUseCamera)
                 .ObservesProperty(() => CanUseCamera);
 
