@@ -212,7 +212,7 @@ namespace obbeRa.Services
                     {
                         if (returnMsg.d == null)
                         {
-                            returnMsg.d = new D();
+                            returnMsg.d = new JsonReturnData();
                             returnMsg.d.messageData = new Dictionary<string, object>();
                         }
 
@@ -226,7 +226,7 @@ namespace obbeRa.Services
 
                 if (returnMsg.d == null)
                 {
-                    returnMsg.d = new D();
+                    returnMsg.d = new JsonReturnData();
                     returnMsg.d.messageData = new Dictionary<string, object>();
                 }
 
@@ -237,7 +237,7 @@ namespace obbeRa.Services
             {
                 if (returnMsg.d == null)
                 {
-                    returnMsg.d = new D();
+                    returnMsg.d = new JsonReturnData();
                     returnMsg.d.messageData = new Dictionary<string, object>();
                 }
 

@@ -14,10 +14,10 @@ namespace obbeRa.Models.DTO
 		/// WCF wraps JSON results in a property named d, so deserialization must go through this
 		/// wrapper.
 		/// </summary>
-		public D d { get; set; }
+		public JsonReturnData d { get; set; }
 	}
 
-	public class D
+	public class JsonReturnData
 	{
 		public authToken authToken { get; set; }
 
