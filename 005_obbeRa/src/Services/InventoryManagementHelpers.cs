@@ -7,7 +7,7 @@ using obbeRa.Models.ViewModels;
 using obbeRa.Services.Interfaces;
 using Unity;
 using Xamarin.CommunityToolkit.ObjectModel;
-using goAppResources = obbeRa.Resources.AppResources;
+using AppResources = obbeRa.Resources.AppResources;
 
 namespace obbeRa.Services
 {
@@ -58,7 +58,7 @@ namespace obbeRa.Services
                 .OrderByDescending(b => b.ChangeStamp)
                 .GroupBy(b => new { b.Compartment, b.ChangeStamp })
                 .Select(
-                    bolGroup => new CompartmentGroupViewModel(goAppResources.Culture)
+                    bolGroup => new CompartmentGroupViewModel(AppResources.Culture)
                     {
                         GroupDate = bolGroup.Key.ChangeStamp,
                         GroupName = bolGroup.Key.Compartment,
@@ -127,11 +127,11 @@ namespace obbeRa.Services
                 // The date comes from the first raw row of the group, before filtering, so it can
                 // belong to a row that was dropped; an empty group falls back to now.
                 compartment.LastProductDeliveredDate = cGrp.FirstOrDefault()?.LastDeliveredDate ?? DateTimeOffset.Now;
-                compartment.LastProductDescription = cp.FirstOrDefault()?.Description ?? goAppResources.Global_ProductNotFound;
-                compartment.LastProductId = cp.FirstOrDefault()?.ItemId ?? goAppResources.Global_ProductNotFound;
+                compartment.LastProductDescription = cp.FirstOrDefault()?.Description ?? AppResources.Global_ProductNotFound;
+                compartment.LastProductId = cp.FirstOrDefault()?.ItemId ?? AppResources.Global_ProductNotFound;
                 // The flag depends on the not-found text, so a real item whose id equals that text
                 // would hide its last product.
-                compartment.ShowLastProduct = compartment.LastProductId != goAppResources.Global_ProductNotFound;
+                compartment.ShowLastProduct = compartment.LastProductId != AppResources.Global_ProductNotFound;
                 // Only positive quantities are listed as products, even though zero bulk lines
                 // still decide the last product shown above.
                 compartment.Products = new ObservableRangeCollection<PriorCargoCompartmentItemViewModel>(cp.Where(i => i.Quantity > 0));
@@ -153,10 +153,10 @@ namespace obbeRa.Services
             // The catch-all compartment has no real size, so its capacity is set as large as
             // possible.
             defaultCompartment.Capacity = int.MaxValue;
-            defaultCompartment.CompartmentName = goAppResources.Global_Default.ToUpper();
+            defaultCompartment.CompartmentName = AppResources.Global_Default.ToUpper();
             defaultCompartment.LastProductDeliveredDate = DateTimeOffset.Now;
-            defaultCompartment.LastProductDescription = goAppResources.Global_Multiple;
-            defaultCompartment.LastProductId = goAppResources.Global_Multiple;
+            defaultCompartment.LastProductDescription = AppResources.Global_Multiple;
+            defaultCompartment.LastProductId = AppResources.Global_Multiple;
             defaultCompartment.ShowLastProduct = false;
             if (missingItemRefIds.Any())
             {
@@ -171,7 +171,7 @@ namespace obbeRa.Services
                         {
                             var defaultCompartmentProduct = new PriorCargoCompartmentItemViewModel
                             {
-                                Compartment = goAppResources.Global_Default,
+                                Compartment = AppResources.Global_Default,
                                 Quantity = (double)product.qtyoh,
                                 ItemRefId = product.itemRefId,
                                 ItemId = product.itemId,
@@ -201,8 +201,8 @@ namespace obbeRa.Services
                         var priorCargoCompartment = App.IocContainer.Resolve<PriorCargoCompartmentViewModel>();
                         priorCargoCompartment.CompartmentName = missingCompartment;
                         priorCargoCompartment.LastProductDeliveredDate = DateTimeOffset.Now;
-                        priorCargoCompartment.LastProductDescription = goAppResources.PriorCargoPage_NoPriorCargoLabelText;
-                        priorCargoCompartment.LastProductId = goAppResources.PriorCargoPage_NoPriorCargoLabelText;
+                        priorCargoCompartment.LastProductDescription = AppResources.PriorCargoPage_NoPriorCargoLabelText;
+                        priorCargoCompartment.LastProductId = AppResources.PriorCargoPage_NoPriorCargoLabelText;
                         priorCargoCompartment.Capacity = c.MaxVolume;
                         priorCargoCompartment.CanAddProducts = true;
                         compartments.Add(priorCargoCompartment);
