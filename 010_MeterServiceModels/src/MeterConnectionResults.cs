@@ -71,7 +71,7 @@ namespace MeterService.Models
 
             // These four status words are built up front even though ToString may show only some
             // of them.
-            string obcAvailablityString = $"({(ObcAvailable ? AppResources.MeterConnectionResults_Online : AppResources.MeterConnectionResults_Offline)})";
+            string obcAvailabilityString = $"({(ObcAvailable ? AppResources.MeterConnectionResults_Online : AppResources.MeterConnectionResults_Offline)})";
             string controllerIsRunning = $"({(ControllerServiceRunning ? AppResources.MeterConnectionResults_Running : AppResources.MeterConnectionResults_NotRunning)})";
             string metersOnlineString = $"({(MetersOnline ? $"{RegisterCount} {AppResources.MeterConnectionResults_Online}" : AppResources.MeterConnectionResults_Offline)})";
             string printTestString = $"({(PrintTestResult ? AppResources.MeterConnectionResults_Pass : AppResources.MeterConnectionResults_Fail)})";
@@ -79,7 +79,7 @@ namespace MeterService.Models
             // The hotspot name is cut to at most 23 characters to fit the line.
             outMessageSB.AppendFormat(AppResources.MeterConnectionResults_HotspotFormat.UnescapeFormattingCharacters(), $"({CurrentHotSpot.SafeSubstring(23)})");
 
-            outMessageSB.AppendFormat(AppResources.MeterConnectionResults_ComputerOnlineFormat.UnescapeFormattingCharacters(), obcAvailablityString);
+            outMessageSB.AppendFormat(AppResources.MeterConnectionResults_ComputerOnlineFormat.UnescapeFormattingCharacters(), obcAvailabilityString);
 
             // The checks are nested, so the report stops at the first failing stage. For example,
             // with the controller not running, neither the version nor the meter lines appear.

@@ -15,10 +15,10 @@ namespace MeterService.Models
         /// <summary>
         /// Constructor
         /// </summary>
-        /// <param name="eventAggrgator"></param>
+        /// <param name="eventAggregator"></param>
         /// <param name="meterService"></param>
-        protected MeterController(IEventAggregator eventAggrgator, IMeterService meterService)
-            : base(eventAggrgator, meterService)
+        protected MeterController(IEventAggregator eventAggregator, IMeterService meterService)
+            : base(eventAggregator, meterService)
         {
         }
 

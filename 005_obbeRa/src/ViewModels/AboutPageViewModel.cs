@@ -388,8 +388,8 @@ namespace obbeRa.ViewModels
         /// </summary>
         private async Task<string> GetConnectedStatus()
         {
-            var isConnnected = await api.IsConnected(null);
-            return isConnnected.ToString();
+            var isConnected = await api.IsConnected(null);
+            return isConnected.ToString();
         }
 
 

@@ -648,17 +648,17 @@ namespace obbeRa.ViewModels
         /// <returns></returns>
         private double GetLastRecordStartAmount()
         {
-            double totaliezerValue = 0.0D;
+            double totalizerValue = 0.0D;
 
             try
             { 
                 if (!dataPreserver.OrderItemRefID.HasValue)
                 {
-                    totaliezerValue = 0;
+                    totalizerValue = 0;
                 }
                 if (dataPreserver.WetHosingData != null && dataPreserver.WetHosingData.Any())
                 {
-                    totaliezerValue = dataPreserver.WetHosingData.OrderBy(cx => cx.AssetFill.StartTime).Last().BeginAmount;
+                    totalizerValue = dataPreserver.WetHosingData.OrderBy(cx => cx.AssetFill.StartTime).Last().BeginAmount;
                 }
             }
             catch(Exception ex)
@@ -669,7 +669,7 @@ namespace obbeRa.ViewModels
             }
 
 
-            return totaliezerValue;
+            return totalizerValue;
         }
 
         #endregion

@@ -316,18 +316,18 @@ namespace obbeRa.ViewModels
 
             maxFillAmountOptions.Add(new Tuple<Decimal, String>(maxFillAmount, "tank"));
 
-            Decimal compamrtmentQuantity;
+            Decimal compartmentQuantity;
             try
             {
                 // A missing compartment uses a large fallback, so the tank limit wins. A failed
                 // conversion falls back to 999999.9.
-                compamrtmentQuantity = Convert.ToDecimal(Compartment?.Quantity ?? 999999.875);
+                compartmentQuantity = Convert.ToDecimal(Compartment?.Quantity ?? 999999.875);
             }
             catch
             {
-                compamrtmentQuantity = 999999.9m;
+                compartmentQuantity = 999999.9m;
             }
-            maxFillAmountOptions.Add(new Tuple<Decimal, String>(compamrtmentQuantity, "compartment"));
+            maxFillAmountOptions.Add(new Tuple<Decimal, String>(compartmentQuantity, "compartment"));
 
             (Decimal max, String description) = maxFillAmountOptions.MinBy(t => t.Item1);
             this.AssetMaxFillAmount = max;

@@ -71,14 +71,14 @@ namespace obbeRa.ViewModels
                                 // Adds up the new fills for this asset and item. If any quantity
                                 // was delivered, the tank level must have risen, so an equal
                                 // reading is rejected as well as a lower one.
-                                var expectedQuantityDelieredThisAsset = AssetFillingRecords?.Where(a =>
+                                var expectedQuantityDeliveredThisAsset = AssetFillingRecords?.Where(a =>
                                                     a.IsNew
                                                     && a.AssetId == LastAssetFilled.AssetId
                                                     && a.ItemRefId.Equals(_itemRefId)
                                                     )?.Sum(a => a.Quantity);
-                                expectedQuantityDelieredThisAsset = expectedQuantityDelieredThisAsset ?? 0;
+                                expectedQuantityDeliveredThisAsset = expectedQuantityDeliveredThisAsset ?? 0;
 
-                                if (expectedQuantityDelieredThisAsset > 0)
+                                if (expectedQuantityDeliveredThisAsset > 0)
                                 {
                                     // Both values are cast to decimal before the equality check.
                                     // Without this, double rounding could let a value like

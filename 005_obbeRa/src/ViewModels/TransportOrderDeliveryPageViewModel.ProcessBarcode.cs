@@ -47,7 +47,7 @@ namespace obbeRa.ViewModels
 			if (_captureNondeliveryReason && _deliveredQty.GetValueOrDefault(0) == 0)// GA 101258 : Not delivered reason drop down list isn't displaying
 			{
 				string nonDelReason = await userDialogs.ActionSheetAsync(AppResources.DeliveryPage_Validation_NonDeliveryReasonActionSheetTitle, AppResources.Global_Cancel, null, null, _nonDeliveryReasons.ToArray());
-				bool requireAleastTwoWordsOnNonDelEntry = database.GetPreferenceValue<bool>(AppConstants.g_REQUIRE_ADDITIONAL_CONTEXT_FOR_NONDELIVERY_PREFERENCE_KEY, AppConstants.g_REQUIRE_ADDITIONAL_CONTEXT_FOR_NONDELIVERY_DEFAULT_VALUE);
+				bool requireAtLeastTwoWordsOnNonDelEntry = database.GetPreferenceValue<bool>(AppConstants.g_REQUIRE_ADDITIONAL_CONTEXT_FOR_NONDELIVERY_PREFERENCE_KEY, AppConstants.g_REQUIRE_ADDITIONAL_CONTEXT_FOR_NONDELIVERY_DEFAULT_VALUE);
 
 				// The cancel text is still stored as the reason before returning false.
 				if (nonDelReason == AppResources.Global_Cancel)
@@ -55,7 +55,7 @@ namespace obbeRa.ViewModels
 					_detail.NonDeliveryReason = nonDelReason;
 					return false; // resets in OrderPage.xaml.cs for Picker.
 				}
-				else if (nonDelReason.Equals(AppResources.Global_Other, StringComparison.OrdinalIgnoreCase) || requireAleastTwoWordsOnNonDelEntry)
+				else if (nonDelReason.Equals(AppResources.Global_Other, StringComparison.OrdinalIgnoreCase) || requireAtLeastTwoWordsOnNonDelEntry)
 				{
 					// This prompt appears for "Other", or for any reason when the preference
 					// requires extra context.

@@ -130,9 +130,9 @@ namespace obbeRa.Views
             if (_viewModel.InvMgmtOperation == INV_OP_UNLOAD.OperationName ||
                 _viewModel.InvMgmtOperation == INV_OP_BULK_UNLOAD.OperationName)
             {
-                InvMgmtUnloadView invMgmgmUnloadView = new InvMgmtUnloadView();
-                invMgmgmUnloadView.BindingContext = _viewModel;
-                quantityContentView.Content = invMgmgmUnloadView;
+                InvMgmtUnloadView invMgmtUnloadView = new InvMgmtUnloadView();
+                invMgmtUnloadView.BindingContext = _viewModel;
+                quantityContentView.Content = invMgmtUnloadView;
             }
             else
             {
