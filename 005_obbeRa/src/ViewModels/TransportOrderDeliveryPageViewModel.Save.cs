@@ -190,7 +190,7 @@ namespace obbeRa.ViewModels
             #endregion
         }
 
-        public async Task ClostThisScreen(bool isFinalSave = false)
+        public async Task CloseThisScreen(bool isFinalSave = false)
         {
             var confirm = await userPrompts.ConfirmAsync(
                 AppResources.Global_SaveChangesConfirmText,
