@@ -35,7 +35,7 @@ namespace obbeRa.ViewModels
         private bool _allowEditCustomerEmail;
         private bool _canEditPoNumber;
         private bool _allowToggleEPOD;
-        private readonly string[] _noSignatureReaons;
+        private readonly string[] _noSignatureReasons;
         /// <summary>
         /// Each entry pairs another order at the same stop with a per-order flag. These are the
         /// flags that decide which prompt OnNavigatedTo shows.
@@ -219,7 +219,7 @@ namespace obbeRa.ViewModels
 
             // Reasons are pipe-delimited and empty entries are dropped, so "Closed||Gone" yields
             // two reasons. An empty list makes the not-available command do nothing.
-            _noSignatureReaons = customerNoSignatureReasons.Split(new[] { '|' }, StringSplitOptions.RemoveEmptyEntries);
+            _noSignatureReasons = customerNoSignatureReasons.Split(new[] { '|' }, StringSplitOptions.RemoveEmptyEntries);
 
             // CanEditEmail has no value yet here. The notice only refreshes bindings before an
             // order is loaded.
@@ -420,9 +420,9 @@ namespace obbeRa.ViewModels
         public ICommand CustomerNotAvailableCommand { get; private set; }
         public async Task CustomerNotAvailableCommandHandler()
         {
-            if (_noSignatureReaons.Any())
+            if (_noSignatureReasons.Any())
             {
-                string selectedReason = await this.userDialogs.ActionSheetAsync(AppResources.CompleteOrderPage_CustomerNotAvailableReasonActionSheetTitle, AppResources.Global_Cancel, null, null, _noSignatureReaons);
+                string selectedReason = await this.userDialogs.ActionSheetAsync(AppResources.CompleteOrderPage_CustomerNotAvailableReasonActionSheetTitle, AppResources.Global_Cancel, null, null, _noSignatureReasons);
 
                 // Choosing the cancel entry leaves SignedBy untouched.
                 if (selectedReason != AppResources.Global_Cancel)
