@@ -270,7 +270,7 @@ namespace obbeRa.ViewModels
 
                 if (podHelpers.ShouldValidateCompartment(_tripVehicleRefId))
                 {
-                    var compNum = await this.loadManager.GetCompartmentNumberForLoadAsOrderd(_tripVehicleRefId);
+                    var compNum = await this.loadManager.GetCompartmentNumberForLoadAsOrdered(_tripVehicleRefId);
                     // An empty compartment number ends the action before saving, so nothing
                     // reaches the database or the event.
                     if (string.IsNullOrEmpty(compNum))

@@ -480,7 +480,7 @@ namespace obbeRa.ViewModels
             // answer cancels the whole step.
             if (this.podHelpers.ShouldValidateCompartment(this._trip.ActiveTripAssetRefId))
             {
-                complectId = await this.loadManager.GetCompartmentNumberForLoadAsOrderd(this._trip.ActiveTripAssetRefId);
+                complectId = await this.loadManager.GetCompartmentNumberForLoadAsOrdered(this._trip.ActiveTripAssetRefId);
 
                 if (string.IsNullOrEmpty(complectId))
                     return;

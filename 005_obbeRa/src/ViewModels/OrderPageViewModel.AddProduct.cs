@@ -145,7 +145,7 @@ namespace obbeRa.ViewModels
                                 var shouldValidateCompartment = podHelpers.ShouldValidateCompartment(tripAsset.AssetRefId);
                                 if (shouldValidateCompartment)
                                 {
-                                    var compNum = await loadManager.GetCompartmentNumberForLoadAsOrderd(tripAsset.AssetRefId);
+                                    var compNum = await loadManager.GetCompartmentNumberForLoadAsOrdered(tripAsset.AssetRefId);
                                     // Compartment stock moves opposite to the line quantity: a
                                     // delivery of 10 lowers it by 10, a pickup of -10 raises it by
                                     // 10.

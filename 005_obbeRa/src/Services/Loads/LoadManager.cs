@@ -504,7 +504,7 @@ namespace obbeRa.Services.Loads
         /// returns null and skips the free-text prompt. With none, the driver types a compartment
         /// name, and a blank entry or cancel returns null.
         /// </summary>
-        public async Task<string> GetCompartmentNumberForLoadAsOrderd(Guid tripVehicleRefId)
+        public async Task<string> GetCompartmentNumberForLoadAsOrdered(Guid tripVehicleRefId)
         {
             // SingleOrDefault throws if the vehicle appears more than once. If it is missing, the
             // Compartments access throws.

@@ -51,6 +51,6 @@ namespace obbeRa.Services.Interfaces.Loads
         /// <summary>
         /// Looks up the compartment number for loading as ordered.
         /// </summary>
-        Task<string> GetCompartmentNumberForLoadAsOrderd(Guid vehicleRefId);
+        Task<string> GetCompartmentNumberForLoadAsOrdered(Guid vehicleRefId);
     }
 }
