@@ -206,7 +206,7 @@ namespace obbeRa
             appResources.Add("ActionListGridStyle", InitActionListGridStyle());
             appResources.Add("GutterImageStyle", InitGutterImageStyle());
             appResources.Add("CardViewStyle", InitCardViewFrameStyle());
-            appResources.Add("cardHeaderLabelStyle", InitcardHeaderLabelStyle());
+            appResources.Add("cardHeaderLabelStyle", InitCardHeaderLabelStyle());
             appResources.Add("CardSubHeaderLabelStyle", InitCardSubHeaderLabelStyle());
             appResources.Add("CardSeparatorStyle", InitCardSeparatorStyle());
             // The same colours are also registered under the Evvemex keys above, so pages using
@@ -399,7 +399,7 @@ namespace obbeRa
             return frameStyle;
         }
 
-        static Style InitcardHeaderLabelStyle()
+        static Style InitCardHeaderLabelStyle()
         {
             Style labelStyle = new Style(typeof(Label))
             {
