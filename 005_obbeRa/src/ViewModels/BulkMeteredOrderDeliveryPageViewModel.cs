@@ -213,7 +213,7 @@ namespace obbeRa.ViewModels
                 base.SetProperty(ref _deliveryTotal, value, async () =>
                 {
                     // Overfill protection.
-                    if (_deliveryTotal > (_assetMaxFillAmount * ((decimal)102) / 100))
+                    if (_deliveryTotal > (_assetMaxFillAmount * 102m / 100))
                     {
                         // A tank overfill stops the meter, alerts the driver, audits and moves on,
                         // while a compartment overfill only audits that the compartment ran out.

@@ -68,7 +68,7 @@ namespace obbeRa.ViewModels
                         // Tanks get 2% tolerance over capacity before refill is refused: with
                         // Capacity 500 the limit is 510, so 510 already filled passes and 511 is
                         // rejected.
-                        if (qtyFilled > ((decimal) 1.02) * asset.Capacity)
+                        if (qtyFilled > 1.02m * asset.Capacity)
                         {
                             await userPrompts.AlertAsync(AppResources.MeteredDeliveryPage_AssetOverfillNotAllowedAlertText,
                                 AppResources.MeteredDeliveryPage_AssetOverfilledAlertTitle);

@@ -37,7 +37,7 @@ namespace obbeRa.ViewModels
                 {
                     // This seeds the reading so the start value is what remains if the text path
                     // leaves it unchanged.
-                    meterReading = (double)this.MeterStartValue.GetValueOrDefault();
+                    meterReading = this.MeterStartValue.GetValueOrDefault();
 
                     // try and process...
                     do
@@ -89,7 +89,7 @@ namespace obbeRa.ViewModels
                                     // For example, a start of 1200.0 and a reading of 1450.5 gives
                                     // 250.5. A reading below the start gives a negative quantity,
                                     // which passes every upper-bound check.
-                                    var meterQty = Convert.ToDecimal(meterReading - (double)this.MeterStartValue.GetValueOrDefault());
+                                    var meterQty = Convert.ToDecimal(meterReading - this.MeterStartValue.GetValueOrDefault());
 
                                     // A single drop above 80000 is rejected, with the same alert
                                     // as for an oversized reading.
