@@ -377,7 +377,7 @@ namespace obbeRa.ViewModels
                 if (meterQtyMatchesInvQty)
                 {
                     // Quantities match: show the reconciliation screen only if the preference asks for it
-                    showReconciliationScreen = database.GetPreferenceValue<bool>(AppConstants.g_SHOW_INV_RECONCILIATION_RPT_IN_POST_TRIP_PREFERENCE_KEY, false);
+                    showReconciliationScreen = database.GetPreferenceValue<bool>(AppConstants.g_SHOW_INV_RECONCILIATION_RPT_IN_POST_TRIP_PREFERENCE_KEY, AppConstants.g_SHOW_INV_RECONCILIATION_RPT_IN_POST_TRIP_DEFAULT_VALUE);
                 }
                 else
                 {
