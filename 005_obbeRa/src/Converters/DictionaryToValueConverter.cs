@@ -23,9 +23,7 @@ namespace obbeRa.Converters
                 var enumVal = (T)key;
                 if (ValuesMapping.ContainsKey(enumVal))
                 {
-                    var val = ValuesMapping[enumVal];
-
-                    return val;
+                    return ValuesMapping[enumVal];
                 }
                 else
                     return default(U);

@@ -231,9 +231,7 @@ namespace obbeRa.ViewModels
                 return null;
             }
             
-            var terminal = _terminals.FirstOrDefault(t => t.Name == terminalName);
-
-            return terminal;
+            return _terminals.FirstOrDefault(t => t.Name == terminalName);
         }
 
         private async Task<bool> SelectLoadTerminal()

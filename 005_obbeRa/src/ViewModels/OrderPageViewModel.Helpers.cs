@@ -107,8 +107,7 @@ namespace obbeRa.ViewModels
 			}
 
 			var pickerTitle = AppResources.Global_SelectRegisterAlertText;
-			var result = await userDialogs.ActionSheetAsync( pickerTitle, cancelButtonText, destructiveButtonText, null, buttonDescriptions.ToArray() );
-			return result;
+			return await userDialogs.ActionSheetAsync( pickerTitle, cancelButtonText, destructiveButtonText, null, buttonDescriptions.ToArray() );
 		}
 
 		public async Task<bool> ConnectToMeters()

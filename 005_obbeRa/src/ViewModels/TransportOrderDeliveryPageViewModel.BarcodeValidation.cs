@@ -295,9 +295,7 @@ namespace obbeRa.ViewModels
                 // When we re-activate the Asset, we need to re-validate it because the firt call errored out,
                 // and, if we did get an Asset associated with this barcode back, it might be marked in 
                 // alerts and stuff as such, so we need to double-check
-                var validation = await IsBarcodeValid(barcode, null);
-
-                return validation;
+                return await IsBarcodeValid(barcode, null);
             }
 
             // Item1 is true only while an asset survives every check. Every declined, cancelled or
