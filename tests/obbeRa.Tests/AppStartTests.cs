@@ -93,8 +93,8 @@ namespace obbeRa.Tests
             mainThread.Invoke(() => scanner.RaiseScanResult(new ZXing.Result("http://127.0.0.1:5999|LAKESIDE|TRK-101\r\n", null, null, ZXing.BarcodeFormat.QR_CODE)));
 
             var settings = App.IocContainer.Resolve<IAppSettings>();
-            WaitFor(() => settings.CompanyCode == "LAKESIDE", "the scanned settings");
-            Assert.Equal(("http://127.0.0.1:5999", "TRK-101"), (settings.ServerURL, settings.TruckName));
+            WaitFor(() => settings.ServerURL == "http://127.0.0.1:5999", "the scanned settings");
+            Assert.Equal(("http://127.0.0.1:5999", "LAKESIDE", "TRK-101"), (settings.ServerURL, settings.CompanyCode, settings.TruckName));
             Xamarin.Essentials.MediaPicker.PhotoPath = null;
         }
 
