@@ -15,15 +15,8 @@ namespace obbeRa.Converters
 
 		public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
 		{
-			try
-			{
-				return ((value as bool?) ?? true) ? 1 : 2;
-			}
-			catch (InvalidCastException)
-			{
-				// A null or non-bool value falls back to one column instead of throwing.
-				return 1;
-			}
+			// A null or non-bool value gives one column.
+			return ((value as bool?) ?? true) ? 1 : 2;
 		}
 
 		public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
