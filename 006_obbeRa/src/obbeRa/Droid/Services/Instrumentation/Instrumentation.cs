@@ -145,12 +145,9 @@ namespace obbeRa.Droid.Services.Instrumentation
         private async Task<Android.Net.Uri> CompressDatabase()
         {
             var databasePath = @"solneRen.db3";
-            var folder = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal);
 
             var applicationContext = CrossCurrentActivity.Current.Activity;
             var cacheFolder = applicationContext.CacheDir.AbsolutePath;
-
-            var path = System.IO.Path.Combine(folder, databasePath);
 
             var backupPath = database.CreateBackup();            
             if (!string.IsNullOrWhiteSpace(backupPath))
