@@ -373,9 +373,12 @@ namespace obbeRa.Tests
         {
             Tap(await OpenStartedTrip(), s => s.ID == "SO-2001");
             WaitFor(() => watcher.Current is OrderPage, "the order");
-            var filesButton = Descendants(watcher.Current).OfType<ImageButton>().Single(b => b.Command == ((OrderPageViewModel)watcher.Current.BindingContext).LaunchFilesCommand);
+            var order = (OrderPageViewModel)watcher.Current.BindingContext;
+            // The order loads after the page shows; left loading, it would run on into the next test's app.
+            WaitFor(() => order.Details?.Any() == true, "the order's lines");
+            var filesButton = Descendants(watcher.Current).OfType<ImageButton>().Single(b => b.Command == order.LaunchFilesCommand);
             mainThread.Invoke(() => filesButton.Command.Execute(null));
-            WaitFor(() => (watcher.Current?.BindingContext as EntityFilesPageViewModel)?.FileList != null, "the files: " + string.Join(" | ", Dialogs()));
+            WaitFor(() => (watcher.Current?.BindingContext as EntityFilesPageViewModel)?.FileList.Any() == true, "the files: " + string.Join(" | ", Dialogs()));
             var files = (EntityFilesPageViewModel)watcher.Current.BindingContext;
             Assert.Equal(new[] { "fuel-dock-tank", "dock-access" }, files.FileList.Select(f => f.FileName));
             string opened = null;
@@ -395,6 +398,7 @@ namespace obbeRa.Tests
             Tap(await OpenStartedTrip(), s => s.ID == "SO-2001");
             WaitFor(() => watcher.Current is OrderPage, "the order");
             var order = (OrderPageViewModel)watcher.Current.BindingContext;
+            WaitFor(() => order.Details?.Any() == true, "the order's lines");
             string opened = null;
             Xamarin.Essentials.Launcher.Requested = target => opened = target;
 
