@@ -348,11 +348,19 @@ namespace obbeRa.Tests
         void OpenOrderLine(StopListPageViewModel stops, string orderNo)
         {
             answerPrompt = prompt => "7391";
+            var order = OpenOrder(stops, orderNo);
+            mainThread.Invoke(() => order.OrderDetailSelectedCommand.Execute(order.Details[0]));
+        }
+
+        // Taps the order's stop on the stop list and waits for its lines: the order loads after the page shows and,
+        // left loading, would run on into the next test's app.
+        OrderPageViewModel OpenOrder(StopListPageViewModel stops, string orderNo)
+        {
             Tap(stops, s => s.ID == orderNo);
             WaitFor(() => watcher.Current is OrderPage, "the order");
             var order = (OrderPageViewModel)watcher.Current.BindingContext;
             WaitFor(() => order.Details?.Any() == true, "the order's lines");
-            mainThread.Invoke(() => order.OrderDetailSelectedCommand.Execute(order.Details[0]));
+            return order;
         }
 
         [Fact]
@@ -371,11 +379,7 @@ namespace obbeRa.Tests
         [Fact]
         public async Task AnOrdersFilesListTheCustomersFilesAndOpenTheDocument()
         {
-            Tap(await OpenStartedTrip(), s => s.ID == "SO-2001");
-            WaitFor(() => watcher.Current is OrderPage, "the order");
-            var order = (OrderPageViewModel)watcher.Current.BindingContext;
-            // The order loads after the page shows; left loading, it would run on into the next test's app.
-            WaitFor(() => order.Details?.Any() == true, "the order's lines");
+            var order = OpenOrder(await OpenStartedTrip(), "SO-2001");
             var filesButton = Descendants(watcher.Current).OfType<ImageButton>().Single(b => b.Command == order.LaunchFilesCommand);
             mainThread.Invoke(() => filesButton.Command.Execute(null));
             WaitFor(() => (watcher.Current?.BindingContext as EntityFilesPageViewModel)?.FileList.Any() == true, "the files: " + string.Join(" | ", Dialogs()));
@@ -395,10 +399,7 @@ namespace obbeRa.Tests
         public async Task TruckNavigationToAnOrderOnAFrenchDeviceGetsTheCustomersCoordinates()
         {
             App.IocContainer.Resolve<IAppSettings>().UseTruckRouting = true;
-            Tap(await OpenStartedTrip(), s => s.ID == "SO-2001");
-            WaitFor(() => watcher.Current is OrderPage, "the order");
-            var order = (OrderPageViewModel)watcher.Current.BindingContext;
-            WaitFor(() => order.Details?.Any() == true, "the order's lines");
+            var order = OpenOrder(await OpenStartedTrip(), "SO-2001");
             string opened = null;
             Xamarin.Essentials.Launcher.Requested = target => opened = target;
 
