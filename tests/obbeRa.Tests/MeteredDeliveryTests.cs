@@ -121,6 +121,41 @@ namespace obbeRa.Tests
         }
 
         [Fact]
+        public void TheManualSaleNumberOnATrailerTaggedAsMeteredIsSavedWithTheFill()
+        {
+            var detail = SeedOrder();
+            // The trip pulls a trailer tagged as metered whose asset record is not on the device; the truck is not metered.
+            var truck = db.GetTable<OrgAsset>().Single();
+            truck.IsMetered = false;
+            db.BulkUpdate(new List<OrgAsset> { truck }, false);
+            var trip = db.GetTrip();
+            trip.TrailerCode = "TRL-3";
+            trip.TrailerRefId = Guid.NewGuid();
+            db.BulkUpdate(new List<Trip> { trip }, false);
+            db.BulkInsert(new List<Tag> { new Tag { TagRefId = Guid.NewGuid(), Name = AppConstants.g_METERED_VEHICLE_TAG, AssociatedObjectRefId = trip.TrailerRefId.Value } }, false);
+            db.SetPreferenceValue(AppConstants.g_CAPTURE_MANUAL_METER_SALE_NUMBER_PREFERENCE_KEY, true);
+            // Opened on the register the driver picks, as OrderPage opens it.
+            var viewModel = Open<BulkMeteredManualOrderDeliveryPageViewModel>(typeof(BulkMeteredManualOrderDeliveryPage), detail, new NavigationParameters
+            {
+                { "registerToUse", new MeterService.Models.RegisterInfo { RegisterNumber = 1, Name = "test 1" } }
+            });
+            WaitFor(() => DialogText().Contains(Text("ManualMeteredDeliveryPage_MeterResetConfirmTitle")), "the meter reset question");
+            Thread.Sleep(500);
+            Scan("TRUCK-7");
+            WaitFor(() => viewModel.CurrentAssetFillingRecord != null, "the scanned asset's filling record: " + DialogText());
+
+            promptAnswers.Enqueue("120");
+            Menu(viewModel, "MeteredDeliveryPage_Menu_NextAsset");
+            WaitFor(() => db.GetAssetFills(detail.DetailRefId).Any(), "the saved fill: " + DialogText());
+            promptAnswers.Enqueue("42");
+            Menu(viewModel, "MeteredDeliveryPage_Menu_SaveDelivery");
+            WaitFor(() => db.GetOrderDetail(detail.DetailRefId).IsDelivered && app.MainPage.Navigation.ModalStack.Count == 0, "the saved detail: " + DialogText());
+
+            Assert.Equal(42, db.GetAssetFills(detail.DetailRefId).Single().MeterSaleNumber);
+            Assert.Equal(trip.TrailerRefId, db.GetTable<AssetReading>(r => r.ReadingType == "METER_BLOCK").Single().AssetRefId);
+        }
+
+        [Fact]
         public void ViewFilledAssetsFromTheMenuOpensTheFilledAssetsSummary()
         {
             var viewModel = OpenManualAndScanTheTruck(SeedOrder());

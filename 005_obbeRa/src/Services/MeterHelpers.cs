@@ -1352,11 +1352,11 @@ namespace obbeRa.Services
                 // meter 3 this adds a line of "METER:" followed by 28 spaces and "3".
                 blockComment += $"\r\n{$"METER:{saleInfo.MeterNumber,29}"}";
 
-                // CoalesceMeteredVehicleForTrip can return null when neither truck nor trailer is
-                // metered, so reading AssetRefId here throws in that case.
+                // CoalesceMeteredVehicleForTrip returns null when neither truck nor trailer is
+                // metered, and the reading then goes on the trip's active asset.
                 AssetReading meterBlockReading = new AssetReading
                 {
-                    AssetRefId = CoalesceMeteredVehicleForTrip(existingTrip.VehicleRefId, existingTrip.TrailerRefId).AssetRefId,
+                    AssetRefId = CoalesceMeteredVehicleForTrip(existingTrip.VehicleRefId, existingTrip.TrailerRefId)?.AssetRefId ?? existingTrip.ActiveTripAssetRefId,
                     ReadingTime = DateTimeOffset.Now,
                     ReadingType = "METER_BLOCK",
                     ReadingValue = saleInfo.SaleNumber,
@@ -1393,7 +1393,7 @@ namespace obbeRa.Services
 
                 AssetReading meterBlockReading = new AssetReading
                 {
-                    AssetRefId = CoalesceMeteredVehicleForTrip(existingTrip.VehicleRefId, existingTrip.TrailerRefId).AssetRefId,
+                    AssetRefId = CoalesceMeteredVehicleForTrip(existingTrip.VehicleRefId, existingTrip.TrailerRefId)?.AssetRefId ?? existingTrip.ActiveTripAssetRefId,
                     ReadingTime = DateTimeOffset.Now,
                     ReadingType = "TOTALIZER",
                     ReadingValue = totalizerReading.TotalizerValue,
