@@ -621,7 +621,7 @@ namespace obbeRa.Services
                         try
                         {
                             success = await _meterService.UserPrint(register.RegisterNumber, dataToPrint);
-                            errorMessage = "";
+                            errorMessage = success ? "" : AppResources.InventorySummaryPage_MeterTicketPrintErrorAlertText;
                         }
                         catch (Exception ex)
                         {
@@ -640,8 +640,8 @@ namespace obbeRa.Services
                     }
                 } while (!success && retrying);
 
-                // An empty string means the print worked, or that the driver stopped after a false
-                // reply without an exception. Otherwise it holds the last exception message.
+                // An empty string means the print worked. Otherwise it holds the last exception
+                // message, or the meter ticket error for a false reply.
                 return errorMessage;
             }
             //we're returning empty string here, because this method does NOT want to display an alert otherwise there
