@@ -965,15 +965,15 @@ namespace obbeRa.Services
             // parent are pulled in below, so each product prints once with all its fills.
             foreach (var od in order.OrderDetails.Where(d => d.SplitFromDetailRefId == Guid.Empty))
             {
-                var assets = od.AssetFillingRecords;
+                var assets = od.AssetFillingRecords.ToList();
                 var splitDetailRefIds = _database
                         .GetTable<OrderDetail>()
                         .Where(d => d.SplitFromDetailRefId == od.DetailRefId)
                         .Select(d => d.DetailRefId)
                         .ToList();
                 var splitAssets = _database.GetTable<AssetFillingRecord>(f => splitDetailRefIds.Contains(f.OrderDetailRefId));
-                // AddRange adds to the parent detail's own AssetFillingRecords list, so the split
-                // fillings remain on that object after the receipt is built.
+                // AddRange adds to a copy of the parent detail's AssetFillingRecords, so the split
+                // fillings are not left on that object after the receipt is built.
                 assets.AddRange(splitAssets);
                 var bodyText = BuildMeterTicketProductBodyString(order.CustomerRefId, od, assets, true, null);
                 allBodyStrings.Append(bodyText);
