@@ -134,6 +134,28 @@ namespace obbeRa.Tests
             Assert.Equal(20d, db.GetTable<StickReading>().Single().BeforeReading);
         }
 
+        StickReadingPageViewModel OpenStickReading(StickReading reading, NavigationParameters parameters)
+        {
+            db.BulkInsert(new List<Lookup> { new Lookup { LookupType = "TankType", Description = "Above-ground tank" } }, false);
+            parameters.Add("stickReading", reading);
+            return Open<StickReadingPageViewModel>("NavigationPage/StickReadingPage", parameters);
+        }
+
+        [Fact]
+        public void AReadingWithNoTankIdIsNotSavedWhenThePageIsClosed()
+        {
+            var vm = OpenStickReading(new StickReading(Guid.NewGuid()), new NavigationParameters());
+            vm.BeforeReadingString = "20";
+            vm.AfterReadingString = "30";
+
+            // Back, and yes to saving the changes.
+            mainThread.Invoke(() => watcher.Current.SendBackButtonPressed());
+            var required = texts.GetString("StickReadingPage_Validation_TankIdRequired");
+            WaitFor(() => Dialogs().Any(d => d.Contains(required)) || watcher.Current is SettingsPage);
+
+            Assert.Empty(db.GetTable<StickReading>());
+        }
+
         [Fact]
         public void ATankIsNotTakenUntilABolIsChosen()
         {

@@ -612,13 +612,16 @@ namespace obbeRa.ViewModels
         }
 
         /// <summary>
-        /// Saves without asking under PreferYes. Otherwise the user confirms first. Declining goes
-        /// back with "isSaved" set to false and no reading reference.
+        /// Saves a valid form without asking under PreferYes. Otherwise the user confirms first.
+        /// Declining goes back with "isSaved" set to false and no reading reference.
         /// </summary>
         public override async System.Threading.Tasks.Task Close()
         {
             if (_preference == TriStateSettingsPreferences.PreferYes || (await userPrompts.ConfirmAsync(AppResources.Global_SaveChangesConfirmText, AppResources.Global_SaveChangesConfirmTitle, AppResources.Global_Yes, AppResources.Global_No)))
-                await Save();
+            {
+                if (IsValidForm())
+                    await Save();
+            }
             else
             {
                 var p = new NavigationParameters { { "detailRefId", _reading.DetailRefId }, { "isSaved", false } };
