@@ -157,6 +157,19 @@ namespace obbeRa.Tests
         }
 
         [Fact]
+        public void AStoredReadingSavedAgainKeepsItsMaxReading()
+        {
+            var reading = new StickReading(Guid.NewGuid()) { TankID = "T1", BeforeReading = 20, AfterReading = 30, MaxReading = 96 };
+            db.SaveStickReading(reading.DetailRefId, reading);
+            var vm = OpenStickReading(reading, new NavigationParameters());
+
+            mainThread.Invoke(() => vm.SaveCommand.Execute(null));
+            WaitFor(() => watcher.Current is SettingsPage);
+
+            Assert.Equal(96d, db.GetTable<StickReading>().Single().MaxReading);
+        }
+
+        [Fact]
         public void ATankIsNotTakenUntilABolIsChosen()
         {
             var vm = OpenTransportDelivery(out _);

@@ -201,6 +201,7 @@ namespace obbeRa.ViewModels
                     TankId = _reading.TankID;
                     TankShape = _reading.TankShape;
                     IsBelowGround = _reading.IsBelowGround;
+                    Max = _reading.MaxReading;
                     switch (_state)
                     {
                         case StickReadingStates.Before:
