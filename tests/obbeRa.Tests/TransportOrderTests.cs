@@ -170,6 +170,20 @@ namespace obbeRa.Tests
         }
 
         [Fact]
+        public void APickupsAfterReadingBelowItsStoredBeforeReadingIsSaved()
+        {
+            var reading = new StickReading(Guid.NewGuid()) { TankID = "T1", BeforeReading = 50 };
+            var vm = OpenStickReading(reading, new NavigationParameters { { "isPickup", true }, { "state", StickReadingStates.After } });
+            vm.AfterReadingString = "30";
+
+            mainThread.Invoke(() => vm.SaveCommand.Execute(null));
+            var invalid = texts.GetString("Global_ValidationError");
+            WaitFor(() => Dialogs().Any(d => d.StartsWith(invalid)) || watcher.Current is SettingsPage);
+
+            Assert.Equal((50d, 30d), db.GetTable<StickReading>().Select(r => (r.BeforeReading, r.AfterReading)).Single());
+        }
+
+        [Fact]
         public void ATankIsNotTakenUntilABolIsChosen()
         {
             var vm = OpenTransportDelivery(out _);

@@ -484,7 +484,7 @@ namespace obbeRa.ViewModels
                 // The parsed values go straight into the backing fields, with no change
                 // notification. The direction check below reads them back through BeforeReading
                 // and AfterReading.
-                if (_state == StickReadingStates.All || _state == StickReadingStates.Before)
+                if (_state == StickReadingStates.All || _state == StickReadingStates.Before || _state == StickReadingStates.After)
                 {
                     try
                     {
@@ -510,8 +510,7 @@ namespace obbeRa.ViewModels
                     }
                 }
 
-                // In AfterOnly state the before value is not re-parsed here. The comparison uses
-                // whatever _beforeReading already holds.
+                // In AfterOnly state the before value is the stored reading the page shows.
                 if (_state == StickReadingStates.All || _state == StickReadingStates.After)
                 {
                     // A pickup takes product out, so the after reading must not be above the
