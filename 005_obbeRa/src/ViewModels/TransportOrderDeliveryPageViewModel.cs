@@ -638,11 +638,10 @@ namespace obbeRa.ViewModels
         {
             get
             {
-                // Starts from the last computed sum. When the collection is null or empty, this
-                // returns that cached value rather than 0. For example, records of 100 and 50 give
-                // 150, and if the records are then cleared the getter still returns 150.
+                // Starts from the last computed sum. When the collection is null, this returns
+                // that cached value; an empty collection sums to 0.
                 var result = _assetFillingTotal;
-                if (_assetFillingRecords != null && _assetFillingRecords.Count > 0)
+                if (_assetFillingRecords != null)
                 {
                     // If summing throws one of the two caught exceptions, the previous total is
                     // returned unchanged instead of a partial sum.
