@@ -302,14 +302,18 @@ namespace obbeRa.ViewModels
                     throw new NavigationParameterException("customerRefId", string.Format(AppResources.Global_GenericParameterMissingFormat, "customerRefId"));
                 }
 
-                await Task.Run(() =>
+                await Task.Run(async () =>
                 {
                     _previousAssetFills = podHelpers.GetAssetFillsForSplitDelivery(customerRefId, detail.DetailRefId, detail.ItemRefId);
-                    Detail = detail;
+                    // Bound properties are set on the main thread.
+                    await this.deviceService.InvokeOnMainThreadAsync(() =>
+                    {
+                        Detail = detail;
 
-                    // Don't allow manual BOL entry on split deliveries
-                    CanChangeBol = string.IsNullOrEmpty(detail.BOL);
-                    BuildCompartmentList();
+                        // Don't allow manual BOL entry on split deliveries
+                        CanChangeBol = string.IsNullOrEmpty(detail.BOL);
+                        BuildCompartmentList();
+                    });
                 });
             }
             else
