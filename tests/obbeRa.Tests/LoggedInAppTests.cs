@@ -329,6 +329,30 @@ namespace obbeRa.Tests
         }
 
         [Fact]
+        public async Task ALineLoadedAsOrderedWhoseCompartmentIsCancelledStaysUnloaded()
+        {
+            var stops = await OpenStartedTrip();
+            // The gasoline comes packaged, so the line can be loaded as ordered.
+            var line = db.GetTable<LoadDetail>(d => d.ItemId == "GAS87").Single();
+            line.Uom = "cs";
+            db.SaveLoadDetail(line);
+            Tap(stops, s => s.Type == StopViewModel.StopType.Load);
+            WaitFor(() => watcher.Current is LoadPage, "the load");
+            var load = (LoadPageViewModel)watcher.Current.BindingContext;
+            WaitFor(() => load.LoadDetails?.Any() == true, "the load's lines");
+            var row = load.LoadDetails.Single(r => r.ProductCode == "GAS87");
+            mainThread.Invoke(() => load.StartLoadCommand.Execute(null));
+            WaitFor(() => row.CanLoadAsOrdered, "the started load");
+            answerSheet = sheet => sheet.Title == texts.GetString("LoadDetail_SelectLocationActionSheetTitle") ? "Riverside Terminal" : sheet.Cancel;
+
+            mainThread.Invoke(() => row.ItemLoadedAsOrderedCommand.Execute(row));
+
+            WaitFor(() => Dialogs().Any(d => d.StartsWith(texts.GetString("MainPage_T2T_EnterCompartmentPromptTitle"))), "the compartment: " + string.Join(" | ", Dialogs()));
+            Assert.Null(row.GrossQty);
+            Assert.Null(row.Details.Single().InventoryLocationRefId);
+        }
+
+        [Fact]
         public async Task AnOrderIsRefusedOnlyWithTheRightPin()
         {
             var order = (await OpenStartedTrip()).StopList.SelectMany(g => g).Single(s => s.ID == "SO-2001");

@@ -260,14 +260,6 @@ namespace obbeRa.ViewModels
 
                 var loadDetail = _loadDetails.First();
                 
-                // The location and quantities are set on the detail object before the compartment
-                // prompt, so a cancelled prompt leaves those values changed in memory but not
-                // saved.
-                loadDetail.InventoryLocationRefId = invLocation.InventoryLocationRefId;
-                // The ordered quantity is copied into both gross and net, on the record and in the
-                // bindable properties.
-                GrossQty = NetQty = loadDetail.GrossQtyLoaded = loadDetail.NetQtyLoaded = loadDetail.QtyToLoad;
-
                 if (podHelpers.ShouldValidateCompartment(_tripVehicleRefId))
                 {
                     var compNum = await this.loadManager.GetCompartmentNumberForLoadAsOrdered(_tripVehicleRefId);
@@ -277,6 +269,11 @@ namespace obbeRa.ViewModels
                         return;
                     loadDetail.MobileCompartment = compNum;
                 }
+
+                loadDetail.InventoryLocationRefId = invLocation.InventoryLocationRefId;
+                // The ordered quantity is copied into both gross and net, on the record and in the
+                // bindable properties.
+                GrossQty = NetQty = loadDetail.GrossQtyLoaded = loadDetail.NetQtyLoaded = loadDetail.QtyToLoad;
 
                 // The save comes before the publish, so subscribers see a detail that is already
                 // stored.
