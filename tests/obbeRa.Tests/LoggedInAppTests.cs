@@ -662,6 +662,17 @@ namespace obbeRa.Tests
         }
 
         [Fact]
+        public async Task NextWithTheRequiredOdometerLeftEmptyAsksForTheReading()
+        {
+            var details = await OpenTripOnTruck101(90150);
+            details.Odometer = null;
+
+            mainThread.Invoke(() => details.NextButtonCommand.Execute(null));
+
+            WaitFor(() => Dialogs().Contains($"{texts.GetString("Global_Error")}: {texts.GetString("FindTripPage_Validation_OdometerReading")}"), "the odometer asked for");
+        }
+
+        [Fact]
         public async Task AfterTheDispatcherClaimsAnOrderOntoTheTripALaterEtaChangeReachesTheStopList()
         {
             var stops = await OpenStartedTrip();

@@ -559,6 +559,12 @@ namespace obbeRa.ViewModels
 
         private async Task NextButtonCommandHandler()
         {
+            if (_requireOdometer && !Odometer.HasValue)
+            {
+                await userDialogs.AlertAsync(AppResources.FindTripPage_Validation_OdometerReading, AppResources.Global_Error);
+                return;
+            }
+
             // All work happens inside one database transaction. If the transaction cannot begin,
             // the handler does nothing. Any exception rolls it back, but the early returns below
             // leave the transaction open until EndTransaction runs.
