@@ -353,6 +353,29 @@ namespace obbeRa.Tests
         }
 
         [Fact]
+        public async Task ANewTerminalForTheLoadClearsTheLinesLocationAtTheOldTerminal()
+        {
+            var stops = await OpenStartedTrip();
+            var lakeview = new Terminal { TerminalRefId = Guid.NewGuid(), Name = "Lakeview Terminal", TerminalId = "LVT" };
+            db.BulkInsert(new List<Terminal> { lakeview }, false);
+            db.BulkInsert(new List<InventoryLocation> { new InventoryLocation { InventoryLocationRefId = Guid.NewGuid(), Name = "Lakeview Terminal", AssociatedObjectRefId = lakeview.TerminalRefId } }, false);
+            // The gasoline line was loaded into Riverside Terminal's location.
+            var line = db.GetTable<LoadDetail>(d => d.ItemId == "GAS87").Single();
+            line.InventoryLocationRefId = db.GetAllInventoryLocations().Single(l => l.Name == "Riverside Terminal").InventoryLocationRefId;
+            db.SaveLoadDetail(line);
+            Tap(stops, s => s.Type == StopViewModel.StopType.Load);
+            WaitFor(() => watcher.Current is LoadPage, "the load");
+            var load = (LoadPageViewModel)watcher.Current.BindingContext;
+            WaitFor(() => load.LoadDetails?.Any() == true, "the load's lines");
+            answerSheet = sheet => sheet.Buttons.Contains("Lakeview Terminal") ? "Lakeview Terminal" : sheet.Cancel;
+
+            mainThread.Invoke(() => load.SelectTerminalCommand.Execute(null));
+
+            WaitFor(() => db.GetLoad(load.Load.LoadRefId).TerminalRefId == lakeview.TerminalRefId, "the load at the new terminal: " + string.Join(" | ", Dialogs()));
+            Assert.Null(db.GetTable<LoadDetail>(d => d.ItemId == "GAS87").Single().InventoryLocationRefId);
+        }
+
+        [Fact]
         public async Task AnOrderIsRefusedOnlyWithTheRightPin()
         {
             var order = (await OpenStartedTrip()).StopList.SelectMany(g => g).Single(s => s.ID == "SO-2001");

@@ -76,16 +76,17 @@ namespace obbeRa.ViewModels
             set
             {
                 // The callback runs only when the terminal actually changes, and SetProperty does
-                // not await it. Listeners of LoadTerminalChangedEvent can therefore run after the
-                // setter has returned, and only once the pins are rebuilt.
+                // not await it. Listeners of LoadTerminalChangedEvent run first, while the load
+                // still holds the old terminal, and the setter can return before the pins are
+                // rebuilt.
                 this.SetProperty(ref this._selectedTerminal, value, async () =>
                 {
+                    this.eventAggregator.GetEvent<LoadTerminalChangedEvent>().Publish(this._selectedTerminal);
                     this.FillTerminalInfo(this._selectedTerminal);
                     // A null terminal clears the ref on the load, which later makes start-load ask
                     // for a terminal again.
                     this.Load.TerminalRefId = this._selectedTerminal?.TerminalRefId;
                     await this.InitMapPins();
-                    this.eventAggregator.GetEvent<LoadTerminalChangedEvent>().Publish(this._selectedTerminal);
                 });
             }
         }
