@@ -696,6 +696,15 @@ namespace obbeRa.Tests
         }
 
         [Fact]
+        public async Task WhereNewLoadsAreNotAllowedTheFoundTripOffersNoLoadToBuild()
+        {
+            await OpenTripOnTruck101(90150);
+
+            var buildLoad = Descendants(watcher.Current).OfType<Syncfusion.XForms.Buttons.SfCheckBox>().Single(c => c.Text == texts.GetString("FindTripPage_BuildLoadLabelText"));
+            Assert.False(buildLoad.IsVisible);
+        }
+
+        [Fact]
         public async Task AfterTheDispatcherClaimsAnOrderOntoTheTripALaterEtaChangeReachesTheStopList()
         {
             var stops = await OpenStartedTrip();

@@ -383,9 +383,9 @@ namespace obbeRa.ViewModels
                    AllowTrailerChange = true;
                }
 
-               // Building a load is turned off for preloaded trips. This replaces the preference
-               // value loaded at initialization whenever the trip changes.
-               CanBuildLoad = !(_trip?.isPreloaded ?? false);
+               // Building a load is turned off for preloaded trips, and for every trip when the
+               // preference forbids it.
+               CanBuildLoad = !(_trip?.isPreloaded ?? false) && database.GetPreferenceValue<bool>(AppConstants.g_ALLOW_NEW_LOAD_PREFERENCE_KEY, AppConstants.g_ALLOW_NEW_LOAD_DEFAULT_VALUE);
            });
         }
 
