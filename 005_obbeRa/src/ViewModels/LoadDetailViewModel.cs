@@ -184,7 +184,7 @@ namespace obbeRa.ViewModels
         public double? GrossQty
         {
             get => _actualQty;
-            set => SetProperty(ref _actualQty, value);
+            set => SetProperty(ref _actualQty, value, () => RaisePropertyChanged(nameof(ActualQtyLabel)));
         }
 
         public double? NetQty
