@@ -136,9 +136,9 @@ namespace obbeRa.ViewModels
 
                 if (!string.IsNullOrEmpty(action))
                 {
-                    // Single throws if two locations share a name, because the choice is matched
-                    // back by name only.
-                    return _inventoryLocations.Single(s => s.Name == action);
+                    // SingleOrDefault throws if two locations share a name, because the choice is
+                    // matched back by name only.
+                    return _inventoryLocations.SingleOrDefault(s => s.Name == action);
                 }
             }
 
