@@ -165,6 +165,24 @@ namespace obbeRa.Tests
         }
 
         [Fact]
+        public void ReopeningASavedLineToChangeOnlyItsBackorderSavesTheBackorder()
+        {
+            var line = trip.Orders[0].OrderDetails[0];
+            line.ResolvedDeliveredQuantity = 30;
+            db.SaveOrderDetail(line);
+            OpenOrder();
+            Scan("0711");
+            WaitFor(() => watcher.Current is PackagedOrderDeliveryPage);
+            var delivery = (PackagedOrderDeliveryPageViewModel)watcher.Current.BindingContext;
+            WaitFor(() => delivery.Compartments.Any(), "the compartment picker");
+
+            OnMain(() => { delivery.BackorderedQuantity = 20; delivery.SaveCommand.Execute(null); });
+
+            WaitFor(() => watcher.Current is OrderPage, "the saved line");
+            Assert.Equal(20, db.GetOrderDetail(line.DetailRefId).BackorderQuantity);
+        }
+
+        [Fact]
         public void ALineOfASerializedItemGroupOpensTheSerializedDeliveryPage()
         {
             var line = trip.Orders[0].OrderDetails[1];
@@ -176,6 +194,25 @@ namespace obbeRa.Tests
 
             WaitFor(() => watcher.Current is SerializedPackagedOrderDeliveryPage);
             Assert.Equal("DEF", ((SerializedPackagedOrderDeliveryPageViewModel)watcher.Current.BindingContext).Detail.ItemDesc);
+        }
+
+        [Fact]
+        public void ReopeningASavedSerializedLineToChangeOnlyItsBackorderSavesTheBackorder()
+        {
+            var line = trip.Orders[0].OrderDetails[1];
+            line.ItemGroupName = "SERIALIZED";
+            line.ResolvedDeliveredQuantity = 1;
+            line.AssetFillingRecords.Add(new AssetFillingRecord { OrderDetailRefId = line.DetailRefId, AssetBarcode = "LOT-7", Quantity = 1, ItemRefId = line.ItemRefId });
+            db.SaveOrderDetail(line);
+            var vm = OpenOrder();
+            OnMain(() => vm.OrderDetailSelectedCommand.Execute(vm.Details.Single(d => d.Detail.ItemGroupName == "SERIALIZED")));
+            WaitFor(() => watcher.Current is SerializedPackagedOrderDeliveryPage);
+            var delivery = (SerializedPackagedOrderDeliveryPageViewModel)watcher.Current.BindingContext;
+
+            OnMain(() => { delivery.BackorderedQuantity = 1; delivery.MenuCommand.Execute(null); });
+
+            WaitFor(() => watcher.Current is OrderPage, "the saved line");
+            Assert.Equal(1, db.GetOrderDetail(line.DetailRefId).BackorderQuantity);
         }
 
         [Fact]

@@ -365,8 +365,7 @@ namespace obbeRa.ViewModels
 
         protected virtual async Task SaveOrderDetail()
         {
-            // The line is marked delivered even when the quantity is unchanged. However, that flag
-            // is only persisted inside the changed branch below.
+            // The line is marked delivered even when the quantity is unchanged.
             Detail.IsDelivered = true;
 
             double deliveredQuantity = _deliveredQty ?? 0;
@@ -374,7 +373,7 @@ namespace obbeRa.ViewModels
             if (IsPickup)
                 deliveredQuantity *= -1;
 
-            //only save if it's changed...
+            //only move stock and audit if it's changed...
             if (Detail.Qty == null || Detail.Qty != deliveredQuantity)
             {
                 // Stock moves by the change against the quantity saved before, not by the full
@@ -386,7 +385,6 @@ namespace obbeRa.ViewModels
                 Detail.ItemTotalPrice = ItemTotalPrice;
                 Detail.ItemTotalTax = ItemTotalTax;
                 Detail.ItemTotal = ItemTotal;
-                Detail.BackorderQuantity = _backorderQty ?? 0;
 
                 // Without a compartment the line is saved, but no stock is moved.
                 if (Compartment != null)
@@ -395,11 +393,12 @@ namespace obbeRa.ViewModels
                 // The audit text uses the displayed, always-positive quantity, even for pickups.
                 database.CreateAuditRecord($"{DeliverQty}{_uom} delivered on line '{_detail.LineNum}' for product '{_productCode}' in order '{_orderNumber}'",
                     AppConstants.g_AUDITTYPE_MOBILE, LogLevel.Info, _detail.DetailRefId, "OrderDetail");
-
-                database.SaveOrderDetail(Detail);
-                // Listeners get the same detail instance that was just saved.
-                eventAggregator.GetEvent<OrderDetailUpdatedEvent>().Publish(_detail);
             }
+
+            Detail.BackorderQuantity = _backorderQty ?? 0;
+            database.SaveOrderDetail(Detail);
+            // Listeners get the same detail instance that was just saved.
+            eventAggregator.GetEvent<OrderDetailUpdatedEvent>().Publish(_detail);
 
             // The success toast and the navigation back happen even when nothing had changed.
             userDialogs.Toast(AppResources.MeteredDeliveryPage_SaveSuccessToastMessage, TimeSpan.FromMilliseconds(1000));

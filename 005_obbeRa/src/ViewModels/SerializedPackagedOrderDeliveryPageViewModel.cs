@@ -533,7 +533,7 @@ namespace obbeRa.ViewModels
 
         protected virtual async Task SaveOrderDetail()
         {
-            // IsDelivered is set even when the quantity is unchanged and nothing else is written.
+            // IsDelivered is set even when the quantity is unchanged.
             this.Detail.IsDelivered = true;
 
             var deliverQty = this._deliveredQty.GetValueOrDefault();
@@ -545,8 +545,8 @@ namespace obbeRa.ViewModels
                 deliverQty = deliverQty * (-1);
             }
 
-            // When the stored Qty already equals the new quantity, no records, inventory, audit or
-            // event are written, but the page still navigates back.
+            // When the stored Qty already equals the new quantity, no inventory or audit are
+            // written.
             if (this.Detail.Qty != deliverQty)
             {
                 // The change is measured against the previously resolved quantity, so a re-save
@@ -558,17 +558,6 @@ namespace obbeRa.ViewModels
                 this.Detail.ItemTotalPrice = this.ItemTotalPrice;
                 this.Detail.ItemTotalTax = this.ItemTotalTax;
                 this.Detail.ItemTotal = this.ItemTotal;
-                this.Detail.BackorderQuantity = this._backorderQty.GetValueOrDefault(0);
-
-
-                // The detail's records are rebuilt from the rows, so records deleted on screen are
-                // dropped here.
-                this.Detail.AssetFillingRecords.Clear();
-
-                foreach (var record in this.BatchNumbers)
-                {
-                    this.Detail.AssetFillingRecords.Add(record.GetCoreData());
-                }
 
                 if (this.Compartment != null)
                 {
@@ -587,17 +576,29 @@ namespace obbeRa.ViewModels
                                                 LogLevel.Informational, 
                                                 this._detail.DetailRefId,
                                                 "OrderDetail");
-
-                // Inventory and audit are written before the detail itself, and listeners are
-                // notified only after the save.
-                this.database.SaveOrderDetail(this.Detail);
-
-                var publish = this.eventAggregator.GetEvent<OrderDetailUpdatedEvent>();
-
-                publish.Publish(this._detail);
-
-                this.userDialogs.Toast(AppResources.MeteredDeliveryPage_SaveSuccessToastMessage, TimeSpan.FromMilliseconds(1000));
             }
+
+            this.Detail.BackorderQuantity = this._backorderQty.GetValueOrDefault(0);
+
+
+            // The detail's records are rebuilt from the rows, so records deleted on screen are
+            // dropped here.
+            this.Detail.AssetFillingRecords.Clear();
+
+            foreach (var record in this.BatchNumbers)
+            {
+                this.Detail.AssetFillingRecords.Add(record.GetCoreData());
+            }
+
+            // Inventory and audit are written before the detail itself, and listeners are
+            // notified only after the save.
+            this.database.SaveOrderDetail(this.Detail);
+
+            var publish = this.eventAggregator.GetEvent<OrderDetailUpdatedEvent>();
+
+            publish.Publish(this._detail);
+
+            this.userDialogs.Toast(AppResources.MeteredDeliveryPage_SaveSuccessToastMessage, TimeSpan.FromMilliseconds(1000));
 
             // Navigation back passes the order id so the order page can refresh the line.
             var result = await this.navigationService.GoBackAsync(new NavigationParameters { { "orderId", this._detail.OrderRefId } }, true);
