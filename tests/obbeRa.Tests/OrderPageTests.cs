@@ -183,6 +183,25 @@ namespace obbeRa.Tests
         }
 
         [Fact]
+        public void ALineSoldInPiecesOfTenSavesADeliveryOfAsManyPiecesAsItsQuantityHad()
+        {
+            var line = trip.Orders[0].OrderDetails[0];
+            line.PcsToQtyMultiplier = 10;
+            line.ResolvedDeliveredQuantity = 3;
+            db.SaveOrderDetail(line);
+            OpenOrder();
+            Scan("0711");
+            WaitFor(() => watcher.Current is PackagedOrderDeliveryPage);
+            var delivery = (PackagedOrderDeliveryPageViewModel)watcher.Current.BindingContext;
+            WaitFor(() => delivery.Compartments.Any(), "the compartment picker");
+
+            OnMain(() => { delivery.DeliverQty = 30; delivery.SaveCommand.Execute(null); });
+
+            WaitFor(() => watcher.Current is OrderPage, "the saved line");
+            Assert.Equal(30, db.GetOrderDetail(line.DetailRefId).ResolvedDeliveredQuantity);
+        }
+
+        [Fact]
         public void ALineOfASerializedItemGroupOpensTheSerializedDeliveryPage()
         {
             var line = trip.Orders[0].OrderDetails[1];
@@ -213,6 +232,29 @@ namespace obbeRa.Tests
 
             WaitFor(() => watcher.Current is OrderPage, "the saved line");
             Assert.Equal(1, db.GetOrderDetail(line.DetailRefId).BackorderQuantity);
+        }
+
+        [Fact]
+        public void ASerializedLineSoldInPiecesOfTenSavesBatchesOfAsManyPiecesAsItsQuantityHad()
+        {
+            var line = trip.Orders[0].OrderDetails[1];
+            line.ItemGroupName = "SERIALIZED";
+            line.PcsToQtyMultiplier = 10;
+            line.ResolvedDeliveredQuantity = 2;
+            db.SaveOrderDetail(line);
+            var vm = OpenOrder();
+            answerPrompt = prompt => "20";
+            OnMain(() => vm.OrderDetailSelectedCommand.Execute(vm.Details.Single(d => d.Detail.ItemGroupName == "SERIALIZED")));
+            WaitFor(() => watcher.Current is SerializedPackagedOrderDeliveryPage);
+            var delivery = (SerializedPackagedOrderDeliveryPageViewModel)watcher.Current.BindingContext;
+
+            OnMain(() => { delivery.SerialNumber = "LOT-7"; delivery.EnterBatchNumberCommand.Execute(null); });
+            WaitFor(() => delivery.BatchNumbers.Count == 1);
+            OnMain(() => delivery.MenuCommand.Execute(null));
+
+            WaitFor(() => watcher.Current is OrderPage, "the saved line");
+            Assert.Equal(20, db.GetOrderDetail(line.DetailRefId).ResolvedDeliveredQuantity);
+            Assert.Equal("LOT-7", db.GetAssetFills(line.DetailRefId).Single().AssetBarcode);
         }
 
         [Fact]

@@ -374,7 +374,7 @@ namespace obbeRa.ViewModels
                 deliveredQuantity *= -1;
 
             //only move stock and audit if it's changed...
-            if (Detail.Qty == null || Detail.Qty != deliveredQuantity)
+            if (Detail.ResolvedDeliveredQuantity == null || Detail.ResolvedDeliveredQuantity != deliveredQuantity)
             {
                 // Stock moves by the change against the quantity saved before, not by the full
                 // quantity. Going from 4 to 10 gives a difference of 6, which takes 6 out of the

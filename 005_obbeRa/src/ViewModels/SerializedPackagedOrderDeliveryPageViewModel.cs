@@ -545,9 +545,9 @@ namespace obbeRa.ViewModels
                 deliverQty = deliverQty * (-1);
             }
 
-            // When the stored Qty already equals the new quantity, no inventory or audit are
-            // written.
-            if (this.Detail.Qty != deliverQty)
+            // When the stored delivered quantity already equals the new quantity, no inventory or
+            // audit are written.
+            if (this.Detail.ResolvedDeliveredQuantity != deliverQty)
             {
                 // The change is measured against the previously resolved quantity, so a re-save
                 // only moves the difference. For example, 4 saved before and 10 now gives a change
