@@ -183,6 +183,27 @@ namespace obbeRa.Tests
         }
 
         [Fact]
+        public void ReopeningASavedBulkLineToChangeOnlyItsBackorderSavesTheBackorder()
+        {
+            var line = trip.Orders[0].OrderDetails[0];
+            line.Uom = "GAL";
+            line.IsBulk = true;
+            line.ResolvedDeliveredQuantity = 300;
+            db.SaveOrderDetail(line);
+            var vm = OpenOrder();
+            OnMain(() => vm.OrderDetailSelectedCommand.Execute(vm.Details.Single(d => d.Detail.IsBulk)));
+            WaitFor(() => watcher.Current is BulkNonMeteredOrderDeliveryPage);
+            var delivery = (BulkNonMeteredOrderDeliveryPageViewModel)watcher.Current.BindingContext;
+            WaitFor(() => delivery.Compartments.Any(), "the compartment picker");
+            choice = texts.GetString("Global_Save");
+
+            OnMain(() => { delivery.BackorderedQuantity = 200; delivery.MenuCommand.Execute(); });
+
+            WaitFor(() => watcher.Current is OrderPage, "the saved line");
+            Assert.Equal(200, db.GetOrderDetail(line.DetailRefId).BackorderQuantity);
+        }
+
+        [Fact]
         public void ALineSoldInPiecesOfTenSavesADeliveryOfAsManyPiecesAsItsQuantityHad()
         {
             var line = trip.Orders[0].OrderDetails[0];

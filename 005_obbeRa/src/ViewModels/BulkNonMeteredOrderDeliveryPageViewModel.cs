@@ -489,8 +489,8 @@ namespace obbeRa.ViewModels
                 netDelivered *= -1;
             }
 
-            // Nothing is written, audited or moved in stock when the quantity is unchanged; the
-            // update event and navigation still happen.
+            // Nothing is audited or moved in stock when the quantity is unchanged; the line is
+            // still saved, and the update event and navigation still happen.
             if (Detail.Qty == null || Detail.Qty != delivered)
             {
                 // The difference against the previously saved quantity is computed before the
@@ -510,7 +510,6 @@ namespace obbeRa.ViewModels
                 Detail.ItemTotalPrice = ItemTotalPrice;
                 Detail.ItemTotalTax = ItemTotalTax;
                 Detail.ItemTotal = ItemTotal;
-                Detail.BackorderQuantity = _backorderQty ?? 0;
                 Detail.BOL = _bolNumber?.BOLNumber;
                 database.CreateAuditRecord($"{DeliverQty}{_uom} delivered on line '{_detail.LineNum}' for product '{_productCode}' in order '{_orderNumber}'", AppConstants.g_AUDITTYPE_MOBILE, Audit.LogLevel.Info, parentRefId: _detail.DetailRefId, parentType: "OrderDetail");
 
@@ -525,9 +524,10 @@ namespace obbeRa.ViewModels
                 {
                     podHelpers.UpdateCompartmentInventory(_detail.ItemRefId, _compartment.Compartment, Math.Round(deliveredDifference, 2) * -1, _detail.DetailRefId, "OrderDetail");
                 }
-
-                database.SaveOrderDetail(Detail);
             }
+
+            Detail.BackorderQuantity = _backorderQty ?? 0;
+            database.SaveOrderDetail(Detail);
 
             eventAggregator.GetEvent<OrderDetailUpdatedEvent>().Publish(_detail);
             userDialogs.Toast(AppResources.MeteredDeliveryPage_SaveSuccessToastMessage, TimeSpan.FromMilliseconds(1000));
