@@ -114,6 +114,27 @@ namespace obbeRa.Tests
         }
 
         [Fact]
+        public async Task WithTheServerDownACustomerChosenInAddAStopIsLeftWhenTheDriverDeclinesTheCopiedOrder()
+        {
+            db.SaveTripWithStops(DeliveryDbTests.NewTrip("Lakeside Farm"));
+            Execute(() => App.IocContainer.Resolve<INavigationService>().NavigateAsync("/NavigationPage/StopListPage/CustomerSearchPage"), "CustomerSearchPage");
+            var search = (CustomerSearchPageViewModel)watcher.Current.BindingContext;
+            search.Filter = "Harbor";
+            mainThread.Invoke(search.SearchButtonPressedCommand.Execute);
+            WaitFor(() => search.Customers?.FirstOrDefault()?.Name == "Harbor Marina", "the customer");
+            await server.StopAsync();
+            answerAlert = alert => alert.Title != texts.GetString("Global_NotConnected");
+            ClearLogs();
+
+            mainThread.Invoke(() => search.ListItemSelectedCommand.Execute(search.Customers[0]));
+            WaitFor(() => Dialogs().Any(d => d.StartsWith(texts.GetString("Global_NotConnected") + ":")), "the offer of a copied order");
+            System.Threading.Thread.Sleep(1000);
+
+            Assert.IsType<StopListPage>(watcher.Current);
+            Assert.StartsWith(texts.GetString("Global_NotConnected") + ":", Dialogs().Last());
+        }
+
+        [Fact]
         public void SearchingTheOpenOrdersAgainListsEachOrderOnce()
         {
             db.SaveTripWithStops(DeliveryDbTests.NewTrip("Lakeside Farm"));

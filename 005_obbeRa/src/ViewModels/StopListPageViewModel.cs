@@ -1592,8 +1592,7 @@ namespace obbeRa.ViewModels
                                 else
                                 {
                                     newOrder = null;
-                                    // Declining leaves newOrder null. The code after the Task.Run
-                                    // still hides the dialog, rebuilds the list and navigates.
+                                    // Declining leaves newOrder null, so nothing is opened.
                                     return;
                                 }
                             }
@@ -1614,6 +1613,8 @@ namespace obbeRa.ViewModels
                                 return;
                             }
                         });
+
+                    if (newOrder == null) return;
 
                     ld.Hide();
                     UpdateStopList();
