@@ -189,6 +189,20 @@ namespace obbeRa.Tests
         }
 
         [Fact]
+        public async Task BackOnTheUnchangedPaymentPageAsksOnlyWhetherToLeaveUnpaid()
+        {
+            var summary = await DeliverAsOrderedOnTheStartedTrip("SO-2004");
+            Execute(() => summary.OkCommand.Execute(null), "PaymentPage");
+            ClearLogs();
+
+            mainThread.Invoke(() => Application.Current.MainPage.SendBackButtonPressed());
+            WaitFor(() => Dialogs().Any(), "the question");
+
+            Assert.StartsWith(texts.GetString("PaymentPage_ConfirmPaymentConfirmTitle") + ":", Dialogs()[0]);
+            WaitFor(() => watcher.Current is OrderSummaryPage, "the summary");
+        }
+
+        [Fact]
         public async Task PrintTicketOnACompletedStopPrintsItsReceiptWithTheDeliveryTheFeeAndTheSigner()
         {
             App.IocContainer.Resolve<IAppSettings>().PrinterAddress = "MOCK";

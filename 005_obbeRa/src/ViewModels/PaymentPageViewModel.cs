@@ -168,10 +168,10 @@ namespace obbeRa.ViewModels
             }
             AmountPaid = order.AmountPaid;
             PaymentId = order.PaymentId;
+            Order = order;
             // Clears the flag that the stored values just raised. It writes the backing field, so
             // no IsDirty notification is sent.
             _isDirty = false;
-            Order = order;
         }
         public System.Windows.Input.ICommand SaveCommand { get; private set; }
         public Order Order
