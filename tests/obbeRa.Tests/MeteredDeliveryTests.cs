@@ -156,6 +156,25 @@ namespace obbeRa.Tests
         }
 
         [Fact]
+        public void TheCustomersTruckFilledTwiceCountsAsOneAssetFilledAndNoneTransient()
+        {
+            var detail = SeedOrder();
+            var viewModel = OpenManualAndScanTheTruck(detail);
+            promptAnswers.Enqueue("120");
+            Menu(viewModel, "MeteredDeliveryPage_Menu_NextAsset");
+            WaitFor(() => db.GetAssetFills(detail.DetailRefId).Count == 1 && viewModel.CurrentAsset == null && viewModel.CurrentAssetFillingRecord == null, "the first fill: " + DialogText());
+
+            Scan("TRUCK-7");
+            WaitFor(() => viewModel.CurrentAssetFillingRecord != null, "the second scan: " + DialogText());
+            promptAnswers.Enqueue("200");
+            Menu(viewModel, "MeteredDeliveryPage_Menu_NextAsset");
+            WaitFor(() => db.GetAssetFills(detail.DetailRefId).Count == 2, "the second fill: " + DialogText());
+
+            Assert.Equal(1, viewModel.TotalAssetsFilled);
+            Assert.Equal(0, viewModel.TransientAssetsFilled);
+        }
+
+        [Fact]
         public void ViewFilledAssetsFromTheMenuOpensTheFilledAssetsSummary()
         {
             var viewModel = OpenManualAndScanTheTruck(SeedOrder());

@@ -702,8 +702,8 @@ namespace obbeRa.ViewModels
             // The total number of unique assets filled
             var uniqueAssetsFilled = AssetFillingRecords.Select(w => w.AssetRefId).Distinct().Count();
 
-            // The number of fills of assets found to be a part of the customer's assets
-            var undeliveredFilledAssets = AssetFillingRecords.Where(f => customerAssetRefIdList.Contains(f.AssetRefId)).Count();
+            // The number of unique assets filled found to be a part of the customer's assets
+            var undeliveredFilledAssets = AssetFillingRecords.Where(f => customerAssetRefIdList.Contains(f.AssetRefId)).Select(f => f.AssetRefId).Distinct().Count();
 
             // How many assets are left to be filled in relation to those in the customer's asset list
             var vehiclesLeftThing = podHelpers.GetUndeliveredAssets(_customerRefId, _detail.ItemSubGroupName, AssetFillingRecords.Select(w => w.AssetRefId).Distinct().ToList(), null, true).Count();
