@@ -299,10 +299,10 @@ namespace obbeRa.ViewModels
         {
             get
             {
-                // Starts from the last cached total so an empty or null collection returns the
-                // previous sum instead of zero.
+                // Starts from the last cached total so a null collection returns the previous
+                // sum; an empty collection sums to zero.
                 var tempTotal = _assetFillingTotal;
-                if (_assetFillingRecords?.Count > 0)
+                if (_assetFillingRecords != null)
                 {
                     try
                     {
