@@ -55,7 +55,7 @@ namespace obbeRa.ViewModels
                     using (userDialogs.Loading($"{Resources.AppResources.Global_Loading}..."))
                     {
                         // Do some initial setup, such as extracting parameters, data from the DB etc.
-                        await Task.Run(() =>
+                        await Task.Run(async () =>
                         {
                             // The previous-fills list is loaded on a background thread so the
                             // loading dialog stays responsive.
@@ -71,25 +71,29 @@ namespace obbeRa.ViewModels
 
                             var totalDeliveredQuantity = podHelpers.GetDeliveredQuantityForThisProductOnThisOrder(detail.OrderRefId, detail.DetailRefId, detail.ItemRefId);
 
-                            // The BOL can only be changed while the detail has none. A detail that
-                            // already carries a BOL keeps it.
-                            CanChangeBol = string.IsNullOrEmpty(detail.BOL);
-
-                            // The compartment list must be built before a compartment passed by
-                            // name can be matched against it.
-                            BuildCompartmentList();
-
-                            if (_requireCompartment && parameters.TryGetValue("compartment", out string compartmentName) && compartmentName != null)
+                            // Bound properties are set on the main thread.
+                            await deviceService.InvokeOnMainThreadAsync(() =>
                             {
-                                // The match needs both the name, ignoring case, and this detail's
-                                // item. An unmatched name leaves the compartment unchanged.
-                                var compartment = _allCompartments.FirstOrDefault(c => c.Compartment.Equals(compartmentName, StringComparison.OrdinalIgnoreCase) && c.ItemRefId == detail.ItemRefId);
+                                // The BOL can only be changed while the detail has none. A detail that
+                                // already carries a BOL keeps it.
+                                CanChangeBol = string.IsNullOrEmpty(detail.BOL);
 
-                                if (compartment != null)
+                                // The compartment list must be built before a compartment passed by
+                                // name can be matched against it.
+                                BuildCompartmentList();
+
+                                if (_requireCompartment && parameters.TryGetValue("compartment", out string compartmentName) && compartmentName != null)
                                 {
-                                    Compartment = compartment;
+                                    // The match needs both the name, ignoring case, and this detail's
+                                    // item. An unmatched name leaves the compartment unchanged.
+                                    var compartment = _allCompartments.FirstOrDefault(c => c.Compartment.Equals(compartmentName, StringComparison.OrdinalIgnoreCase) && c.ItemRefId == detail.ItemRefId);
+
+                                    if (compartment != null)
+                                    {
+                                        Compartment = compartment;
+                                    }
                                 }
-                            }
+                            });
                         });
                     }
 
