@@ -342,7 +342,7 @@ namespace bulkDelivery.Data
                 catch (Exception ex)
                 {
                     // The log is written before the rollback, inside the same lock.
-                    SaveLogCore("Error saving order '" + order.OrderNo + "': " + ex.Message, Log.LogLevel.ERROR);
+                    SaveLogCore("Error saving order '" + order?.OrderNo + "': " + ex.Message, Log.LogLevel.ERROR);
                     db.Rollback();
                     // Rethrown so the caller sees the failure after the rollback.
                     throw;
