@@ -95,8 +95,8 @@ namespace obbeRa.Tests
             Assert.Equal("TRK-102", onServer.VehicleCode);
         }
 
-        [Fact]
-        public void ACustomerChosenInAddAStopGetsANewOrderOnTheStopList()
+        // From the stop list's Add a stop, the driver searches for the customer Harbor Marina.
+        CustomerSearchPageViewModel SearchAddAStopForHarborMarina()
         {
             db.SaveTripWithStops(DeliveryDbTests.NewTrip("Lakeside Farm"));
             Execute(() => App.IocContainer.Resolve<INavigationService>().NavigateAsync("/NavigationPage/StopListPage/CustomerSearchPage"), "CustomerSearchPage");
@@ -104,6 +104,13 @@ namespace obbeRa.Tests
             search.Filter = "Harbor";
             mainThread.Invoke(search.SearchButtonPressedCommand.Execute);
             WaitFor(() => search.Customers?.FirstOrDefault()?.Name == "Harbor Marina", "the customer");
+            return search;
+        }
+
+        [Fact]
+        public void ACustomerChosenInAddAStopGetsANewOrderOnTheStopList()
+        {
+            var search = SearchAddAStopForHarborMarina();
 
             // A new order, with the bulk line of the customer's last order copied.
             Execute(() => search.ListItemSelectedCommand.Execute(search.Customers[0]), "OrderPage");
@@ -116,12 +123,7 @@ namespace obbeRa.Tests
         [Fact]
         public async Task WithTheServerDownACustomerChosenInAddAStopIsLeftWhenTheDriverDeclinesTheCopiedOrder()
         {
-            db.SaveTripWithStops(DeliveryDbTests.NewTrip("Lakeside Farm"));
-            Execute(() => App.IocContainer.Resolve<INavigationService>().NavigateAsync("/NavigationPage/StopListPage/CustomerSearchPage"), "CustomerSearchPage");
-            var search = (CustomerSearchPageViewModel)watcher.Current.BindingContext;
-            search.Filter = "Harbor";
-            mainThread.Invoke(search.SearchButtonPressedCommand.Execute);
-            WaitFor(() => search.Customers?.FirstOrDefault()?.Name == "Harbor Marina", "the customer");
+            var search = SearchAddAStopForHarborMarina();
             await server.StopAsync();
             answerAlert = alert => alert.Title != texts.GetString("Global_NotConnected");
             ClearLogs();

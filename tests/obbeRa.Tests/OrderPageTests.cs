@@ -71,6 +71,23 @@ namespace obbeRa.Tests
 
         void Scan(string barcode) => OnMain(() => App.IocContainer.Resolve<IEventAggregator>().GetEvent<BarcodeEvent>().Publish(new BarcodeEventArgs(barcode, "CODE128")));
 
+        // The driver scans the packaged line's barcode on the open order.
+        PackagedOrderDeliveryPageViewModel OpenScannedLine()
+        {
+            Scan("0711");
+            WaitFor(() => watcher.Current is PackagedOrderDeliveryPage);
+            var delivery = (PackagedOrderDeliveryPageViewModel)watcher.Current.BindingContext;
+            WaitFor(() => delivery.Compartments.Any(), "the compartment picker");
+            return delivery;
+        }
+
+        SerializedPackagedOrderDeliveryPageViewModel OpenSerializedLine(OrderPageViewModel vm)
+        {
+            OnMain(() => vm.OrderDetailSelectedCommand.Execute(vm.Details.Single(d => d.Detail.ItemGroupName == "SERIALIZED")));
+            WaitFor(() => watcher.Current is SerializedPackagedOrderDeliveryPage);
+            return (SerializedPackagedOrderDeliveryPageViewModel)watcher.Current.BindingContext;
+        }
+
         [Fact]
         public void OpeningAnOrderListsItsLinesInLineOrder()
         {
@@ -134,10 +151,7 @@ namespace obbeRa.Tests
             db.SaveOrderDetail(other);
             var vm = OpenOrder();
             confirm = message => message != texts.GetString("OrderPage_CompleteOrderConfirmText");
-            Scan("0711");
-            WaitFor(() => watcher.Current is PackagedOrderDeliveryPage);
-            var delivery = (PackagedOrderDeliveryPageViewModel)watcher.Current.BindingContext;
-            WaitFor(() => delivery.Compartments.Any(), "the compartment picker");
+            var delivery = OpenScannedLine();
 
             OnMain(() => { delivery.DeliverQty = 50; delivery.SaveCommand.Execute(null); });
 
@@ -152,10 +166,7 @@ namespace obbeRa.Tests
             line.OrderPieces = -50;
             db.SaveOrderDetail(line);
             OpenOrder();
-            Scan("0711");
-            WaitFor(() => watcher.Current is PackagedOrderDeliveryPage);
-            var pickup = (PackagedOrderDeliveryPageViewModel)watcher.Current.BindingContext;
-            WaitFor(() => pickup.Compartments.Any(), "the compartment picker");
+            var pickup = OpenScannedLine();
 
             OnMain(() => { pickup.DeliverQty = 30; pickup.BackorderedQuantity = 20; pickup.SaveCommand.Execute(null); });
 
@@ -171,10 +182,7 @@ namespace obbeRa.Tests
             line.ResolvedDeliveredQuantity = 30;
             db.SaveOrderDetail(line);
             OpenOrder();
-            Scan("0711");
-            WaitFor(() => watcher.Current is PackagedOrderDeliveryPage);
-            var delivery = (PackagedOrderDeliveryPageViewModel)watcher.Current.BindingContext;
-            WaitFor(() => delivery.Compartments.Any(), "the compartment picker");
+            var delivery = OpenScannedLine();
 
             OnMain(() => { delivery.BackorderedQuantity = 20; delivery.SaveCommand.Execute(null); });
 
@@ -211,10 +219,7 @@ namespace obbeRa.Tests
             line.ResolvedDeliveredQuantity = 3;
             db.SaveOrderDetail(line);
             OpenOrder();
-            Scan("0711");
-            WaitFor(() => watcher.Current is PackagedOrderDeliveryPage);
-            var delivery = (PackagedOrderDeliveryPageViewModel)watcher.Current.BindingContext;
-            WaitFor(() => delivery.Compartments.Any(), "the compartment picker");
+            var delivery = OpenScannedLine();
 
             OnMain(() => { delivery.DeliverQty = 30; delivery.SaveCommand.Execute(null); });
 
@@ -230,10 +235,9 @@ namespace obbeRa.Tests
             db.SaveOrderDetail(line);
             var vm = OpenOrder();
 
-            OnMain(() => vm.OrderDetailSelectedCommand.Execute(vm.Details.Single(d => d.Detail.ItemGroupName == "SERIALIZED")));
+            var delivery = OpenSerializedLine(vm);
 
-            WaitFor(() => watcher.Current is SerializedPackagedOrderDeliveryPage);
-            Assert.Equal("DEF", ((SerializedPackagedOrderDeliveryPageViewModel)watcher.Current.BindingContext).Detail.ItemDesc);
+            Assert.Equal("DEF", delivery.Detail.ItemDesc);
         }
 
         [Fact]
@@ -245,9 +249,7 @@ namespace obbeRa.Tests
             line.AssetFillingRecords.Add(new AssetFillingRecord { OrderDetailRefId = line.DetailRefId, AssetBarcode = "LOT-7", Quantity = 1, ItemRefId = line.ItemRefId });
             db.SaveOrderDetail(line);
             var vm = OpenOrder();
-            OnMain(() => vm.OrderDetailSelectedCommand.Execute(vm.Details.Single(d => d.Detail.ItemGroupName == "SERIALIZED")));
-            WaitFor(() => watcher.Current is SerializedPackagedOrderDeliveryPage);
-            var delivery = (SerializedPackagedOrderDeliveryPageViewModel)watcher.Current.BindingContext;
+            var delivery = OpenSerializedLine(vm);
 
             OnMain(() => { delivery.BackorderedQuantity = 1; delivery.MenuCommand.Execute(null); });
 
@@ -265,9 +267,7 @@ namespace obbeRa.Tests
             db.SaveOrderDetail(line);
             var vm = OpenOrder();
             answerPrompt = prompt => "20";
-            OnMain(() => vm.OrderDetailSelectedCommand.Execute(vm.Details.Single(d => d.Detail.ItemGroupName == "SERIALIZED")));
-            WaitFor(() => watcher.Current is SerializedPackagedOrderDeliveryPage);
-            var delivery = (SerializedPackagedOrderDeliveryPageViewModel)watcher.Current.BindingContext;
+            var delivery = OpenSerializedLine(vm);
 
             OnMain(() => { delivery.SerialNumber = "LOT-7"; delivery.EnterBatchNumberCommand.Execute(null); });
             WaitFor(() => delivery.BatchNumbers.Count == 1);
