@@ -137,8 +137,9 @@ namespace obbeRa.ViewModels
                 if (!string.IsNullOrEmpty(action))
                 {
                     // SingleOrDefault throws if two locations share a name, because the choice is
-                    // matched back by name only.
-                    return _inventoryLocations.SingleOrDefault(s => s.Name == action);
+                    // matched back by name only. Yes, the sheet's own button, keeps the location
+                    // its title shows.
+                    return _inventoryLocations.SingleOrDefault(s => s.Name == action) ?? selectedInventoryLocation;
                 }
             }
 
