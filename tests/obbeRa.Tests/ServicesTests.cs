@@ -2,11 +2,15 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Threading;
 using System.Threading.Tasks;
+using Acr.UserDialogs;
 using bulkDelivery.Data;
 using Microsoft.AspNetCore.Builder;
 using Newtonsoft.Json;
 using obbeRa.Host;
+using obbeRa.Models;
 using obbeRa.Models.DataModel;
 using obbeRa.Models.DTO;
 using obbeRa.Services;
@@ -120,6 +124,79 @@ namespace obbeRa.Tests
             Assert.Equal(239.4, line.ItemTotal.Value, 6);
             Assert.True(priced.PricingError);
         }
+
+        [Fact]
+        public async Task The_background_sync_waits_for_a_manual_sync_under_way_rather_than_starting_a_second()
+        {
+            var backgroundConnected = new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously);
+            var manualTransfers = new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously);
+            var toasted = new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously);
+            int connects = 0, transfers = 0;
+            // The background pass is still asking for the network when the manual sync starts; the manual sync
+            // then holds the state at Syncing while it fetches the transfers.
+            var api = Fake<ISolneRenAPI>.With((name, args) => name != nameof(ISolneRenAPI.IsConnected) ? null
+                : Interlocked.Increment(ref connects) == 1 ? backgroundConnected.Task : Task.FromResult(true));
+            var worker = Fake<ISyncWorker>.With((name, args) =>
+                name == nameof(ISyncWorker.GetTruckToTruckTransfers) && Interlocked.Increment(ref transfers) == 1 ? manualTransfers.Task : null);
+            var dialogs = Fake<IUserDialogs>.With((name, args) =>
+            {
+                if (name == nameof(IUserDialogs.Toast))
+                    toasted.TrySetResult(true);
+                return null;
+            });
+            var authentication = Fake<IAuthentication>.With((name, args) => Task.FromResult(Tuple.Create(true, "")));
+            var sync = new SyncManager(worker, Fake<IDeliveryDb>.With((name, args) => null), Fake<IAppSettings>.With((name, args) => null),
+                api, dialogs, Fake<IInstrumentation>.With((name, args) => null), new EventAggregator(), authentication);
+            try
+            {
+                _ = sync.Start();
+                Assert.True(SpinWait.SpinUntil(() => connects == 1, 30000));
+                var manual = sync.StartManualSync();
+                Assert.True(SpinWait.SpinUntil(() => transfers == 1, 30000));
+
+                // The background pass finds the state taken and reports no network.
+                backgroundConnected.SetResult(true);
+                await toasted.Task.WaitAsync(TimeSpan.FromSeconds(30));
+                await Task.Delay(1000);
+
+                Assert.Equal(1, transfers);
+                Assert.Equal(SyncState.Syncing, sync.State);
+                manualTransfers.SetResult(true);
+                await manual.WaitAsync(TimeSpan.FromSeconds(30));
+            }
+            finally
+            {
+                sync.Stop();
+            }
+        }
+    }
+
+    // An interface answered by a handler given each call's method name and arguments; a null answer gives the
+    // return type's default, a finished task for a task.
+    public class Fake<T> : DispatchProxy
+    {
+        Func<string, object[], object> answer;
+
+        public static T With(Func<string, object[], object> answer)
+        {
+            var fake = Create<T, Fake<T>>();
+            ((Fake<T>)(object)fake).answer = answer;
+            return fake;
+        }
+
+        protected override object Invoke(MethodInfo method, object[] args)
+        {
+            var type = method.ReturnType;
+            if (answer(method.Name, args) is object answered)
+                return answered;
+            if (type == typeof(Task))
+                return Task.CompletedTask;
+            if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(Task<>))
+                return typeof(Task).GetMethod(nameof(Task.FromResult)).MakeGenericMethod(type.GetGenericArguments()).Invoke(null, new[] { Default(type.GetGenericArguments()[0]) });
+            return Default(type);
+        }
+
+        static object Default(Type type) => type.IsValueType && type != typeof(void) ? Activator.CreateInstance(type) : null;
     }
 
     /// <summary>

@@ -144,6 +144,11 @@ namespace obbeRa.Services
         {
             while (_syncing)
             {
+                while (State == SyncState.Syncing)
+                {
+                    await Task.Delay(100);
+                }
+
                 if (State == SyncState.Waiting)
                 {
                     if (_settings.LastSync.CompareTo(new DateTime(2000, 1, 1)) > 0)
@@ -156,7 +161,7 @@ namespace obbeRa.Services
                     await PerformSyncAsync();
                 }
 
-                if (_syncing)
+                if (_syncing && State != SyncState.Syncing)
                 {
                     State = SyncState.Waiting;
                 }
